@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using log4net;
-using Configuracion;
-using utilidades;
-using constructor_bd;
 
 
 namespace QUAVALIO

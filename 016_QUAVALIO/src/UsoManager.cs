@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using Uso;
-using ListaUso;
 using log4net;
 using System.Runtime.Remoting.Metadata;
 
@@ -27,7 +25,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:UsoManager/LoadUso")]        
 		public object LoadUso(int? id)
 		{
-            Uso.Uso usoAux = new Uso.Uso();
+            Uso usoAux = new Uso();
             if (usoAux.LoadUso(id))
             {
 							return usoAux;
@@ -53,7 +51,7 @@ namespace QUAVALIO
         public object SaveUso(int? idFinca, int? idParcela, int? idPuntoHidrante, int? idUsuarioAgua,  int? idUsuarioArrendatario,
                    int? idUsuarioGastos, string tipo)
         {
-			Uso.Uso usoAux = new Uso.Uso();
+			Uso usoAux = new Uso();
 			if (usoAux.SetFinca(idFinca) && usoAux.SetParcela(idParcela) && usoAux.SetPuntoHidrante(idPuntoHidrante) && usoAux.SetUsuarioAgua(idUsuarioAgua) &&
             		  usoAux.SetUsuarioArrendatario(idUsuarioArrendatario) && usoAux.SetUsuarioGastos(idUsuarioGastos) && usoAux.SetTipo(tipo)){
                 if (usoAux.SaveUso())
@@ -80,7 +78,7 @@ namespace QUAVALIO
         public object UpdateUso(int? idUso, int? idFinca, int? idParcela, int? idPuntoHidrante, int? idUsuarioAgua, int? idUsuarioArrendatario,
                    int? idUsuarioGastos, string tipo)
         {
-			Uso.Uso usoAux = new Uso.Uso();
+			Uso usoAux = new Uso();
 			if (usoAux.SetId(idUso) && usoAux.SetFinca(idFinca) && usoAux.SetParcela(idParcela) && usoAux.SetPuntoHidrante(idPuntoHidrante) && 
 				usoAux.SetUsuarioAgua(idUsuarioAgua) && usoAux.SetUsuarioArrendatario(idUsuarioArrendatario) && usoAux.SetUsuarioGastos(idUsuarioGastos) && 
 				usoAux.SetTipo(tipo)) 	{
@@ -101,7 +99,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:UsoManager/DeleteUso")] 
 		public object DeleteUso(int? id)
 		{
-            Uso.Uso usoAux = new Uso.Uso();
+            Uso usoAux = new Uso();
             if (usoAux.LoadUso(id))
             {
                 usoAux.DeleteUso();
@@ -123,12 +121,12 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:UsoManager/GetLista")] 
 		public object GetLista(string where)
 		{
-			ListaUso.ListaUsos listaUsosAux = new ListaUso.ListaUsos();
+			ListaUsos listaUsosAux = new ListaUsos();
 			listaUsosAux.SetWhere(where);
 			
 			if (listaUsosAux.EjecutaSelect())
 			{
-				Uso.Uso[] listaUsos = listaUsosAux.LoadUso();
+				Uso[] listaUsos = listaUsosAux.LoadUso();
 				return listaUsos;
 			}
 			else
@@ -145,7 +143,7 @@ namespace QUAVALIO
         /// <returns></returns>
         private object GetListaByWhere(string from, string where)
         {
-            ListaUso.ListaUsos listaUsosAux = new ListaUso.ListaUsos();
+            ListaUsos listaUsosAux = new ListaUsos();
             listaUsosAux.SetSelect("uso.id, uso.id_parcela, uso.id_punto_hidrante, uso.id_usuario_agua, uso.id_usuario_arrendatario, uso.id_usuario_gastos, uso.tipo");
             if (from.Length > 0)
             {
@@ -158,7 +156,7 @@ namespace QUAVALIO
 
             if (listaUsosAux.EjecutaSelect())
             {
-                Uso.Uso[] listaUsos = listaUsosAux.LoadUso();
+                Uso[] listaUsos = listaUsosAux.LoadUso();
                 return listaUsos;
             }
             else
@@ -303,7 +301,7 @@ namespace QUAVALIO
 		private object GenerarUsosAux(string from, string where)
 		{
 			CapaNegocioBase usoAux = new CapaNegocioBase();
-			UsoCultivoManager.UsoCultivoManager usoCultivoAux = new UsoCultivoManager.UsoCultivoManager();
+			UsoCultivoManager usoCultivoAux = new UsoCultivoManager();
 			usoAux.database.SetSelect("uso.id, parcela.id_catastro, uso.tipo, uso_agricola.superficie as sup_ag, 0 as sup_ga, 0 as sup_in, 0 as sup_ur, '' as cultivo");
 			usoAux.database.SetFrom(from + ",uso_agricola", "", "");
 			usoAux.database.SetWhere(where + " AND uso.id = uso_agricola.id_uso");
@@ -432,7 +430,7 @@ namespace QUAVALIO
                 }
             }
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
             return usoManager.GenerarAllUsosQuery(from + from2, where);
 
         }
@@ -450,7 +448,7 @@ namespace QUAVALIO
             where += " AND uso.id_usuario_agua = usuario.id";
             string where_2 = "";
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
 
             if (lstIdHidrantes.Length > 0)
             {
@@ -469,7 +467,7 @@ namespace QUAVALIO
             where += " AND uso.id_usuario_agua = usuario.id";
             where = where + " AND secundario_linea.id_linea_hidraulica = " + IdLinea;
 
-            Uso.Uso usoManager = new Uso.Uso();           
+            Uso usoManager = new Uso();           
             return usoManager.GenerarAllUsosQueryWithNameUserNameHidrante(from , where);
         }
 
@@ -518,7 +516,7 @@ namespace QUAVALIO
                 }
             }
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
             return usoManager.GenerarAllUsosQuery(from + from2, where);
         }
 
@@ -581,7 +579,7 @@ namespace QUAVALIO
 
             string where_2 = "";
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
 
             if (IdContadorPuntoHidrante > 0)
             {
@@ -610,7 +608,7 @@ namespace QUAVALIO
 
             string where_2 = "";
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
 
             if (IdPuntoHidrante > 0)
             {
@@ -636,7 +634,7 @@ namespace QUAVALIO
 			string where_unidad = "";
 			string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			if (IdUnidadGestion > 0)
 			{
 				where_unidad = " AND linea_hidraulica.id_unidad_gestion = " + IdUnidadGestion;
@@ -659,7 +657,7 @@ namespace QUAVALIO
             string where_unidad = "";
             string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-            Uso.Uso usoManager = new Uso.Uso();
+            Uso usoManager = new Uso();
             if (IdLinea > 0)
             {
                 where_unidad = " AND linea_hidraulica.id = " + IdLinea;
@@ -687,7 +685,7 @@ namespace QUAVALIO
 			string where_propietario = "";
 			string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			if (IdPropietario > 0)
 			{
 				where_propietario = " AND parcela.id_usuario_propietario = " + IdPropietario;
@@ -716,7 +714,7 @@ namespace QUAVALIO
 			string where_id_unidad = "";
 			string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			where_tipo = GetWhereTipoUso(tipo_uso);
 			if (IdUsuario > 0)
 			{
@@ -747,7 +745,7 @@ namespace QUAVALIO
 
 			string from_cultivo = "";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			where_tipo = GetWhereTipoUso(tipo_uso);
 			if (IdPropietario > 0)
 			{
@@ -783,7 +781,7 @@ namespace QUAVALIO
 			string where_sector2 = "";
 			string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			where_tipo = GetWhereTipoUso(tipo_uso);
 			if (IdUsuario > 0)
 			{
@@ -828,7 +826,7 @@ namespace QUAVALIO
 			string where_paraje = "";
 			string where_2 = " AND uso.id NOT IN (SELECT gasto_aplicacion.id_uso FROM gasto_aplicacion WHERE gasto_aplicacion.id_gasto_especial =" + idGastoEspecial + ")";
 
-			Uso.Uso usoManager = new Uso.Uso();
+			Uso usoManager = new Uso();
 			where_tipo = GetWhereTipoUso(tipo_uso);
 			if (IdUsuario > 0)
 			{
@@ -997,11 +995,11 @@ namespace QUAVALIO
 
         public bool TengoDerramasUso(int idUso)
         {
-            ListaGastosAplicacion.ListaGastosAplicacion auxLista = new ListaGastosAplicacion.ListaGastosAplicacion();
+            ListaGastosAplicacion auxLista = new ListaGastosAplicacion();
             auxLista.SetWhere("id_uso =" + idUso);
             if (auxLista.EjecutaSelect())
             {
-                GastoAplicacion.GastoAplicacion[] listaGastosApl = auxLista.LoadGastoAplicacion();
+                GastoAplicacion[] listaGastosApl = auxLista.LoadGastoAplicacion();
                 if (listaGastosApl != null && listaGastosApl.Length > 0)
                     return true;
                 else
@@ -1015,12 +1013,12 @@ namespace QUAVALIO
 
         public bool TengoConcesionesUso(int idUso)
         {
-            ListaRelConcesionesUso.ListaRelConcesionesUso auxLista = new ListaRelConcesionesUso.ListaRelConcesionesUso();
+            ListaRelConcesionesUso auxLista = new ListaRelConcesionesUso();
             auxLista.SetWhere("id_uso = " + idUso);
 
             if (auxLista.EjecutaSelect())
             {
-                RelConcesionUso.RelConcesionUso[] listaRelConcesiones = auxLista.LoadRelConcesionUso();
+                RelConcesionUso[] listaRelConcesiones = auxLista.LoadRelConcesionUso();
                 if (listaRelConcesiones != null && listaRelConcesiones.Length > 0)
                     return true;
                 else
@@ -1033,11 +1031,11 @@ namespace QUAVALIO
         }
         public bool TengoContadoresUso(int idUso)
         {
-            ListaConsumoUsoContador.ListaConsumoUsoContador auxLista = new ListaConsumoUsoContador.ListaConsumoUsoContador();
+            ListaConsumoUsoContador auxLista = new ListaConsumoUsoContador();
             auxLista.SetWhere("id_uso = " + idUso);
             if (auxLista.EjecutaSelect())
             {
-                ConsumoUsoContador.ConsumoUsoContador[] listaConsumoUsoContador = auxLista.LoadConsumoUsoContador();
+                ConsumoUsoContador[] listaConsumoUsoContador = auxLista.LoadConsumoUsoContador();
                 if (listaConsumoUsoContador != null && listaConsumoUsoContador.Length > 0)
                     return true;
                 else

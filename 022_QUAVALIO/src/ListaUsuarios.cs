@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.ComponentModel;
 using System.Diagnostics;
-using Utilidades;
-using Usuario;
 
 
 
@@ -40,10 +38,10 @@ namespace QUAVALIO
 		/// <summary>
 		/// Devuelve un vector de Usuario	
 		/// </summary>
-		public Usuario.Usuario[] LoadUsuarios() 
+		public Usuario[] LoadUsuarios() 
 		{
 			_logger.Debug("Entro en LoadUsuarios");
-			Usuario.Usuario[] miusuario=new Usuario.Usuario[0];
+			Usuario[] miusuario=new Usuario[0];
 
 			object[] resul;
 			
@@ -62,11 +60,11 @@ namespace QUAVALIO
 			_logger.Debug("Mirar si hay resultados");
 			if (resul.Length>0)
 			{
-				miusuario=new Usuario.Usuario[resul.Length];
+				miusuario=new Usuario[resul.Length];
 				for( int i=0; i<resul.Length;i++ )
 				{
 					_logger.Debug("Recorro el array para convertir los resultados");
-					miusuario[i]=(Usuario.Usuario)resul[i];
+					miusuario[i]=(Usuario)resul[i];
 				}
 				_logger.Debug("devuelvo el vector de usuarios");
 				return miusuario;

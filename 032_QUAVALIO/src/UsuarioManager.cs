@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using EmitidoPrimerRecibo;
-using Usuario;
 using log4net;
 
 namespace QUAVALIO
@@ -19,7 +17,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/LoadUsuarioById")]
 		public Object LoadUsuarioById(int valor)
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(valor,"id") == true)
 			{
 				return mDatos;
@@ -33,7 +31,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/LoadUsuarioByIdWithFACe")]
 		public Object LoadUsuarioByIdWithFACe(int valor)
 		{
-			Usuario.Usuario mDatos = new Usuario.Usuario(true);
+			Usuario mDatos = new Usuario(true);
 			if (mDatos.LoadUsuario(valor, "id") == true)
 			{
 				return mDatos;
@@ -47,7 +45,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/LoadUsuarioByCodigo")]
 		public Object LoadUsuarioByCodigo(int valor)
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(valor,"codigo_usuario") == true)
 			{
 				return mDatos;
@@ -61,7 +59,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/LoadUsuarioByNombre")]
 		public Object LoadUsuarioByNombre(string valor)
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(valor) == true)
 			{
 				return mDatos;
@@ -75,7 +73,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/LoadEmitidoPrimerReciboBancoPrincipal")]
 		public Object LoadEmitidoPrimerReciboBancoPrincipal(string idBanco, int idUsuario)
 		{
-			EmitidoPrimerRecibo.EmitidoPrimerRecibo mDatos=new EmitidoPrimerRecibo.EmitidoPrimerRecibo();
+			EmitidoPrimerRecibo mDatos=new EmitidoPrimerRecibo();
 			if (mDatos.LoadEmitidoPrimerReciboBancoPrincipal(idBanco,idUsuario) == true)
 			{
 				return mDatos;
@@ -90,7 +88,7 @@ namespace QUAVALIO
 		public Object LoadEmitidoPrimerReciboByUserAndBancos(string idBanco, int idUsuario, 
 			string idBancoComunidad)
 		{
-			EmitidoPrimerRecibo.EmitidoPrimerRecibo mDatos = new EmitidoPrimerRecibo.EmitidoPrimerRecibo();
+			EmitidoPrimerRecibo mDatos = new EmitidoPrimerRecibo();
 			if (mDatos.LoadEmitidoPrimerReciboByUserAndBancos(idBanco, idUsuario, 
 				idBancoComunidad) == true)
 			{
@@ -105,21 +103,21 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetUltimoIdContable")]
 	    public string GetUltimoIdContable()
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			return mDatos.GetUltimoIdContable();
 		}
 
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetUltimoCodUsuario")]
 	    public string GetUltimoCodUsuario()
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			return Utilidades.NuloToString(mDatos.GetUltimoCodUsuario());
 		}
 
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetServicioRiego")]
 	    public bool GetServicioRiego(int idUsuario)
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(idUsuario,"id") == true)
 			{
 				return mDatos.GetServicioRiego();
@@ -130,11 +128,11 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetServicioRiego")]
 	    public bool GetServicioRiegoByUso(int idUso)
 		{
-			Uso.Uso mDatosUso=new Uso.Uso();
+			Uso mDatosUso=new Uso();
 			mDatosUso.LoadUso(idUso);
 			int idUsuario = (int)mDatosUso.GetIdUsuarioAgua();
 
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(idUsuario,"id") == true)
 			{
 				return mDatos.GetServicioRiego();
@@ -147,7 +145,7 @@ namespace QUAVALIO
 		public bool DeleteUsuario(string id)
 		{
 			_logger.Info("Entro en DeleteUsuario borrar el usuario con ID " + id);
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 
 			_logger.Debug("Cargar el usuario");
 			mDatos.LoadUsuario(int.Parse(id), "id");
@@ -166,7 +164,7 @@ namespace QUAVALIO
 		{
 			_logger.Info("Entro en UpdateUsuario");
 
-			Usuario.Usuario mDatos = new Usuario.Usuario();
+			Usuario mDatos = new Usuario();
 			if (mDatos.LoadUsuario(id, "id") == true)
 			{
 				_logger.Debug("Cargado el usuario con id " + id);
@@ -223,7 +221,7 @@ namespace QUAVALIO
 		{
 			_logger.Info("Entro en SaveFACe");
 
-			Usuario.Usuario usuario = new Usuario.Usuario();
+			Usuario usuario = new Usuario();
 			if (usuario.LoadUsuario(idUsuario, "id") == true)
 			{
 				_logger.Debug("Cargado el usuario con id " + idUsuario);
@@ -256,7 +254,7 @@ namespace QUAVALIO
 		{
 			_logger.Info("Entro en SaveUsuario");
 
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (codUsuario.Length > 0)
 			{
 				_logger.Debug("Asigno el codigo de usuario");
@@ -372,11 +370,11 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetLista")]
 		public Object GetLista(string where)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			mDatos.SetWhere(where);
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -388,10 +386,10 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaUsuarios")]
 		public Object GetListaUsuarios()
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -403,7 +401,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaUsuariosByParcela")]
 		public Object GetListaUsuariosByParcela(string poligono,string parcela,string subparcela)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			
 			string svFrom="usuario, parcela";
 			string svWhere=" usuario.id = parcela.id_usuario_propietario";
@@ -418,7 +416,7 @@ namespace QUAVALIO
 
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -430,7 +428,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegable")]
 		public Object GetListaDesplegable(string nombre_usuario)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			string strWhere = ComponerWhere(nombre_usuario);
 			ArrayList arrayUsuarios=mDatos.LoadUsuariosDesplegable(strWhere);
 			return arrayUsuarios;
@@ -439,7 +437,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegableWhere")]
 		public Object GetListaDesplegableWhere(string where)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			ArrayList arrayUsuarios = mDatos.LoadUsuariosDesplegable(where);
 			return arrayUsuarios;
 		}
@@ -447,7 +445,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegableAll")]
 		public Object GetListaDesplegableAll()
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			ArrayList arrayUsuarios=mDatos.LoadUsuariosDesplegable("");
 			return arrayUsuarios;
 		}
@@ -455,7 +453,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegableAllWithBanco")]
 		public Object GetListaDesplegableAllWithBanco()
 		{
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			mDatos.SetWhere("");
 			ArrayList arrayUsuarios = mDatos.LoadUsuariosDesplegableWithBanco("");
 			return arrayUsuarios;
@@ -465,7 +463,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegableByPuntoHidrante")]
 		public Object GetListaDesplegableByPuntoHidrante(string id_ph)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			return mDatos.LoadUsuariosDesplegableByPuntoHidrante(id_ph);
 		}
 
@@ -512,13 +510,13 @@ namespace QUAVALIO
 				svWhere=svWhere + " AND " + strWherePPS;
 			}
 
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			mDatos.SetFrom(svFrom,"","");
 			mDatos.SetWhere(svWhere);
 			
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -569,7 +567,7 @@ namespace QUAVALIO
 				svWhere=svWhere + " AND " + strWherePPS;
 			}	
 
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom(svFrom,"","");
 			mDatos.SetWhere(svWhere);
@@ -577,7 +575,7 @@ namespace QUAVALIO
 			
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -626,13 +624,13 @@ namespace QUAVALIO
 				svWhere=svWhere + " AND " + strWherePPS;
 			}	
 
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			mDatos.SetFrom(svFrom,"","");
 			mDatos.SetWhere(svWhere);
 			
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -649,7 +647,7 @@ namespace QUAVALIO
 			string where = "usuario.id=uso.id_usuario_agua";
 			string from = "usuario,municipio";
 			string fromComodin=",uso, uso_activo, parcela";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			string strWherePPS=cadenaWherePolParSub(poligono, parcela, subparcela);
 
@@ -672,7 +670,7 @@ namespace QUAVALIO
 
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.Usuario[] usuarios=mDatos.LoadUsuarios();
+				Usuario[] usuarios=mDatos.LoadUsuarios();
 				return usuarios;
 			}
 			else 
@@ -690,7 +688,7 @@ namespace QUAVALIO
 			string where = "usuario.id=uso.id_usuario_agua";
 			string from = "usuario";
 			string fromComodin=",uso";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			if (tipo == "usuario_arrendatario")
 			{
@@ -729,7 +727,7 @@ namespace QUAVALIO
 			DateTime fechaHasta = DateTime.Parse(fechaFin, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			DateTime fechaDesde = DateTime.Parse(fechaInicio, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 
 			if (tipo == "usuario_arrendatario")
@@ -774,7 +772,7 @@ namespace QUAVALIO
 			DateTime fechaDesde = Utilidades.String2DateTime("es-ES", fechaInicio);
 			DateTime fechaHasta = Utilidades.String2DateTime("es-ES", fechaFin);
 			
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 
 			if (tipo == "usuario_arrendatario")
@@ -817,7 +815,7 @@ namespace QUAVALIO
 			string where = "usuario.id=uso.id_usuario_agua";
 			string from = "usuario,municipio";
 			string fromComodin=",uso, uso_activo";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			if (tipo == "usuario_arrendatario"){
 				where="usuario.id=uso.id_usuario_arrendatario";
@@ -856,7 +854,7 @@ namespace QUAVALIO
 			string where = " usuario.id=uso.id_usuario_agua AND";
 			string from = "usuario,municipio";
 			string fromComodin=",uso, uso_activo,linea_hidraulica, secundario_linea,punto_hidrante,secundario_toma,rel_hidrante_parcela";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			if (tipo == "usuario_arrendatario"){
 				where=" usuario.id=uso.id_usuario_arrendatario AND";
@@ -891,7 +889,7 @@ namespace QUAVALIO
 			string where = "usuario.id=uso.id_usuario_agua";
 			string from = "usuario,municipio";
 			string fromComodin=",uso, uso_activo";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			if (tipo == "usuario_arrendatario"){
 				where="usuario.id=uso.id_usuario_arrendatario";
@@ -922,7 +920,7 @@ namespace QUAVALIO
 
 			string where = "usuario.id=parcela.id_usuario_propietario and usuario.id_municipio = municipio.id";
 			string from = "usuario, parcela, municipio";
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom(from,"","");
 			mDatos.SetWhere(where);
@@ -940,7 +938,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetListaDesplegableByHidranteAndTipo")]
 		public Object GetListaDesplegableByHidranteAndTipo(string tipo, int idPuntoHidrante)
 		{
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			string where = "usuario.id = uso.id_usuario_agua";
 			string from = "usuario, uso, uso_activo, rel_hidrante_parcela";
@@ -981,7 +979,7 @@ namespace QUAVALIO
 
 			where+=" and uso.id = gasto_aplicacion.id_uso AND gasto_aplicacion.id_gasto_especial ="+idGasto;
 		
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			mDatos.SetFrom(from+fromComodin,"","");
 			mDatos.SetWhere(where);
@@ -1006,7 +1004,7 @@ namespace QUAVALIO
 			
 			where+=" AND parcela.id = gasto_aplicacion_parcela.id_parcela AND gasto_aplicacion_parcela.id_gasto_especial_parcela ="+idGasto;
 		
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			mDatos.SetFrom(from,"","");
 			mDatos.SetWhere(where);
@@ -1030,12 +1028,12 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetBancosUsuario")]
 	    public Object GetBancosUsuario(string id)
 		{
-			Usuario.ListaBancosUsuario mDatos=new Usuario.ListaBancosUsuario();
+			ListaBancosUsuario mDatos=new ListaBancosUsuario();
 			
 			mDatos.SetWhere("id_usuario = "+ValorEntero(id));
 			if (mDatos.EjecutaSelect() == true)
 			{
-				Usuario.BancoUsuario[] bancos=mDatos.LoadBancosUsuario();
+				BancoUsuario[] bancos=mDatos.LoadBancosUsuario();
 				return bancos;
 			}
 			else 
@@ -1051,7 +1049,7 @@ namespace QUAVALIO
 
 			string select = "distinct usuario.id, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape,";
 			select+=" usuario.apellido1, usuario.apellido2, usuario.nombre,	banco.nombre as banco";
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom("usuario, banco_usuario, banco_usuario_activo, banco","","");
 			mDatos.SetOrderBy("apellido1, apellido2, usuario.nombre");
@@ -1076,7 +1074,7 @@ namespace QUAVALIO
 			
 			string select = "distinct usuario.id, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape,";
 			select+=" usuario.apellido1, usuario.apellido2, usuario.nombre,	banco.nombre as banco";
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom("usuario, banco_usuario, banco_usuario_activo, banco, factura","","");
 			mDatos.SetOrderBy("apellido1, apellido2, usuario.nombre");
@@ -1099,7 +1097,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/GetAllUsuariosDesplegableFacturacionWithBanco")]
 		public Object GetAllUsuariosDesplegableFacturacionWithBanco(int idFacturacion)
 		{
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			string where = "factura.id_facturacion = "+idFacturacion;
 			ArrayList arrayUsuarios=mDatos.LoadUsuariosDesplegableWithFacturaAndBanco(where);
 			return arrayUsuarios;
@@ -1114,7 +1112,7 @@ namespace QUAVALIO
 			string where = "usuario.id = factura.id_usuario";
 			string select = "distinct usuario.id, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape,";
 			select+=" usuario.apellido1, usuario.apellido2, usuario.nombre";
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom("usuario, factura","","");
 			mDatos.SetOrderBy("apellido1, apellido2, usuario.nombre");
@@ -1143,7 +1141,7 @@ namespace QUAVALIO
 			string w = "usuario.id = factura.id_usuario";
 			string select = "distinct usuario.id, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape,";
 			select+=" usuario.apellido1, usuario.apellido2, usuario.nombre";
-			Usuario.ListaUsuarios mDatos = new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos = new ListaUsuarios();
 			mDatos.SetSelect(select);
 			mDatos.SetFrom("usuario, factura","","");
 			mDatos.SetOrderBy("apellido1, apellido2, usuario.nombre");
@@ -1172,7 +1170,7 @@ namespace QUAVALIO
 			System.IFormatProvider culture = new System.Globalization.CultureInfo("es-ES", true);
 			DateTime fechaHasta = DateTime.Parse(fechaFin, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			DateTime fechaDesde = DateTime.Parse(fechaInicio, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			where+=" AND uso.id = rel_concesion_uso.id_uso AND rel_concesion_uso.id_concesion = concesion.id AND";
 			where+=" (concesion.fecha_inicio_uso, concesion.fecha_fin_uso) OVERLAPS"+
@@ -1200,7 +1198,7 @@ namespace QUAVALIO
 			System.IFormatProvider culture = new System.Globalization.CultureInfo("es-ES", true);
 			DateTime fechaHasta = DateTime.Parse(fechaFin, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			DateTime fechaDesde = DateTime.Parse(fechaInicio, culture, System.Globalization.DateTimeStyles.NoCurrentDateDefault);
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			where+=" AND uso.id = rel_concesion_uso.id_uso AND rel_concesion_uso.id_concesion = concesion.id AND";
 			where+=" (concesion.fecha_inicio_uso, concesion.fecha_fin_uso) OVERLAPS"+
@@ -1229,7 +1227,7 @@ namespace QUAVALIO
 					
 			DateTime fechaDesde = Utilidades.String2DateTime("es-ES", fechaInicio);
 			DateTime fechaHasta = Utilidades.String2DateTime("es-ES", fechaFin);
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			where+=" AND uso.id = consumo_uso_contador.id_uso AND consumo_uso_contador.id_consumo_total_lecturas_contador = consumo_total_lecturas_contador.id AND";
 			where+=" (consumo_total_lecturas_contador.fecha_inicio, consumo_total_lecturas_contador.fecha_fin) OVERLAPS"+
@@ -1256,7 +1254,7 @@ namespace QUAVALIO
 					
 			DateTime fechaDesde = Utilidades.String2DateTime("es-ES", fechaInicio);
 			DateTime fechaHasta = Utilidades.String2DateTime("es-ES", fechaFin);
-			Usuario.ListaUsuarios mDatos=new Usuario.ListaUsuarios();
+			ListaUsuarios mDatos=new ListaUsuarios();
 
 			where+=" AND uso.id = consumo_uso_contador.id_uso AND consumo_uso_contador.id_consumo_total_lecturas_contador = consumo_total_lecturas_contador.id AND";
 			where+=" (consumo_total_lecturas_contador.fecha_inicio, consumo_total_lecturas_contador.fecha_fin) OVERLAPS"+
@@ -1280,7 +1278,7 @@ namespace QUAVALIO
 
 		public ArrayList GetUsuariosByConsumos()
 		{
-			CapaNegocio.CapaNegocioBase mDatos=new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos=new CapaNegocioBase();
 			mDatos.database.SetSelect(" distinct uso.id_usuario_agua");
 			string sFrom = "uso, rel_concesion_verificada_uso, consumo_uso_contador";
 			mDatos.database.SetFrom(sFrom,"","");
@@ -1298,7 +1296,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/ToggleServicioRiego")]
 		public bool ToggleServicioRiego(int idUsuario)
 		{
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			return mDatos.ToggleServicioRiego(idUsuario);
 		}
 
@@ -1322,7 +1320,7 @@ namespace QUAVALIO
 				idsUsuarios[cont] = Convert.ToInt32(aIds[cont]);
 			}
 
-			Usuario.Usuario mDatos= new Usuario.Usuario();
+			Usuario mDatos= new Usuario();
 			if (mDatos.SetServicioRiego(idsUsuarios, value) == true)
 			{
 				return true;
@@ -1348,7 +1346,7 @@ namespace QUAVALIO
 				or =" OR";
 			}
 
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 			mDatos.database.SetUpdate("usuario");
 			mDatos.database.SetModificaciones("agua_cupo_mas = "+value.ToString());
 			mDatos.database.SetWhere(cadena);
@@ -1377,7 +1375,7 @@ namespace QUAVALIO
 				or =" OR";
 			}
 
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 			mDatos.database.SetUpdate("usuario");
 			mDatos.database.SetModificaciones("agua_cupo_menos = "+value.ToString());
 			mDatos.database.SetWhere(cadena);
@@ -1398,7 +1396,7 @@ namespace QUAVALIO
 			
 			string[] aIds=ids.Split(';');
 			string cadena = "";
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 			int i;
 			for (i = 0; i < (aIds.Length); i++)
 			{
@@ -1407,7 +1405,7 @@ namespace QUAVALIO
 				FacturaManager facturaManager = new FacturaManager();
 				totalFactura = facturaManager.GetTotalUltimaFacturaByUsuario(int.Parse(aIds[i]));
 				string numFactura = facturaManager.GetNumeroUltimaFacturaByUsuario(int.Parse(aIds[i]));
-				Usuario.Usuario usuario = new Usuario.Usuario();
+				Usuario usuario = new Usuario();
 				usuario.LoadUsuario(int.Parse(aIds[i]),"id");
 
 				double deudaUsuario = usuario.GetDeuda();
@@ -1468,7 +1466,7 @@ namespace QUAVALIO
 				or =" OR";
 			}
 
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 			mDatos.database.SetUpdate("usuario");
 			mDatos.database.SetModificaciones("esmoroso = false, id_estado_moroso = 1, fecha_moroso = null, deuda = 0");
 			mDatos.database.SetWhere(cadena);
@@ -1481,7 +1479,7 @@ namespace QUAVALIO
 			for (cont = 0; cont < (aIds.Length); cont++)
 			{
 				//Actualizar las entradas de historia a pagado
-				mDatos = new CapaNegocio.CapaNegocioBase();
+				mDatos = new CapaNegocioBase();
 				mDatos.database.SetUpdate("historia_moroso");
 				mDatos.database.SetModificaciones("pagado = true");
 				mDatos.database.SetWhere(cadena);
@@ -1509,7 +1507,7 @@ namespace QUAVALIO
 		
 			string cadena = "id = "+idUsuario.ToString();
 
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 
 			mDatos.database.SetUpdate("usuario");
 			mDatos.database.SetModificaciones("deuda = deuda - "+Utilidades.ConvertirFloatDB(reducirDeuda));
@@ -1525,7 +1523,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/AddSms")]
 		public bool AddSms(int IdUsuario, string NumSms)
 		{
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 			
 			mDatos.database.SetInsert("sms_numeros");
 			mDatos.database.SetInsertCampos("id_usuario, num_tfno");
@@ -1544,7 +1542,7 @@ namespace QUAVALIO
 		{
 			_logger.Info("Entro en GuardarVotosUsuario");
 
-			Usuario.Usuario mDatos=new Usuario.Usuario();
+			Usuario mDatos=new Usuario();
 			if (mDatos.LoadUsuario(idUsuario, "id") == true)
 			{
 				_logger.Debug("Cargado el usuario con id " + idUsuario);
@@ -1575,7 +1573,7 @@ namespace QUAVALIO
 			string[] arrayTipoCalculo=strTipoCalculo.Split(';');
 			string[] arrayTipoSuperficie=strTipoSuperficie.Split(';');
 			string[] arrayTipoRegla=strTipoRegla.Split(';');
-			CapaNegocio.CapaNegocioBase mDatos = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase mDatos = new CapaNegocioBase();
 		
 			string cadena="";
 			cadena = " WITH agricola as (select usuario.id as idusuario, nif, sum(uso_agricola.superficie) as supagricola, votos, votos_equiparados, votos_riego";
@@ -1687,7 +1685,7 @@ namespace QUAVALIO
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:UsuarioManager/ExportarUsuariosWebXML")]
 		public string ExportarUsuariosWebXML(string tipo_usuario)
 		{
-			CapaNegocio.CapaNegocioBase db = new CapaNegocio.CapaNegocioBase();
+			CapaNegocioBase db = new CapaNegocioBase();
 
 			string select = "distinct usuario.id as idusuario, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nombre,";
 			select+=" usuario.codigo_usuario";

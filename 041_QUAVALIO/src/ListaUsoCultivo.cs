@@ -1,6 +1,5 @@
 using QUAVALIO;
 
-using error;
 
 namespace QUAVALIO
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CapaNegocioBase;
-using constructor_bd;
 
 namespace QUAVALIO
 {

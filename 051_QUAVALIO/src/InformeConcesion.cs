@@ -2,18 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using CapaNegocioBase;
-using UtilidadesPdf;
-using utilidades;
-using Comunidad;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using constructor_bd;
-using UsoCultivoManager;
 
 namespace QUAVALIO
 {
-    public class InformeConcesion : CapaNegocioBase.CapaNegocioBase
+    public class InformeConcesion : CapaNegocioBase
     {
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger("InformeConcesion");
 
@@ -127,7 +121,7 @@ namespace QUAVALIO
 
             cabInfoCupoHa = Utilidades.GetCadenaXml(ext, ideom, "cabInfoCupoHa");
 
-            Comunidad.Comunidad comunidad = new Comunidad.Comunidad();
+            Comunidad comunidad = new Comunidad();
             comunidad.LoadComunidad();
             nombreComunidad = " " + comunidad.GetNombre();
         }
@@ -168,7 +162,7 @@ namespace QUAVALIO
 
 
             // 4) Construimos todos los metodos necesarios para la cabecera y el pie del pdf
-            UtilidadesPdf.CabeceraInforme cabecera = new UtilidadesPdf.CabeceraInforme();
+            CabeceraInforme cabecera = new CabeceraInforme();
             cabecera.GenerateCabecera(CabListadoParcelasConcesiones + " " + fecInicio.ToShortDateString() + " - " + fecFin.ToShortDateString(),nombreComunidad, cultura);
             
             cabecera.setCabeceraTabla();
@@ -215,7 +209,7 @@ namespace QUAVALIO
             }
 
             // 4) Construimos todos los metodos necesarios para la cabecera y el pie del pdf
-            UtilidadesPdf.CabeceraInforme cabecera = new UtilidadesPdf.CabeceraInforme();
+            CabeceraInforme cabecera = new CabeceraInforme();
             cabecera.GenerateCabecera(CabListadoParcelasTotalizado + " " + fecInicio.ToShortDateString() + " - " + fecFin.ToShortDateString(),nombreComunidad, cultura);
             
             cabecera.setCabeceraTabla();
@@ -267,13 +261,13 @@ namespace QUAVALIO
 
 
             // 5) Construimos todos los metodos necesarios para la cabecera y el pie del pdf
-            UtilidadesPdf.CabeceraInforme cabecera = new UtilidadesPdf.CabeceraInforme();
+            CabeceraInforme cabecera = new CabeceraInforme();
             cabecera.GenerateCabecera( CabExtractoRiego + " " + fecInicio.ToShortDateString() + " - " + fecFin.ToShortDateString(),nombreComunidad, cultura);
             
             cabecera.setCabeceraTabla();
             
             pdf_documento.SetHeaderFooter(cabecera);
-            pie = new UtilidadesPdf.PiePaginaInforme();
+            pie = new PiePaginaInforme();
             pdf_documento.SetHeaderFooter(pie);
             pie.setPageNumberRange( true ); // esta a true, para que se pinten las x de y paginas que lleva el informe
 
@@ -323,13 +317,13 @@ namespace QUAVALIO
             }
 
             // 5) Construimos todos los metodos necesarios para la cabecera y el pie del pdf
-            UtilidadesPdf.CabeceraInforme cabecera = new UtilidadesPdf.CabeceraInforme();
+            CabeceraInforme cabecera = new CabeceraInforme();
             cabecera.GenerateCabecera(CabExtractoRiegoTotalizado + " " + fecInicio.ToShortDateString() + " - " + fecFin.ToShortDateString(),nombreComunidad, cultura);
             
             cabecera.setCabeceraTabla();
 
             pdf_documento.SetHeaderFooter(cabecera);
-            pie = new UtilidadesPdf.PiePaginaInforme();
+            pie = new PiePaginaInforme();
             pdf_documento.SetHeaderFooter(pie);
             pie.setPageNumberRange( true ); // esta a true, para que se pinten las x de y paginas que lleva el informe
 
@@ -679,7 +673,7 @@ namespace QUAVALIO
                             superficie = double.Parse(registro["superficieagr"].ToString());
                         }
 
-                        UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                        UsoCultivoManager cultivos = new UsoCultivoManager();
                         string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
 
                         dataRow = new ArrayList();
@@ -1241,7 +1235,7 @@ namespace QUAVALIO
                             superficie = double.Parse(registro["superficieagr"].ToString());
                         }
 
-                        UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                        UsoCultivoManager cultivos = new UsoCultivoManager();
                         stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
                         //Creamos la tabla de recogida de datos para cada uso
                         //Tenemos que pintar:
@@ -1376,7 +1370,7 @@ namespace QUAVALIO
                             hashUso = (Dictionary<string, CultivosConcesiones>)hashLinea[idLinea];
                             
                             int idUso = int.Parse(registro["iduso"].ToString());
-                            UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                            UsoCultivoManager cultivos = new UsoCultivoManager();
                             string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
 
                             if (hashUso.ContainsKey(stringCultivos))
@@ -1535,7 +1529,7 @@ namespace QUAVALIO
                             hashLinea.Add(idLinea, hashUso);
                             //recuperamos el cultivo
                             int idUso = int.Parse(registro["iduso"].ToString());
-                            UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                            UsoCultivoManager cultivos = new UsoCultivoManager();
                             string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
 
                             concesiones = cultivoConcesiones.concesiones;
@@ -1609,7 +1603,7 @@ namespace QUAVALIO
                         hashLinea.Add(idLinea, hashUso);
                         tipoUso = registro["tipo"].ToString();
                         int idUso = int.Parse(registro["iduso"].ToString());
-                        UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                        UsoCultivoManager cultivos = new UsoCultivoManager();
                         string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
                         _logger.Debug("Recuperados cultivos uso");
                         concesiones = cultivoConcesiones.concesiones;
@@ -1978,7 +1972,7 @@ namespace QUAVALIO
                             hashCultivo = (Dictionary<string, Object>)hashLinea[idLinea];
 
                             int idUso = int.Parse(registro["iduso"].ToString());
-                            UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                            UsoCultivoManager cultivos = new UsoCultivoManager();
                             string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
 
                             if (hashCultivo.ContainsKey(stringCultivos))
@@ -2139,7 +2133,7 @@ namespace QUAVALIO
                             hashLinea.Add(idLinea, hashCultivo);
                             //recuperamos el cultivo
                             int idUso = int.Parse(registro["iduso"].ToString());
-                            UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                            UsoCultivoManager cultivos = new UsoCultivoManager();
                             string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
 
                             //recuperamos los datos de la concesion
@@ -2209,7 +2203,7 @@ namespace QUAVALIO
                         hashLinea.Add(idLinea, hashCultivo);
                         tipo = registro["tipo"].ToString();
                         int idUso = int.Parse(registro["iduso"].ToString());
-                        UsoCultivoManager.UsoCultivoManager cultivos = new UsoCultivoManager.UsoCultivoManager();
+                        UsoCultivoManager cultivos = new UsoCultivoManager();
                         string stringCultivos = cultivos.GetStringCultivosUso(idUso.ToString(), registro["tipo"].ToString());
                         _logger.Debug("Recuperados cultivos uso");
                         _logger.Debug("Antes recuperar superficie");

@@ -7,14 +7,6 @@ using System.Runtime.Remoting.Activation;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
 using System.Runtime.Remoting;
-using Comunidad;
-using CapaNegocioBase;
-using error;
-using ListaBancoComunidad;
-using ListaPadre;
-using BancoComunidad;
-using constructor_bd;
-using utilidades;
 namespace QUAVALIO {
 [System.Runtime.Remoting.Metadata.SoapType(XmlNamespace="uri:ComunidadManager")]
 public class ComunidadManager : MarshalByRefObject {
@@ -22,7 +14,7 @@ public ComunidadManager() {
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/LoadComunidadById")]
 public  Object LoadComunidadById(int? id) {
-	Comunidad.Comunidad objCom = new Comunidad.Comunidad();
+	Comunidad objCom = new Comunidad();
 	if(objCom.LoadComunidad(id))
 		return objCom;
 	else {
@@ -31,7 +23,7 @@ public  Object LoadComunidadById(int? id) {
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/LoadComunidad")]
 public  Object  LoadComunidad() {
-	Comunidad.Comunidad objCom = new Comunidad.Comunidad();
+	Comunidad objCom = new Comunidad();
 	if(objCom.LoadComunidad())
 		return objCom;
 	else {
@@ -40,14 +32,14 @@ public  Object  LoadComunidad() {
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/LoadComunidadByNombre")]
 public  Object LoadComunidadByNombre(string nombre) {
-	Comunidad.Comunidad objCom = new Comunidad.Comunidad();
+	Comunidad objCom = new Comunidad();
 	if(objCom.LoadComunidad(nombre))
 		return objCom;
 	else {
 		return objCom.GetError();
 	}
 }
-Comunidad.Comunidad InsertarSet(Comunidad.Comunidad obj_comunidad,string ClaveCador,string CodigoPostal,string Domicilio,string Municipio,string Nif,string Nombre,string Telefono,string Estacion,string email,string servidor_smtp,string password_email,string user_email,int puerto_smtp) {
+Comunidad InsertarSet(Comunidad obj_comunidad,string ClaveCador,string CodigoPostal,string Domicilio,string Municipio,string Nif,string Nombre,string Telefono,string Estacion,string email,string servidor_smtp,string password_email,string user_email,int puerto_smtp) {
 	if(ClaveCador.Length>0){obj_comunidad.SetClaveCador(int.Parse(ClaveCador));}
 	obj_comunidad.SetCodigoPostal(CodigoPostal);
 	obj_comunidad.SetDomicilio(Domicilio);
@@ -65,7 +57,7 @@ Comunidad.Comunidad InsertarSet(Comunidad.Comunidad obj_comunidad,string ClaveCa
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/SaveComunidad")]
 public  Object  SaveComunidad(string ClaveCador,string CodigoPostal,string Domicilio,string Municipio,string Nif,string Nombre,string Telefono,string Estacion,string email,string servidor_smtp,string password_email,string user_email,int puerto_smtp) {
-	Comunidad.Comunidad objComunidad = new Comunidad.Comunidad();
+	Comunidad objComunidad = new Comunidad();
 	objComunidad = InsertarSet(objComunidad,ClaveCador,CodigoPostal,Domicilio,Municipio,Nif,Nombre,Telefono,Estacion,email,servidor_smtp,password_email,user_email,puerto_smtp);
 
 	if(objComunidad.SaveComunidad())
@@ -75,7 +67,7 @@ public  Object  SaveComunidad(string ClaveCador,string CodigoPostal,string Domic
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/UpdateComunidad")]
 public  Object UpdateComunidad(int id,string ClaveCador,string CodigoPostal,string Domicilio,string Municipio,string Nif,string Nombre,string Telefono,string Estacion,string email,string servidor_smtp,string password_email,string user_email,int puerto_smtp) {
-	Comunidad.Comunidad objComunidad = new Comunidad.Comunidad();
+	Comunidad objComunidad = new Comunidad();
 	if(objComunidad.LoadComunidad(id)){
 		objComunidad = InsertarSet(objComunidad,ClaveCador,CodigoPostal,Domicilio,Municipio,Nif,Nombre,Telefono,Estacion,email,servidor_smtp,password_email,user_email,puerto_smtp);
 		if(objComunidad.SaveComunidad()){
@@ -86,10 +78,10 @@ public  Object UpdateComunidad(int id,string ClaveCador,string CodigoPostal,stri
 }
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/GetBancosComunidad")]
 public  Object GetBancosComunidad(int id) {
-	ListaBancosComunidad.ListaBancosComunidad objListaBancosComunidad = new ListaBancosComunidad.ListaBancosComunidad();
+	ListaBancosComunidad objListaBancosComunidad = new ListaBancosComunidad();
 	objListaBancosComunidad.SetWhere("id_comunidad = "+id);
 	if(objListaBancosComunidad.EjecutaSelect()){
-		BancoComunidad.BancoComunidad[] objListaBco = objListaBancosComunidad.LoadBancosComunidad();
+		BancoComunidad[] objListaBco = objListaBancosComunidad.LoadBancosComunidad();
 		return objListaBco;
 	}
 	else
@@ -98,7 +90,7 @@ public  Object GetBancosComunidad(int id) {
 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:ComunidadManager/GetEstacionByComunidad")]
 public  int GetEstacionByComunidad() {
 	int estacion=0;
-	CapaNegocioBase.CapaNegocioBase objCom = new CapaNegocioBase.CapaNegocioBase();
+	CapaNegocioBase objCom = new CapaNegocioBase();
 	objCom.database.SetSelect("comunidad.id_estacion");
 	string tablas = "comunidad";
 	objCom.database.SetFrom(tablas,"","");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using LibUtilidades;
 using System.Runtime.Serialization;
 
 namespace QUAVALIO

@@ -3,7 +3,6 @@ using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Metadata;
 using log4net;
-using QUAVALIO.UtilidadesTALRIMEX;
 namespace QUAVALIO
 {
 	/// <summary>

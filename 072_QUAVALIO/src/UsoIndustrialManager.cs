@@ -1,6 +1,4 @@
-using UsoIndustrial;
 using System;
-using QUAVALIO.Library.Base.v1._0.CapaNegocioBase;
 using log4net;
 using log4net.Config;
 using System.Runtime.Remoting;

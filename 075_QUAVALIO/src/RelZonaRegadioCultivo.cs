@@ -1,8 +1,5 @@
 using System;
-using database;
-using error;
 using System.Collections;
-using utilidades;
 
 namespace QUAVALIO
 {

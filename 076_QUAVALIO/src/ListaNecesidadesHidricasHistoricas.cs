@@ -1,6 +1,5 @@
 using System;
 using System.Data.OleDb;
-using QUAVALIO.error;
 
 namespace QUAVALIO
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.Remoting.Metadata;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
-using Finca;
 using System.Collections;
-using ListaFinca;
 namespace QUAVALIO
 {
 	[SoapType(XmlNamespace="uri:FincaManager")]
@@ -34,7 +32,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/LoadFincaById")]
 		public object LoadFincaById(int id )	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			if(f.LoadFinca(id))
 				return f;
 			else
@@ -43,7 +41,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/DeleteFinca")]
 		public object DeleteFinca(int id )	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			if(f.LoadFinca(id))
 				return f.DeleteFinca();
 			else
@@ -52,7 +50,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/LoadFincaByNombre")]
 		public object LoadFincaByNombre(string nombre)	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			if(f.LoadFinca(nombre))
 				return f;
 			else
@@ -61,7 +59,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/SaveFinca")]
 		public object SaveFinca(string nombre )	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			f.SetNombre(nombre);
 			if(f.SaveFinca())
 				return f;
@@ -71,10 +69,10 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/AddUsoFinca")]
 		public bool AddUsoFinca(int id_uso, int id_finca)	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			if(f.LoadFinca(id_finca))
 			{
-				Uso.Uso u=new Uso.Uso();
+				Uso u=new Uso();
 				if(u.LoadUso(id_uso))
 				{
 					u.SetFinca(f.GetId());
@@ -88,7 +86,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/DeleteUsoFinca")]
 		public object DeleteUsoFinca(int id_uso)	
 		{
-			Uso.Uso u=new Uso.Uso();
+			Uso u=new Uso();
 			if(u.LoadUso(id_uso))
 			{
 				u.SetFinca(null);
@@ -104,7 +102,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/UpdateFinca")]
 		public object UpdateFinca(int id, string nombre)	
 		{
-			Finca.Finca f= new Finca.Finca();
+			Finca f= new Finca();
 			if(f.LoadFinca(id))
 			{
 				f.SetNombre(nombre);
@@ -119,8 +117,8 @@ namespace QUAVALIO
 		}
 		private string GetSuperficieUso(string id, string tipo)
 		{
-			Configuracion.Configuracion conf=Configuracion.Configuracion.Instance;
-			AccesoDB.AccesoDB acceso=conf.conexion();
+			Configuracion conf=Configuracion.Instance;
+			AccesoDB acceso=conf.conexion();
 			if(tipo==tipo_uso_agricola)
 			{
 				acceso.SetSelect("uso_agricola.superficie ");
@@ -167,12 +165,12 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction = "uri:FincaManager/GetUsosWithParcelas")]
 		public System.Collections.Hashtable[] GetUsosWithParcelas(int id)	
 		{
-			Finca.Finca f=new Finca.Finca();
+			Finca f=new Finca();
 			Hashtable []vaux= new Hashtable[0]; 
 			if(f.LoadFinca(id))
 			{
-				Configuracion.Configuracion conf=Configuracion.Configuracion.Instance;
-				AccesoDB.AccesoDB acceso=conf.conexion();
+				Configuracion conf=Configuracion.Instance;
+				AccesoDB acceso=conf.conexion();
 				acceso.SetSelect("distinct uso.id, uso.tipo, parcela.parcela, parcela.poligono, parcela.subparcela, municipio.codigo_catastral as cod_mun, provincia.codigo_catastral as cod");
 
 				acceso.SetFrom("uso, parcela, finca, municipio, provincia","","");
@@ -201,8 +199,8 @@ namespace QUAVALIO
 		{
 			Hashtable []vaux= new Hashtable[0]; 
 			
-			Configuracion.Configuracion conf=Configuracion.Configuracion.Instance;
-			AccesoDB.AccesoDB acceso=conf.conexion();
+			Configuracion conf=Configuracion.Instance;
+			AccesoDB acceso=conf.conexion();
 			acceso.SetSelect("uso.id, uso.tipo, parcela.parcela, parcela.poligono, parcela.subparcela, municipio.codigo_catastral, provincia.codigo_catastral as cod");
 
 			acceso.SetFrom("uso, parcela,  municipio, provincia","","");
@@ -228,7 +226,7 @@ namespace QUAVALIO
 			lf.SetWhere(where);
 			lf.EjecutaSelect();
 			_logger.Debug("cargar en el vector las fincas ");
-			Finca.Finca []lfi=lf.LoadFinca();
+			Finca []lfi=lf.LoadFinca();
 			if(lfi!=null) 
 			{
 				_logger.Debug("devuelvo fincas porque existen");

@@ -1,5 +1,4 @@
 using System;
-using QUAVALIO.CapaNegocio;
 using System.Runtime.Serialization;
 using System.Collections;
 

@@ -1,7 +1,5 @@
 using System.Collections;
 using System.Data.Odbc;
-using CapaNegocioBase;
-using hidraulica;
 namespace QUAVALIO
 {
     /// <summary>

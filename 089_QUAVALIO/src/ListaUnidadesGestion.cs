@@ -1,6 +1,3 @@
-using ConstructorLista;
-using UnidadGestion;
-using error;
 
 
 namespace QUAVALIO{
@@ -19,9 +16,9 @@ namespace QUAVALIO{
 			const_lista.SetLibreria("UnidadGestion.dll");
 		}
 
-		public UnidadGestion.UnidadGestion [] LoadUnidadesGestion(){
+		public UnidadGestion [] LoadUnidadesGestion(){
 
-			UnidadGestion.UnidadGestion [] TablaUnidadGestion= new UnidadGestion.UnidadGestion[0];
+			UnidadGestion [] TablaUnidadGestion= new UnidadGestion[0];
 			object [] A;
 			try{
 				A=const_lista.GetLista();
@@ -33,11 +30,11 @@ namespace QUAVALIO{
 			// An empty result returns the zero-length array, not null; null only signals a load
 			// failure with err set.
 			if (A.Length>0){
-				TablaUnidadGestion=new UnidadGestion.UnidadGestion [A.Length];
+				TablaUnidadGestion=new UnidadGestion [A.Length];
 				for (int i=0;i<A.Length;i++){
 					// Each element must be an UnidadGestion; any other type throws
 					// InvalidCastException here, outside the try.
-					TablaUnidadGestion[i]=(UnidadGestion.UnidadGestion)A[i];
+					TablaUnidadGestion[i]=(UnidadGestion)A[i];
 				}
 			}
 			return TablaUnidadGestion;

@@ -1,7 +1,3 @@
-using error;
-using Municipio;
-using ListaMunicipio;
-using ListaPadre;
 
 using System;
 using System.Runtime.Remoting;
@@ -31,7 +27,7 @@ namespace QUAVALIO
         [ SoapMethod( SoapAction = "uri:MunicipioManager/LoadMunicipioById") ] //Se especifica la acción dentro del ambito definido
         public Object LoadMunicipioById(int idMunicipio)  //Este metodo recibe el identificador de municipio a cargar.
         {
-            Municipio.Municipio muni = new Municipio.Municipio();
+            Municipio muni = new Municipio();
 
             if (muni.LoadMunicipio(idMunicipio))
             {
@@ -47,7 +43,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:MunicipioManager/LoadMunicipioByNombre")]
         public Object LoadMunicipioByNombre(String nombreMunicipio)
         {
-            Municipio.Municipio muni = new Municipio.Municipio();
+            Municipio muni = new Municipio();
 
             if (muni.LoadMunicipio(nombreMunicipio))
             {
@@ -63,7 +59,7 @@ namespace QUAVALIO
         public Object SaveMunicipio(String nombreMunicipio, String codCatastral, String idProvincia)
         {
             //Creamos un nuevo municipio
-            Municipio.Municipio muni = new Municipio.Municipio();
+            Municipio muni = new Municipio();
 
             _logger.Debug("Asigno Nombre Municipio " + nombreMunicipio);
             muni.SetNombre(nombreMunicipio);
@@ -92,7 +88,7 @@ namespace QUAVALIO
         public Object UpdateMunicipio(int id,String nombreMunicipio, String codCatastral, String idProvincia)
         {
             //Creamos el municipio y lo cargamos por identificador
-            Municipio.Municipio muni = new Municipio.Municipio();
+            Municipio muni = new Municipio();
 
             if (muni.LoadMunicipio(id))
             {
@@ -122,7 +118,7 @@ namespace QUAVALIO
 
             if (Lista.EjecutaSelect())
             {
-                Municipio.Municipio[] muni = Lista.LoadMunicipios();
+                Municipio[] muni = Lista.LoadMunicipios();
 
                 return muni;
             }
@@ -160,7 +156,7 @@ namespace QUAVALIO
             // Ejecuta la select indicada
             if (Lista.EjecutaSelect())
             {
-                Municipio.Municipio[] muni = Lista.LoadMunicipios();
+                Municipio[] muni = Lista.LoadMunicipios();
 
                 // Exito ->Ok
                 return muni;
@@ -185,7 +181,7 @@ namespace QUAVALIO
             // Ejecuta la select indicada
             if (Lista.EjecutaSelect())
             {
-                Municipio.Municipio[] muni = Lista.LoadMunicipios();
+                Municipio[] muni = Lista.LoadMunicipios();
 
                 // Exito ->Ok
                 return muni;
@@ -204,7 +200,7 @@ namespace QUAVALIO
             // Ejecuta la select indicada
             if (lista.EjecutaSelect())
             {
-                Municipio.Municipio[] muni = lista.LoadMunicipios();
+                Municipio[] muni = lista.LoadMunicipios();
                 // Exito ->Ok
                 return muni;
             }

@@ -60,31 +60,31 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 		    string idioma = "es";
 		    cultura = new CultureInfo("es-ES", true);
 			
-			CabListadoCupos = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabListadoCupos");
+			CabListadoCupos = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabListadoCupos");
 
-			CabTituloPorEncima = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloPorEncima");
-			CabTituloProximo = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloProximo");
-			CabTituloCupo = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloCupo");
+			CabTituloPorEncima = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloPorEncima");
+			CabTituloProximo = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloProximo");
+			CabTituloCupo = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTituloCupo");
 			
-			CabPagadorAgua = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPagadorAgua");
-			CabPagadorGastos = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPagadorGastos");
-			CabArrendatario = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabArrendatario");
+			CabPagadorAgua = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPagadorAgua");
+			CabPagadorGastos = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPagadorGastos");
+			CabArrendatario = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabArrendatario");
 			
-			CabSuperficie = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabSuperficie");
-			CabM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabM3ha");
-			CabConsumo = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabConsumo");
-			CabTraspasos = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTraspasos");
-			CabDisponible = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisponible");
-			CabConsumoM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabConsumoM3ha");
-			CabTraspasosM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTraspasosM3ha");
-			CabDisponibleM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisponibleM3ha");
-			CabCupo = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabCupo");
-			CabCupoM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabCupoM3ha");
-			CabAumentoM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabAumentoM3ha");
-			CabDisminucionM3ha = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisminucionM3ha");
+			CabSuperficie = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabSuperficie");
+			CabM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabM3ha");
+			CabConsumo = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabConsumo");
+			CabTraspasos = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTraspasos");
+			CabDisponible = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisponible");
+			CabConsumoM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabConsumoM3ha");
+			CabTraspasosM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabTraspasosM3ha");
+			CabDisponibleM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisponibleM3ha");
+			CabCupo = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabCupo");
+			CabCupoM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabCupoM3ha");
+			CabAumentoM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabAumentoM3ha");
+			CabDisminucionM3ha = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabDisminucionM3ha");
 			
-			CabPeriodo = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPeriodo");
-			CabUsuario = ControlDatos.Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabUsuario");
+			CabPeriodo = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabPeriodo");
+			CabUsuario = Utilidades.GetCadenaXml(nombreFicheroXml,idioma,"CabUsuario");
 			
 			Comunidad com = new Comunidad();
 			com.LoadComunidad();
@@ -95,7 +95,7 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 		private void GenerarNombreExcel(string informe)
 		{
 		   nameFileXls = informe + DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".xlsx"; 	
-		    file_xls    = ControlDatos.Utilidades.GetPathTmp() + nameFileXls;
+		    file_xls    = Utilidades.GetPathTmp() + nameFileXls;
 		    _logger.Info("Ya genero el nombre y antes de generar documento xls "+file_xls);
 			xls_document = new UtilidadesExcel();
 			xls_document.SetNameFileXls(file_xls);
@@ -351,7 +351,7 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 		private void GenerarNombrePdf(string informe)
 		    {    	   		    
 		    name_file = informe + DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".pdf"; 	
-		    file_pdf    = ControlDatos.Utilidades.GetPathTmp() + name_file;
+		    file_pdf    = Utilidades.GetPathTmp() + name_file;
 		    _logger.Info("Ya genero el nombre y antes de generar documento pdf "+file_pdf);
 		    pdf_documento.CrearPdf(file_pdf);
 		    _logger.Info("Documento pdf creado en pdf_documento");	    	    

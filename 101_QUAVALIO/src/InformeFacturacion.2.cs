@@ -2,38 +2,10 @@ using System;
 using System.Collections;
 using System.Globalization;
 using QUAVALIO;
-using Constantes;
-using Usuario;
-using utilidades;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using GraficoUso;
-using FacturacionManager;
-using Facturacion;
-using CapaNegocioBase;
-using Comunidad;
-using FacturacionGastoUsoManager;
-using FacturacionGastoParcelaManager;
-using FacturacionGastoHaRiegoManager;
-using FacturacionGastoUsuarioManager;
-using FacturacionConsumoManager;
 using log4net;
 using log4net.Core;
-using UsuarioFACe;
-using CodigoPostal;
-using Municipio;
-using Provincia;
-using FacturacionGastoDerramaManager;
-using UsoCultivoManager;
-using QUAVALIO.Factura.FacturacionElectronica.Natural.Schemas;
-using QUAVALIO.Factura.FacturacionElectronica.Natural;
-using ListaFacturacionContadores;
-using ListaPadre;
-using ParcelaManager;
-using ComunidadManager;
-using FacturacionContadores;
-using FacturacionConcesiones;
-using ListaFacturacionConcesiones;
 namespace QUAVALIO
 {
     public partial class InformeFacturacion : CapaNegocioBase{
@@ -301,7 +273,7 @@ namespace QUAVALIO
                     {
                         // A new manager is created for each row, so every reading of an
                         // agricultural use makes its own crop lookup.
-                        UsoCultivoManager.UsoCultivoManager uM = new UsoCultivoManager.UsoCultivoManager();
+                        UsoCultivoManager uM = new UsoCultivoManager();
                         stringTotalCultivos = uM.GetStringCultivosUso(idUso.ToString(), tipoUso);
                     }
 
@@ -430,12 +402,12 @@ namespace QUAVALIO
                     // The hydrant name is used as the lookup key for its plots. The same variable
                     // is then reused to hold each plot's display code.
                     string keyHidrante = propietario;
-                    ParcelaManager.ParcelaManager pManager = new ParcelaManager.ParcelaManager();
+                    ParcelaManager pManager = new ParcelaManager();
 
-                    ParcelaManager.Parcela[] parcelas = pManager.GetListaByHidrante(keyHidrante);
+                    Parcela[] parcelas = pManager.GetListaByHidrante(keyHidrante);
                     for (int p = 0; p < parcelas.Length; p++)
                     {
-                        ParcelaManager.Parcela parcelaRiego = parcelas[p];
+                        Parcela parcelaRiego = parcelas[p];
                         string parajeParcela = parcelaRiego.GetNombreParaje();
                         // Substring(0, 5) requires the cadastral id to have at least 5 characters;
                         // a shorter id throws ArgumentOutOfRangeException.

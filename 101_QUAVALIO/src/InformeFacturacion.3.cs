@@ -1,10 +1,5 @@
 using System;
 using System.Collections;
-using Utilidades;
-using Utilidades.auxPdf;
-using constructor_bd;
-using QUAVALIO.EntidadesNegocio;
-using QUAVALIO.CapaNegocio;
 
 using log4net;
 using log4net.Config;

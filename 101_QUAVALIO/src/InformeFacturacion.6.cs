@@ -1,36 +1,7 @@
 using System;
-using CapaDatos;
-using CapaNegocio;
 using System.Collections;
-using FacturacionManager;
-using Comunidad;
 using log4net;
-using FacturacionConsumoManager;
-using FacturacionGastoUsoManager;
-using FacturacionGastoParcelaManager;
-using FacturacionGastoHaRiegoManager;
-using FacturacionGastoUsuarioManager;
-using utilidades;
-using Usuario;
-using UsuarioManager;
-using UsuarioFACe;
-using CodigoPostal;
-using Municipio;
-using Provincia;
-using UsoCultivoManager;
-using ParcelaManager;
-using Parcela;
 using System.Collections.Generic;
-using SD.LLBLGen.Pro.DQE.SqlServer;
-using SD.LLBLGen.Pro.ORMSupportClasses;
-using UtilidadesPdf;
-using ListaFacturacionContadores;
-using ListaPadre;
-using FacturacionContadores;
-using ListaFacturacionConcesiones;
-using FacturacionConcesiones;
-using FacturacionGastoDerramaManager;
-using GraficoFactura;
 
 namespace QUAVALIO
 {
@@ -49,11 +20,11 @@ namespace QUAVALIO
 
             //Crear PDF
             pdf_documento.CrearPdf(filePdf);
-            Comunidad.Comunidad obj_comunidad = new Comunidad.Comunidad();
+            Comunidad obj_comunidad = new Comunidad();
             obj_comunidad.LoadComunidad();
 
             //Recuperar la lista de facturas del idFacturacion
-            FacturacionManager.FacturacionManager facturacionM = new FacturacionManager.FacturacionManager();
+            FacturacionManager facturacionM = new FacturacionManager();
             // The chosen string is passed as the ordering for the invoice query. Zero, negative or
             // unknown values of orden fall back to invoice number.
             string strOrden = "factura.numero";
@@ -188,11 +159,11 @@ namespace QUAVALIO
                     // INICIO Generar Gráfico de visualización de consumos de agua
                     if (grafico)
                     {
-                        GraficoFactura.GraficoFactura graf;
+                        GraficoFactura graf;
 
                         _logger.Debug("ANTES de generar gráfico");
 
-                        graf = new GraficoFactura.GraficoFactura();
+                        graf = new GraficoFactura();
 
                         string dirgrafico = "";
 
@@ -471,7 +442,7 @@ namespace QUAVALIO
         /// optionally the sender block. The same hashtable is passed for both the invoice and the
         /// customer data.
         /// </summary>
-        public void rellenardatosFacturaIxranex(Hashtable datosFactura, Hashtable datosCliente, Comunidad.Comunidad obj_comunidad, bool incRteFacturas)
+        public void rellenardatosFacturaIxranex(Hashtable datosFactura, Hashtable datosCliente, Comunidad obj_comunidad, bool incRteFacturas)
         {
             int numCT = pdf_documento.CrearTabla(1);
             //poner nombre del documento FACTURA a la izquierda en la misma línea que la cabecera
@@ -587,7 +558,7 @@ namespace QUAVALIO
         {
             double importeTotalConsumo = 0;
             //recuperar las concesiones de la factura
-            ListaFacturacionConcesiones.ListaFacturacionConcesiones listaCon=new ListaFacturacionConcesiones.ListaFacturacionConcesiones();
+            ListaFacturacionConcesiones listaCon=new ListaFacturacionConcesiones();
             // The invoice id is concatenated into the filter text. idFacturaActual is an int, so
             // only a number can end up in the filter.
             listaCon.SetWhere("id_factura = "+idFacturaActual);
@@ -674,7 +645,7 @@ namespace QUAVALIO
         /// with the user's first bank. Electronic invoices show only a notice line. The method
         /// always returns true.
         /// </summary>
-        public bool GenerarResumenBancosIxranex(FacturacionManager.FacturacionManager facturacionM, int idUsuario, string Vencimiento, bool electronica)
+        public bool GenerarResumenBancosIxranex(FacturacionManager facturacionM, int idUsuario, string Vencimiento, bool electronica)
         {
             //busca los bancos del cliente
             if (!electronica)

@@ -1,24 +1,11 @@
 using System;
 using System.Collections;
 using System.IO;
-using CapaNegocioBase;
-using constructor_bd;
-using FacturacionConsumoManager;
-using FacturacionGastoDerramaManager;
-using FacturacionGastoHaRiegoManager;
-using FacturacionGastoParcelaManager;
-using FacturacionGastoUsoManager;
-using FacturacionGastoUsuarioManager;
-using FacturacionManager;
 using log4net;
-using UsoCultivoManager;
-using Utilidades;
-using UsuarioFACeManager;
-using UsuarioManager;
 
 namespace QUAVALIO
 {
-    public partial class InformeFacturacion : CapaNegocioBase.CapaNegocioBase
+    public partial class InformeFacturacion : CapaNegocioBase
     {
         private bool IncluirDetalleGastosHaRiego = false;
         private bool IncluirDetalleGastosConsumo = false;
@@ -102,7 +89,7 @@ namespace QUAVALIO
         private PiePaginaInforme pie;
         private bool conIva = false;
 
-        private Facturacion.Facturacion ObjFacturacion;
+        private Facturacion ObjFacturacion;
 
         public InformeFacturacion()
         {
@@ -110,7 +97,7 @@ namespace QUAVALIO
             // one. Only keys read through GetSetCadenaXml carry a built-in fallback text; the
             // others depend on the chosen file defining them.
             String NameFileXML = "InformeFacturacion.xml";
-            String pathXML = Utilidades.Utilidades.GetPathXML();
+            String pathXML = Utilidades.GetPathXML();
             if (File.Exists(pathXML + "InformeFacturacionPersonalizado.xml"))
             {
                 NameFileXML = "InformeFacturacionPersonalizado.xml";
@@ -120,85 +107,85 @@ namespace QUAVALIO
             // current thread culture instead.
             String lang = "es";
             cultura = new System.Globalization.CultureInfo("es-ES", true);
-            CabFacturacion = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacion");
-            CabComunidad = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabComunidad");
-            CabTfno = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabTfno", "");
-            CabNombreFacturacion = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombreFacturacion");
-            CabFechaInicio = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaInicio");
-            CabFechaFin = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaFin");
-            CabEmision = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabEmision");
-            CabNumFactura = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNumFactura");
-            CabUsuario = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsuario");
-            CabImporteConsumo = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteConsumo");
-            CabImporteGastos = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteGastos");
-            CabTotalFactura = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalFactura");
-            CabHojaResumen = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabHojaResumen");
+            CabFacturacion = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacion");
+            CabComunidad = Utilidades.GetCadenaXml(NameFileXML, lang, "CabComunidad");
+            CabTfno = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabTfno", "");
+            CabNombreFacturacion = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombreFacturacion");
+            CabFechaInicio = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaInicio");
+            CabFechaFin = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaFin");
+            CabEmision = Utilidades.GetCadenaXml(NameFileXML, lang, "CabEmision");
+            CabNumFactura = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNumFactura");
+            CabUsuario = Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsuario");
+            CabImporteConsumo = Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteConsumo");
+            CabImporteGastos = Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteGastos");
+            CabTotalFactura = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalFactura");
+            CabHojaResumen = Utilidades.GetCadenaXml(NameFileXML, lang, "CabHojaResumen");
 
 
-            CabTitular = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTitular");
-            CabNif = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNif");
-            CabDireccion = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabDireccion");
-            CabPoblacion = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabPoblacion");
-            CabProvincia = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabProvincia");
-            CabDatosFactura = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabDatosFactura");
-            CabFechaEmision = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaEmision");
-            CabFechaVencimiento = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaVencimiento");
-            CabFechaSegundoVencimiento = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaSegundoVencimiento");
-            CabCargoEnCuenta = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabCargoEnCuenta");
-            CabNombreBanco = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombreBanco");
-            CabNumeroCuenta = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNumeroCuenta");
-            CabSinCargoEnCuenta = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabSinCargoEnCuenta", "");
+            CabTitular = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTitular");
+            CabNif = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNif");
+            CabDireccion = Utilidades.GetCadenaXml(NameFileXML, lang, "CabDireccion");
+            CabPoblacion = Utilidades.GetCadenaXml(NameFileXML, lang, "CabPoblacion");
+            CabProvincia = Utilidades.GetCadenaXml(NameFileXML, lang, "CabProvincia");
+            CabDatosFactura = Utilidades.GetCadenaXml(NameFileXML, lang, "CabDatosFactura");
+            CabFechaEmision = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaEmision");
+            CabFechaVencimiento = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaVencimiento");
+            CabFechaSegundoVencimiento = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFechaSegundoVencimiento");
+            CabCargoEnCuenta = Utilidades.GetCadenaXml(NameFileXML, lang, "CabCargoEnCuenta");
+            CabNombreBanco = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombreBanco");
+            CabNumeroCuenta = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNumeroCuenta");
+            CabSinCargoEnCuenta = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabSinCargoEnCuenta", "");
 
 
-            CabFacturacionContadores = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacionContadores");
-            CabFacturacionAcequias = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacionAcequias");
+            CabFacturacionContadores = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacionContadores");
+            CabFacturacionAcequias = Utilidades.GetCadenaXml(NameFileXML, lang, "CabFacturacionAcequias");
 
-            CabTipoUso = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipoUso");
-            CabConsumo = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabConsumo");
-            CabHa = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabHa");
-            CabConsumoM3Ha = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabConsumoM3Ha");
-            CabImporteTotal = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteTotal");
-            CabPrecioAgua = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabPrecioAgua");
-
-
-            CabUsoAgricola = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoAgricola");
-            CabUsoGanadero = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoGanadero");
-            CabUsoIndustrial = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoIndustrial");
-            CabUsoUrbano = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoUrbano");
+            CabTipoUso = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipoUso");
+            CabConsumo = Utilidades.GetCadenaXml(NameFileXML, lang, "CabConsumo");
+            CabHa = Utilidades.GetCadenaXml(NameFileXML, lang, "CabHa");
+            CabConsumoM3Ha = Utilidades.GetCadenaXml(NameFileXML, lang, "CabConsumoM3Ha");
+            CabImporteTotal = Utilidades.GetCadenaXml(NameFileXML, lang, "CabImporteTotal");
+            CabPrecioAgua = Utilidades.GetCadenaXml(NameFileXML, lang, "CabPrecioAgua");
 
 
-
-            CabGastosEspecialesUsuario = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesUsuario");
-            CabCantidad = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabCantidad");
-            CabConcepto = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabConcepto");
-            CabPrecio = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabPrecio");
-            CabTotal = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotal");
-            CabTotalConsumo = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalConsumo");
-            CabTotalGasto = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalGasto");
-
-            CabGastosEspecialesUsos = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesUsos");
-            CabNombre = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombre");
-            CabTipo = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipo");
-            CabHaUsos = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabHaUsos");
+            CabUsoAgricola = Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoAgricola");
+            CabUsoGanadero = Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoGanadero");
+            CabUsoIndustrial = Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoIndustrial");
+            CabUsoUrbano = Utilidades.GetCadenaXml(NameFileXML, lang, "CabUsoUrbano");
 
 
 
-            CabGastosEspecialesDerrama = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesDerrama");
-            CabTipoGasto = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipoGasto");
-            CabHasM3 = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabHasM3");
-            CabLimiteInferior = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabLimiteInferior");
-            CabLimiteSuperior = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "CabLimiteSuperior");
-            tmpTxtLibre = Utilidades.Utilidades.GetCadenaXml(NameFileXML, lang, "TxtLibre");
+            CabGastosEspecialesUsuario = Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesUsuario");
+            CabCantidad = Utilidades.GetCadenaXml(NameFileXML, lang, "CabCantidad");
+            CabConcepto = Utilidades.GetCadenaXml(NameFileXML, lang, "CabConcepto");
+            CabPrecio = Utilidades.GetCadenaXml(NameFileXML, lang, "CabPrecio");
+            CabTotal = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotal");
+            CabTotalConsumo = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalConsumo");
+            CabTotalGasto = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTotalGasto");
 
-            CabGastosHaRiego = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabGastosHaRiego", "Gastos Ha/Riego");
+            CabGastosEspecialesUsos = Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesUsos");
+            CabNombre = Utilidades.GetCadenaXml(NameFileXML, lang, "CabNombre");
+            CabTipo = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipo");
+            CabHaUsos = Utilidades.GetCadenaXml(NameFileXML, lang, "CabHaUsos");
 
-            CabSuperficie= Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabSuperficie", "Sup.");
-            CabGastosParcela = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabGastosParcela", "Gastos Parcela");
 
-            CabLinea = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabLinea", "Línea Hid.");
-            CabHidrante = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabHidrante", "Hidrante");
 
-            CabPeriodo = Utilidades.Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabPeriodo", "Fecha Facturación:");
+            CabGastosEspecialesDerrama = Utilidades.GetCadenaXml(NameFileXML, lang, "CabGastosEspecialesDerrama");
+            CabTipoGasto = Utilidades.GetCadenaXml(NameFileXML, lang, "CabTipoGasto");
+            CabHasM3 = Utilidades.GetCadenaXml(NameFileXML, lang, "CabHasM3");
+            CabLimiteInferior = Utilidades.GetCadenaXml(NameFileXML, lang, "CabLimiteInferior");
+            CabLimiteSuperior = Utilidades.GetCadenaXml(NameFileXML, lang, "CabLimiteSuperior");
+            tmpTxtLibre = Utilidades.GetCadenaXml(NameFileXML, lang, "TxtLibre");
+
+            CabGastosHaRiego = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabGastosHaRiego", "Gastos Ha/Riego");
+
+            CabSuperficie= Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabSuperficie", "Sup.");
+            CabGastosParcela = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabGastosParcela", "Gastos Parcela");
+
+            CabLinea = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabLinea", "Línea Hid.");
+            CabHidrante = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabHidrante", "Hidrante");
+
+            CabPeriodo = Utilidades.GetSetCadenaXml(NameFileXML, lang, "CabPeriodo", "Fecha Facturación:");
 
             // One Pdf instance is shared by every section method. Sections appear in the order the
             // methods are called, so callers must invoke header, invoice data, bank summary and
@@ -239,7 +226,7 @@ namespace QUAVALIO
             pdf_documento.CerrarTabla(pTablaCab);
         }
 
-        public bool GenerarResumenBancos(FacturacionManager.FacturacionManager facturacionM,
+        public bool GenerarResumenBancos(FacturacionManager facturacionM,
             int idUsuario, String Vencimiento, bool electronica, String SegundoVencimiento)
         {
 
@@ -353,7 +340,7 @@ namespace QUAVALIO
         /// community's sender address is added beside the issue date.
         /// </summary>
         public void rellenardatosFactura(Hashtable datosFactura, Hashtable datosCliente,
-            CapaNegocioBase.Comunidad obj_comunidad, bool incRteFacturas, bool incCodUser)
+            Comunidad obj_comunidad, bool incRteFacturas, bool incCodUser)
         {
             int pTablaCab = pdf_documento.CrearTabla(1);
             ArrayList myArrayList = new ArrayList();
@@ -386,7 +373,7 @@ namespace QUAVALIO
                 Usuario obj_u;
 
                 obj_u = new Usuario();
-                obj_u = (Usuario)new UsuarioManager.UsuarioManager().LoadUsuarioByIdWithFACe(id_usuario);
+                obj_u = (Usuario)new UsuarioManager().LoadUsuarioByIdWithFACe(id_usuario);
                 UsuarioFACe obj_uface_UTR;
                 UsuarioFACe obj_uface_OC;
                 UsuarioFACe obj_uface_OG;
@@ -550,7 +537,7 @@ namespace QUAVALIO
         /// Builds the issuer header as a two-column, 50/50 table with a bottom border. The issuer's
         /// name, CIF, address, town line and phone/email go in a nested one-column table.
         /// </summary>
-        public void cabeceraComunidadFactura(CapaNegocioBase.Comunidad objComunidad)
+        public void cabeceraComunidadFactura(Comunidad objComunidad)
         {
 
             int pTablaCab = pdf_documento.CrearTabla(2);
@@ -614,7 +601,7 @@ namespace QUAVALIO
                 // The logo is always loaded from this fixed file under the server upload folder
                 // and drawn at half size. A missing file makes image loading throw, which aborts
                 // the header.
-                iTextSharp.text.Image png = iTextSharp.text.Image.GetInstance(Utilidades.Utilidades.GetPathServer() + "\\upload\\logoinformes.jpg");
+                iTextSharp.text.Image png = iTextSharp.text.Image.GetInstance(Utilidades.GetPathServer() + "\\upload\\logoinformes.jpg");
                 png.ScalePercent(50f);
                 
                

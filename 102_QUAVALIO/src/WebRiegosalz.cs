@@ -7,7 +7,7 @@ using MathParserNet;
 
 namespace QUAVALIO
 {
-    public class WebRiegosalz : BL.CapaNegocioBase
+    public class WebRiegosalz : CapaNegocioBase
     {
         // Inicializo el logger
         private static readonly ILog _logger = LogManager.GetLogger("WebRiegosalz");

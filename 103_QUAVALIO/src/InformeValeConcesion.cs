@@ -6,7 +6,6 @@ using log4net;
 
 using QUAVALIO;
 
-using Comunidad;
 using iTextSharp.text.pdf;
 
 namespace QUAVALIO
@@ -67,7 +66,7 @@ namespace QUAVALIO
             CabUG = Utilidades.GetCadenaXml(FicheroXML, Idioma, "CabUG");
 
             //comunidad
-            Comunidad.Comunidad comunidad = new Comunidad.Comunidad();
+            Comunidad comunidad = new Comunidad();
             comunidad.LoadComunidad();
 
             // The leading space separates the community name from the text it is appended to in

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using QUAVALIO.conexion_bd;
 using System.Runtime.Serialization;
 
 namespace QUAVALIO {

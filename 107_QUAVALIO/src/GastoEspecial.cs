@@ -1,11 +1,5 @@
 using System;
-using CapaNegocioBase;
-using constructor_bd_Gen;
-using constructor_bd_PSQL;
-using Constructor_de_consultas;
-using error;
 using System.Collections;
-using ProyectoBBDD;
 using System.Runtime.Serialization;
 
 namespace QUAVALIO{

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace QUAVALIO
 {
-    public class ObjCultivos
+    public class ObjCultivosSuperficie
     {
         /// <summary>
         /// Keys are crop names; a repeated name needs the existing entry.

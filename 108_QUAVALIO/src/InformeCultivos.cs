@@ -45,8 +45,8 @@ namespace QUAVALIO {
         private string nameFileXls;
         private string file_xls;
         private Hashtable datosusuariocultivo;
-        private Dictionary<string, ObjCultivos> datosCultivosTotales;
-        private Dictionary<string, Dictionary<string, ObjCultivos>> datosCultivosUsuarioAgrupado;
+        private Dictionary<string, ObjCultivosSuperficie> datosCultivosTotales;
+        private Dictionary<string, Dictionary<string, ObjCultivosSuperficie>> datosCultivosUsuarioAgrupado;
         private bool sinCultivos = false;
         /// <summary>
         /// Every label comes from InformeCultivos.xml for "es", and the community name is loaded
@@ -650,11 +650,11 @@ namespace QUAVALIO {
             double dbltotal = 0;
             ObjSupCultivo cL;
             ArrayList celdas;
-            ObjCultivos cU;
+            ObjCultivosSuperficie cU;
             ArrayList celdasUnidad;
             ArrayList celdasCultivo;
             ArrayList arrayalignTabla;
-            foreach (KeyValuePair<string, ObjCultivos> dtNombreUnidad in this.datosCultivosTotales) {
+            foreach (KeyValuePair<string, ObjCultivosSuperficie> dtNombreUnidad in this.datosCultivosTotales) {
                 nombreUnidad = dtNombreUnidad.Key;
                 tabla1 = pdf_documento.CrearTabla(1);
                 celdasUnidad = new ArrayList();
@@ -1960,10 +1960,10 @@ namespace QUAVALIO {
             int idUsuario = 0;
             string dameClaveUsuario = "";
             string nombreUsuario = "";
-            datosCultivosUsuarioAgrupado = new Dictionary<string, Dictionary<string, ObjCultivos>>();
+            datosCultivosUsuarioAgrupado = new Dictionary<string, Dictionary<string, ObjCultivosSuperficie>>();
             string unidad;
-            Dictionary<string, ObjCultivos> datosusu = new Dictionary<string, ObjCultivos>();
-            ObjCultivos cult = new ObjCultivos();
+            Dictionary<string, ObjCultivosSuperficie> datosusu = new Dictionary<string, ObjCultivosSuperficie>();
+            ObjCultivosSuperficie cult = new ObjCultivosSuperficie();
             ObjSupCultivo sup = new ObjSupCultivo();
             _logger.Debug("Antes de entrar a recorrer los datos");
             for (int i = 0; i < this.rsQuery.Count; i++) {
@@ -2053,7 +2053,7 @@ namespace QUAVALIO {
                     else
                     {
                         _logger.Debug("No existe la unidad hay que crear datos nuevos");
-                        cult = new ObjCultivos();
+                        cult = new ObjCultivosSuperficie();
                         sup = new ObjSupCultivo();
                         _logger.Debug("Crear objetos new de cultivos y supconsumo");
                         if (tipoUso.Equals("Precario"))
@@ -2084,11 +2084,11 @@ namespace QUAVALIO {
                 }
                 else
                 {
-                    datosusu = new Dictionary<string, ObjCultivos>();
+                    datosusu = new Dictionary<string, ObjCultivosSuperficie>();
                     // The user is registered before any of its data is filled in, so later rows
                     // for the same user take the ContainsKey branch.
                     datosCultivosUsuarioAgrupado.Add(dameClaveUsuario, datosusu);
-                    cult = new ObjCultivos();
+                    cult = new ObjCultivosSuperficie();
                     sup = new ObjSupCultivo();
                     _logger.Debug("SIN - Crear objetos new de cultivos y supconsumo");
                     if (agrupadoPor.Equals("unidad"))
@@ -2311,7 +2311,7 @@ namespace QUAVALIO {
         /// </summary>
         private void recuperarCultivosTotalizadoEnTablaHash(string agrupadoPor)
         {
-            datosCultivosTotales = new Dictionary<string, ObjCultivos>();
+            datosCultivosTotales = new Dictionary<string, ObjCultivosSuperficie>();
             _logger.Debug("Antes de entrar a recorrer los datos");
             Hashtable miFilaBD;
             for (int i = 0; i < this.rsQuery.Count; i++) {
@@ -2350,7 +2350,7 @@ namespace QUAVALIO {
                 if (datosCultivosTotales.ContainsKey(unidad))
                 {
                     _logger.Debug("Si existe recupero los datos del diccionario de la unidad");
-                    ObjCultivos cult = datosCultivosTotales[unidad];
+                    ObjCultivosSuperficie cult = datosCultivosTotales[unidad];
                     if (cult.datosCultivos.ContainsKey(dameClaveonjCultivos))
                     {
                         ObjSupCultivo sup = cult.datosCultivos[dameClaveonjCultivos];
@@ -2390,7 +2390,7 @@ namespace QUAVALIO {
                                 sup.superficie = sup.superficie + double.Parse(miFilaBD["superficieagr"].ToString());
                             }
                         }
-                        // The new crop is added to the ObjCultivos already in the dictionary, so
+                        // The new crop is added to the ObjCultivosSuperficie already in the dictionary, so
                         // the change shows through datosCultivosTotales without storing it again.
                         cult.datosCultivos.Add(dameClaveonjCultivos, sup);
                     }
@@ -2398,7 +2398,7 @@ namespace QUAVALIO {
                 else
                 {
                     _logger.Debug("No existe la unidad hay que crear datos nuevos");
-                    ObjCultivos cult = new ObjCultivos();
+                    ObjCultivosSuperficie cult = new ObjCultivosSuperficie();
                     ObjSupCultivo sup = new ObjSupCultivo();
                     _logger.Debug("Crear objetos new de cultivos y supconsumo");
                     if (tipoUso.Equals("Precario"))

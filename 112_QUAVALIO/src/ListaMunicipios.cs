@@ -3,8 +3,6 @@ using System.Linq;
 using System.Data.OleDb;
 
 
-using CapaDatos;
-using ConstructorLista;
 
 namespace QUAVALIO
 {

@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using log4net;
 using log4net.Config;
 using System.Xml.Schema;
-using constructor_bd;
-using error;
 
 namespace QUAVALIO
 {

@@ -1,9 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.Serialization;
-using constructor_bd;
-using utilidades;
-using error;
 
 using log4net;
 namespace QUAVALIO

@@ -12,8 +12,6 @@ using System.Runtime.Remoting.Metadata;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Remoting.Channels.Http;
 using System.Web.Services.Protocols;
-using TaskAdor;
-using DataTask;
 
 namespace QUAVALIO
 {
@@ -35,7 +33,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:TaskAdorManager/CreateTaskSendMailFacturacion")]
         public bool CreateTaskSendMailFacturacion(Int32 idFacturacion, String parametros)
         {
-            DataTask.DataTask oDataTask = new DataTask.DataTask();
+            DataTask oDataTask = new DataTask();
             oDataTask.SetIdExterno(idFacturacion);
             // The type and table strings tie the task to a billing run by idFacturacion.
             oDataTask.SetTipoTarea("Facturas Email");
@@ -54,7 +52,7 @@ namespace QUAVALIO
         public bool StartTaskSendMail(String nameTask, String nameTrigger)
         {
             _logger.Debug("Entro en StartTaskSendMail");
-            TaskAdor.TaskAdor oTaskAdor = new TaskAdor.TaskAdor();
+            TaskAdor oTaskAdor = new TaskAdor();
 
             oTaskAdor.ExecuteJobSendMail(nameTask, nameTrigger);
 

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections;
-using CBD.Database;
 using log4net;
 using System.Globalization;
 using System.Data.OleDb;

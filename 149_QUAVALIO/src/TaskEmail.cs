@@ -1,18 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using CapaNegocioBase;
 using Quartz;
-using Factura;
-using UsuarioManager;
-using FacturaManager;
-using BaseManager;
-using Comunidad;
-using ComunidadManager;
-using EmailClient;
 using Newtonsoft.Json;
-using InformeFacturacionManager;
-using FacturacionManager;
-using Usuario;
 
 namespace QUAVALIO
 {
@@ -30,7 +19,7 @@ namespace QUAVALIO
       
         //Atributos
         private DataTask dataTask;
-        private Factura.Factura facturaEnviar;
+        private Factura facturaEnviar;
 
 
         /// <summary>
@@ -40,7 +29,7 @@ namespace QUAVALIO
             _logger.Debug("*********** Constructor TASK EMAIL **************");
             // Initialised so the field is never null before the first lookup. GetFacturaSinEnviar
             // replaces it with the selected invoice.
-            this.facturaEnviar = new Factura.Factura();
+            this.facturaEnviar = new Factura();
         }
         
 
@@ -57,7 +46,7 @@ namespace QUAVALIO
             // under a key named after its community's database.
             String nameBD = jobKey.Name;
             _logger.Info("Nombre BD " + nameBD);
-            BaseManager.BaseManager baseManger = new BaseManager.BaseManager();
+            BaseManager baseManger = new BaseManager();
             baseManger.SetBaseDeDatos(nameBD);
             _logger.Info("Asignada Base de Datos " + nameBD);
 
@@ -90,9 +79,9 @@ namespace QUAVALIO
                     if (nameAdjunto.Length > 0)
                     {
                         //Asigno los datos de configuracion del envio del email  y del contenido
-                        ComunidadManager.ComunidadManager comunidadManager = new ComunidadManager.ComunidadManager();
-                        Comunidad.Comunidad comunidadSeleccionada = (Comunidad.Comunidad)comunidadManager.LoadComunidad();
-                        EmailClient.EmailClient cuenta = new EmailClient.EmailClient();
+                        ComunidadManager comunidadManager = new ComunidadManager();
+                        Comunidad comunidadSeleccionada = (Comunidad)comunidadManager.LoadComunidad();
+                        EmailClient cuenta = new EmailClient();
                         cuenta.A_ServidorMail = comunidadSeleccionada.GetServerSmtp();
                         cuenta.A_CuentaComunidad = comunidadSeleccionada.GetEmail();
                         cuenta.A_Usuario = comunidadSeleccionada.GetUserEmail();
@@ -124,7 +113,7 @@ namespace QUAVALIO
                     // not flagged.
                     dataTask.SetCompletada(true);
                     dataTask.SaveDataTask();
-                    FacturacionManager.FacturacionManager manager = new FacturacionManager.FacturacionManager();
+                    FacturacionManager manager = new FacturacionManager();
                     manager.SetCompletoEnvioEmail(idInformeFacturacion);
                     _logger.Info(DateTime.Now.ToLongTimeString() + " Marcada como Finalizada ");
                     // Shutdown stops the whole scheduler, not just this job, so any other jobs on
@@ -160,7 +149,7 @@ namespace QUAVALIO
         /// <returns></returns>
         private Boolean SetFacturaEnviada(int idFactura)
         {
-            FacturaManager.FacturaManager manager = new FacturaManager.FacturaManager();
+            FacturaManager manager = new FacturaManager();
             return manager.SetEnviadaPorEmail(idFactura);
         }
 
@@ -172,7 +161,7 @@ namespace QUAVALIO
         /// <returns></returns>
         private String GenerarPDFFactura(String nameFactura, String idUsuarioFactura)
         {
-            InformeFacturacionManager.InformeFacturacionManager managerInforme = new InformeFacturacionManager.InformeFacturacionManager();
+            InformeFacturacionManager managerInforme = new InformeFacturacionManager();
             // Every key read below must exist in the task's parameter JSON. A missing key yields
             // null, and casting null to bool or int throws.
             dynamic listaDatos = JsonConvert.DeserializeObject(dataTask.GetParametros());
@@ -220,8 +209,8 @@ namespace QUAVALIO
         /// <returns></returns>
         private String GetNifUsuarioFactura(int idUsuario)
         {
-            UsuarioManager.UsuarioManager managerUsuario = new UsuarioManager.UsuarioManager();
-            Usuario.Usuario usuarioFactura = (Usuario.Usuario)managerUsuario.LoadUsuarioById(idUsuario);
+            UsuarioManager managerUsuario = new UsuarioManager();
+            Usuario usuarioFactura = (Usuario)managerUsuario.LoadUsuarioById(idUsuario);
 
             return usuarioFactura.GetNif();
         }
@@ -233,8 +222,8 @@ namespace QUAVALIO
         private String GetEmailUsuarioFactura(int idUsuario)
         {
 
-            UsuarioManager.UsuarioManager managerUsuario = new UsuarioManager.UsuarioManager();
-            Usuario.Usuario usuarioFactura = (Usuario.Usuario)managerUsuario.LoadUsuarioById(idUsuario);
+            UsuarioManager managerUsuario = new UsuarioManager();
+            Usuario usuarioFactura = (Usuario)managerUsuario.LoadUsuarioById(idUsuario);
 
             return usuarioFactura.GetEmail();
         }
@@ -247,7 +236,7 @@ namespace QUAVALIO
         /// <returns></returns>
         private Boolean GetFacturaSinEnviar(int idFacturacion)
         {
-            FacturaManager.FacturaManager manager = new FacturaManager.FacturaManager();
+            FacturaManager manager = new FacturaManager();
 
             // The id is an int, so only digits reach this filter. "limit 1" returns at most one
             // invoice per run, with no ordering, so invoices go out in whatever order the database

@@ -1,4 +1,3 @@
-using CapaNegocioBase;
 namespace QUAVALIO
 {
 /// <summary>

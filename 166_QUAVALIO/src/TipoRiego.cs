@@ -3,10 +3,8 @@ using System.Collections;
 using System.Runtime.Serialization;
 
 // biblioteca de acceso a BD
-using Herramientas.BD;
 
 // biblioteca de DataConfiguration
-using Herramientas.ConfiguracionDatos;
 
 namespace QUAVALIO{
     #region Herencia

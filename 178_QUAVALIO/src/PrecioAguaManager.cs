@@ -1,7 +1,4 @@
 using System;
-using CapaNegocioBase;
-using PrecioAgua;
-using ListaPrecioAgua;
 using log4net;
 using log4net.Config;
 
@@ -22,7 +19,7 @@ namespace QUAVALIO
   public object LoadPrecioAgua(int? id)
   {
    {			
-    PrecioAgua.PrecioAgua p=new PrecioAgua.PrecioAgua();
+    PrecioAgua p=new PrecioAgua();
     if (p.LoadPrecioAgua(id))
     {
      return p;
@@ -40,7 +37,7 @@ namespace QUAVALIO
    bool ok;
    _logger.Info ("Entro en grabar precio de agua nuevo "+tipoAgua+" - "+precio+" - "+tipoUso);
    {			
-    PrecioAgua.PrecioAgua p=new PrecioAgua.PrecioAgua();
+    PrecioAgua p=new PrecioAgua();
     if(p.LoadPrecioAgua(tipoAgua,tipoUso))
     {
      ok=p.SetPrecio(precio);
@@ -78,7 +75,7 @@ namespace QUAVALIO
   {
    bool ok;
    {			
-    PrecioAgua.PrecioAgua p=new PrecioAgua.PrecioAgua();
+    PrecioAgua p=new PrecioAgua();
     ok = p.SetId(id) && p.SetPrecio(precio) && p.SetTipoAgua(idTipoAgua);
     if (ok)
     {
@@ -95,7 +92,7 @@ namespace QUAVALIO
   [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:PrecioAguaManager/DeletePrecioAgua")]
   public bool DeletePrecioAgua(int id)
   {
-   PrecioAgua.PrecioAgua p=new PrecioAgua.PrecioAgua();
+   PrecioAgua p=new PrecioAgua();
    bool ok=p.LoadPrecioAgua(id);
    if (ok)
    {
@@ -109,7 +106,7 @@ namespace QUAVALIO
   }
 	
   [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:PrecioAguaManager/GetLista")]
-  public PrecioAgua.PrecioAgua [] GetLista (string where)
+  public PrecioAgua [] GetLista (string where)
   {		
    ListaPreciosAgua lp=new ListaPreciosAgua();			
    if (where.Length > 0)
@@ -117,7 +114,7 @@ namespace QUAVALIO
     lp.SetWhere (where);
    }
    lp.EjecutaSelect();		
-   PrecioAgua.PrecioAgua[] p= lp.LoadPreciosAgua ();
+   PrecioAgua[] p= lp.LoadPreciosAgua ();
    return p;
   }
  }

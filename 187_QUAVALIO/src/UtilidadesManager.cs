@@ -8,9 +8,7 @@ namespace QUAVALIO
 
     using QUAVALIO;
 
-    using QUAVALIO_BASE;
 
-    using QUAVALIO.Database;
 
     using log4net;
 
@@ -39,21 +37,21 @@ namespace QUAVALIO
         public string GetCadenaXml(string nombre_xml, string variable, string etiqueta)
         {
             //retorno los datos 
-            return Configura.Bl.Utilidades.GetCadenaXml(nombre_xml, variable, etiqueta);
+            return Utilidades.GetCadenaXml(nombre_xml, variable, etiqueta);
         }
 
         [SoapMethod(SoapAction = "uri:UtilidadesManager/GetVariableXml")]
         public string GetVariableXml(string nombre_xml, string variable, string etiqueta)
         {
             //retorno los datos 
-            int? variable_int = Configura.Bl.Utilidades.GetVariableXml(nombre_xml, variable, etiqueta);
+            int? variable_int = Utilidades.GetVariableXml(nombre_xml, variable, etiqueta);
             return variable_int==null? "null" : variable_int.ToString();
         }
 
         [SoapMethod(SoapAction = "uri:UtilidadesManager/CopiaSeguridad")]
         public bool CopiaSeguridad()
         {
-            String ProyectoPath = Configura.Bl.Utilidades.GetPathServer();
+            String ProyectoPath = Utilidades.GetPathServer();
             String windir = Environment.GetEnvironmentVariable("windir");
 
             //Ruta copias de seguridad
@@ -143,7 +141,7 @@ namespace QUAVALIO
                 return false;
             }
 
-            String ProyectoPath = Configura.Bl.Utilidades.GetPathServer();
+            String ProyectoPath = Utilidades.GetPathServer();
             String windir = Environment.GetEnvironmentVariable("windir");
 
             //Ruta copias de seguridad
@@ -216,7 +214,7 @@ namespace QUAVALIO
 
         private bool ExecuteBatFile4Dump(String nombreDestino)
         {
-            String ProyectoPath = Configura.Bl.Utilidades.GetPathServer();
+            String ProyectoPath = Utilidades.GetPathServer();
             String windir = Environment.GetEnvironmentVariable("windir");
 
             //Ruta copias de seguridad
@@ -310,7 +308,7 @@ namespace QUAVALIO
                 if (arraylist.Count > 0)
                 {
                     _logger.Debug("Tiene datos de usuarios ");
-                    hashtable = Configura.Bl.Utilidades.LeerArray(arraylist);
+                    hashtable = Utilidades.LeerArray(arraylist);
 
                     if (hashtable["count_id"].ToString().Length > 0)
                     {
@@ -328,7 +326,7 @@ namespace QUAVALIO
                 if (arraylist.Count > 0)
                 {
                     _logger.Debug("Tiene datos de parcela ");
-                    hashtable = Configura.Bl.Utilidades.LeerArray(arraylist);
+                    hashtable = Utilidades.LeerArray(arraylist);
 
                     if (hashtable["count_id"].ToString().Length > 0)
                     {
@@ -346,7 +344,7 @@ namespace QUAVALIO
                 if (arraylist.Count > 0)
                 {
                     _logger.Debug("Tiene datos de usos ");
-                    hashtable = Configura.Bl.Utilidades.LeerArray(arraylist);
+                    hashtable = Utilidades.LeerArray(arraylist);
 
                     if (hashtable["count_id"].ToString().Length > 0)
                     {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using log4net;
-using utilidades;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 

@@ -1,5 +1,4 @@
 using System;
-using error;
 using log4net;
 
 namespace QUAVALIO

@@ -1,4 +1,3 @@
-using Error;
 
 namespace QUAVALIO
 {

@@ -1,8 +1,4 @@
-using baseDatos;
-using utilidades;
 
-using HistoriaMoroso;
-using error;
 
 namespace QUAVALIO
 {
@@ -26,7 +22,7 @@ namespace QUAVALIO
 			const_lista.SetMetodo("LoadHistoriaMoroso");
 			const_lista.SetClase("HistoriaMoroso");
 			const_lista.SetLibreria("HistoriaMoroso.dll");
-			const_lista.SetOrderBy(utilidades.Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
+			const_lista.SetOrderBy(Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
 		}
 
 		public HistoriaMoroso[] LoadHistoriaMoroso()
@@ -79,7 +75,7 @@ namespace QUAVALIO
 		const_lista.SetMetodo("LoadHistoriaMoroso");
 		const_lista.SetClase("HistoriaMoroso");
 		const_lista.SetLibreria("HistoriaMoroso.dll");
-		const_lista.SetOrderBy(utilidades.Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
+		const_lista.SetOrderBy(Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
 		}
 
 
@@ -99,7 +95,7 @@ namespace QUAVALIO
 			const_lista.SetMetodo("LoadHistoriaMoroso");
 			const_lista.SetClase("HistoriaMoroso");
 			const_lista.SetLibreria("HistoriaMoroso.dll");
-			const_lista.SetOrderBy(utilidades.Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
+			const_lista.SetOrderBy(Utilidades.GetOrdenLista("HistoriaMoroso_conf.xml"));
 		}
 	}
 }

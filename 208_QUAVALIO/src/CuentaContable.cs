@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using QUAVALIO;
-using error;
-using utilidades;
 
 namespace QUAVALIO {
 /// <summary>

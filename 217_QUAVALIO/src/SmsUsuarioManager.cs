@@ -2,7 +2,6 @@ namespace QUAVALIO{
 	using System;
 	using System.Runtime.Remoting.Metadata;
 	using System.Runtime.Remoting.Metadata.W3cXsd2001;
-	using constructor_bd;
 	using log4net;
 					
 	[SoapType(XmlNamespace="uri:SmsUsuarioManager")]

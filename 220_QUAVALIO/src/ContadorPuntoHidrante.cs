@@ -8,12 +8,6 @@ using log4net.Appender;
 using log4net.Layout;
 using log4net.Core;
 
-using IncidenciaContadorPuntoHidrante;
-using LecturaPuntoHidrante;
-using CapaNegocioBase;
-using ListaIncidenciaContadorPuntoHidrante;
-using ListaLecturaPuntoHidrante;
-using Error;
 
 namespace QUAVALIO
 {
@@ -21,7 +15,7 @@ namespace QUAVALIO
 	/// Contador de un punto hidrante con sus lecturas e incidencias.
 	/// </summary>
 	[Serializable()]
-	public partial class ContadorPuntoHidrante: Contador.Contador, System.Runtime.Serialization.ISerializable
+	public partial class ContadorPuntoHidrante: Contador, System.Runtime.Serialization.ISerializable
 	{
 		private ArrayList ListaIncidencias=new ArrayList();
 		private ArrayList ListaIncidenciasFallados=new ArrayList();
@@ -37,9 +31,9 @@ namespace QUAVALIO
 		/// Añade una instancia de LecturaPuntoHidrante a la colección de instancias de LecturaPuntoHidrante
 		/// </summary>
 		/// <returns>La instancia de LecturaPuntoHidrante añadida</returns>
-		public LecturaPuntoHidrante.LecturaPuntoHidrante AddLectura() 
+		public LecturaPuntoHidrante AddLectura() 
 		{
-			LecturaPuntoHidrante.LecturaPuntoHidrante l = new LecturaPuntoHidrante.LecturaPuntoHidrante();
+			LecturaPuntoHidrante l = new LecturaPuntoHidrante();
 			// The reading takes A_Id as it is now. If the meter has no id yet, SaveLecturas sets
 			// it again before saving.
 			l.SetContador(A_Id);
@@ -58,7 +52,7 @@ namespace QUAVALIO
 		{
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				LecturaPuntoHidrante.LecturaPuntoHidrante l = (LecturaPuntoHidrante.LecturaPuntoHidrante)ListaLecturas[i];
+				LecturaPuntoHidrante l = (LecturaPuntoHidrante)ListaLecturas[i];
 
 				if(l.GetId() == id) 
 				{
@@ -76,26 +70,26 @@ namespace QUAVALIO
 			return false;
 		}//Fin DeleteLectura
 
-		public LecturaPuntoHidrante.LecturaPuntoHidrante[] GetLecturas()
+		public LecturaPuntoHidrante[] GetLecturas()
 		{
-			LecturaPuntoHidrante.LecturaPuntoHidrante[] l;
-			l = new LecturaPuntoHidrante.LecturaPuntoHidrante[ListaLecturas.Count];
+			LecturaPuntoHidrante[] l;
+			l = new LecturaPuntoHidrante[ListaLecturas.Count];
 
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				l[i] = (LecturaPuntoHidrante.LecturaPuntoHidrante)ListaLecturas[i];
+				l[i] = (LecturaPuntoHidrante)ListaLecturas[i];
 			}
 
 			return l;
 		}//Fin GetLecturas
 
-		public LecturaPuntoHidrante.LecturaPuntoHidrante GetLecturaHoy()
+		public LecturaPuntoHidrante GetLecturaHoy()
 		{
 			DateTime now=DateTime.Now;
 
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				LecturaPuntoHidrante.LecturaPuntoHidrante l = (LecturaPuntoHidrante.LecturaPuntoHidrante)ListaLecturas[i];
+				LecturaPuntoHidrante l = (LecturaPuntoHidrante)ListaLecturas[i];
 
 				// GetFecha() must equal midnight of today exactly. A reading stored with a time
 				// part never matches.
@@ -114,7 +108,7 @@ namespace QUAVALIO
 		/// </summary>
 		/// <param name="fecha">Fecha partida</param>
 		/// <returns>Instancia de LecturaPuntoHidrante</returns>
-		public LecturaPuntoHidrante.LecturaPuntoHidrante GetLectura(DateTime fecha)
+		public LecturaPuntoHidrante GetLectura(DateTime fecha)
 		{
 			return GetLecturaAux(fecha,"");
 		}//Fin GetLectura
@@ -125,9 +119,9 @@ namespace QUAVALIO
 		/// </summary>
 		/// <param name="fecha">Fecha partida</param>
 		/// <returns>Instancia de LecturaPuntoHidrante</returns>
-		public LecturaPuntoHidrante.LecturaPuntoHidrante GetLecturaAsignada(DateTime fecha)
+		public LecturaPuntoHidrante GetLecturaAsignada(DateTime fecha)
 		{
-			LecturaPuntoHidrante.LecturaPuntoHidrante c = new LecturaPuntoHidrante.LecturaPuntoHidrante();
+			LecturaPuntoHidrante c = new LecturaPuntoHidrante();
 			// Asks the database, not the loaded list. First it looks for a reading with an
 			// assigned consumption whose date is not after fecha. Among those it takes the one
 			// with the highest numero_lectura.
@@ -144,7 +138,7 @@ namespace QUAVALIO
 			}
 			else
 			{
-			 c= new LecturaPuntoHidrante.LecturaPuntoHidrante();
+			 c= new LecturaPuntoHidrante();
 				// Fallback when no assigned reading qualifies. This takes the lowest
 				// numero_lectura among readings without an assigned consumption, which is the
 				// opposite ordering of GetLecturaSinAsignar.
@@ -165,9 +159,9 @@ namespace QUAVALIO
 		/// </summary>
 		/// <param name="fecha">Fecha partida</param>
 		/// <returns>Instancia de LecturaPuntoHidrante</returns>
-		public LecturaPuntoHidrante.LecturaPuntoHidrante GetLecturaSinAsignar(DateTime fecha)
+		public LecturaPuntoHidrante GetLecturaSinAsignar(DateTime fecha)
 		{
-			LecturaPuntoHidrante.LecturaPuntoHidrante c = new LecturaPuntoHidrante.LecturaPuntoHidrante();
+			LecturaPuntoHidrante c = new LecturaPuntoHidrante();
 
 			// Latest unassigned reading by numero_lectura whose date is not after fecha. The LEFT
 			// OUTER JOIN with "id is null" keeps only readings that have no row in the consumption
@@ -188,14 +182,14 @@ namespace QUAVALIO
 		/// keeps readings with an assigned consumption, "no" keeps those without, and "" keeps all.
 		/// Any other value matches nothing, so the result is null.
 		/// </summary>
-		private LecturaPuntoHidrante.LecturaPuntoHidrante GetLecturaAux(DateTime fecha, string consumo_asignado)
+		private LecturaPuntoHidrante GetLecturaAux(DateTime fecha, string consumo_asignado)
 		{
 			int? indice=null;
 			DateTime? f_a=null;
 			_logger.Debug("En GetLecturasAux");
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				LecturaPuntoHidrante.LecturaPuntoHidrante c = (LecturaPuntoHidrante.LecturaPuntoHidrante)ListaLecturas[i];
+				LecturaPuntoHidrante c = (LecturaPuntoHidrante)ListaLecturas[i];
 				_logger.Debug("En el bucle de GetLecturasAux "+c.GetFecha().Value.Date.ToShortDateString()+" -- "+c.GetLecturaContador().ToString());
 				// A reading dated on the requested day wins at once. Otherwise the latest reading
 				// dated before it is kept. On equal dates the first one in list order stays,
@@ -238,7 +232,7 @@ namespace QUAVALIO
 							// returned.
 							if(consumo_asignado=="si" && i==ListaLecturas.Count-1)
 							{
-								LecturaPuntoHidrante.LecturaPuntoHidrante laux= (LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[0];
+								LecturaPuntoHidrante laux= (LecturaPuntoHidrante) ListaLecturas[0];
 								if (laux.GetFecha().Value.Date <=fecha.Date  && indice==null)
 								{
 									return laux;
@@ -251,7 +245,7 @@ namespace QUAVALIO
 			if(indice!=null) 
 				{
 					_logger.Debug("Hay Lectura mirando el indice se devuelve lectura");
-					return (LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[indice.Value];
+					return (LecturaPuntoHidrante) ListaLecturas[indice.Value];
 				}
 				else 
 				{
@@ -266,14 +260,14 @@ namespace QUAVALIO
 		/// </summary>
 		/// <param name="fecha">Fecha partida</param>
 		/// <returns>Instancia de LecturaPuntoHidrante</returns>
-		private LecturaPuntoHidrante.LecturaPuntoHidrante GetLecturaAux(DateTime fecha, bool sin_consumo_asignado)
+		private LecturaPuntoHidrante GetLecturaAux(DateTime fecha, bool sin_consumo_asignado)
 		{
 			int? indice=null;
 			DateTime? f_a=null;
 
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				LecturaPuntoHidrante.LecturaPuntoHidrante c = (LecturaPuntoHidrante.LecturaPuntoHidrante)ListaLecturas[i];
+				LecturaPuntoHidrante c = (LecturaPuntoHidrante)ListaLecturas[i];
 				// A reading is skipped only when it has a consumption and sin_consumo_asignado is
 				// true. When the flag is false, every reading is considered.
 				if(!((c.GetConsumo().GetConsumo()!=null) && sin_consumo_asignado))
@@ -303,7 +297,7 @@ namespace QUAVALIO
 			
 			}
 
-			if(indice!=null) return (LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[indice.Value];
+			if(indice!=null) return (LecturaPuntoHidrante) ListaLecturas[indice.Value];
 				else return null;
 		}//Fin GetLecturaAux
 
@@ -312,10 +306,10 @@ namespace QUAVALIO
 		/// "Last" means last in list order, which is the order LoadContadorPuntoHidrante added them
 		/// in. It is not sorted by date or numero_lectura here.
 		/// </summary>
-		private LecturaPuntoHidrante.LecturaPuntoHidrante GetUltimaLectura()
+		private LecturaPuntoHidrante GetUltimaLectura()
 		{
 			if(ListaLecturas.Count>0)
-				return (LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[ListaLecturas.Count-1];
+				return (LecturaPuntoHidrante) ListaLecturas[ListaLecturas.Count-1];
 			else
 				return null;
 		}//Fin GetUltimaLectura
@@ -323,10 +317,10 @@ namespace QUAVALIO
 		/// <summary>
 		/// Needs at least two readings. With one reading or none it returns null.
 		/// </summary>
-		private LecturaPuntoHidrante.LecturaPuntoHidrante GetPenultimaLectura()
+		private LecturaPuntoHidrante GetPenultimaLectura()
 		{
 			if(ListaLecturas.Count>1)
-				return (LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[ListaLecturas.Count-2];
+				return (LecturaPuntoHidrante) ListaLecturas[ListaLecturas.Count-2];
 			else
 				return null;
 		}//Fin GetPenultimaLectura
@@ -416,8 +410,8 @@ namespace QUAVALIO
 			info.AddValue("Desplegable",A_FechaInstalacion.Value.ToShortDateString() + (A_Activo?"":" - " + A_FechaBaja.Value.ToShortDateString()));
 			
 			//Informacion de la ultima lectura
-            LecturaPuntoHidrante.LecturaPuntoHidrante ultima_lectura = GetUltimaLectura();
-			LecturaPuntoHidrante.LecturaPuntoHidrante penultima_lectura = GetPenultimaLectura();
+            LecturaPuntoHidrante ultima_lectura = GetUltimaLectura();
+			LecturaPuntoHidrante penultima_lectura = GetPenultimaLectura();
 
 			if(ultima_lectura != null)
 			{
@@ -446,7 +440,7 @@ namespace QUAVALIO
 			}
 			
 			//Compruebo si hay una lectura para hoy
-			LecturaPuntoHidrante.LecturaPuntoHidrante lectura_hoy=GetLecturaHoy();
+			LecturaPuntoHidrante lectura_hoy=GetLecturaHoy();
 			
 			if(lectura_hoy!=null)
 			{
@@ -582,7 +576,7 @@ namespace QUAVALIO
 			lc.EjecutaSelect();
 			err.AddListaErrores(database.GetError().GetLista());
 			
-			LecturaPuntoHidrante.LecturaPuntoHidrante[] lecturas_punto_hidrante;
+			LecturaPuntoHidrante[] lecturas_punto_hidrante;
 			lecturas_punto_hidrante=lc.LoadLecturaPuntoHidrante();
 
 			if(lecturas_punto_hidrante!=null)
@@ -650,7 +644,7 @@ namespace QUAVALIO
 		{
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
-				LecturaPuntoHidrante.LecturaPuntoHidrante l=(LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[i];
+				LecturaPuntoHidrante l=(LecturaPuntoHidrante) ListaLecturas[i];
 				l.SetContador(A_Id);
 				
 				bool result=l.SaveLecturaPuntoHidrante();
@@ -680,14 +674,14 @@ namespace QUAVALIO
 				_logger.Debug("Existe el contador");
 				_logger.Debug("Borrar lecturas asociadas al contador");
 				//Borrar lecturas
-				LecturaPuntoHidrante.LecturaPuntoHidrante[] l;
+				LecturaPuntoHidrante[] l;
 				// Readings are deleted first and the meter row last. A failure while deleting the
 				// meter still leaves the readings gone. Incidents are not deleted here.
-				l=new LecturaPuntoHidrante.LecturaPuntoHidrante[ListaLecturas.Count];
+				l=new LecturaPuntoHidrante[ListaLecturas.Count];
 				
 				for(int i=0;i<ListaLecturas.Count;i++)
 				{
-					l[i]=(LecturaPuntoHidrante.LecturaPuntoHidrante) ListaLecturas[i];
+					l[i]=(LecturaPuntoHidrante) ListaLecturas[i];
 					l[i].DeleteLecturaPuntoHidrante();
 				}
 				_logger.Debug("Borrar Contador");

@@ -1,4 +1,3 @@
-using ConstructorLista;
 
 using log4net;
 using log4net.Core;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.Serialization;
 using QUAVALIO;
-using Error;
 
 namespace QUAVALIO {
     [Serializable]

@@ -4,7 +4,6 @@ namespace QUAVALIO
 	using System.Collections;
 	using System.Runtime.Serialization;
 	
-	using constructor_bd;
 	
 	[Serializable]
 	public class RelConcesionVerificadaUso: RelPeticionUsoGeneral, ISerializable

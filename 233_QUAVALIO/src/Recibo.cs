@@ -6,9 +6,7 @@ using log4net;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-using Utilidades;
 using QUAVALIO;
-using Pdf = UtilidadesPdf.Pdf;
 
 namespace QUAVALIO
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Data.SqlClient;
-using ConstructorLista;
-using SecundarioToma;
 
 
 namespace QUAVALIO

@@ -1,11 +1,8 @@
 using log4net;
 using System;
 using System.Globalization;
-using CapaNegocioBase;
 using System.Collections;
 using System.Collections.Generic;
-using UtilidadesExcel;
-using UtilidadesPdf;
 
 namespace QUAVALIO
 {
@@ -17,7 +14,7 @@ namespace QUAVALIO
         private string file_xls;
         private string nameFileXls;
         private string file_pdf;
-        private UtilidadesPdf.Pdf pdf_documento;
+        private Pdf pdf_documento;
         private string nameFilePdf;
         private UtilidadesExcel xls_document;
 
@@ -144,7 +141,7 @@ namespace QUAVALIO
             file_pdf = Utilidades.GetPathTmp() + nameFilePdf;
 
             _logger.Info("Ya genero el nombre y antes de generar documento pdf " + file_pdf); 
-            pdf_documento = new UtilidadesPdf.Pdf();
+            pdf_documento = new Pdf();
             pdf_documento.CrearPdf(file_pdf);
 
             _logger.Info("Documento pdf creado en pdf_documento");

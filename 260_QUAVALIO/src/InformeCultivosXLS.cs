@@ -50,9 +50,9 @@ namespace QUAVALIO
         private string nameFileXls, file_xls;
 
         private Hashtable datosusuariocultivo;
-        private Dictionary<string, ObjCultivos> datosCultivosTotales;
+        private Dictionary<string, ObjCultivosSuperficie> datosCultivosTotales;
 
-        private Dictionary<string, Dictionary<string, ObjCultivos>> datosCultivosUsuarioAgrupado;
+        private Dictionary<string, Dictionary<string, ObjCultivosSuperficie>> datosCultivosUsuarioAgrupado;
 
         /// <summary>
         /// Header texts come from InformeCultivos.xml in Spanish only. The community is loaded once
@@ -189,17 +189,17 @@ namespace QUAVALIO
             _logger.Debug("Antes bucle");
             string nombreGrupo = "";
             string unidadKey = "";
-            foreach (KeyValuePair<string, Dictionary<string, ObjCultivos>> kpv in datosCultivosUsuarioAgrupado)
+            foreach (KeyValuePair<string, Dictionary<string, ObjCultivosSuperficie>> kpv in datosCultivosUsuarioAgrupado)
             {
                 // The outer key is "surname1 surname2 name-idusuario". Only the text before the
                 // first '-' is shown, while the id suffix keeps two users with the same name in
                 // separate groups.
                 nombreGrupo = kpv.Key.Split('-')[0];
 
-                foreach (KeyValuePair<string, ObjCultivos> kpUnidad in kpv.Value)
+                foreach (KeyValuePair<string, ObjCultivosSuperficie> kpUnidad in kpv.Value)
                 {
                     unidadKey = kpUnidad.Key;
-                    ObjCultivos objUnidad = kpUnidad.Value;
+                    ObjCultivosSuperficie objUnidad = kpUnidad.Value;
 
                     // Each inner key is the joined crop list from recuperarCultivosUso, such as
                     // "Maíz | Trigo | ". A use with several crops therefore forms its own line and
@@ -293,14 +293,14 @@ namespace QUAVALIO
         /// </summary>
         private void recuperarCultivosAgrupadoEnTablaHash(string agrupadoPor)
         {
-            datosCultivosUsuarioAgrupado = new Dictionary<string, Dictionary<string, ObjCultivos>>();
+            datosCultivosUsuarioAgrupado = new Dictionary<string, Dictionary<string, ObjCultivosSuperficie>>();
             string nombreUnidad;
             int idusuario = 0;
             string nameUsuario = "";
             string nameOwnerUser = "";
 
-            Dictionary<string, ObjCultivos> datosCultivosToUnidad = new Dictionary<string, ObjCultivos>();
-            ObjCultivos objCultivosUnidad = new ObjCultivos();
+            Dictionary<string, ObjCultivosSuperficie> datosCultivosToUnidad = new Dictionary<string, ObjCultivosSuperficie>();
+            ObjCultivosSuperficie objCultivosUnidad = new ObjCultivosSuperficie();
             ObjSupCultivo objSupconsumo = new ObjSupCultivo();
             _logger.Debug("Antes de entrar a recorrer los datos");
             for (int index = 0; index < rsQuery.Count; index++)
@@ -407,7 +407,7 @@ namespace QUAVALIO
                     else
                     {
                         _logger.Debug("No existe la unidad hay que crear datos nuevos");
-                        objCultivosUnidad = new ObjCultivos();
+                        objCultivosUnidad = new ObjCultivosSuperficie();
                         objSupconsumo = new ObjSupCultivo();
                         _logger.Debug("Crear objetos new de cultivos y supconsumo");
                         if (tipouso.Equals("Precario"))
@@ -438,11 +438,11 @@ namespace QUAVALIO
                 else
                 {
                     //Crear un nuevo usuario
-                    datosCultivosToUnidad = new Dictionary<string, ObjCultivos>();
+                    datosCultivosToUnidad = new Dictionary<string, ObjCultivosSuperficie>();
                     // The user's dictionary is registered before it is filled. The Adds below
                     // reach it through the shared reference.
                     datosCultivosUsuarioAgrupado.Add(nameUsuario, datosCultivosToUnidad);
-                    objCultivosUnidad = new ObjCultivos();
+                    objCultivosUnidad = new ObjCultivosSuperficie();
                     objSupconsumo = new ObjSupCultivo();
 
                     _logger.Debug("SIN - Crear objetos new de cultivos y supconsumo");
@@ -1044,7 +1044,7 @@ namespace QUAVALIO
         private void recuperarCultivosTotalizadoEnTablaHash(string agrupadoPor)
         {
             string unidadKey;
-            datosCultivosTotales = new Dictionary<string, ObjCultivos>();
+            datosCultivosTotales = new Dictionary<string, ObjCultivosSuperficie>();
             _logger.Debug("Antes de entrar a recorrer los datos");
             for (int index = 0; index < rsQuery.Count; index++)
             {
@@ -1073,7 +1073,7 @@ namespace QUAVALIO
                 if (datosCultivosTotales.ContainsKey(unidadKey))
                 {
                     _logger.Debug("Si existe recupero los datos del diccionario de la unidad");
-                    ObjCultivos object_cultivos = datosCultivosTotales[unidadKey];
+                    ObjCultivosSuperficie object_cultivos = datosCultivosTotales[unidadKey];
 
                     if (object_cultivos.datosCultivos.ContainsKey(cultivoUso))
                     {
@@ -1116,7 +1116,7 @@ namespace QUAVALIO
                 else
                 {
                     _logger.Debug("No existe la unidad hay que crear datos nuevos");
-                    ObjCultivos object_cultivos = new ObjCultivos();
+                    ObjCultivosSuperficie object_cultivos = new ObjCultivosSuperficie();
                     ObjSupCultivo objSupconsumo = new ObjSupCultivo();
                     _logger.Debug("Crear objetos new de cultivos y supconsumo");
                     if (tipouso.Equals("Precario"))

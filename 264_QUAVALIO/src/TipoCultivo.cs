@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using QUAVALIO_CONSTRUCTOR_BASE_DATOS;
 using System.Runtime.Serialization;
 
 namespace QUAVALIO

@@ -1,4 +1,3 @@
-using utilidades;
 
 namespace QUAVALIO{
     public class ListaSuelos:ListaPadre

@@ -1,12 +1,9 @@
 using System;
 using System.Collections;
 using System.Xml.Serialization;
-using QUAVALIO.Data;
-using QUAVALIO.Error;
 using log4net;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using QUAVALIO.UsoCultivoAgricola;
 
 namespace QUAVALIO 
 {	

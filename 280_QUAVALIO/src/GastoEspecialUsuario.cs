@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using QUAVALIO;
-using QUAVALIO.Errores;
-using QUAVALIO_Utilidades;
-using QUAVALIO_ConstructorBD;
-using CapaNegocioBase;
 using System.Runtime.Serialization; 
 using log4net;
 

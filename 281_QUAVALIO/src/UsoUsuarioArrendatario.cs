@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Xml.Serialization;
-using QUAVALIO.exception;
-using QUAVALIO.util;
 using log4net.Core;
 using log4net;
 

@@ -1,5 +1,3 @@
-using ListaPadre;
-using IncidenciaContadorToma;
 
 namespace QUAVALIO
 {
@@ -7,7 +5,7 @@ namespace QUAVALIO
     /// Lists incidencia_contador_toma rows as IncidenciaContadorToma objects; the parent's
     /// const_lista builds them through the method, class and library configured below.
     /// </summary>
-    public class ListaIncidenciaContadorToma : ListaPadre.ListaPadre
+    public class ListaIncidenciaContadorToma : ListaPadre
     {
         public ListaIncidenciaContadorToma()
         {
@@ -21,9 +19,9 @@ namespace QUAVALIO
             this.const_lista.SetLibreria("IncidenciaContadorToma.dll");
         }
         
-        public IncidenciaContadorToma.IncidenciaContadorToma[] LoadIncidenciaContadorToma()
+        public IncidenciaContadorToma[] LoadIncidenciaContadorToma()
         {
-            IncidenciaContadorToma.IncidenciaContadorToma[] Listado=new IncidenciaContadorToma.IncidenciaContadorToma[0];
+            IncidenciaContadorToma[] Listado=new IncidenciaContadorToma[0];
             object[] Objetos = new object[0];
             try
             {
@@ -39,11 +37,11 @@ namespace QUAVALIO
 
             if (Objetos.Length > 0)
             {
-                Listado = new IncidenciaContadorToma.IncidenciaContadorToma[Objetos.Length];
+                Listado = new IncidenciaContadorToma[Objetos.Length];
                 for (int i = 0; i < Objetos.Length; i++)
                 {
                     // The cast throws if const_lista yields any other type.
-                    Listado[i] = (IncidenciaContadorToma.IncidenciaContadorToma)Objetos[i];
+                    Listado[i] = (IncidenciaContadorToma)Objetos[i];
                 }
 
                 return Listado;

@@ -1,15 +1,13 @@
 using System;
 using System.Collections;
 using log4net;
-using CapaNegocioBase;
-using error;
 
 
 namespace QUAVALIO
 {
 
 	[Serializable()]
-	public class DataTask : CapaNegocioBase.CapaNegocioBase, System.Runtime.Serialization.ISerializable 
+	public class DataTask : CapaNegocioBase, System.Runtime.Serialization.ISerializable 
 	{
 
 		private static readonly ILog _logger = LogManager.GetLogger(typeof(DataTask));

@@ -1,5 +1,3 @@
-using ListaPadre;
-using UsoGanadero;
 
 namespace QUAVALIO
 {
@@ -7,7 +5,7 @@ namespace QUAVALIO
     /// Lists rows of the uso_ganadero table; the columns selected here become the fields loaded
     /// into each UsoGanadero record.
     /// </summary>
-    public class ListaUsosGanaderos : ListaPadre.ListaPadre
+    public class ListaUsosGanaderos : ListaPadre
     {
 		public ListaUsosGanaderos()
 		{

@@ -1,5 +1,3 @@
-using QUAVALIO.Datos;
-using QUAVALIO.ListaComprobaciones;
 using System;
 
 namespace QUAVALIO

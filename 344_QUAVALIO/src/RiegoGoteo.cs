@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.Collections;
-using GeneracionConstructorBD;
 
 namespace QUAVALIO
 {

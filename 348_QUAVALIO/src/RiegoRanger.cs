@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
-using constructor_bd_TALRIMEX;
 using log4net;
 using System.Runtime.Serialization;
-using CodigosError;
 
 namespace QUAVALIO
 {

@@ -1,5 +1,4 @@
 using System.Data.OracleClient;
-using constructor_bd;
 
 namespace QUAVALIO {
 	/// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using QUAVALIO;
-using constructor_bd;
 
 //<summary> 
 //Clase RelPeticionUsoGeneral 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.Serialization;
-using CapaNegocioBase;
-using utilidades;
-using constructor_bd;
-using Uso;
 using log4net;
 
 namespace QUAVALIO

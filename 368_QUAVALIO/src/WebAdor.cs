@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using PgSqlAccess;
 using log4net;
 using log4net.Repository;
 using log4net.Config;
 using System.Collections;
 using Newtonsoft.Json;
-using ParcelaManager;
 using System.Web.UI;
-using constructor_bd;
-using QUAVALIO.UsuarioManager;
-using WebRegantesParcelas;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Schema;
@@ -38,10 +33,10 @@ namespace QUAVALIO
 
             _logger.Debug("Recibido del servidor " + response);
             var lista = new ArrayList();
-            ParcelaManager.ParcelaManager pm = new ParcelaManager.ParcelaManager();
+            ParcelaManager pm = new ParcelaManager();
             foreach (var riego in json.riegos)
             {
-                RiegosWeb rw = new ParcelaManager.RiegosWeb();
+                RiegosWeb rw = new RiegosWeb();
                 rw.id = riego.id;
                 rw.parcela = riego.parcela;
                 _logger.Debug("elemento "+riego.id+" - "+riego.parcela+" - "+riego.fechariego);
@@ -98,7 +93,7 @@ namespace QUAVALIO
             string aux;
             dynamic json = JsonConvert.DeserializeObject<dynamic>(response);
             aux = json.tipo;
-            ParcelaManager.ParcelaManager pm = new ParcelaManager.ParcelaManager();
+            ParcelaManager pm = new ParcelaManager();
             var lista = new ArrayList();
 
             foreach (var derrama in json.parcelas)

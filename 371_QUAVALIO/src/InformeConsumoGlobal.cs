@@ -3,15 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using log4net;
-using CapaNegocioBase;
-using utilidades;
-using UtilidadesExcel;
-using UtilidadesPdf;
 using System.IO;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using constructor_bd;
-using Comunidad;
 
 namespace QUAVALIO
 {
@@ -21,7 +15,7 @@ namespace QUAVALIO
 	/// five result sets (one per use) and then writes them out. All of that is kept in instance
 	/// fields, so one instance must not run two reports at the same time.
 	/// </summary>
-	public class InformeConsumoGlobal : CapaNegocioBase.CapaNegocioBase{
+	public class InformeConsumoGlobal : CapaNegocioBase{
 		private String idioma;
 		
 		private String file_xml = "InformeConsumoGlobal.xml";
@@ -99,7 +93,7 @@ namespace QUAVALIO
 			CabTotal = Utilidades.GetCadenaXml(file_xml, idioma, "CabTotal");
 			CabTotalListado = Utilidades.GetCadenaXml(file_xml, idioma, "CabTotalListado");
 			
-			Comunidad.Comunidad comunidad = new Comunidad.Comunidad();
+			Comunidad comunidad = new Comunidad();
 			comunidad.LoadComunidad();
 			// The leading space keeps the community name apart from whatever the header puts
 			// before it.

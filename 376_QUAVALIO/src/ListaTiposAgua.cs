@@ -1,5 +1,3 @@
-using CapaNegocioBase;
-using error;
 
 namespace QUAVALIO
 {

@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using QUAVALIO;
-using error;
 
 namespace QUAVALIO
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
-using constructor_bd;
 
 
 namespace QUAVALIO

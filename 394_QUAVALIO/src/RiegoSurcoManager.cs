@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Runtime.Remoting.Metadata;
 using System.Runtime.Remoting.Metadata.W3cXsd2001;
-using QUAVALIO.CapaDatos;
 using log4net;
 using log4net.Config;
 using System.Globalization;

@@ -9,12 +9,6 @@ using System.Runtime.Remoting.Metadata;
 using System.Globalization;
 
 using QUAVALIO;
-using FacturacionConsumo;
-using ListaPadre;
-using utilidades;
-using Factura;
-using FacturacionConcesiones;
-using FacturacionContadores;
 
 namespace QUAVALIO
 {
@@ -167,7 +161,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:FacturacionConsumoManager/GetHectareasConcesionesVerificadasUsoAgricola")]
         public ArrayList GetHectareasConcesionesVerificadasUsoAgricola(string fechaInicio, string fechaFin, int idUsuarioAgua)
         {
-            FacturacionConsumo.FacturacionConsumo FC = new FacturacionConsumo.FacturacionConsumo();
+            FacturacionConsumo FC = new FacturacionConsumo();
 
             ArrayList list = FC.GetHectareasConcesionesVerificadasUsoAgricola(fechaInicio, fechaFin, idUsuarioAgua);
 
@@ -186,7 +180,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:FacturacionConsumoManager/GetConsumosConcesionesVerificadasUsos")]
         public ArrayList GetConsumosConcesionesVerificadasUsos(string fechaInicio, string fechaFin, int idUsuarioAgua, string tipoUso)
         {
-            FacturacionConsumo.FacturacionConsumo FC = new FacturacionConsumo.FacturacionConsumo();
+            FacturacionConsumo FC = new FacturacionConsumo();
 
             ArrayList list = FC.GetConsumosConcesionesVerificadasUsos(fechaInicio, fechaFin, idUsuarioAgua, tipoUso);
 
@@ -888,10 +882,10 @@ namespace QUAVALIO
         public int SetFacturaConcesionesTipoUso(string tipoUso, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaConcesionesTipoUso");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
             _logger.Info("TIPO USO recupero la lista de concesiones de un tipo de uso agrupadas por usuarios para facturar");
             //select
@@ -946,7 +940,7 @@ namespace QUAVALIO
                     }
                 }
             
-                Factura.Factura f=new Factura.Factura();
+                Factura f=new Factura();
                 _logger.Debug("Busco factura Usuario");
                 bool haspasado=f.LoadFactura(idUsuario,idFacturacion);
                 if(!haspasado)
@@ -1064,10 +1058,10 @@ namespace QUAVALIO
         public int SetFacturaConcesionesHidrante(int idHidrante, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaConcesionesHidrante");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
 
             _logger.Info("Hidante recupero la lista de concesiones de un hidrante agrupadas por usuarios para facturar");
@@ -1123,7 +1117,7 @@ namespace QUAVALIO
                     }
                 }
             
-                Factura.Factura f=new Factura.Factura();
+                Factura f=new Factura();
                 _logger.Debug("Busco factura Usuario");
                 bool haspasado=f.LoadFactura(idUsuario,idFacturacion);
                 if(!haspasado)
@@ -1241,10 +1235,10 @@ namespace QUAVALIO
         public int SetFacturaConcesionesUsuario(int idUsuario, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaConcesionesUsuario");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
             _logger.Info("USUARIO recupero la lista de concesiones agrupadas de un usuario para facturar");
             //select
@@ -1285,7 +1279,7 @@ namespace QUAVALIO
             _logger.Debug("Recuperada la lista de Concesiones Agrupado del usuario");
             //recorremos las concesiones recuperadas agrupadas por usuario para facturar
             int idFactura = 0;
-            Factura.Factura f = new Factura.Factura();
+            Factura f = new Factura();
             _logger.Debug("Busco factura Usuario");
 
             if (!f.LoadFactura(idUsuario, idFacturacion))
@@ -1417,10 +1411,10 @@ namespace QUAVALIO
         public int SetFacturaContadoresUsuario(int idUsuario, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaContadoresUsuario");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
             _logger.Info("recupero la lista de concesiones agrupadas de un usuario para facturar");
             //select
@@ -1461,7 +1455,7 @@ namespace QUAVALIO
             _logger.Debug("Recuperada la lista de Concesiones Agrupado del usuario");
             //recorremos las concesiones recuperadas agrupadas por usuario para facturar
             int idFactura = 0;
-            Factura.Factura f = new Factura.Factura();
+            Factura f = new Factura();
             _logger.Debug("Busco factura Usuario");
 
             if (!f.LoadFactura(idUsuario, idFacturacion))
@@ -1592,10 +1586,10 @@ namespace QUAVALIO
         public int SetFacturaContadoresTipoUso(string tipoUso, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaContadoresTipoUso");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
             _logger.Info("recupero la lista de concesiones agrupadas de un usuario para facturar");
             //select
@@ -1651,7 +1645,7 @@ namespace QUAVALIO
                     }
                 }
 
-                Factura.Factura f = new Factura.Factura();
+                Factura f = new Factura();
                 _logger.Debug("Busco factura Usuario");
                 bool haspasado = f.LoadFactura(idUsuario, idFacturacion);
                 if (!haspasado)
@@ -1770,10 +1764,10 @@ namespace QUAVALIO
         public int SetFacturaContadoresHidrante(int idHidrante, int idFacturacion, string fechaInicio, string fechaFin, int numFactura)
         {
             _logger.Info("Entro en SetFacturaContadoresUsuario");
-            ListaPadre.ListaPadre lp = new ListaPadre.ListaPadre();
+            ListaPadre lp = new ListaPadre();
 
-            DateTime dFechaInicio = utilidades.Utilidades.String2DateTime("es-ES", fechaInicio);
-            DateTime dFechaFin = utilidades.Utilidades.String2DateTime("es-ES", fechaFin);
+            DateTime dFechaInicio = Utilidades.String2DateTime("es-ES", fechaInicio);
+            DateTime dFechaFin = Utilidades.String2DateTime("es-ES", fechaFin);
 
             _logger.Info("recupero la lista de concesiones agrupadas de un usuario para facturar");
             //select
@@ -1829,7 +1823,7 @@ namespace QUAVALIO
                     }
                 }
 
-                Factura.Factura f = new Factura.Factura();
+                Factura f = new Factura();
                 _logger.Debug("Busco factura Usuario");
                 if (!f.LoadFactura(idUsuario, idFacturacion))
                 {

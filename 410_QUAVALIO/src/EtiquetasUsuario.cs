@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Globalization;
 using QUAVALIO;
-using constructor_bd;
 using log4net;
 namespace QUAVALIO
 {

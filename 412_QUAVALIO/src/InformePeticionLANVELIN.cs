@@ -4,10 +4,7 @@ using System.Collections;
 using iTextSharp.text.pdf;
 using log4net;
 
-using UtilidadesPdf;
 
-using Cador;
-using Comunidad;
 
 namespace QUAVALIO {
 	/*
@@ -40,7 +37,7 @@ namespace QUAVALIO {
 			nombreInforme = "InformePeticionLANVELIN";	
 			pdf_documento = new Pdf();	
 			
-			Comunidad.Comunidad comunidad = new Comunidad.Comunidad();
+			Comunidad comunidad = new Comunidad();
 			comunidad.LoadComunidad();
 			// The leading space separates the community name from the label in the same cell.
 			nombreComunidad = " " + comunidad.GetNombre();			
@@ -297,7 +294,7 @@ namespace QUAVALIO {
 				} else {
 					CadorUtilidades cadorUtil = new CadorUtilidades();
 					_logger.Info("Antes de recuperar toma cador para linea "+infoFila["id"].ToString());
-					Cador.Cador cadorInfo = cadorUtil.GetTomaLinea(Convert.ToInt32(infoFila["id"].ToString()), tipoUso);
+					Cador cadorInfo = cadorUtil.GetTomaLinea(Convert.ToInt32(infoFila["id"].ToString()), tipoUso);
 					_logger.Info("Ya he vuelto de toma Cador "+cadorInfo.GetToma() );
 					cod_toma = cadorInfo.GetToma();
 					denominacion= cadorInfo.GetDenominacion();
@@ -360,7 +357,7 @@ namespace QUAVALIO {
 			CadorManager cadorMgr 	= new CadorManager();
 			// A null result means no requests of that type, and the total stays 0. The first call
 			// assigns the total and the later ones add to it.
-			Cador.Cador[] vListaPeticionToma = cadorMgr.GetPeticionesToma(fechaRevision, "Agrícola");
+			Cador[] vListaPeticionToma = cadorMgr.GetPeticionesToma(fechaRevision, "Agrícola");
 			if(vListaPeticionToma!=null)
 				total = RellenarFilas(vListaPeticionToma, fechaRevision, id_tabla_cabPetiLinea);
 
@@ -396,7 +393,7 @@ namespace QUAVALIO {
 		 * (toma, denominación, tipo de uso y cantidad pedida) y devuelve
 		 * la suma de las cantidades pedidas.
 		 */
-		private double RellenarFilas(Cador.Cador[] vLineaH, String fechaRevision, int id_tabla_cabPetiLinea) {
+		private double RellenarFilas(Cador[] vLineaH, String fechaRevision, int id_tabla_cabPetiLinea) {
 
 			// Adds one row per request and returns the sum of the requested amounts. An empty
 			// array returns 0.

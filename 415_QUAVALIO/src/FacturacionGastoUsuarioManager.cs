@@ -3,7 +3,6 @@ using System.Collections;
 using log4net;
 
 //importar clases
-using constructor_bd;
 
 namespace QUAVALIO{
 	/// <summary>

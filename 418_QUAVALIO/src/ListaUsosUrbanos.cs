@@ -1,6 +1,4 @@
 using System;
-using constructorLista;
-using error;
 
 namespace QUAVALIO
 {

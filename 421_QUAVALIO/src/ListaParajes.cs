@@ -1,13 +1,8 @@
-using CapaNegocioBase;
-using utilidades;
 using System;
-using ConstructorLista;
-using ListaPadre;
-using Paraje;
 
 namespace QUAVALIO
 {
-    public class ListaParajes : ListaPadre.ListaPadre
+    public class ListaParajes : ListaPadre
     {
         public ListaParajes()
         {
@@ -22,12 +17,12 @@ namespace QUAVALIO
             this.const_lista.SetOrderBy(Utilidades.GetOrdenLista("Paraje_conf.xml"));
         }
 
-        public Paraje.Paraje[] LoadParajes()
+        public Paraje[] LoadParajes()
         {
             //CARGAMOS LA LISTA DE PARAJES
 
             //PASO 1.- Inicializamos la lista a devolver
-            Paraje.Paraje[] Parajes = new Paraje.Paraje[0];
+            Paraje[] Parajes = new Paraje[0];
             //Realizamos la llamada
             Object[] Resumenes = new Object[0];
             try
@@ -45,14 +40,14 @@ namespace QUAVALIO
             //Puplamos el array de parajes a devolver
             if (Resumenes.Length > 0)
             {
-                Parajes = new Paraje.Paraje[Resumenes.Length];
+                Parajes = new Paraje[Resumenes.Length];
                 //Convertimos el vector que devuelve la lista en un vector de objetos
                 for (int i = 0; i < Resumenes.Length; i++)
                 {
                     // The cast assumes the list builder creates each element as a Paraje.Paraje,
                     // per the class and library set in the constructor; any other type throws
                     // InvalidCastException.
-                    Parajes[i] = (Paraje.Paraje)Resumenes[i];
+                    Parajes[i] = (Paraje)Resumenes[i];
                 }
 
             }

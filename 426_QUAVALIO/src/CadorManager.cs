@@ -1,5 +1,4 @@
 using System;
-using CadorUtilidades;
 using System.Diagnostics;
 using System.IO;
 using System.Globalization;
@@ -16,7 +15,7 @@ namespace QUAVALIO
 		public DateTime GetLimitePeticionToma(string Toma)
 		{
 			//el parametro es la toma y me devuelve el dia y la hora limite para esa toma
-			CadorUtilidades.CadorUtilidades _cu= new CadorUtilidades.CadorUtilidades();
+			CadorUtilidades _cu= new CadorUtilidades();
 			DateTime fechahoralimite = _cu.GetDiaYHoraLimitePeticionToma(Toma);
 
 			return fechahoralimite;
@@ -26,7 +25,7 @@ namespace QUAVALIO
 		public DateTime GetLimiteRenunciaToma(string Toma)
 		{
 			//el parametro es la toma y me devuelve el dia y la hora limite para esa toma
-			CadorUtilidades.CadorUtilidades _cu= new CadorUtilidades.CadorUtilidades();
+			CadorUtilidades _cu= new CadorUtilidades();
 			DateTime fechahoralimite = _cu.GetDiaYHoraLimiteRenunciaToma(Toma);
 
 			return fechahoralimite;
@@ -42,7 +41,7 @@ namespace QUAVALIO
 		{
 			bool retorno= false;
 			/*1.Comprobamos que la peticion esta dentro de plazo */
-			CadorUtilidades.CadorUtilidades cu= new CadorUtilidades.CadorUtilidades();
+			CadorUtilidades cu= new CadorUtilidades();
 			if (!cu.FueraDePlazo(idConcesion))
 				/*2.Si la peticion de toma esta dentro de plazo*/
 				/*2.1 sumamos el m3 a la toma correspondiente y recalculamos */
@@ -57,7 +56,7 @@ namespace QUAVALIO
 		{
 			bool retorno= false;
 			/*1.Comprobamos que la peticion esta dentro de plazo */
-			CadorUtilidades.CadorUtilidades cu= new CadorUtilidades.CadorUtilidades();
+			CadorUtilidades cu= new CadorUtilidades();
 			if (!cu.FueraDePlazo(idConcesion))
 				/*2.Si la peticion de toma esta dentro de plazo*/
 				/*2.1 restamos el m3 a la toma correspondiente y recalculamos */

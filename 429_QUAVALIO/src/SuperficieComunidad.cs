@@ -3,14 +3,11 @@ using System.Collections;
 using System.Globalization;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using CapaNegocioBase;
 using log4net;
-using UtilidadesPdf;
-using UtilidadesExcel;
 
 namespace QUAVALIO
 {
-	public class SuperficieComunidad : CapaNegocioBase.CapaNegocioBase
+	public class SuperficieComunidad : CapaNegocioBase
 	{
 		private static readonly ILog _logger = LogManager.GetLogger("SuperficieComunidad");
 		private string CabTitulo;
@@ -32,7 +29,7 @@ namespace QUAVALIO
 		private Pdf pdf_documento;
 		private string file_pdf;
 		private string nameFilePdf;
-		private UtilidadesExcel.UtilidadesExcel xls_document;
+		private UtilidadesExcel xls_document;
 		private string nameFileXls;
 		private string file_xls;
 
@@ -87,7 +84,7 @@ namespace QUAVALIO
 			nameFileXls = informe + System.DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".xlsx";
 			file_xls = Utilidades.GetPathTmp() + nameFileXls;
 			_logger.Info("Ya genero el nombre y antes de generar documento xls " + file_xls);
-			xls_document = new UtilidadesExcel.UtilidadesExcel();
+			xls_document = new UtilidadesExcel();
 			xls_document.SetNameFileXls(file_xls);
 			_logger.Info("inicializado documento excel");
 		}

@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 using System.Collections;
 using QUAVALIO;
-using constructor_bd;
 
 namespace QUAVALIO
 {

@@ -1,8 +1,5 @@
 using System;
 using System.Collections;
-using ConstructorLista;
-using constructor_bd;
-using error;
 using log4net;
 
 namespace QUAVALIO
@@ -19,14 +16,14 @@ namespace QUAVALIO
     /// </summary>
     public class ListaPadre : CapaNegocioBase
     {
-        protected ConstructorLista.ConstructorLista const_lista;
+        protected ConstructorLista const_lista;
         private static readonly ILog _logger = LogManager.GetLogger ("ListaPadre");
 
         public ListaPadre ()
         {
             //carga la lista que se utiliza en todas las clases,se instancia la clase de constructor lista
 
-            const_lista = new ConstructorLista.ConstructorLista ();
+            const_lista = new ConstructorLista ();
         }
 
         public ArrayList GetArrayListQuery ()

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using log4net;
 using log4net.Config;
 
-using Microsoft.Practices.EnterpriseLibrary.ExceptionHandling;
 
 
 using System.Runtime.Serialization;
@@ -14,9 +13,6 @@ using System.Web;
 using System.Web.Services;
 using System.Security.Principal;
 
-using QUAVALIO.constructor_bd;
-using QUAVALIO.utilidades;
-using QUAVALIO.error;
 
 namespace QUAVALIO
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using CapaAccesoDatos;
 using log4net;
 using log4net.Config;
 

@@ -1,5 +1,4 @@
 using System;
-using ConstructorLista;
 using log4net;
 
 namespace QUAVALIO
