@@ -8,6 +8,9 @@ namespace QUAVALIO
     /// </summary>
     public class Contador : CapaNegocioBase
     {
+        protected int? A_Id;
+        protected bool A_Activo;
+        protected DateTime? A_FechaInstalacion, A_FechaBaja;
 
         // SETTERS & GETTERS // 
 

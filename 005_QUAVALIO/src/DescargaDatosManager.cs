@@ -44,7 +44,7 @@ namespace QUAVALIO
         {
             #region Accedemos a la base de datos
             //Accedemos a la conexion de la base de datos
-            Configuracion p_conf = new Configuracion();
+            Configuracion p_conf = Configuracion.Instance;
             database = p_conf.conexion();
             #endregion
 
@@ -171,7 +171,7 @@ namespace QUAVALIO
             #region Accedemos a la base de datos
 
             //Accedemos a la conexion de la base de datos
-            Configuracion p_conf = new Configuracion();
+            Configuracion p_conf = Configuracion.Instance;
             database = p_conf.conexion();
             #endregion
 

@@ -13,6 +13,7 @@ namespace QUAVALIO
     [SoapType(XmlNamespace=URI)]
     public partial class LineaBombeoManager : MarshalByRefObject
     {
+		private LineaBombeo linea;
 		/// <summary>
 		/// This constant is both the SOAP type namespace and the prefix of every SoapAction, so
 		/// changing it renames every action that clients send.

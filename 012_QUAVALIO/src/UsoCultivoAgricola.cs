@@ -157,7 +157,7 @@ namespace QUAVALIO
 		/// <returns>Verdadero o falso para la existencia del uso_cultivo en la BD</returns>
 		private bool ExisteUsoCultivoAgricolaByWhere(string where)
 		{
-			Hashtable valores;
+			ArrayList valores;
 
 			database.SetSelect("id");	
 			database.SetFrom("uso_cultivo","","");

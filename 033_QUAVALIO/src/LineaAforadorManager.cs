@@ -14,6 +14,7 @@ namespace QUAVALIO
 	[SoapType( XmlNamespace = "uri:LineaAforadorManager" )] 
 	public partial class LineaAforadorManager : System.MarshalByRefObject
 	{
+		private LineaAforador linea;
 		/// <summary>
 		/// Each instance owns one line object, and every call on this service reads or changes that
 		/// same object, so values set by earlier calls carry over to later ones until the instance

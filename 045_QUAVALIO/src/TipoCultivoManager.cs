@@ -11,6 +11,7 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace = "uri:TipoCultivoManager")]
 	public partial class TipoCultivoManager : MarshalByRefObject
 	{
+		private TipoCultivo tipo;
 		/// <summary>
 		/// Every method forwards to the single TipoCultivo held in this instance, so state set by
 		/// one call (id, name, description, loaded record) carries over to later calls on the same

@@ -33,7 +33,7 @@ namespace QUAVALIO
 		// Constructor
 		public TipoCalculo(){
 			InitParameters();
-			Configuracion conf = new Configuracion();
+			Configuracion conf = Configuracion.Instance;
 			database = conf.conexion();
 		}
 

@@ -2,6 +2,9 @@ using System;
 
 namespace QUAVALIO {
 	public class LineaTuberia:LineaHidraulica {	
+		protected double? A_Capacidad, A_Diametro;
+		private static int? A_Capacidad_Tamanyo, A_Capacidad_PDecimal, A_Capacidad_RSuperior;
+		private static bool check_init = false;
 
 		#region inicialización
 		private void InitParameters() {

@@ -5,6 +5,7 @@ namespace QUAVALIO {
     
     [Serializable]
     public class Bases : CapaNegocioBase, ISerializable {
+		private string A_Nombre;
 
 		#region Constructor
 		protected Bases(SerializationInfo info, StreamingContext context) {

@@ -484,7 +484,7 @@ namespace QUAVALIO
                 // small size.
                 if (incRteFacturas)
                 {
-                    this.pdf_documento.SetTamanyoFuente((float)7);
+                    this.pdf_documento.SetTamanyoFuente(7);
                     int pTablaDatosEmisor = this.pdf_documento.CrearTabla(1);
 
                     // 48 matches the right-hand share of the outer 52/48 split, so the nested

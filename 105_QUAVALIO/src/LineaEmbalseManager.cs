@@ -8,6 +8,7 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace="uri:LineaEmbalseManager")]
 	public partial class LineaEmbalseManager : MarshalByRefObject
 	{
+		private LineaEmbalse linea;
 		/// <summary>
 		/// Each instance wraps one LineaEmbalse created here; every later call reads or changes
 		/// that same object, so a client sees only the state it set through this instance.
@@ -121,7 +122,7 @@ namespace QUAVALIO
 		}
 
 		[SoapMethod(SoapAction="uri:LineaEmbalseManager/GetUnidadGestion")]
-		public UnidadGestion GetUnidadGestion() {
+		public int? GetUnidadGestion() {
 			return linea.GetUnidadGestion();
 		}
 

@@ -6,6 +6,7 @@ namespace QUAVALIO
     [Serializable()]
     public class RedHidraulica : CapaNegocioBase, ISerializable
     {
+        private NodoLinea[] vector_nodos;
         public bool LoadRed()
         {
             LineaHidraulica l_padre = new LineaHidraulica();

@@ -88,7 +88,7 @@ namespace QUAVALIO
             // The meter name is read from the hydrant record on every load, which costs one more
             // database round trip.
             PuntoHidranteManager phm= new PuntoHidranteManager();
-            PuntoHidrante c = phm.LoadPuntoHidrante(A_idpuntohidrante);
+            PuntoHidrante c = (PuntoHidrante)phm.LoadPuntoHidrante(A_idpuntohidrante);
             A_nombreContador=c.GetNombre();
 			return true;
 		}

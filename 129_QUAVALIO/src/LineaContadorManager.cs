@@ -7,6 +7,7 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace="uri:LineaContadorManager")]
 	public partial class LineaContadorManager:System.MarshalByRefObject 
 	{
+		private LineaContador linea;
 		/// <summary>
 		/// Each manager instance wraps exactly one LineaContador. Because the class derives from
 		/// MarshalByRefObject, remote callers act on that server-side object, so values set by

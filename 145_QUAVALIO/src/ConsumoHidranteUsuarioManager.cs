@@ -17,7 +17,7 @@ namespace QUAVALIO
             DateTime fechaInicio = DateTime.Parse(strFechaInicio);
             DateTime fechaFin = DateTime.Parse(strFechaFin);
 
-            return informeConsumoHidranteUsuario.GenerarPdf(tipo_usuario, fechaInicio, fechaFin);
+            return informeConsumoHidranteUsuario.GenerarPdf("", tipo_usuario, fechaInicio, fechaFin);
         }
     }
 }

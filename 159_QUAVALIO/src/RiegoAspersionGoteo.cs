@@ -7,6 +7,11 @@ namespace QUAVALIO
     /// </summary>
     public partial class RiegoAspersionGoteo : RelTipoRiegoParcela
     {
+        protected bool A_bombeo;
+        protected int? A_eficiencia;
+        protected double? A_presionNominal;
+        protected static int? A_presionNominal_tamanyo, A_presionNominal_pDecimal, A_presionNominal_rInferior, A_presionNominal_rSuperior, A_eficiencia_rInferior, A_eficiencia_rSuperior;
+        private static bool check_init;
 
         /// <summary>
         /// Only the efficiency bounds are loaded later; the pressure fields stay null here.

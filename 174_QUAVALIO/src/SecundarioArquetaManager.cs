@@ -7,6 +7,7 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace = "uri:SecundarioArquetaManager")]
 	public partial class SecundarioArquetaManager : MarshalByRefObject
 	{
+		private SecundarioArqueta secArqueta;
 		#region Constructors
 		/// <summary>
 		/// Each instance owns one SecundarioArqueta, so a loaded record, its description and the

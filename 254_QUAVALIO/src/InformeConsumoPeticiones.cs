@@ -243,16 +243,16 @@ namespace QUAVALIO
 
             datos = new ArrayList();
 
-            int tabla = pdf_documento.CrearTabla(numColumnasTabla: 4);
+            int tabla = pdf_documento.CrearTabla(4);
             float[] widths = new float[] { 40f, 20f, 20f, 20f };
-            pdf_documento.setAnchoDeColumnasTabla(idTabla: tabla, anchoColumnas: widths);
+            pdf_documento.setAnchoDeColumnasTabla(tabla, widths);
 
 
             datos.Add(pdf_documento.CrearDatosCelda(CabCultivo, ""));
             datos.Add(pdf_documento.CrearDatosCelda(CabSuperficie, ""));
             datos.Add(pdf_documento.CrearDatosCelda(CabConsumo, ""));
             datos.Add(pdf_documento.CrearDatosCelda(CabM3Ha, ""));
-            pdf_documento.CrearCeldasBordesAbajo(idTabla: tabla, cells: datos);
+            pdf_documento.CrearCeldasBordesAbajo(tabla, datos);
             row++;
 
             supHidr = 0;
@@ -282,15 +282,15 @@ namespace QUAVALIO
                 datos.Add(pdf_documento.CrearDatosCelda(superficie.ToString("#,0.0000", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(consumo.ToString("#,0.00", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(consumoHa.ToString("#,0.00", cultura)));
-                pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
+                pdf_documento.CrearCeldasSinBorde(tabla, datos);
             }
-            pdf_documento.CerrarTabla(idTabla: tabla);
+            pdf_documento.CerrarTabla(tabla);
 
             datos = new ArrayList();
 
-            tabla = pdf_documento.CrearTabla(numColumnasTabla: 4);
+            tabla = pdf_documento.CrearTabla(4);
             float[] widths2 = new float[] { 40f, 20f, 20f, 20f };
-            pdf_documento.setAnchoDeColumnasTabla(idTabla: tabla, anchoColumnas: widths2);
+            pdf_documento.setAnchoDeColumnasTabla(tabla, widths2);
 
             //Total
             if (supHidrTotales > 0)
@@ -303,8 +303,8 @@ namespace QUAVALIO
             datos.Add(pdf_documento.CrearDatosCelda(supHidrTotales.ToString("#,0.0000", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(supCosTotales.ToString("#,0.00", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(ratio.ToString("#,0.00", cultura)));
-            pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
-            pdf_documento.CerrarTabla(idTabla: tabla);
+            pdf_documento.CrearCeldasSinBorde(tabla, datos);
+            pdf_documento.CerrarTabla(tabla);
         }
 
         /// <summary>
@@ -339,21 +339,21 @@ namespace QUAVALIO
                 nombreUnidad = unidadData.Key;
 
                 datos = new ArrayList();
-                int tabla = pdf_documento.CrearTabla(numColumnasTabla: 1);
+                int tabla = pdf_documento.CrearTabla(1);
                 datos.Add(pdf_documento.CrearDatosCelda("Unidad Gestión ", nombreUnidad));
-                pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
-                pdf_documento.CerrarTabla(idTabla: tabla);
+                pdf_documento.CrearCeldasSinBorde(tabla, datos);
+                pdf_documento.CerrarTabla(tabla);
 
                 datos = new ArrayList();
-                tabla = pdf_documento.CrearTabla(numColumnasTabla: 4);
+                tabla = pdf_documento.CrearTabla(4);
                 float[] widths = new float[] { 40f, 20f, 20f, 20f };
-                pdf_documento.setAnchoDeColumnasTabla(idTabla: tabla, anchoColumnas: widths);
+                pdf_documento.setAnchoDeColumnasTabla(tabla, widths);
 
                 datos.Add(pdf_documento.CrearDatosCelda(CabCultivo, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabSuperficie, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabConsumo, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabM3Ha, ""));
-                pdf_documento.CrearCeldasBordesAbajo(idTabla: tabla, cells: datos);
+                pdf_documento.CrearCeldasBordesAbajo(tabla, datos);
                 row++;
 
                 ObjCultivos cultivos = unidadData.Value;
@@ -384,7 +384,7 @@ namespace QUAVALIO
                     datos.Add(pdf_documento.CrearDatosCelda(superficie.ToString("#,0.0000", cultura)));
                     datos.Add(pdf_documento.CrearDatosCelda(consumo.ToString("#,0.0000", cultura)));
                     datos.Add(pdf_documento.CrearDatosCelda(consumoHa.ToString("#,0.0000", cultura)));
-                    pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
+                    pdf_documento.CrearCeldasSinBorde(tabla, datos);
                 }
 
                 //Total
@@ -398,8 +398,8 @@ namespace QUAVALIO
                 datos.Add(pdf_documento.CrearDatosCelda(supHidrTotal.ToString("#,0.0000", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(supCosTotal.ToString("#,0.0000", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(ratioTotal.ToString("#,0.0000", cultura)));
-                pdf_documento.PrimerasCeldasBordeArriba(idTabla: tabla, cells: datos);
-                pdf_documento.CerrarTabla(idTabla: tabla);
+                pdf_documento.PrimerasCeldasBordeArriba(tabla, datos);
+                pdf_documento.CerrarTabla(tabla);
 
                 primeraPagina = false;
 
@@ -407,9 +407,9 @@ namespace QUAVALIO
 
             datos = new ArrayList();
 
-            int tablaTotal = pdf_documento.CrearTabla(numColumnasTabla: 4);
+            int tablaTotal = pdf_documento.CrearTabla(4);
             float[] widths2 = new float[] { 40f, 20f, 20f, 20f };
-            pdf_documento.setAnchoDeColumnasTabla(idTabla: tablaTotal, anchoColumnas: widths2);
+            pdf_documento.setAnchoDeColumnasTabla(tablaTotal, widths2);
 
             //Total
             if (supHidrTotalComunidad > 0)
@@ -422,8 +422,8 @@ namespace QUAVALIO
             datos.Add(pdf_documento.CrearDatosCelda(supHidrTotalComunidad.ToString("#,0.0000", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(supCosTotalComunidad.ToString("#,0.0000", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(ratioTotalComunidad.ToString("#,0.0000", cultura)));
-            pdf_documento.CrearCeldasSinBorde(idTabla: tablaTotal, cells: datos);
-            pdf_documento.CerrarTabla(idTabla: tablaTotal);
+            pdf_documento.CrearCeldasSinBorde(tablaTotal, datos);
+            pdf_documento.CerrarTabla(tablaTotal);
         }
 
 
@@ -457,21 +457,21 @@ namespace QUAVALIO
                 nombreLinea = lineaData.Key;
 
                 datos = new ArrayList();
-                int tabla = pdf_documento.CrearTabla(numColumnasTabla: 1);
+                int tabla = pdf_documento.CrearTabla(1);
                 datos.Add(pdf_documento.CrearDatosCelda("Línea Hidráulica ", nombreLinea));
-                pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
-                pdf_documento.CerrarTabla(idTabla: tabla);
+                pdf_documento.CrearCeldasSinBorde(tabla, datos);
+                pdf_documento.CerrarTabla(tabla);
 
                 datos = new ArrayList();
-                tabla = pdf_documento.CrearTabla(numColumnasTabla: 4);
+                tabla = pdf_documento.CrearTabla(4);
                 float[] widths = new float[] { 40f, 20f, 20f, 20f };
-                pdf_documento.setAnchoDeColumnasTabla(idTabla: tabla, anchoColumnas: widths);
+                pdf_documento.setAnchoDeColumnasTabla(tabla, widths);
 
                 datos.Add(pdf_documento.CrearDatosCelda(CabCultivo, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabSuperficie, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabConsumo, ""));
                 datos.Add(pdf_documento.CrearDatosCelda(CabM3Ha, ""));
-                pdf_documento.CrearCeldasBordesAbajo(idTabla: tabla, cells: datos);
+                pdf_documento.CrearCeldasBordesAbajo(tabla, datos);
                 row++;
 
                 ObjCultivos cultivos = lineaData.Value;
@@ -502,7 +502,7 @@ namespace QUAVALIO
                     datos.Add(pdf_documento.CrearDatosCelda(superficie.ToString("#,0.0000", cultura)));
                     datos.Add(pdf_documento.CrearDatosCelda(consumo.ToString("#,0.0000", cultura)));
                     datos.Add(pdf_documento.CrearDatosCelda(consumoHa.ToString("#,0.0000", cultura)));
-                    pdf_documento.CrearCeldasSinBorde(idTabla: tabla, cells: datos);
+                    pdf_documento.CrearCeldasSinBorde(tabla, datos);
                 }
                 //Total
                 if (supHidrTotal > 0)
@@ -515,17 +515,17 @@ namespace QUAVALIO
                 datos.Add(pdf_documento.CrearDatosCelda(supHidrTotal.ToString("#,0.0000", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(supCosTotal.ToString("#,0.0000", cultura)));
                 datos.Add(pdf_documento.CrearDatosCelda(ratioTotal.ToString("#,0.0000", cultura)));
-                pdf_documento.PrimerasCeldasBordeArriba(idTabla: tabla, cells: datos);
-                pdf_documento.CerrarTabla(idTabla: tabla);
+                pdf_documento.PrimerasCeldasBordeArriba(tabla, datos);
+                pdf_documento.CerrarTabla(tabla);
 
                 primeraPagina = false;
             }
 
             datos = new ArrayList();
 
-            int tablaTotal = pdf_documento.CrearTabla(numColumnasTabla: 4);
+            int tablaTotal = pdf_documento.CrearTabla(4);
             float[] widths2 = new float[] { 40f, 20f, 20f, 20f };
-            pdf_documento.setAnchoDeColumnasTabla(idTabla: tablaTotal, anchoColumnas: widths2);
+            pdf_documento.setAnchoDeColumnasTabla(tablaTotal, widths2);
 
             //Total
             if (supHidrTotalComunidad > 0)
@@ -538,8 +538,8 @@ namespace QUAVALIO
             datos.Add(pdf_documento.CrearDatosCelda(supHidrTotalComunidad.ToString("#,0.0000", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(supCosTotalComunidad.ToString("#,0.0000", cultura)));
             datos.Add(pdf_documento.CrearDatosCelda(ratioTotalComunidad.ToString("#,0.0000", cultura)));
-            pdf_documento.CrearCeldasSinBorde(idTabla: tablaTotal, cells: datos);
-            pdf_documento.CerrarTabla(idTabla: tablaTotal);
+            pdf_documento.CrearCeldasSinBorde(tablaTotal, datos);
+            pdf_documento.CerrarTabla(tablaTotal);
         }
 
         /// <summary>

@@ -54,9 +54,9 @@ namespace QUAVALIO
             array_tablas = new ArrayList();
             array_align_tablas = new ArrayList();
 
-            ColorBorde = BaseColor.BLACK;
-            ColorBlanco = BaseColor.WHITE;
-            ColorRelleno = BaseColor.WHITE;
+            ColorBorde = BaseColor.Black;
+            ColorBlanco = BaseColor.White;
+            ColorRelleno = BaseColor.White;
         }
 
         /// <summary>
@@ -797,7 +797,7 @@ namespace QUAVALIO
             // colour unchanged.
             if (color == "blanco")
             {
-                ColorRelleno = BaseColor.WHITE;
+                ColorRelleno = BaseColor.White;
                 return true;
             }
             else if (color == "verde")

@@ -42,7 +42,7 @@ namespace QUAVALIO
                 // Zero means no section has started yet, so there is no pending total to fill in.
                 if (this.Identifier != 0)
                 {
-                    iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.BLACK);
+                    iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.Black);
                     Paragraph para = new Paragraph();
                     para.Add(new Chunk(String.Format(numPagUser.ToString(), ""), blackFont));
                     // The previous section has ended, so its page count is written into the
@@ -87,7 +87,7 @@ namespace QUAVALIO
             _logger.Info("PdfPageEventHelper footer con el número de pagina PAGINA REAL" + writer.PageNumber);
 
             //Fonts
-            iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.BLACK);
+            iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.Black);
 
 
             //Pagesize
@@ -193,7 +193,7 @@ namespace QUAVALIO
         public override void OnCloseDocument(PdfWriter writer, Document document)
         {
 
-            iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.BLACK);
+            iTextSharp.text.Font blackFont = FontFactory.GetFont(FontFactory.TIMES_ROMAN, 8, iTextSharp.text.Font.BOLD, BaseColor.Black);
             if (this.pageNumberRange == true)
             {
                 Paragraph p = new Paragraph();

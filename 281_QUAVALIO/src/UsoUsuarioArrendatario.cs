@@ -9,6 +9,7 @@ namespace QUAVALIO
     [Serializable]
     public class UsoUsuarioArrendatario : UsoUsuario, ISerializable
     {
+        private static log4net.ILog _logger;
 
         static UsoUsuarioArrendatario()
         {

@@ -1150,11 +1150,11 @@ namespace QUAVALIO
                 string cultivo = "";
                 string cultivo_value = "";
                 string separator = "";
-                UsoCultivo[] result = (UsoCultivo[])ucm.GetLista(hash[campo].ToString(), "Agrícola");
+                UsoCultivo[] cultivos = (UsoCultivo[])ucm.GetLista(hash[campo].ToString(), "Agrícola");
                 cultivo_value = "";
                 separator = "";
-                for (int j = 0; j <result.Length; j++) {
-                    UsoCultivo aux_uso_cultivo = result[j];
+                for (int j = 0; j <cultivos.Length; j++) {
+                    UsoCultivo aux_uso_cultivo = cultivos[j];
                     cultivo = aux_uso_cultivo.GetNombreCultivo();
                     _logger.Debug("Nombre cultivo recuperado "+ cultivo);
                     cultivo_value = cultivo_value + separator + cultivo;
@@ -1177,12 +1177,12 @@ namespace QUAVALIO
                 string cultivo = "";
                 string cultivo_value = "";
                 string separator = "";
-                UsoCultivoPrecario[] result = (UsoCultivoPrecario[])ucm.GetLista(hash[campo].ToString(), "Precario");
+                UsoCultivoPrecario[] cultivos = (UsoCultivoPrecario[])ucm.GetLista(hash[campo].ToString(), "Precario");
                 cultivo_value = "";
                 separator = "";
-                for (int j = 0; j < result.Length; j++)
+                for (int j = 0; j < cultivos.Length; j++)
                 {
-                    UsoCultivoPrecario aux_uso_cultivo = result[j];
+                    UsoCultivoPrecario aux_uso_cultivo = cultivos[j];
                     cultivo = aux_uso_cultivo.GetNombreCultivo();
                     _logger.Debug("Nombre cultivo recuperado pre "+cultivo);
                     cultivo_value = cultivo_value + separator + cultivo;

@@ -10,6 +10,8 @@ namespace QUAVALIO
 	[Serializable]
 	public class NecesidadesHidricasGenerales : CapaNegocioBase, ISerializable
 	{
+		protected int? A_id, A_dia_juliano, A_idClimaHistorico, A_idRelEstacionCultivo;
+		protected double? A_Etc, A_nh, A_nhBrutas, A_precipitacion;
 		#region Parámetros de configuración
 		/// <summary>
 		/// These stay null until the first instance is constructed. Until then any setter that

@@ -72,7 +72,7 @@ namespace QUAVALIO
         }
         private UsoCultivo[] GenerarUsosCultivosByUsoAgricola(int? id)
         {
-            ListaUsoCultivo lista_usos_cultivos = new ListaUsoCultivo();
+            ListaUsoCultivo lista_usos_cultivos = new ListaUsoCultivo(false);
             lista_usos_cultivos.SetWhere("id_uso = " + id);
             lista_usos_cultivos.EjecutaSelect();
             UsoCultivo[] lista_uso = lista_usos_cultivos.LoadUsoCultivo();

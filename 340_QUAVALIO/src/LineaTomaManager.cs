@@ -8,6 +8,7 @@ namespace QUAVALIO
 	 [System.Runtime.Remoting.Metadata.SoapType(XmlNamespace="uri:LineaTomaManager")]
 	public partial class LineaTomaManager:System.MarshalByRefObject
 	{            
+		private LineaToma linea;
             /// <summary>
             /// Each manager owns exactly one LineaToma, created here, and every remote call is
             /// passed straight to it. The manager holds no state of its own, so whatever the line
@@ -155,7 +156,7 @@ namespace QUAVALIO
 	      }
 
 		 [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:LineaTomaManager/GetUnidadGestion")]
-		 public UnidadGestion GetUnidadGestion()
+		 public int? GetUnidadGestion()
 	      {
 				return this.linea.GetUnidadGestion();
 	      }

@@ -7,6 +7,8 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace = "uri:" + "NodoLineaManager")]
 	public partial class NodoLineaManager : System.MarshalByRefObject
 	{
+		private LineaHidraulica linea;
+		private NodoLinea nodo;
 		public NodoLineaManager()
 		{
 			linea = new LineaHidraulica();

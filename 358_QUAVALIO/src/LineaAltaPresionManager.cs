@@ -7,6 +7,7 @@ namespace QUAVALIO
 	[System.Runtime.Remoting.Metadata.SoapType(XmlNamespace="uri:LineaAltaPresionManager")] 
 	public partial class LineaAltaPresionManager : System.MarshalByRefObject
 	{
+		private LineaAltaPresion linea;
         /// <summary>
         /// Derives from MarshalByRefObject, so remote clients get a proxy and every call runs here,
         /// against the single line object held by this instance. All state between calls lives in

@@ -215,7 +215,7 @@ namespace QUAVALIO
 		///Funcion para modificar la variable protegida que guarda el uso
 		///Se utilizara en las peticiones nuevas y cambios de uso
 		///<summary>
-		public bool SetUso(int idUso)
+		public bool SetUso(int? idUso)
 		{
 			A_obj_uso = new Uso();
 			//El uso se queda cargado en el objeto A_obj_uso

@@ -8,6 +8,14 @@ namespace QUAVALIO
     [Serializable]
     public class PeticionGeneral : CapaNegocioBase, ISerializable
     {           
+        protected int? A_id, A_consumoTotal, A_id_gasto_ha_riego;
+        protected double? A_caudal;
+        protected DateTime? A_horaInicioUso, A_horaFinUso, A_fechaInicioUso, A_fechaFinUso;
+        protected string A_observaciones;
+        protected bool A_servicioRiego;
+        protected ArrayList listaUsos;
+        protected double? todosConsumos;
+        protected int? indice;
         public PeticionGeneral() : base()
         {
             A_id = null;

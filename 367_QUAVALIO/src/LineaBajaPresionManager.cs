@@ -5,6 +5,7 @@ namespace QUAVALIO
 	[System.Runtime.Remoting.Metadata.SoapTypeAttribute(XmlNamespace="uri:LineaBajaPresionManager")]
 	public partial class LineaBajaPresionManager : System.MarshalByRefObject
 	{
+		private LineaBajaPresion linea;
 		/// <summary>
 		/// Every call delegates to the single linea instance created here, so setters, Load, Save
 		/// and Delete only act together when the client keeps talking to the same remote object.

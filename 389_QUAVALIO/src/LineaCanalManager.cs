@@ -7,6 +7,7 @@ namespace QUAVALIO
     [System.Runtime.Remoting.Metadata.SoapType(XmlNamespace = "uri:LineaCanalManager")]
     public partial class LineaCanalManager : MarshalByRefObject
     {
+		private LineaCanal linea;
 
         /// <summary>
         /// The class derives from MarshalByRefObject, so remote clients hold a proxy and every call

@@ -19,6 +19,10 @@ namespace QUAVALIO
     /// </summary>
     public class Lectura : CapaNegocioBase
     {
+        protected int? A_Id;
+        protected DateTime? A_Fecha;
+        protected long? A_LecturaContador;
+        protected int? A_NumeroLectura;
         public bool SetFecha(DateTime? p_Fecha)
         {
             // A null argument leaves the stored value unchanged and returns false, so callers must

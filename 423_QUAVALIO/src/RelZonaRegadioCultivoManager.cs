@@ -12,6 +12,7 @@ namespace QUAVALIO
 	[SoapType(XmlNamespace="uri:RelZonaRegadioCultivoManager")]
 	public partial class RelZonaRegadioCultivoManager : System.MarshalByRefObject
 	{
+		private RelZonaRegadioCultivo rel;
 		/// <summary>
 		/// Returns the error held by rel, so it reflects the last operation run on this instance.
 		/// </summary>

@@ -8,6 +8,7 @@ namespace QUAVALIO
     [SoapType (XmlNamespace="uri:KcFaoGeneralManager")]
 	public partial class KcFaoGeneralManager : System.MarshalByRefObject
     {
+		private KcFaoGeneral kc;
         /// <summary>
         /// Each instance wraps exactly one KcFaoGeneral record, created in the constructor, so
         /// every call on the same remote object acts on the same record and setter values persist

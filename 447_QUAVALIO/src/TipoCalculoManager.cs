@@ -8,6 +8,7 @@ namespace QUAVALIO
     [SoapType(XmlNamespace = "uri:TipoCalculoManager")]
     public partial class TipoCalculoManager : MarshalByRefObject
     {
+		private TipoCalculo tipo;
         [SoapMethod(SoapAction = "uri:TipoCalculoManager/GetError")]
         public Error GetError()
         {
