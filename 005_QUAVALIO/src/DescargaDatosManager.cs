@@ -57,10 +57,10 @@ namespace QUAVALIO
             String ruta = Assembly.GetExecutingAssembly().Location;
             // The data file sits in the Ejecutable folder beside the folder holding this assembly,
             // e.g. C:\app\bin\x.dll gives C:\app\Ejecutable\datos_metereologicos.xml.
-            int posicion =  ruta.LastIndexOf("\\");
+            int posicion =  ruta.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 
             //Obtenemos la posicion de la carpeta padre
-            int posicionPadre = ruta.LastIndexOf("\\", posicion - 1);
+            int posicionPadre = ruta.LastIndexOf(System.IO.Path.DirectorySeparatorChar, posicion - 1);
 
             //Obtenemos solo la carpeta padre  del fichero datos_metereologicos.xml
             String carpetaPadre = ruta.Substring(0, posicionPadre);

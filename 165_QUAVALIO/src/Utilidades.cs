@@ -544,8 +544,8 @@ namespace QUAVALIO
 			// Goes up two levels from the assembly path: the file name is dropped, then its
 			// folder. The settings file is looked for in the "Ejecutable" folder beside that
 			// folder.
-			int pos1 =  dir_binario.LastIndexOf("\\");
-			int pos2 =  dir_binario.LastIndexOf("\\",pos1-1);
+			int pos1 =  dir_binario.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+			int pos2 =  dir_binario.LastIndexOf(System.IO.Path.DirectorySeparatorChar,pos1-1);
 			string path_parent = dir_binario.Substring(0,pos2);
 
 			string path_archivo = path_parent+@"\Ejecutable\"+nombre_xml;
@@ -716,8 +716,8 @@ namespace QUAVALIO
       string dir_binario = Assembly.GetExecutingAssembly().Location;
       // Same two-level climb as GetRutaArchivoXml; the assembly path needs at least two
       // backslashes or the search index goes negative.
-      int pos1 =  dir_binario.LastIndexOf("\\");
-      int pos2 =  dir_binario.LastIndexOf("\\",pos1-1);
+      int pos1 =  dir_binario.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+      int pos2 =  dir_binario.LastIndexOf(System.IO.Path.DirectorySeparatorChar,pos1-1);
       string path_parent = dir_binario.Substring(0,pos2);
       return path_parent;
     }

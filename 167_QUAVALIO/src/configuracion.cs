@@ -162,12 +162,12 @@ namespace QUAVALIO {
             // saco la direccion del ejecutable
             string s_exe = Assembly.GetExecutingAssembly().Location;
             // busco la posicion de la ultima 
-            int i_posicion_ultima_barra = s_exe.LastIndexOf(@"\");
-            // Takes the second-to-last backslash so the path points at the parent of the
+            int i_posicion_ultima_barra = s_exe.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+            // Takes the second-to-last directory separator so the path points at the parent of the
             // assembly's folder. For C:\app\bin\x.dll this gives C:\app, and the file read is
             // C:\app\Ejecutable\conf.xml. With fewer than two backslashes in the path this lookup
             // fails.
-            int i_posicion_penultima_barra=s_exe.LastIndexOf(@"\", i_posicion_ultima_barra-1);
+            int i_posicion_penultima_barra=s_exe.LastIndexOf(System.IO.Path.DirectorySeparatorChar, i_posicion_ultima_barra-1);
             // saco la parte que me interesa
             String s_directorio_ejecutable = s_exe.Substring(0, i_posicion_penultima_barra);
 

@@ -78,9 +78,9 @@ namespace QUAVALIO
             // so the path becomes "C:\app\Librerias\".
             string ruta = System.Reflection.Assembly.GetExecutingAssembly().Location;
 
-            int posicion = ruta.LastIndexOf(@"\");
+            int posicion = ruta.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
 
-            int position2 = ruta.LastIndexOf(@"\", posicion - 1);
+            int position2 = ruta.LastIndexOf(System.IO.Path.DirectorySeparatorChar, posicion - 1);
 
             string pino = ruta.Substring(0, position2);
 

@@ -654,7 +654,7 @@ namespace QUAVALIO
 											";User ID="
 											+ usuario +
 											";Password="
-											+ password + ";Encoding=unicode;Pooling=True;MaxPoolSize=100;CommandTimeout=0;";
+											+ password + ";Encoding=UTF8;Pooling=True;MaxPoolSize=100;CommandTimeout=0;";
 		}
 		
 		/// <summary>

@@ -1,0 +1,107 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.Remoting.Metadata;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using Npgsql;
+using Xunit;
+
+// Test support: the server started as the README starts it, a SOAP client that calls a manager
+// the way the remoting clients do, and a look at the database.
+public sealed class Servidor : IDisposable
+{
+    public const int Puerto = 8090;
+    public static readonly string Raiz = Path.GetDirectoryName(Path.GetDirectoryName(typeof(Servidor).Assembly.Location));
+    Process proceso;
+
+    public Servidor()
+    {
+        if (Escucha()) return;
+        var info = new ProcessStartInfo("mono", "Servidor.exe") { WorkingDirectory = Path.Combine(Raiz, "bin"), UseShellExecute = false };
+        info.EnvironmentVariables["MONO_IOMAP"] = "all";
+        info.EnvironmentVariables["windir"] = Path.Combine(Raiz, "stubs", "windir");
+        proceso = Process.Start(info);
+        for (int i = 0; i < 120 && !Escucha(); i++) Thread.Sleep(500);
+        Assert.True(Escucha(), "the server did not start");
+    }
+
+    static bool Escucha()
+    {
+        try { using (var c = new TcpClient()) { c.Connect("127.0.0.1", Puerto); return true; } }
+        catch (SocketException) { return false; }
+    }
+
+    public void Dispose()
+    {
+        if (proceso != null && !proceso.HasExited) proceso.Kill();
+    }
+}
+
+[CollectionDefinition("servidor")]
+public class ServidorCollection : ICollectionFixture<Servidor> { }
+
+public static class Soap
+{
+    static readonly Assembly Quavalio = Assembly.LoadFrom(Path.Combine(Servidor.Raiz, "bin", "QUAVALIO.dll"));
+
+    // Calls manager.method with the arguments in order, as a SOAP remoting client does, and
+    // returns the reply's Body.
+    public static XElement Call(string manager, string method, params object[] args)
+    {
+        MethodInfo m = Quavalio.GetType("QUAVALIO." + manager).GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
+        string action = ((SoapMethodAttribute)m.GetCustomAttributes(typeof(SoapMethodAttribute), true).First()).SoapAction;
+        var body = new StringBuilder();
+        ParameterInfo[] ps = m.GetParameters();
+        for (int i = 0; i < args.Length; i++)
+            body.Append(Elemento(ps[i].Name, args[i]));
+        string sobre = "<SOAP-ENV:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\" SOAP-ENV:encodingStyle=\"http://schemas.xmlsoap.org/soap/encoding/\"><SOAP-ENV:Body>"
+            + "<i2:" + method + " xmlns:i2=\"http://schemas.microsoft.com/clr/nsassem/QUAVALIO." + manager + "/QUAVALIO\">" + body + "</i2:" + method + "></SOAP-ENV:Body></SOAP-ENV:Envelope>";
+        var web = new WebClient { Encoding = Encoding.UTF8 };
+        web.Headers["SOAPAction"] = "\"" + action + "\"";
+        web.Headers["Content-Type"] = "text/xml; charset=utf-8";
+        string respuesta;
+        try { respuesta = web.UploadString("http://127.0.0.1:" + Servidor.Puerto + "/" + manager + ".soap", sobre); }
+        catch (WebException e) when (e.Response != null) { respuesta = new StreamReader(e.Response.GetResponseStream()).ReadToEnd(); }
+        return XDocument.Parse(respuesta).Descendants().First(e => e.Name.LocalName == "Body");
+    }
+
+    static string Elemento(string nombre, object valor)
+    {
+        if (valor == null) return "<" + nombre + " xsi:null=\"1\"/>";
+        string texto = valor is DateTime ? ((DateTime)valor).ToString("yyyy-MM-ddTHH:mm:ss")
+            : valor is bool ? ((bool)valor ? "true" : "false")
+            : Convert.ToString(valor, System.Globalization.CultureInfo.InvariantCulture);
+        return "<" + nombre + ">" + System.Security.SecurityElement.Escape(texto) + "</" + nombre + ">";
+    }
+
+    // The texts of every element with that name anywhere in the reply.
+    public static string[] Valores(this XElement cuerpo, string nombre)
+    {
+        return cuerpo.Descendants().Where(e => e.Name.LocalName == nombre).Select(e => e.Value).ToArray();
+    }
+
+    public static string Valor(this XElement cuerpo, string nombre)
+    {
+        return cuerpo.Valores(nombre).FirstOrDefault();
+    }
+}
+
+public static class Db
+{
+    public static object Scalar(string sql, params object[] valores)
+    {
+        using (var c = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=ador2"))
+        {
+            c.Open();
+            var cmd = new NpgsqlCommand(sql, c);
+            for (int i = 0; i < valores.Length; i++) cmd.Parameters.AddWithValue("p" + i, valores[i]);
+            return cmd.ExecuteScalar();
+        }
+    }
+}
