@@ -8,7 +8,8 @@ pg_ctlcluster 15 main start 2>/dev/null || true
 for i in $(seq 30); do su postgres -c "psql -qAtc 'select 1'" >/dev/null 2>&1 && break; sleep 1; done
 su postgres -c "psql -qc \"alter user postgres password 'postgres'\""
 export PGPASSWORD=postgres
-for pair in ador2:schema.sql bases:schema_bases.sql ador2historico:schema_historico.sql; do
+DB=$(grep -o "<nombre>[^<]*" Ejecutable/conf.xml | head -1 | cut -c9-)
+for pair in $DB:schema.sql bases:schema_bases.sql ador2historico:schema_historico.sql; do
   db=${pair%%:*}; file=Ejecutable/${pair#*:}
   dropdb -h 127.0.0.1 -U postgres --if-exists "$db"
   createdb -h 127.0.0.1 -U postgres "$db"

@@ -16,8 +16,10 @@ using Xunit;
 // the way the remoting clients do, and a look at the database.
 public sealed class Servidor : IDisposable
 {
-    public const int Puerto = 8090;
     public static readonly string Raiz = Path.GetDirectoryName(Path.GetDirectoryName(typeof(Servidor).Assembly.Location));
+    // The port of remoting.config and the database of conf.xml.
+    public static readonly int Puerto = int.Parse(XDocument.Load(Path.Combine(Raiz, "Ejecutable", "remoting.config")).Descendants("channel").First().Attribute("port").Value);
+    public static readonly string BaseDatos = XDocument.Load(Path.Combine(Raiz, "Ejecutable", "conf.xml")).Descendants("nombre").First().Value;
     Process proceso;
 
     public Servidor()
@@ -96,7 +98,7 @@ public static class Db
 {
     public static object Scalar(string sql, params object[] valores)
     {
-        using (var c = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=ador2"))
+        using (var c = new NpgsqlConnection("Host=127.0.0.1;Port=5432;Username=postgres;Password=postgres;Database=" + Servidor.BaseDatos))
         {
             c.Open();
             var cmd = new NpgsqlCommand(sql, c);
