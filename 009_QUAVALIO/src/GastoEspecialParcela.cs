@@ -550,6 +550,86 @@ namespace QUAVALIO
             this.database.SetFrom("gasto_especial_parcela","","");            
         }
 
+        private ArrayList ConsultaBD(int? id)
+        {
+            Seleccionar();
+            this.database.SetWhere("id = " + Utilidades.ComprobarNulo(id));
+            ArrayList lista_query = this.database.EjecutaSelect();
+            this.err.AddListaErrores(this.database.GetError().GetLista());
+            return lista_query;
+        }
+
+        private ArrayList ConsultaBD(string nombre)
+        {
+            Seleccionar();
+            this.database.SetWhere(Utilidades.GenerarWhereMayMin(nombre, "nombre"));
+            ArrayList lista_query = this.database.EjecutaSelect();
+            this.err.AddListaErrores(this.database.GetError().GetLista());
+            return lista_query;
+        }
+
+        // Con numero de transaccion la orden se encola en ella y se aplica al ejecutarla.
+        private bool Actualizar()
+        {
+            this.database.SetUpdate("gasto_especial_parcela");
+            string modificaciones = "nombre = " + Utilidades.ComprobarNulo(A_nombre) + ", descripcion = " + Utilidades.ComprobarNulo(A_descripcion);
+            modificaciones += ", cuenta_contabilidad = " + Utilidades.ComprobarNulo(A_cuentaContabilidad) + ", id_facturacion = " + Utilidades.ComprobarClaveAjena(A_idFacturacion);
+            modificaciones += ", aplicacion_derrama = " + Utilidades.ComprobarNulo(A_aplicacionDerrama);
+            modificaciones += ", cantidad_hectarea = " + this.database.DoubleToNumeric(A_precioHectarea) + ", cantidad_fija = " + this.database.DoubleToNumeric(A_cantidadFija);
+            this.database.SetModificaciones(modificaciones);
+            this.database.SetWhere("id = " + A_id);
+            int resultado;
+            if (A_numTransaccion != null)
+            {
+                resultado = int.Parse(this.database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                resultado = this.database.EjecutaUpdate();
+            }
+            if (resultado == -1)
+            {
+                this.err.AddListaErrores(this.database.GetError().GetLista());
+                return false;
+            }
+            return true;
+        }
+
+        private bool Insertar()
+        {
+            this.database.SetInsert("gasto_especial_parcela");
+            this.database.SetInsertCampos("nombre, descripcion, cuenta_contabilidad, id_facturacion, aplicacion_derrama, cantidad_hectarea, cantidad_fija");
+            string valores = Utilidades.ComprobarNulo(A_nombre) + ", " + Utilidades.ComprobarNulo(A_descripcion) + ", " + Utilidades.ComprobarNulo(A_cuentaContabilidad);
+            valores += ", " + Utilidades.ComprobarClaveAjena(A_idFacturacion) + ", " + Utilidades.ComprobarNulo(A_aplicacionDerrama);
+            valores += ", " + this.database.DoubleToNumeric(A_precioHectarea) + ", " + this.database.DoubleToNumeric(A_cantidadFija);
+            this.database.SetInsertValores(valores);
+            if (A_numTransaccion != null)
+            {
+                A_id = int.Parse(this.database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                A_id = this.database.EjecutaInsert();
+            }
+            if (A_id == -1)
+            {
+                this.err.AddListaErrores(this.database.GetError().GetLista());
+                A_id = null;
+                return false;
+            }
+            return true;
+        }
+
+        // Los importes vuelven al 0.0 del constructor (ver EscribirAtributos).
+        public void CleanGastoEspecialParcela()
+        {
+            A_aplicacionDerrama = "";
+            A_precioHectarea = 0.0;
+            A_cantidadFija = 0.0;
+            A_obj_facturacion = null;
+            CleanGastoEspecialGeneral();
+        }
+
         //deserialización
         protected GastoEspecialParcela(SerializationInfo info, StreamingContext context)
         {

@@ -37,5 +37,30 @@ namespace QUAVALIO
             System.Collections.ArrayList listaObjetosDesplegable = base.GenerarListaArray(cadenaSelect, cadenaFrom, cadenaWhere, cadenaOrderBy);
             return listaObjetosDesplegable;
         }
+
+        /// <summary>
+        /// Lineas de toma de la consulta ejecutada (EjecutaSelect); null si falla la carga.
+        /// </summary>
+        public LineaToma[] LoadLineaToma()
+        {
+            LineaToma[] resultado = new LineaToma[0];
+            object[] lista = new object[0];
+            try
+            {
+                lista = const_lista.GetLista();
+            }
+            catch
+            {
+                err.SetCodigo("ListaLineaToma-LoadLineaToma-1");
+                return null;
+            }
+            if (lista.Length > 0)
+            {
+                resultado = new LineaToma[lista.Length];
+                for (int i = 0; i < lista.Length; i++)
+                    resultado[i] = (LineaToma)lista[i];
+            }
+            return resultado;
+        }
 	}
 }

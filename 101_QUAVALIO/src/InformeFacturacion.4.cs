@@ -372,7 +372,7 @@ namespace QUAVALIO
                         }
                         if (this.OpcionContenidoDetalle.Equals("normal"))
                         {
-                            GenerarDetalleSimpleGastosUsos(managerGastoUso, idFacturacion, int.Parse(datosACambiar["id_usuario"].ToString()));
+                            GenerarDetalleCompletoGastosUsos(managerGastoUso, idFacturacion, int.Parse(datosACambiar["id_usuario"].ToString()));
                         }
                         else
                         {
@@ -408,7 +408,7 @@ namespace QUAVALIO
                             pdf_documento.NuevaPagina();
                             this.SaltoPaginaHojaResumenDetalle = true;
                         }
-                        GenerarDetalleSimpleGastosUsuario(managerGastoUsuario, idFacturacion, int.Parse(datosACambiar["id_usuario"].ToString()));
+                        GenerarResumenGastosUsuario(managerGastoUsuario, idFacturacion, int.Parse(datosACambiar["id_usuario"].ToString()), true);
                     }
 
 

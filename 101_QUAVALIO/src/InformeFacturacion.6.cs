@@ -312,7 +312,7 @@ namespace QUAVALIO
                         if (this.OpcionContenidoDetalle.Equals("normal"))
                         {
                             //generar el detalle, en este caso de la suma de gastos de usos
-                            this.GenerarDetalleSimpleGastosUsos(facturacionGUs, idFacturacion, int.Parse(datosFactura["id_usuario"].ToString()));
+                            this.GenerarDetalleCompletoGastosUsos(facturacionGUs, idFacturacion, int.Parse(datosFactura["id_usuario"].ToString()));
                         }
                         else
                         {
@@ -355,7 +355,7 @@ namespace QUAVALIO
                         }
 
                         //generar el detalle, en este caso de la suma de los gastos de usuario
-                        this.GenerarDetalleSimpleGastosUsuario(facturacionGU, idFacturacion, int.Parse(datosFactura["id_usuario"].ToString()));
+                        this.GenerarResumenGastosUsuario(facturacionGU, idFacturacion, int.Parse(datosFactura["id_usuario"].ToString()), true);
                     }
 
                     //Las siguiente línea solo valida si importeGastosConsumo es mayor o igual que 0 y ha de existir al menos un concepto para implicarlo

@@ -498,6 +498,80 @@ namespace QUAVALIO{
 			database.SetFrom("gasto_especial","","");
 		}
 
+		private ArrayList ConsultaBD(int? id){
+			Seleccionar ();
+			database.SetWhere ("id = " + Utilidades.ComprobarNulo (id));
+			ArrayList lista_query = database.EjecutaSelect ();
+			err.AddListaErrores (database.GetError ().GetLista ());
+			return lista_query;
+		}
+
+		private ArrayList ConsultaBD(string nombre){
+			Seleccionar ();
+			database.SetWhere (Utilidades.GenerarWhereMayMin (nombre, "nombre"));
+			ArrayList lista_query = database.EjecutaSelect ();
+			err.AddListaErrores (database.GetError ().GetLista ());
+			return lista_query;
+		}
+
+		// Con numero de transaccion la orden se encola en ella y se aplica al ejecutarla.
+		private bool Actualizar(){
+			database.SetUpdate ("gasto_especial");
+			string modificaciones = "nombre = " + Utilidades.ComprobarNulo (A_nombre) + ", descripcion = " + Utilidades.ComprobarNulo (A_descripcion);
+			modificaciones += ", cuenta_contabilidad = " + Utilidades.ComprobarNulo (A_cuentaContabilidad) + ", id_facturacion = " + Utilidades.ComprobarClaveAjena (A_idFacturacion);
+			modificaciones += ", aplicacion_derrama = " + Utilidades.ComprobarNulo (A_aplicacionDerrama) + ", precio_hectarea = " + database.DoubleToNumeric (A_precioHectarea);
+			modificaciones += ", tipo_pagador = " + Utilidades.ComprobarNulo (A_tipoPagador);
+			database.SetModificaciones (modificaciones);
+			database.SetWhere ("id = " + A_id);
+			int resultado;
+			if (A_numTransaccion != null) {
+				resultado = int.Parse (database.AddQueryToTransaccion (A_numTransaccion.Value).ToString ());
+			} else {
+				resultado = database.EjecutaUpdate ();
+			}
+			if (resultado == -1) {
+				err.AddListaErrores (database.GetError ().GetLista ());
+				return false;
+			}
+			return true;
+		}
+
+		private bool Insertar(){
+			database.SetInsert ("gasto_especial");
+			database.SetInsertCampos ("nombre, descripcion, cuenta_contabilidad, id_facturacion, aplicacion_derrama, precio_hectarea, tipo_pagador");
+			string valores = Utilidades.ComprobarNulo (A_nombre) + ", " + Utilidades.ComprobarNulo (A_descripcion) + ", " + Utilidades.ComprobarNulo (A_cuentaContabilidad);
+			valores += ", " + Utilidades.ComprobarClaveAjena (A_idFacturacion) + ", " + Utilidades.ComprobarNulo (A_aplicacionDerrama);
+			valores += ", " + database.DoubleToNumeric (A_precioHectarea) + ", " + Utilidades.ComprobarNulo (A_tipoPagador);
+			database.SetInsertValores (valores);
+			if (A_numTransaccion != null) {
+				A_id = int.Parse (database.AddQueryToTransaccion (A_numTransaccion.Value).ToString ());
+			} else {
+				A_id = database.EjecutaInsert ();
+			}
+			if (A_id == -1) {
+				err.AddListaErrores (database.GetError ().GetLista ());
+				A_id = null;
+				return false;
+			}
+			return true;
+		}
+
+		// Aplica el gasto a los usos activos de las parcelas dadas ("12,7,..."), a precio por hectarea.
+		public bool SaveGastoAplicacionByParcela(string arrayIdParcelas){
+			GastoAplicacion obj_gastoAplicacion = new GastoAplicacion ();
+			bool resultado = obj_gastoAplicacion.SaveUsosByParcelas (this.A_id, this.A_precioHectarea, arrayIdParcelas);
+			err.AddListaErrores (obj_gastoAplicacion.GetError ().GetLista ());
+			return resultado;
+		}
+
+		public void CleanGastoEspecial(){
+			A_aplicacionDerrama = "";
+			A_tipoPagador = "";
+			A_precioHectarea = null;
+			A_obj_facturacion = null;
+			CleanGastoEspecialGeneral ();
+		}
+
 		protected GastoEspecial (SerializationInfo info, StreamingContext context){
 				
 		}

@@ -432,6 +432,89 @@ namespace QUAVALIO
             database.SetFrom("gasto_especial_ha_riego", "", "");
         }
 
+        private ArrayList ConsultaBD(String nombre)
+        {
+            ArrayList res_query = new ArrayList();
+
+            Seleccionar();
+            database.SetWhere(Utilidades.GenerarWhereMayMin(nombre, "nombre"));
+
+            if (A_numTransaccion != null)
+            {
+                object transaccion = database.AddQueryToTransaccion(int.Parse(A_numTransaccion.ToString()));
+                res_query = (ArrayList)transaccion;
+            }
+            else
+            {
+                res_query = database.EjecutaSelect();
+            }
+
+            err.AddListaErrores(database.GetError().GetLista());
+            return res_query;
+        }
+
+        // Con numero de transaccion la orden se encola en ella y se aplica al ejecutarla.
+        private Boolean Actualizar()
+        {
+            database.SetUpdate("gasto_especial_ha_riego");
+            string modificaciones = "nombre = " + Utilidades.ComprobarNulo(A_nombre) + ", descripcion = " + Utilidades.ComprobarNulo(A_descripcion);
+            modificaciones += ", cuenta_contabilidad = " + Utilidades.ComprobarNulo(A_cuentaContabilidad) + ", id_facturacion = " + Utilidades.ComprobarClaveAjena(A_idFacturacion);
+            modificaciones += ", precio = " + database.DoubleToNumeric(A_precio) + ", tipo = " + Utilidades.ComprobarNulo(A_tipo);
+            modificaciones += ", fecha_inicio = " + Utilidades.DateTimeToDB(A_Fecha_Inicio) + ", fecha_fin = " + Utilidades.DateTimeToDB(A_Fecha_Fin);
+            database.SetModificaciones(modificaciones);
+            database.SetWhere("id = " + A_id);
+            int resultado;
+            if (A_numTransaccion != null)
+            {
+                resultado = int.Parse(database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                resultado = database.EjecutaUpdate();
+            }
+            if (resultado == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                return false;
+            }
+            return true;
+        }
+
+        private Boolean Insertar()
+        {
+            database.SetInsert("gasto_especial_ha_riego");
+            database.SetInsertCampos("nombre, descripcion, cuenta_contabilidad, id_facturacion, precio, tipo, fecha_inicio, fecha_fin");
+            string valores = Utilidades.ComprobarNulo(A_nombre) + ", " + Utilidades.ComprobarNulo(A_descripcion) + ", " + Utilidades.ComprobarNulo(A_cuentaContabilidad);
+            valores += ", " + Utilidades.ComprobarClaveAjena(A_idFacturacion) + ", " + database.DoubleToNumeric(A_precio) + ", " + Utilidades.ComprobarNulo(A_tipo);
+            valores += ", " + Utilidades.DateTimeToDB(A_Fecha_Inicio) + ", " + Utilidades.DateTimeToDB(A_Fecha_Fin);
+            database.SetInsertValores(valores);
+            if (A_numTransaccion != null)
+            {
+                A_id = int.Parse(database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                A_id = database.EjecutaInsert();
+            }
+            if (A_id == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                A_id = null;
+                return false;
+            }
+            return true;
+        }
+
+        public void CleanGastoHaRiego()
+        {
+            A_precio = null;
+            A_tipo = "";
+            A_Fecha_Inicio = new DateTime();
+            A_Fecha_Fin = new DateTime();
+            A_obj_facturacion = null;
+            CleanGastoEspecialGeneral();
+        }
+
         #region Serializador
         // 1. SERIALIZACIÓN / DESERIALIZACIÓN BINARIA
         // Definición del método constructor con el que llamar cuando se deserialice. Se puede definir como

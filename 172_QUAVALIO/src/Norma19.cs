@@ -6,6 +6,7 @@ using System.Text;
 using log4net;
 using log4net.Config;
 using System.Xml.Serialization;
+using QUAVALIO.Pain008;
 
 namespace QUAVALIO
 {

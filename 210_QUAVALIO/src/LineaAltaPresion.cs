@@ -188,6 +188,16 @@ namespace QUAVALIO {
 			return true;
 		}
 
+		// Deja la linea vacia y marcada como nueva (como LineaBombeo/LineaCanal).
+		private void CleanLineaAltaPresion() {
+			A_Id = null;
+			A_Capacidad = null;
+			A_Diametro = null;
+			A_PresionNominal = null;
+			A_nuevo = true;
+			err.Clean();
+		}
+
 		private bool LoadLineaAltaPresion(Hashtable datos){
 			CleanLineaAltaPresion();
 			// The parent record must load before any field here is assigned; CleanLineaAltaPresion

@@ -715,6 +715,89 @@ namespace QUAVALIO
 			}
 
 		}//Fin DeleteContadorPuntoHidrante
+
+		/// <summary>
+		/// Inserta o actualiza el contador y guarda despues sus incidencias y lecturas. Un contador
+		/// activo deja inactivos a los demas del mismo punto hidrante, como ContadorToma.
+		/// </summary>
+		public bool SaveContadorPuntoHidrante()
+		{
+			if(A_FechaInstalacion!=null && A_IdPuntoHidrante!=null)
+			{
+				if(A_Activo==true)
+				{
+					database.SetUpdate("contador_punto_hidrante");
+					database.SetModificaciones("activo = false");
+					database.SetWhere("id_punto_hidrante = "+A_IdPuntoHidrante);
+					if(database.EjecutaUpdate()==-1)
+					{
+						err.AddListaErrores(database.GetError().GetLista());
+						return false;
+					}
+				}
+
+				if(A_Id==null)
+				{
+					database.SetInsert("contador_punto_hidrante");
+					database.SetInsertCampos("activo, fecha_baja, fecha_instalacion, id_punto_hidrante");
+					database.SetInsertValores(A_Activo+","
+											  +Utilidades.DateTimeToDB(A_FechaBaja)+","
+											  +Utilidades.DateTimeToDB(A_FechaInstalacion)+","
+											  +A_IdPuntoHidrante);
+					A_Id=database.EjecutaInsert();
+					if(A_Id==-1)
+					{
+						err.AddListaErrores(database.GetError().GetLista());
+						A_Id=null;
+						return false;
+					}
+
+					if(!(SaveIncidencias() && SaveLecturas()))
+					{
+						err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-2");
+						return false;
+					}
+				}
+				else
+				{
+					database.SetUpdate("contador_punto_hidrante");
+					database.SetModificaciones("activo = "+A_Activo+", fecha_baja = "
+											  +Utilidades.DateTimeToDB(A_FechaBaja)+", fecha_instalacion = "
+											  +Utilidades.DateTimeToDB(A_FechaInstalacion)+", id_punto_hidrante = "+A_IdPuntoHidrante);
+					database.SetWhere("id = "+A_Id);
+					if(database.EjecutaUpdate()==-1)
+					{
+						err.AddListaErrores(database.GetError().GetLista());
+						return false;
+					}
+
+					if(!(SaveIncidencias() && SaveLecturas()))
+					{
+						err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-3");
+						return false;
+					}
+				}
+				return true;
+			}
+			else
+			{
+				err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-1");
+				return false;
+			}
+		}//Fin SaveContadorPuntoHidrante
+
+		public void CleanContadorPuntoHidrante()
+		{
+			A_Id=null;
+			A_FechaBaja=null;
+			A_FechaInstalacion=null;
+			A_Activo=false;
+			A_IdPuntoHidrante=null;
+			ListaIncidencias.Clear();
+			ListaIncidenciasFallados.Clear();
+			ListaLecturas.Clear();
+			ListaLecturasFallados.Clear();
+		}//Fin CleanContadorPuntoHidrante
 		#endregion Métodos para operar con la BD
 
 		#region Getters y Setters

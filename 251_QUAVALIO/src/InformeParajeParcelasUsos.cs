@@ -172,7 +172,9 @@ namespace QUAVALIO
 			NumParcelasParaje ++;
 			NumUsos++;
 			ArrayList array_row = new ArrayList();
-			array_row.Add(parcela.GetMunicipio().GetCodCatastral() +" "+ parcela.GetMunicipio().GetNombre());
+			Municipio municipio = new Municipio();
+			municipio.LoadMunicipio(parcela.GetMunicipio());
+			array_row.Add(municipio.GetCodCatastral() +" "+ municipio.GetNombre());
 			array_row.Add(GetUsuarioUsoParcela(uso,parcela,tipo_usuario));
 			array_row.Add(parcela.GetPoligono());
 			array_row.Add(parcela.GetParcela());

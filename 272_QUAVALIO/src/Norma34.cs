@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.IO;
 using System.Xml.Serialization;
+using QUAVALIO.Pain001;
 using log4net;
 
 

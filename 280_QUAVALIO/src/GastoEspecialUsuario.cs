@@ -474,6 +474,72 @@ namespace QUAVALIO
             database.SetSelect("id, nombre, descripcion, cuenta_contabilidad, id_facturacion");
             database.SetFrom("gasto_especial_usuario", "", "");
         }
+
+        private ArrayList ConsultaBD(int? id)
+        {
+            Seleccionar();
+            database.SetWhere("id = " + Utilidades.ComprobarNulo(id));
+            ArrayList lista_query = database.EjecutaSelect();
+            err.AddListaErrores(database.GetError().GetLista());
+            return lista_query;
+        }
+
+        private ArrayList ConsultaBD(string nombre)
+        {
+            Seleccionar();
+            database.SetWhere(Utilidades.GenerarWhereMayMin(nombre, "nombre"));
+            ArrayList lista_query = database.EjecutaSelect();
+            err.AddListaErrores(database.GetError().GetLista());
+            return lista_query;
+        }
+
+        // Con numero de transaccion la orden se encola en ella y se aplica al ejecutarla.
+        private bool Actualizar()
+        {
+            database.SetUpdate("gasto_especial_usuario");
+            string modificaciones = "nombre = " + Utilidades.ComprobarNulo(A_nombre) + ", descripcion = " + Utilidades.ComprobarNulo(A_descripcion);
+            modificaciones += ", cuenta_contabilidad = " + Utilidades.ComprobarNulo(A_cuentaContabilidad) + ", id_facturacion = " + Utilidades.ComprobarClaveAjena(A_idFacturacion);
+            database.SetModificaciones(modificaciones);
+            database.SetWhere("id = " + A_id);
+            int resultado;
+            if (A_numTransaccion != null)
+            {
+                resultado = int.Parse(database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                resultado = database.EjecutaUpdate();
+            }
+            if (resultado == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                return false;
+            }
+            return true;
+        }
+
+        private bool Insertar()
+        {
+            database.SetInsert("gasto_especial_usuario");
+            database.SetInsertCampos("nombre, descripcion, cuenta_contabilidad, id_facturacion");
+            database.SetInsertValores(Utilidades.ComprobarNulo(A_nombre) + ", " + Utilidades.ComprobarNulo(A_descripcion) + ", "
+                + Utilidades.ComprobarNulo(A_cuentaContabilidad) + ", " + Utilidades.ComprobarClaveAjena(A_idFacturacion));
+            if (A_numTransaccion != null)
+            {
+                A_id = int.Parse(database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+            }
+            else
+            {
+                A_id = database.EjecutaInsert();
+            }
+            if (A_id == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                A_id = null;
+                return false;
+            }
+            return true;
+        }
        
         // Implementamos esta función para poder serializar
         protected GastoEspecialUsuario(SerializationInfo info, StreamingContext context)

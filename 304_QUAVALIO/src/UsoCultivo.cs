@@ -447,6 +447,30 @@ namespace QUAVALIO
             return true;
         } // Fin función LoadUsoCultivo
 
+        /// <summary>
+        /// Carga el uso de cultivo (tabla uso_cultivo) por su id, con la superficie y el catastro de
+        /// su uso agricola y parcela, como UsoCultivoAgricola. Lo usan las necesidades hidricas.
+        /// </summary>
+        public bool LoadUsoCultivo(int? id)
+        {
+            if (id != null)
+            {
+                database.SetSelect("uso_cultivo.id, id_cultivo, superficie, fecha_siembra, precipitacion, etc, nhn, nhb, fecha_nh, id_catastro");
+                database.SetFrom("uso_cultivo, uso_agricola, uso, parcela", "", "");
+                database.SetWhere("uso_cultivo.id_uso_agricola = uso_agricola.id_uso AND uso_agricola.id_uso = uso.id AND uso.id_parcela = parcela.id AND uso_cultivo.id = " + id);
+                ArrayList lista_query = database.EjecutaSelect();
+                err.AddListaErrores(database.GetError().GetLista());
+                if (lista_query.Count == 1)
+                {
+                    return LoadUsoCultivo(Utilidades.LeerArray(lista_query));
+                }
+                err.SetCodigo("UsoCultivo-LoadUsoCultivo-int?-1");
+                return false;
+            }
+            err.SetCodigo("UsoCultivo-LoadUsoCultivo-int?-2");
+            return false;
+        }
+
 
 
 

@@ -1,11 +1,12 @@
 using System;
+using System.Collections;
 using System.Runtime.Serialization;
 
 namespace QUAVALIO
 {
     //Define un cultivo
     [Serializable]
-    public class Cultivo : ISerializable
+    public class Cultivo : CapaNegocioBase, ISerializable
     {
         const int filas_seleccionadas = 1;
 
@@ -18,6 +19,12 @@ namespace QUAVALIO
         double A_etc = 0.0;
         double A_precipitacion = 0.0;
         static int? A_nombre_tamanyo = null;
+        //Datos del cultivo guardado en la tabla cultivo
+        String A_descripcion = "";
+        String A_idPac = "";
+        int? A_idTipoCultivo = null;
+        static int? A_descripcion_tamanyo = null;
+        static int? A_idPac_tamanyo = null;
 
         //Constructores
         public Cultivo()
@@ -31,6 +38,8 @@ namespace QUAVALIO
             // The limit is static, so each new Cultivo reads the settings file again and
             // overwrites the value shared by all instances.
             A_nombre_tamanyo = Utilidades.GetVariableXml(nombre_fichero_conf, "nombre", "tamanyo");
+            A_descripcion_tamanyo = Utilidades.GetVariableXml(nombre_fichero_conf, "descripcion", "tamanyo");
+            A_idPac_tamanyo = Utilidades.GetVariableXml(nombre_fichero_conf, "idPac", "tamanyo");
         }
 
         //Consultas
@@ -132,11 +141,224 @@ namespace QUAVALIO
         //Limpia todos los datos
         public void CleanCultivo()
         {
-            // Only the identity and sowing date are cleared. Area, net water need,
+            // Only the identity, the stored crop fields and the sowing date are cleared. Area, net water need,
             // evapotranspiration and rainfall keep their values.
             A_id = null;
             A_nombre = "";
             A_fechaSiembra = null;            
+            A_descripcion = "";
+            A_idPac = "";
+            A_idTipoCultivo = null;
+        }
+
+        //Inicializa la descripcion de un cultivo
+        public bool SetDescripcion(String descripcion)
+        {
+            if (descripcion.Length <= A_descripcion_tamanyo)
+            {
+                A_descripcion = descripcion;
+                return true;
+            }
+            err.SetCodigo("Cultivo-SetDescripcion-1");
+            return false;
+        }
+
+        //Inicializa el codigo PAC de un cultivo
+        public bool SetIdPac(String idPac)
+        {
+            if (idPac.Length <= A_idPac_tamanyo)
+            {
+                A_idPac = idPac;
+                return true;
+            }
+            err.SetCodigo("Cultivo-SetIdPac-1");
+            return false;
+        }
+
+        /**** Base de datos (tabla cultivo) ****/
+        public bool LoadCultivo(int? id)
+        {
+            CleanCultivo();
+            if (id != null)
+            {
+                if (Existe(id))
+                {
+                    if (SeleccionarFila(rs_query))
+                        return true;
+                    err.SetCodigo("Cultivo-LoadCultivo-int?-1");
+                    return false;
+                }
+                err.SetCodigo("Cultivo-LoadCultivo-int?-2");
+                return false;
+            }
+            err.SetCodigo("Cultivo-LoadCultivo-int?-3");
+            return false;
+        }
+
+        public bool LoadCultivo(String nombre)
+        {
+            CleanCultivo();
+            if (Existe(nombre))
+            {
+                if (SeleccionarFila(rs_query))
+                    return true;
+                err.SetCodigo("Cultivo-LoadCultivo-string-1");
+                return false;
+            }
+            err.SetCodigo("Cultivo-LoadCultivo-string-2");
+            return false;
+        }
+
+        //Cargador de ListaCultivos (ConstructorLista), una fila por cultivo
+        public bool LoadCultivo(Hashtable hash_valores)
+        {
+            CleanCultivo();
+            if (EscribirAtributos(hash_valores))
+                return true;
+            err.SetCodigo("Cultivo-LoadCultivo-Hashtable-1");
+            return false;
+        }
+
+        private bool SeleccionarFila(ArrayList lista_query)
+        {
+            try
+            {
+                if (lista_query.Count == filas_seleccionadas)
+                    return EscribirAtributos(Utilidades.LeerArray(lista_query));
+                return false;
+            }
+            catch
+            {
+                return false;
+            }
+        }
+
+        private bool EscribirAtributos(Hashtable hash_valores)
+        {
+            A_id = Int32.Parse(hash_valores["id"].ToString());
+            A_nombre = hash_valores["nombre"].ToString();
+            A_descripcion = hash_valores["descripcion"].ToString();
+            A_idPac = hash_valores["id_pac"].ToString();
+            if (hash_valores.ContainsKey("id_tipo_cultivo") && hash_valores["id_tipo_cultivo"].ToString().Length > 0)
+                A_idTipoCultivo = Int32.Parse(hash_valores["id_tipo_cultivo"].ToString());
+            return true;
+        }
+
+        public bool SaveCultivo()
+        {
+            if (A_nombre.Length > 0)
+            {
+                if (A_id != null)
+                {
+                    if (Existe(A_id))
+                    {
+                        if (Actualizar())
+                            return true;
+                        err.SetCodigo("Cultivo-SaveCultivo-1");
+                        return false;
+                    }
+                    err.SetCodigo("Cultivo-SaveCultivo-2");
+                    return false;
+                }
+                if (Insertar())
+                    return true;
+                err.SetCodigo("Cultivo-SaveCultivo-3");
+                return false;
+            }
+            err.SetCodigo("Cultivo-SaveCultivo-4");
+            return false;
+        }
+
+        private bool Actualizar()
+        {
+            database.SetUpdate("cultivo");
+            database.SetModificaciones("nombre = " + Utilidades.ComprobarNulo(A_nombre)
+                + ", descripcion = " + Utilidades.ComprobarNulo(A_descripcion)
+                + ", id_pac = " + Utilidades.ComprobarNulo(A_idPac));
+            database.SetWhere("id = " + A_id);
+            if (database.EjecutaUpdate() == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                return false;
+            }
+            return true;
+        }
+
+        private bool Insertar()
+        {
+            database.SetInsert("cultivo");
+            database.SetInsertCampos("nombre, descripcion, id_pac");
+            database.SetInsertValores(Utilidades.ComprobarNulo(A_nombre) + ", "
+                + Utilidades.ComprobarNulo(A_descripcion) + ", " + Utilidades.ComprobarNulo(A_idPac));
+            A_id = database.EjecutaInsert();
+            if (A_id == -1)
+            {
+                err.AddListaErrores(database.GetError().GetLista());
+                A_id = null;
+                return false;
+            }
+            return true;
+        }
+
+        public bool DeleteCultivo()
+        {
+            if (Existe(A_id))
+            {
+                database.SetDelete("cultivo");
+                database.SetWhere("id = " + A_id);
+                if (database.EjecutaDelete() == -1)
+                {
+                    err.AddListaErrores(database.GetError().GetLista());
+                    err.SetCodigo("Cultivo-DeleteCultivo-1");
+                    return false;
+                }
+                CleanCultivo();
+                return true;
+            }
+            err.SetCodigo("Cultivo-DeleteCultivo-2");
+            return false;
+        }
+
+        public bool EjecutaTransaccion(int numTransaccion)
+        {
+            return database.EjecutaTransaccion(numTransaccion);
+        }
+
+        //Deja el resultado en rs_query para SeleccionarFila
+        private bool Existe(int? id)
+        {
+            rs_query = ConsultaBD(id);
+            return rs_query.Count > 0;
+        }
+
+        private bool Existe(String nombre)
+        {
+            rs_query = ConsultaBD(nombre);
+            return rs_query.Count > 0;
+        }
+
+        private ArrayList ConsultaBD(int? id)
+        {
+            Seleccionar();
+            database.SetWhere("id = " + Utilidades.ComprobarNulo(id));
+            ArrayList al = database.EjecutaSelect();
+            err.AddListaErrores(database.GetError().GetLista());
+            return al;
+        }
+
+        private ArrayList ConsultaBD(String nombre)
+        {
+            Seleccionar();
+            database.SetWhere(Utilidades.GenerarWhereMayMin(nombre, "nombre"));
+            ArrayList al = database.EjecutaSelect();
+            err.AddListaErrores(database.GetError().GetLista());
+            return al;
+        }
+
+        private void Seleccionar()
+        {
+            database.SetSelect("id, id_pac, nombre, descripcion, id_tipo_cultivo");
+            database.SetFrom("cultivo", "", "");
         }
 
         /**** Serialización ****/
@@ -161,6 +383,10 @@ namespace QUAVALIO
             info.AddValue("Precipitacion", A_precipitacion);
             info.AddValue("Etc", A_etc);
             info.AddValue("Nhn", A_nhn);
+            info.AddValue("Descripcion", A_descripcion);
+            info.AddValue("IdPac", A_idPac);
+            info.AddValue("IdTipoCultivo", A_idTipoCultivo);
+            info.AddValue("Error", err);
         }
     }
 }

@@ -301,6 +301,31 @@ namespace QUAVALIO
 			return A_id_usuarioGastos;
 		}
 		/* 
+		* Usuarios del uso cargados de la base de datos (InformeParajeParcelasUsos). Sin usuario
+		* se devuelve un Usuario vacio (GetId() null) y queda el codigo de error.
+		*/
+		public Usuario GetUsuarioAgua()
+		{
+			return CargarUsuario(A_id_usuarioAgua, "Uso-GetUsuarioAgua-1");
+		}
+		public Usuario GetUsuarioArrendatario()
+		{
+			return CargarUsuario(A_id_usuarioArrendatario, "Uso-GetUsuarioArrendatario-1");
+		}
+		public Usuario GetUsuarioGastos()
+		{
+			return CargarUsuario(A_id_usuarioGastos, "Uso-GetUsuarioGastos-1");
+		}
+		private Usuario CargarUsuario(int? id_usuario, string codigo_error)
+		{
+			Usuario usuario = new Usuario();
+			if (!usuario.LoadUsuario(id_usuario, "id"))
+			{
+				err.SetCodigo(codigo_error);
+			}
+			return usuario;
+		}
+		/* 
 		* Metodo para obtener la finca, siempre devuelve -1
 		* @param
 		* @return int?

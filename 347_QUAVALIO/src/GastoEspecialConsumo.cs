@@ -415,6 +415,73 @@ namespace QUAVALIO
     		this.database.SetSelect("id, nombre, descripcion, cuenta_contabilidad, id_facturacion, fecha_inicio, fecha_fin, tipo_consumo, filtrounidades");
 			this.database.SetFrom("gasto_especial_consumo","","");
     	}
+
+    	private ArrayList ConsultaBD(int? id)
+    	{
+    		Seleccionar();
+    		this.database.SetWhere("id = "+Utilidades.ComprobarNulo(id));
+    		ArrayList lista_query = this.database.EjecutaSelect();
+    		err.AddListaErrores(this.database.GetError().GetLista());
+    		return lista_query;
+    	}
+
+    	private ArrayList ConsultaBD(string nombre)
+    	{
+    		Seleccionar();
+    		this.database.SetWhere(Utilidades.GenerarWhereMayMin(nombre, "nombre"));
+    		ArrayList lista_query = this.database.EjecutaSelect();
+    		err.AddListaErrores(this.database.GetError().GetLista());
+    		return lista_query;
+    	}
+
+    	//con numero de transaccion la orden se encola en ella y se aplica al ejecutarla.
+    	private bool Actualizar()
+    	{
+    		this.database.SetUpdate("gasto_especial_consumo");
+    		string modificaciones = "nombre = "+Utilidades.ComprobarNulo(A_nombre)+", descripcion = "+Utilidades.ComprobarNulo(A_descripcion);
+    		modificaciones += ", cuenta_contabilidad = "+Utilidades.ComprobarNulo(A_cuentaContabilidad)+", id_facturacion = "+Utilidades.ComprobarClaveAjena(A_idFacturacion);
+    		modificaciones += ", fecha_inicio = "+Utilidades.DateTimeToDB(A_Fecha_Inicio)+", fecha_fin = "+Utilidades.DateTimeToDB(A_Fecha_Fin);
+    		modificaciones += ", tipo_consumo = "+Utilidades.ComprobarNulo(A_Tipo_Consumo)+", filtrounidades = "+Utilidades.ComprobarNulo(A_Filtro_unidades);
+    		this.database.SetModificaciones(modificaciones);
+    		this.database.SetWhere("id = "+A_id);
+    		int resultado;
+    		if(A_numTransaccion!=null){
+    			resultado = int.Parse(this.database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+    		}else{
+    			resultado = this.database.EjecutaUpdate();
+    		}
+    		if(resultado==-1){
+    			err.AddListaErrores(this.database.GetError().GetLista());
+    			return false;
+    		}
+    		return true;
+    	}
+
+    	private bool Insertar()
+    	{
+    		this.database.SetInsert("gasto_especial_consumo");
+    		this.database.SetInsertCampos("nombre, descripcion, cuenta_contabilidad, id_facturacion, fecha_inicio, fecha_fin, tipo_consumo, filtrounidades");
+    		string valores = Utilidades.ComprobarNulo(A_nombre)+", "+Utilidades.ComprobarNulo(A_descripcion)+", "+Utilidades.ComprobarNulo(A_cuentaContabilidad);
+    		valores += ", "+Utilidades.ComprobarClaveAjena(A_idFacturacion)+", "+Utilidades.DateTimeToDB(A_Fecha_Inicio)+", "+Utilidades.DateTimeToDB(A_Fecha_Fin);
+    		valores += ", "+Utilidades.ComprobarNulo(A_Tipo_Consumo)+", "+Utilidades.ComprobarNulo(A_Filtro_unidades);
+    		this.database.SetInsertValores(valores);
+    		if(A_numTransaccion!=null){
+    			A_id = int.Parse(this.database.AddQueryToTransaccion(A_numTransaccion.Value).ToString());
+    		}else{
+    			A_id = this.database.EjecutaInsert();
+    		}
+    		if(A_id==-1){
+    			err.AddListaErrores(this.database.GetError().GetLista());
+    			A_id = null;
+    			return false;
+    		}
+    		return true;
+    	}
+
+    	public bool EjecutaTransaccion(int? numTransaccion)
+    	{
+    		return this.database.EjecutaTransaccion(int.Parse(numTransaccion.ToString()));
+    	}
     	
     	//Metodo para que al importar se cree una transaccion que englobe los save de la importacion
     	public int? AddTransaccion(){

@@ -704,7 +704,8 @@ namespace QUAVALIO
 			// is serialized.
 			info.AddValue("UsuarioAgua", GetNombreUsuario("agua"));
 			info.AddValue("UsuarioArrendatario", GetNombreUsuario("arrendatario"));
-			info.AddValue("UnidadGestion", this.A_obj_concesion.GetPeticion().GetUnidadGestion().GetNombre());
+			// A concession has no request row: its management unit is found as Concesion does it.
+			info.AddValue("UnidadGestion", ((UnidadGestion)new UnidadGestionManager().GetUnidadByConcesion((int)this.A_obj_concesion.GetId())).GetNombre());
 		}
 
 	}

@@ -307,6 +307,16 @@ namespace QUAVALIO
 			return true;
 		}
 		
+		// Deja la linea vacia y marcada como nueva (como LineaBombeo/LineaCanal).
+		private void CleanLineaBajaPresion() {
+			A_Id = null;
+			A_Capacidad = null;
+			A_Diametro = null;
+			A_Pendiente = null;
+			A_nuevo = true;
+			err.Clean();
+		}
+
 		/// <summary>
 		/// carga la linea de baja presion, mediante el array indicado
 		/// </summary>
