@@ -11,7 +11,7 @@ export PGPASSWORD=postgres
 DB=$(grep -o "<nombre>[^<]*" Ejecutable/conf.xml | head -1 | cut -c9-)
 for pair in $DB:schema.sql bases:schema_bases.sql ador2historico:schema_historico.sql; do
   db=${pair%%:*}; file=Ejecutable/${pair#*:}
-  dropdb -h 127.0.0.1 -U postgres --if-exists "$db"
+  dropdb -h 127.0.0.1 -U postgres --if-exists --force "$db"
   createdb -h 127.0.0.1 -U postgres "$db"
   [ -f "$file" ] && psql -q -h 127.0.0.1 -U postgres -v ON_ERROR_STOP=1 -d "$db" -f "$file" >/dev/null
 done
