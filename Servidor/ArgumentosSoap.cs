@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization.Formatters;
+using System.Runtime.Serialization.Formatters.Soap;
+
+namespace Servidor
+{
+    /// <summary>
+    /// Mono's SOAP server formatter converts each argument with Convert.ChangeType, which cannot
+    /// give a Nullable&lt;T&gt; ("Invalid cast from 'System.Int32' to 'System.Nullable`1'"), so every
+    /// manager method with an int?/double?/DateTime? parameter failed. This sink, placed before the
+    /// SOAP formatter in remoting.config, takes the SOAP calls to such methods: it reads the
+    /// arguments as their underlying types with the same SoapFormatter, dispatches the call and
+    /// writes the SOAP reply. Every other request goes on to the formatters unchanged.
+    /// </summary>
+    public class ArgumentosSoapProvider : IServerChannelSinkProvider
+    {
+        public ArgumentosSoapProvider(IDictionary properties, ICollection providerData) { }
+
+        public IServerChannelSinkProvider Next { get; set; }
+
+        public IServerChannelSink CreateSink(IChannelReceiver channel)
+        {
+            return new ArgumentosSoapSink(Next.CreateSink(channel));
+        }
+
+        public void GetChannelData(IChannelDataStore channelData) { }
+    }
+
+    public class ArgumentosSoapSink : IServerChannelSink
+    {
+        readonly IServerChannelSink siguiente;
+
+        public ArgumentosSoapSink(IServerChannelSink siguiente) { this.siguiente = siguiente; }
+
+        public IServerChannelSink NextChannelSink { get { return siguiente; } }
+        public IDictionary Properties { get { return null; } }
+
+        public ServerProcessing ProcessMessage(IServerChannelSinkStack sinkStack, IMessage requestMsg, ITransportHeaders requestHeaders,
+            Stream requestStream, out IMessage responseMsg, out ITransportHeaders responseHeaders, out Stream responseStream)
+        {
+            string accion = requestHeaders["SOAPAction"] as string;
+            string uri = requestHeaders[CommonTransportKeys.RequestUri] as string;
+            MethodInfo metodo = requestMsg == null && accion != null && uri != null ? Metodo(uri, accion.Trim('"')) : null;
+            if (metodo == null || !metodo.GetParameters().Any(p => Nullable.GetUnderlyingType(p.ParameterType) != null))
+                return siguiente.ProcessMessage(sinkStack, requestMsg, requestHeaders, requestStream, out responseMsg, out responseHeaders, out responseStream);
+
+            ParameterInfo[] ps = metodo.GetParameters();
+            var llamada = new SoapMessage
+            {
+                MethodName = metodo.Name,
+                XmlNameSpace = SoapServices.GetXmlNamespaceForMethodCall(metodo),
+                ParamNames = ps.Select(p => p.Name).ToArray(),
+                ParamTypes = ps.Select(p => Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType).ToArray()
+            };
+            var formato = new SoapFormatter { TopObject = llamada, FilterLevel = TypeFilterLevel.Full };
+            formato.Deserialize(requestStream);
+
+            var cabeceras = new ArrayList
+            {
+                new Header("__Uri", uri), new Header("__MethodName", metodo.Name),
+                new Header("__MethodSignature", ps.Select(p => p.ParameterType).ToArray()),
+                new Header("__TypeName", metodo.DeclaringType.AssemblyQualifiedName),
+                new Header("__Args", llamada.ParamValues)
+            };
+            if (llamada.Headers != null) cabeceras.AddRange(llamada.Headers);
+            var respuesta = (IMethodReturnMessage)ChannelServices.SyncDispatchMessage(new MethodCall((Header[])cabeceras.ToArray(typeof(Header))));
+
+            object salida;
+            if (respuesta.Exception != null)
+                salida = new SoapFault("Server", " **** " + respuesta.Exception.GetType() + " - " + respuesta.Exception.Message, null, null);
+            else
+                salida = new SoapMessage
+                {
+                    MethodName = metodo.Name + "Response",
+                    XmlNameSpace = SoapServices.GetXmlNamespaceForMethodResponse(metodo),
+                    ParamNames = new[] { "return" },
+                    ParamValues = new[] { respuesta.ReturnValue },
+                    ParamTypes = new[] { metodo.ReturnType },
+                    Headers = new Header[0]
+                };
+            responseStream = new MemoryStream();
+            new SoapFormatter().Serialize(responseStream, salida);
+            responseStream.Position = 0;
+            responseHeaders = new TransportHeaders();
+            responseHeaders["Content-Type"] = "text/xml; charset=\"utf-8\"";
+            if (respuesta.Exception != null) responseHeaders["__HttpStatusCode"] = "500";
+            responseMsg = respuesta;
+            return ServerProcessing.Complete;
+        }
+
+        // The manager method a SOAP call names: the type registered for the object URI, the method
+        // from the SOAPAction (its SoapMethod attribute, else "<namespace>#<method>").
+        static MethodInfo Metodo(string uri, string accion)
+        {
+            string objeto = uri.TrimStart('/');
+            var registrado = RemotingConfiguration.GetRegisteredWellKnownServiceTypes().FirstOrDefault(t => t.ObjectUri == objeto);
+            if (registrado == null) return null;
+            var metodos = registrado.ObjectType.GetMethods(BindingFlags.Public | BindingFlags.Instance);
+            return metodos.FirstOrDefault(m => SoapServices.GetSoapActionFromMethodBase(m) == accion)
+                ?? metodos.FirstOrDefault(m => accion.EndsWith("#" + m.Name) || accion.EndsWith("/" + m.Name));
+        }
+
+        public void AsyncProcessResponse(IServerResponseChannelSinkStack sinkStack, object state, IMessage msg, ITransportHeaders headers, Stream stream)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Stream GetResponseStream(IServerResponseChannelSinkStack sinkStack, object state, IMessage msg, ITransportHeaders headers)
+        {
+            return null;
+        }
+    }
+}
