@@ -6,18 +6,22 @@ using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Messaging;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Soap;
 
 namespace Servidor
 {
     /// <summary>
-    /// Mono's SOAP server formatter converts each argument with Convert.ChangeType, which cannot
-    /// give a Nullable&lt;T&gt; ("Invalid cast from 'System.Int32' to 'System.Nullable`1'"), so every
-    /// manager method with an int?/double?/DateTime? parameter failed. This sink, placed before the
-    /// SOAP formatter in remoting.config, takes the SOAP calls to such methods: it reads the
-    /// arguments as their underlying types with the same SoapFormatter, dispatches the call and
-    /// writes the SOAP reply. Every other request goes on to the formatters unchanged.
+    /// Two differences of Mono's SOAP server formatter from the Windows server the code was written
+    /// for: it converts each argument with Convert.ChangeType, which cannot give a Nullable&lt;T&gt;
+    /// ("Invalid cast from 'System.Int32' to 'System.Nullable`1'"), so every manager method with an
+    /// int?/double?/DateTime? parameter failed; and it writes the reply under the en-US culture, so
+    /// the texts that the entities' GetObjectData format (dates as ToShortDateString) came out as
+    /// 12/13/2026. This sink, placed before the SOAP formatter in remoting.config, takes the SOAP
+    /// calls to the well-known managers: it reads the arguments as their underlying types with the
+    /// same SoapFormatter, dispatches the call, and writes the SOAP reply with each project object's
+    /// GetObjectData run in the server's culture. Every other request goes on to the formatters.
     /// </summary>
     public class ArgumentosSoapProvider : IServerChannelSinkProvider
     {
@@ -48,7 +52,7 @@ namespace Servidor
             string accion = requestHeaders["SOAPAction"] as string;
             string uri = requestHeaders[CommonTransportKeys.RequestUri] as string;
             MethodInfo metodo = requestMsg == null && accion != null && uri != null ? Metodo(uri, accion.Trim('"')) : null;
-            if (metodo == null || !metodo.GetParameters().Any(p => Nullable.GetUnderlyingType(p.ParameterType) != null))
+            if (metodo == null)
                 return siguiente.ProcessMessage(sinkStack, requestMsg, requestHeaders, requestStream, out responseMsg, out responseHeaders, out responseStream);
 
             ParameterInfo[] ps = metodo.GetParameters();
@@ -80,13 +84,13 @@ namespace Servidor
                 {
                     MethodName = metodo.Name + "Response",
                     XmlNameSpace = SoapServices.GetXmlNamespaceForMethodResponse(metodo),
-                    ParamNames = new[] { "return" },
-                    ParamValues = new[] { respuesta.ReturnValue },
-                    ParamTypes = new[] { metodo.ReturnType },
+                    ParamNames = metodo.ReturnType == typeof(void) ? new string[0] : new[] { "return" },
+                    ParamValues = metodo.ReturnType == typeof(void) ? new object[0] : new[] { respuesta.ReturnValue },
+                    ParamTypes = metodo.ReturnType == typeof(void) ? new Type[0] : new[] { metodo.ReturnType },
                     Headers = new Header[0]
                 };
             responseStream = new MemoryStream();
-            new SoapFormatter().Serialize(responseStream, salida);
+            new SoapFormatter { SurrogateSelector = new CulturaServidor(metodo.DeclaringType.Assembly, System.Threading.Thread.CurrentThread.CurrentCulture) }.Serialize(responseStream, salida);
             responseStream.Position = 0;
             responseHeaders = new TransportHeaders();
             responseHeaders["Content-Type"] = "text/xml; charset=\"utf-8\"";
@@ -116,5 +120,34 @@ namespace Servidor
         {
             return null;
         }
+    }
+
+    // Runs the GetObjectData of the project's objects in the server's culture while the
+    // SoapFormatter writes them.
+    class CulturaServidor : ISurrogateSelector, ISerializationSurrogate
+    {
+        readonly Assembly proyecto;
+        readonly System.Globalization.CultureInfo cultura;
+
+        public CulturaServidor(Assembly proyecto, System.Globalization.CultureInfo cultura) { this.proyecto = proyecto; this.cultura = cultura; }
+
+        public ISerializationSurrogate GetSurrogate(Type type, StreamingContext context, out ISurrogateSelector selector)
+        {
+            selector = this;
+            return type.Assembly == proyecto && typeof(ISerializable).IsAssignableFrom(type) ? this : null;
+        }
+
+        public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+        {
+            var hilo = System.Threading.Thread.CurrentThread;
+            var antes = hilo.CurrentCulture;
+            hilo.CurrentCulture = cultura;
+            try { ((ISerializable)obj).GetObjectData(info, context); }
+            finally { hilo.CurrentCulture = antes; }
+        }
+
+        public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector) { throw new NotSupportedException(); }
+        public void ChainSelector(ISurrogateSelector selector) { }
+        public ISurrogateSelector GetNextSelector() { return null; }
     }
 }
