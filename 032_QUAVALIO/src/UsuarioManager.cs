@@ -1482,7 +1482,7 @@ namespace QUAVALIO
 				mDatos = new CapaNegocioBase();
 				mDatos.database.SetUpdate("historia_moroso");
 				mDatos.database.SetModificaciones("pagado = true");
-				mDatos.database.SetWhere(cadena);
+				mDatos.database.SetWhere("id_usuario = "+ValorEntero(aIds[cont]));
 
 				if (mDatos.database.EjecutaUpdate() == -1)
 				{

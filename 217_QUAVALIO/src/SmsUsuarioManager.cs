@@ -55,7 +55,7 @@ namespace QUAVALIO{
 			CapaNegocioBase MyCapaNegocioBase = new CapaNegocioBase();
 			MyCapaNegocioBase.database.SetInsert("sms_numeros");
 			MyCapaNegocioBase.database.SetInsertCampos("id_usuario, num_tfno");
-			String valores = IdUsuario.ToString() + "," + NumSms;
+			String valores = IdUsuario.ToString() + ",'" + NumSms.Replace("'", "''") + "'";
 			MyCapaNegocioBase.database.SetInsertValores(valores);
 			int result = MyCapaNegocioBase.database.EjecutaInsert();
 			

@@ -284,7 +284,7 @@ namespace QUAVALIO
 		}
 		private bool ExisteBancoComunidad(string banco, string sucursal, string dc, string ccc)
 		{
-			database.SetSelect("*");
+			database.SetSelect("banco_comunidad.*");
 
 			database.SetFrom("banco_comunidad, banco");
 

@@ -132,13 +132,13 @@ public class EstadoMorosoManager : MarshalByRefObject{
              Usuario[] usuariosMorosos =  listUsuarios.LoadUsuarios();
              if (usuariosMorosos.Length > 0){
                   string nombreDoc = "DocNotificaciones.docx";
-                  string routeDocPuntero = "C:\\trabajo\\ador2proyecto\\trunk\\AdorServer\\Ejecutable\\Tmp\\"+nombreDoc;
+                  string routeDocPuntero = Utilidades.GetPathTmp()+nombreDoc;
                   //Creamos el documento de modif
                   DocX docDeSalida = DocX.Create(routeDocPuntero, DocumentTypes.Document);
                   foreach(Usuario usuarioMoroso in usuariosMorosos){
                       //Primero cargar el estado de la morosidad del usuario
                       EstadoMoroso estadoMorosoUsuario = (EstadoMoroso)this.LoadEstadoMorosoById(usuarioMoroso.GetIdEstadoMoroso());
-                      string routeBaseDoc = "C:\\trabajo\\ador2proyecto\\trunk\\AdorServer\\upload\\"+ estadoMorosoUsuario.GetBaseDoc();
+                      string routeBaseDoc = Utilidades.GetPathUPLOAD()+ estadoMorosoUsuario.GetBaseDoc();
                       double gastosDevolucionDCorrespondiente = estadoMorosoUsuario.GetGastosDevolucion();
                       int recargoDCorrespondiente = estadoMorosoUsuario.GetRecargo();
                       //Aplicamos el recargo y suamos los gastos de devolucion
