@@ -1,0 +1,411 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Wordprocessing;
+using OfficeOpenXml;
+using Xunit;
+
+// Jobs 11-22 (irrigators, banks, debtors, votes) and the tests of issue 4 (ExcelUsuarios) and
+// issue 8 (Nif), called as a remoting client calls the managers. Every test makes its own users
+// (unique surnames and NIFs), so the tests don't depend on each other or on earlier runs.
+[Collection("servidor")]
+public class UsuariosTests
+{
+    static readonly Random Azar = new Random();
+    static string Sufijo() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
+
+    // A NIF nobody has yet: eight digits and their check letter.
+    static string NifNuevo()
+    {
+        int n = Azar.Next(10000000, 99999999);
+        return n + "TRWAGMYFPDXBNJZSQVHLCKE"[n % 23].ToString();
+    }
+
+    static string idMunicipio;
+    static string Municipio()
+    {
+        if (idMunicipio == null)
+        {
+            string prov = Soap.Call("ProvinciaManager", "SaveProvincia", "Huesca " + Sufijo(), "22").Valor("Nombre");
+            string idProv = Db.Scalar("select max(id) from provincia where nombre = @p0", prov).ToString();
+            idMunicipio = Soap.Call("MunicipioManager", "SaveMunicipio", "Fraga " + Sufijo(), "119", idProv).Valor("Id");
+        }
+        return idMunicipio;
+    }
+
+    static XElement Guardar(string apellido1, string nif, string codigo = "", bool administracion = false, string nombre = "Ana")
+    {
+        return Soap.Call("UsuarioManager", "SaveUsuario", codigo, "430001", nombre, apellido1, "Lopez", "Mayor 3", Municipio(),
+            nif, "22520", "974123456", "", 0, 0, 0, "ana@example.com", "", administracion, false);
+    }
+
+    static int Usuario(string apellido1) { return int.Parse(Guardar(apellido1, NifNuevo()).Valor("Id")); }
+
+    // A parcel owned by the user, with an active agricultural use of 2 ha whose water the user pays.
+    static int Parcela(int idUsuario, double superficie = 2)
+    {
+        string paraje = "Valle " + Sufijo();
+        string idParaje = Soap.Call("ParajeManager", "SaveParaje", paraje).Valor("Id");
+        object idParcela = Db.Scalar("insert into parcela (id_catastro, id_municipio, id_paraje, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, precario) "
+            + "values (@p0, @p1, @p2, @p3, '003', '00012', 'a', 2.5, 2, 0, false) returning id", "119-003-00012-" + Sufijo(), int.Parse(Municipio()), int.Parse(idParaje), idUsuario);
+        object idUso = Db.Scalar("insert into uso (id_parcela, id_usuario_agua, tipo, fecha_alta) values (@p0, @p1, 'Agrícola', current_date) returning id", idParcela, idUsuario);
+        Db.Scalar("insert into uso_activo (id_uso) values (@p0)", idUso);
+        Db.Scalar("insert into uso_agricola (id_uso, superficie) values (@p0, @p1)", idUso, superficie);
+        return (int)idUso;
+    }
+
+    static string Errores(XElement r) { return string.Join(" ", r.Valores("item")); }
+    static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
+
+    static string TextoPdf(string nombre)
+    {
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(nombre) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return texto;
+    }
+
+    // The rows of an ArrayList of Hashtables in a SOAP reply (keys and values are referenced by id).
+    static List<Dictionary<string, string>> Filas(XElement cuerpo)
+    {
+        var porId = cuerpo.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => e.Attribute("id").Value);
+        Func<XElement, XElement> r = e => e.Attribute("href") == null ? e : porId[e.Attribute("href").Value.Substring(1)];
+        return cuerpo.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h =>
+            r(h.Element("Keys")).Elements().Select(k => r(k).Value)
+                .Zip(r(h.Element("Values")).Elements().Select(v => r(v).Value), (k, v) => new { k, v })
+                .ToDictionary(x => x.k, x => x.v)).ToList();
+    }
+
+    // Job 11: the next code, save, load by id, code and NIF, update, delete.
+    [Fact]
+    public void J11_RegistrarEditarCargarYBorrarRegante()
+    {
+        int codigo = int.Parse(Soap.Call("UsuarioManager", "GetUltimoCodUsuario").Valor("return")) + 1;
+        string apellido = "Perez" + Sufijo(), nif = NifNuevo();
+        string id = Guardar(apellido, nif, codigo.ToString()).Valor("Id");
+        Assert.Equal(nif, Db.Scalar("select nif from usuario where id = @p0", int.Parse(id)));
+        Assert.Equal(codigo.ToString(), Soap.Call("UsuarioManager", "GetUltimoCodUsuario").Valor("return"));
+        Assert.Equal(apellido, Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id)).Valor("Apellido1"));
+        Assert.Equal(id, Soap.Call("UsuarioManager", "LoadUsuarioByCodigo", codigo).Valor("Id"));
+        Assert.Equal(id, Soap.Call("UsuarioManager", "LoadUsuarioByNombre", nif.ToLowerInvariant()).Valor("Id"));
+
+        var editado = Soap.Call("UsuarioManager", "UpdateUsuario", int.Parse(id), codigo.ToString(), "430002", "Ana", apellido, "Gil",
+            "Mayor 5", Municipio(), nif, "22520", "974123456", "974654321", 3, 1, 2, "ana@example.com", "nota", false, false);
+        Assert.Equal("Gil", editado.Valor("Apellido2"));
+        var cargado = Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id));
+        Assert.Equal(new[] { "Gil", "974654321", "3", "2" }, new[] { cargado.Valor("Apellido2"), cargado.Valor("SegundoTelefono"), cargado.Valor("Votos"), cargado.Valor("VotosRiego") });
+
+        Assert.Equal("true", Soap.Call("UsuarioManager", "DeleteUsuario", id).Valor("return"));
+        Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id))));
+        Assert.Equal("false", Soap.Call("UsuarioManager", "DeleteUsuario", id).Valor("return"));
+    }
+
+    // Issue 8 (Nif): a valid NIF or NIE is stored; a wrong check letter gives its Error and no NIF.
+    [Fact]
+    public void Nif_ValidoSeGuardaYLetraErroneaDaError()
+    {
+        string nif = NifNuevo();
+        var bien = Guardar("Nif" + Sufijo(), nif);
+        Assert.Equal(nif, bien.Valor("Nif"));
+        Assert.DoesNotContain("Usuario-SetNif-1", Errores(bien));
+        Assert.Equal("X1234567L", Guardar("Nie" + Sufijo(), "X1234567L").Valor("Nif"));
+
+        string erroneo = nif.Substring(0, 8) + (nif[8] == 'A' ? "B" : "A");
+        var mal = Guardar("Nif" + Sufijo(), erroneo);
+        Assert.Contains("Usuario-SetNif-1", Errores(mal));
+        Assert.Equal("", Db.Scalar("select nif from usuario where id = @p0", int.Parse(mal.Valor("Id"))));
+    }
+
+    // What SaveUsuario/UpdateUsuario check: surname required, name size, an unknown user.
+    [Fact]
+    public void Usuario_ReglasDeGuardado()
+    {
+        Assert.Contains("Usuario-SaveUsuario-4", Errores(Guardar("", NifNuevo())));
+        Assert.Contains("Usuario-SetNombre-1", Errores(Guardar("Largo" + Sufijo(), NifNuevo(), nombre: new string('x', 101))));
+        var desconocido = Soap.Call("UsuarioManager", "UpdateUsuario", -1, "", "1", "Ana", "X", "", "", Municipio(), "", "", "", "", 0, 0, 0, "", "", false, false);
+        Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(desconocido));
+    }
+
+    // Job 12: find users by name, in the drop-downs, as owners and as water payers.
+    [Fact]
+    public void J12_BuscarUsuarios()
+    {
+        string apellido = "Busca" + Sufijo();
+        int id = Usuario(apellido);
+        Parcela(id);
+        Assert.Contains(id.ToString(), Soap.Call("UsuarioManager", "GetListaByNombre", "Ana " + apellido).Valores("Id"));
+        Assert.Empty(Soap.Call("UsuarioManager", "GetListaByNombre", "Zoe " + apellido).Valores("Id"));
+        Assert.Contains(Soap.Call("UsuarioManager", "GetListaDesplegable", apellido).Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
+        Assert.Contains(Soap.Call("UsuarioManager", "GetListaDesplegableAll").Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
+        Assert.Contains(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByPropietario").Valores("nom_ape"));
+        Assert.Contains(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByTipo", "usuario_agua").Valores("nom_ape"));
+        Assert.DoesNotContain(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByTipo", "usuario_gastos").Valores("nom_ape"));
+    }
+
+    // Job 13: the FACe centres of a public-body user, saved again without duplicates.
+    [Fact]
+    public void J13_DatosFACe()
+    {
+        int id = int.Parse(Guardar("Ayto" + Sufijo(), NifNuevo(), administracion: true).Valor("Id"));
+        for (int i = 0; i < 2; i++)
+            Assert.Equal("true", Soap.Call("UsuarioManager", "SaveFACe", id, "OG1", "C/ A", "22520", "Fraga", "Huesca",
+                "OC1", "C/ B", "22520", "Fraga", "Huesca", "UT1", "C/ C", "22520", "Fraga", "Huesca").Valor("return"));
+        Assert.Equal(3L, Db.Scalar("select count(*) from datos_face where id_usuario = @p0", id));
+        var u = Soap.Call("UsuarioManager", "LoadUsuarioByIdWithFACe", id);
+        Assert.Equal(new[] { "OficinaContable", "OrganoGestor", "UnidadTramitadora" }, u.Valores("Tipo"));
+        Assert.Equal(new[] { "OC1", "OG1", "UT1" }, u.Valores("Codigo"));
+    }
+
+    // Job 14: a bank, a user's account with its SEPA mandate, the active account and the Norma 19 code.
+    [Fact]
+    public void J14_CuentaYMandatoDelUsuario()
+    {
+        Soap.Call("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
+        Assert.Contains("2100", Soap.Call("BancoManager", "GetLista").Valores("Entidad"));
+        int id = Usuario("Banco" + Sufijo());
+        int norma19;
+        norma19 = (int.TryParse(Soap.Call("BancoUsuarioManager", "UltimoCodigoNorma19").Valor("return"), out norma19) ? norma19 : 9000) + 1;
+        var primera = Soap.Call("BancoUsuarioManager", "SaveBancoUsuario", "2100", norma19.ToString(), "0200051332", "45", "0418",
+            id.ToString(), true, "ES9121000418450200051332", "M-" + id, "01/03/2024");
+        Assert.Equal("true", primera.Valor("Activa"));
+        Assert.Equal(norma19.ToString(), Soap.Call("BancoUsuarioManager", "UltimoCodigoNorma19").Valor("return"));
+        Assert.Equal(new DateTime(2024, 3, 1), Db.Scalar("select fecha_firma_mandato from banco_usuario where id = @p0", int.Parse(primera.Valor("Id"))));
+        Assert.Contains(id.ToString(), Soap.Call("UsuarioManager", "GetUsuariosWithBanco").Valores("id"));
+
+        // A second active account leaves the first one inactive; the update can deactivate it too.
+        var segunda = Soap.Call("BancoUsuarioManager", "SaveBancoUsuario", "2100", norma19.ToString(), "0123456789", "61", "0813",
+            id.ToString(), true, "ES7921000813610123456789", "M-" + id, "02/03/2024");
+        var cuentas = Soap.Call("BancoUsuarioManager", "GetLista", "id_usuario = " + id);
+        Assert.Equal(new[] { "false", "true" }, cuentas.Valores("Activa").OrderBy(a => a));
+        var sinActivar = Soap.Call("BancoUsuarioManager", "UpdateBancoUsuario", segunda.Valor("Id"), "2100", norma19.ToString(), "0123456789", "61", "0813",
+            id.ToString(), false, "ES7921000813610123456789", "M-" + id, "02/03/2024");
+        Assert.Equal("false", sinActivar.Valor("Activa"));
+        Assert.Equal(0L, Db.Scalar("select count(*) from banco_usuario_activo a join banco_usuario b on b.id = a.id_banco_usuario where b.id_usuario = @p0", id));
+    }
+
+    // A wrong control digit or a mandate of 36 characters is refused.
+    [Fact]
+    public void CuentaUsuario_DigitoControlYMandato()
+    {
+        int id = Usuario("Dc" + Sufijo());
+        Soap.Call("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
+        var mal = Soap.Call("BancoUsuarioManager", "SaveBancoUsuario", "2100", "9001", "0200051332", "54", "0418", id.ToString(), true, "", "M-1", "01/03/2024");
+        Assert.Contains("Cuenta-SetDigitoControl-1", Errores(mal));
+        Assert.Contains("BancoUsuario-SaveBancoUsuario-4", Errores(mal));
+        var largo = Soap.Call("BancoUsuarioManager", "SaveBancoUsuario", "2100", "9001", "0200051332", "45", "0418", id.ToString(), true, "", new string('M', 36), "01/03/2024");
+        Assert.Contains("BancoUsuario-SetMandatoSEPA-1", Errores(largo));
+        Assert.Equal(0L, Db.Scalar("select count(*) from banco_usuario where id_usuario = @p0", id));
+    }
+
+    // Job 15: the community's account, principal and active; saved again it stays one row.
+    [Fact]
+    public void J15_CuentasDeLaComunidad()
+    {
+        Soap.Call("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
+        string comunidad = Db.Scalar("select min(id) from comunidad").ToString();
+        object[] datos = { "2100", comunidad, "572000001", "0200051332", "45", true, "0418", true, "ES9121000418450200051332", "001" };
+        var cuenta = Soap.Call("BancoComunidadManager", "SaveBancoComunidad", datos);
+        string id = cuenta.Valor("Id");
+        Assert.Equal(new[] { "true", "true" }, new[] { cuenta.Valor("Principal"), cuenta.Valor("Activa") });
+        Assert.Equal(id, Soap.Call("BancoComunidadManager", "SaveBancoComunidad", datos).Valor("Id"));
+        Assert.Equal(1L, Db.Scalar("select count(*) from banco_comunidad where id_banco = '2100' and sucursal = '0418' and cuenta_corriente = '0200051332'"));
+        Assert.Equal(id, Soap.Call("BancoComunidadManager", "GetBancoPrincipal").Valor("Id"));
+        Assert.Contains(id, Soap.Call("ComunidadManager", "GetBancosComunidad", int.Parse(comunidad)).Valores("Id"));
+        Assert.Equal(id, Soap.Call("BancoComunidadManager", "LoadBancoComunidadBy4Parameters", "2100", "0418", "45", "0200051332").Valor("Id"));
+    }
+
+    // Job 16: flag a debtor (state, debt, history), raise the state, reduce the debt, pay.
+    [Fact]
+    public void J16_MorososReducirYPagar()
+    {
+        int id = Usuario("Moroso" + Sufijo()), otro = Usuario("Moroso" + Sufijo());
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetMoroso", id + ";" + otro, 100).Valor("return"));
+        var u = Soap.Call("UsuarioManager", "LoadUsuarioById", id);
+        Assert.Equal(new[] { "true", "2", "100" }, new[] { u.Valor("EsMoroso"), u.Valor("IdEstadoMoroso"), u.Valor("Deuda") });
+        Assert.Equal(Db.Scalar("select nombre from estado_moroso where id = 2"), u.Valor("EstadoMoroso"));
+        Assert.Equal(DateTime.Today, Db.Scalar("select fecha_moroso from usuario where id = @p0", id));
+        Soap.Call("UsuarioManager", "SetMoroso", id.ToString(), 100);
+        Assert.Equal(3, Db.Scalar("select id_estado_moroso from usuario where id = @p0", id));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetReducirDeuda", id, 30).Valor("return"));
+        Assert.Equal(70m, Db.Scalar("select deuda from usuario where id = @p0", id));
+
+        var historia = Soap.Call("HistoriaMorosoManager", "LoadEstadoMorosoById", otro);
+        Assert.Equal(new[] { "2" }, historia.Valores("IdEstadoMoroso"));
+        Assert.Equal("true", Soap.Call("HistoriaMorosoManager", "Set2PaidHistoriaMoroso", int.Parse(historia.Valor("Id"))).Valor("return"));
+        Assert.Equal(true, Db.Scalar("select pagado from historia_moroso where id = @p0", int.Parse(historia.Valor("Id"))));
+
+        // Paying one user marks that user's history paid and no one else's.
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetNoMoroso", id.ToString()).Valor("return"));
+        Assert.Equal(new object[] { false, 1, 0m }, new[] { "esmoroso", "id_estado_moroso", "deuda" }.Select(c => Db.Scalar("select " + c + " from usuario where id = @p0", id)));
+        Assert.Equal(0L, Db.Scalar("select count(*) from historia_moroso where id_usuario = @p0 and id_estado_moroso > 1 and not pagado", id));
+        Assert.Equal(1L, Db.Scalar("select count(*) from historia_moroso where id_usuario = @p0 and id_estado_moroso = 1", id));
+        Soap.Call("UsuarioManager", "SetNoMoroso", otro.ToString());
+    }
+
+    // Job 16: the debtor states: a new one, its charges, the lists; a repeated name is refused.
+    [Fact]
+    public void J16_EstadosMoroso()
+    {
+        string nombre = "aviso " + Sufijo();
+        string id = Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", nombre).Valor("Id");
+        Assert.Equal(id, Soap.Call("EstadoMorosoManager", "LoadEstadoMorosoByNombre", nombre.ToUpperInvariant()).Valor("Id"));
+        Assert.Equal("true", Soap.Call("EstadoMorosoManager", "UpdateGastosEstadoMoroso", int.Parse(id), 6, 10).Valor("return"));
+        var estados = Soap.Call("EstadoMorosoManager", "GetEstadosMoroso");
+        int i = Array.IndexOf(estados.Valores("Id"), id);
+        Assert.Equal(new[] { nombre, "6", "10" }, new[] { estados.Valores("Nombre")[i], estados.Valores("GastosDevolucion")[i], estados.Valores("Recargo")[i] });
+        Assert.DoesNotContain("No moroso", estados.Valores("Nombre"));
+        Assert.Equal(new[] { "No moroso" }, Soap.Call("EstadoMorosoManager", "GetEstadosNoMoroso").Valores("Nombre"));
+        Assert.Contains("EstadoMoroso-SaveEstadoMoroso-2", Errores(Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", nombre)));
+        Assert.Contains("EstadoMoroso-SaveEstadoMoroso-1", Errores(Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", "")));
+    }
+
+    // Job 17: the letters to debtors, from the template of their state in upload/.
+    [Fact]
+    public void J17_CartasAMorosos()
+    {
+        var plantillas = Db.Scalar("select string_agg(distinct texto_notificacion, ';') from estado_moroso where texto_notificacion <> ''").ToString()
+            .Split(';').Select(p => Path.Combine(Servidor.Raiz, "upload", p)).ToList();
+        foreach (string plantilla in plantillas)
+            using (var doc = WordprocessingDocument.Create(plantilla, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
+                doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("{comunidad}: {nombre} {apellido1}, {poblacion} debe {totalconrecargo}")))));
+        string apellido = "Carta" + Sufijo();
+        int id = Usuario(apellido);
+        Soap.Call("UsuarioManager", "SetMoroso", id.ToString(), 100);
+        double gastos = Convert.ToDouble(Db.Scalar("select gastosdevolucion from estado_moroso where id = 2"));
+        double recargo = Convert.ToDouble(Db.Scalar("select recargo from estado_moroso where id = 2"));
+        string total = (100 * (recargo / 100.0 + 1) + gastos).ToString(new CultureInfo("es-ES"));
+
+        string fichero = Soap.Call("EstadoMorosoManager", "CreateDocMoroso").Valor("return");
+        plantillas.ForEach(File.Delete);
+        Assert.Equal("DocNotificaciones.docx", fichero);
+        string texto;
+        using (var carta = WordprocessingDocument.Open(Tmp(fichero), false))
+            texto = carta.MainDocumentPart.Document.Body.InnerText;
+        string comunidad = Db.Scalar("select nombre from comunidad order by id limit 1").ToString();
+        string municipio = Db.Scalar("select m.nombre from municipio m join usuario u on u.id_municipio = m.id where u.id = @p0", id).ToString();
+        Assert.Contains(comunidad + ": Ana " + apellido + ", " + municipio + " debe " + total, texto);
+        Assert.Equal(true, Db.Scalar("select docgenerado from historia_moroso where id_usuario = @p0", id));
+        Soap.Call("UsuarioManager", "SetNoMoroso", id.ToString());
+    }
+
+    // Job 18: irrigation service on and off, by user and by use; water import and export.
+    [Fact]
+    public void J18_ServicioRiegoYAgua()
+    {
+        int a = Usuario("Riego" + Sufijo()), b = Usuario("Riego" + Sufijo());
+        int uso = Parcela(a);
+        Assert.Equal("false", Soap.Call("UsuarioManager", "GetServicioRiego", a).Valor("return"));
+        Soap.Call("UsuarioManager", "ToggleServicioRiego", a);
+        Assert.Equal("true", Soap.Call("UsuarioManager", "GetServicioRiego", a).Valor("return"));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "GetServicioRiegoByUso", uso).Valor("return"));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetServicioRiego", a + ";" + b, false).Valor("return"));
+        Assert.Equal("false", Soap.Call("UsuarioManager", "GetServicioRiegoByUso", uso).Valor("return"));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetAguaImportar", a + ";" + b, 5).Valor("return"));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "SetAguaExportar", b.ToString(), 3).Valor("return"));
+        var ub = Soap.Call("UsuarioManager", "LoadUsuarioById", b);
+        Assert.Equal(new[] { "5", "3" }, new[] { ub.Valor("AguaCupoMas"), ub.Valor("AguaCupoMenos") });
+        Assert.Equal("0", Soap.Call("UsuarioManager", "LoadUsuarioById", a).Valor("AguaCupoMenos"));
+    }
+
+    // Job 19: a user's SMS numbers kept as written, listed and deleted.
+    [Fact]
+    public void J19_NumerosSms()
+    {
+        int id = Usuario("Sms" + Sufijo());
+        Assert.Equal("true", Soap.Call("SmsUsuarioManager", "AddSms", id, "0034600123456").Valor("return"));
+        Assert.Equal("true", Soap.Call("SmsUsuarioManager", "AddSms", id, "+34 600 123 457").Valor("return"));
+        Assert.Equal("true", Soap.Call("UsuarioManager", "AddSms", id, "600123458").Valor("return"));
+        var lista = Soap.Call("SmsUsuarioManager", "GetListaByIdUsuario", id);
+        Assert.Equal(new[] { "+34 600 123 457", "0034600123456", "600123458" }, lista.Valores("NumeroTelefono").OrderBy(n => n, StringComparer.Ordinal));
+        int primero = int.Parse(lista.Valores("Id")[0]);
+        Assert.Equal(id.ToString(), Soap.Call("SmsUsuarioManager", "LoadSmsUsuario", primero).Valor("IdUsuario"));
+        Assert.Equal("true", Soap.Call("SmsUsuarioManager", "DelSms", primero).Valor("return"));
+        Assert.Equal(2, Soap.Call("SmsUsuarioManager", "GetListaByIdUsuario", id).Valores("NumeroTelefono").Length);
+    }
+
+    // Job 20: vote rules (1 vote per irrigated ha, plus 5 fixed from 0 to 10 ha) and the user's votes.
+    [Fact]
+    public void J20_ReglasYVotos()
+    {
+        Assert.Equal("true", Soap.Call("VotosManager", "DeleteAllVotos").Valor("return"));
+        Assert.Empty(Soap.Call("VotosManager", "GetLista").Valores("Id"));
+        Assert.Equal("true", Soap.Call("VotosManager", "SaveVotos", 1, 1, 0, 0, "", "riego", "proporcional").Valor("return"));
+        Assert.Equal("true", Soap.Call("VotosManager", "SaveVotos", 5, 0, 0, 10, "Fijo", "riego", "tramo").Valor("return"));
+        var reglas = Soap.Call("VotosManager", "GetLista");
+        Assert.Equal(new[] { "proporcional", "tramo" }, reglas.Valores("TipoRegla"));
+
+        int id = Usuario("Votos" + Sufijo());
+        Parcela(id, 3);
+        var filas = Filas(Soap.Call("UsuarioManager", "CalcularVotos", "1;5", "1;0", "0;10", ";Fijo", "riego;riego", "proporcional;tramo"));
+        var fila = filas.Single(f => f["idusuario"] == id.ToString());
+        Assert.Equal(new[] { "8", "8", "0" }, new[] { fila["votos"], fila["votos_riego"], fila["votos_equiparados"] });
+        Assert.Equal("true", Soap.Call("UsuarioManager", "GuardarVotosUsuario", id, 8, 0, 8).Valor("return"));
+        Assert.Equal(8m, Db.Scalar("select votos from usuario where id = @p0", id));
+        Assert.Equal("true", Soap.Call("VotosManager", "DeleteVotos", reglas.Valores("Id")[0]).Valor("return"));
+        Assert.Single(Soap.Call("VotosManager", "GetLista").Valores("Id"));
+    }
+
+    // Job 21: ballot papers and the vote census, PDF and XLSX.
+    [Fact]
+    public void J21_PapeletasYCensoDeVotos()
+    {
+        string apellido = "Censo" + Sufijo();
+        int id = Usuario(apellido);
+        Parcela(id);
+        Soap.Call("UsuarioManager", "GuardarVotosUsuario", id, 2, 1, 3);
+
+        string papeletas = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarPapeletasVotosPdf").Valor("return"));
+        Assert.Matches(apellido + @" Lopez Ana(.|\n)*Hectáreas\s+2,5\s+Votos\s+3(.|\n)*Papeleta 3", papeletas);
+        string censo = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarUsuariosVotosPdf").Valor("return"));
+        Assert.Matches(apellido + @" Lopez Ana.*2,5000\s+2,0000\s+0,0000\s+2,00\s+1,00\s+3,00", censo);
+
+        string xls = Soap.Call("ExpedienteUsuarioManager", "GenerarUsuariosVotosXls").Valor("return");
+        using (var libro = new ExcelPackage(new FileInfo(Tmp(xls))))
+        {
+            var hoja = libro.Workbook.Worksheets[1];
+            int fila = Enumerable.Range(2, hoja.Dimension.End.Row - 1).Single(r => hoja.Cells[r, 2].Text == apellido + " Lopez Ana");
+            Assert.Equal(new[] { "2,5000", "2,00", "1,00", "3,00" }, new[] { 4, 7, 8, 9 }.Select(c => hoja.Cells[fila, c].Text));
+        }
+    }
+
+    // Job 22: the user file and the address labels (PDF) of one owner.
+    [Fact]
+    public void J22_ExpedienteYEtiquetas()
+    {
+        string apellido = "Expediente" + Sufijo(), nif = NifNuevo();
+        int id = int.Parse(Guardar(apellido, nif).Valor("Id"));
+        Parcela(id);
+        string expediente = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarPdf", "propietario", false, true, false, id.ToString(), 0).Valor("return"));
+        Assert.Matches(apellido + @" Lopez\s+Ana\s+1\s+2,5000\s+2,0000", expediente);
+        Assert.Contains(nif, expediente);
+        Assert.Contains("119-003-00012-a", expediente);
+
+        string etiquetas = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarEtiquetasPdf", "propietario", "70", false, "todos", 0, id.ToString()).Valor("return"));
+        Assert.Matches(apellido + @" Lopez Ana\s+Mayor 3\s+22520 Fraga", etiquetas);
+    }
+
+    // Job 22 and issue 4: the user list as XLSX, read back with EPPlus.
+    [Fact]
+    public void J22_ListaDeUsuariosXls()
+    {
+        string a = "Lista" + Sufijo(), b = "Lista" + Sufijo(), nifA = NifNuevo();
+        int idA = int.Parse(Guardar(a, nifA).Valor("Id"));
+        Usuario(b);
+        string nombre = Soap.Call("ExpedienteUsuarioManager", "GenerarXlsUsuarios", "", "todos").Valor("return");
+        using (var libro = new ExcelPackage(new FileInfo(Tmp(nombre))))
+        {
+            var hoja = libro.Workbook.Worksheets[1];
+            Assert.Equal(new[] { "Id. usuario", "Apellidos", "Nombre", "NIF" }, new[] { 1, 3, 4, 5 }.Select(c => hoja.Cells[1, c].Text));
+            var filas = Enumerable.Range(2, hoja.Dimension.End.Row - 1).ToList();
+            int fila = filas.Single(r => hoja.Cells[r, 3].Text == a + " Lopez");
+            Assert.Equal((double)idA, hoja.Cells[fila, 1].Value);
+            Assert.Equal(new[] { "Ana", nifA, "Mayor 3", "22520", "974123456", "ana@example.com" }, new[] { 4, 5, 6, 7, 10, 12 }.Select(c => hoja.Cells[fila, c].Text));
+            Assert.Single(filas, r => hoja.Cells[r, 3].Text == b + " Lopez");
+        }
+    }
+}
