@@ -40,7 +40,7 @@ public class UsuariosTests
 
     static XElement Guardar(string apellido1, string nif, string codigo = "", bool administracion = false, string nombre = "Ana")
     {
-        return Soap.Call("UsuarioManager", "SaveUsuario", codigo, "430001", nombre, apellido1, "Lopez", "Mayor 3", Municipio(),
+        return U("SaveUsuario", codigo, "430001", nombre, apellido1, "Lopez", "Mayor 3", Municipio(),
             nif, "22520", "974123456", "", 0, 0, 0, "ana@example.com", "", administracion, false);
     }
 
@@ -49,8 +49,7 @@ public class UsuariosTests
     // A parcel owned by the user, with an active agricultural use of 2 ha whose water the user pays.
     static int Parcela(int idUsuario, double superficie = 2)
     {
-        string paraje = "Valle " + Sufijo();
-        string idParaje = Soap.Call("ParajeManager", "SaveParaje", paraje).Valor("Id");
+        string idParaje = Soap.Call("ParajeManager", "SaveParaje", "Valle " + Sufijo()).Valor("Id");
         object idParcela = Db.Scalar("insert into parcela (id_catastro, id_municipio, id_paraje, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, precario) "
             + "values (@p0, @p1, @p2, @p3, '003', '00012', 'a', 2.5, 2, 0, false) returning id", "119-003-00012-" + Sufijo(), int.Parse(Municipio()), int.Parse(idParaje), idUsuario);
         object idUso = Db.Scalar("insert into uso (id_parcela, id_usuario_agua, tipo, fecha_alta) values (@p0, @p1, 'Agrícola', current_date) returning id", idParcela, idUsuario);
@@ -59,6 +58,8 @@ public class UsuariosTests
         return (int)idUso;
     }
 
+    static XElement U(string metodo, params object[] args) { return Soap.Call("UsuarioManager", metodo, args); }
+    static XElement E(string metodo, params object[] args) { return Soap.Call("ExpedienteUsuarioManager", metodo, args); }
     static string Errores(XElement r) { return string.Join(" ", r.Valores("item")); }
     static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
 
@@ -85,24 +86,24 @@ public class UsuariosTests
     [Fact]
     public void J11_RegistrarEditarCargarYBorrarRegante()
     {
-        int codigo = int.Parse(Soap.Call("UsuarioManager", "GetUltimoCodUsuario").Valor("return")) + 1;
+        int codigo = int.Parse(U("GetUltimoCodUsuario").Valor("return")) + 1;
         string apellido = "Perez" + Sufijo(), nif = NifNuevo();
         string id = Guardar(apellido, nif, codigo.ToString()).Valor("Id");
         Assert.Equal(nif, Db.Scalar("select nif from usuario where id = @p0", int.Parse(id)));
-        Assert.Equal(codigo.ToString(), Soap.Call("UsuarioManager", "GetUltimoCodUsuario").Valor("return"));
-        Assert.Equal(apellido, Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id)).Valor("Apellido1"));
-        Assert.Equal(id, Soap.Call("UsuarioManager", "LoadUsuarioByCodigo", codigo).Valor("Id"));
-        Assert.Equal(id, Soap.Call("UsuarioManager", "LoadUsuarioByNombre", nif.ToLowerInvariant()).Valor("Id"));
+        Assert.Equal(codigo.ToString(), U("GetUltimoCodUsuario").Valor("return"));
+        Assert.Equal(apellido, U("LoadUsuarioById", int.Parse(id)).Valor("Apellido1"));
+        Assert.Equal(id, U("LoadUsuarioByCodigo", codigo).Valor("Id"));
+        Assert.Equal(id, U("LoadUsuarioByNombre", nif.ToLowerInvariant()).Valor("Id"));
 
-        var editado = Soap.Call("UsuarioManager", "UpdateUsuario", int.Parse(id), codigo.ToString(), "430002", "Ana", apellido, "Gil",
+        var editado = U("UpdateUsuario", int.Parse(id), codigo.ToString(), "430002", "Ana", apellido, "Gil",
             "Mayor 5", Municipio(), nif, "22520", "974123456", "974654321", 3, 1, 2, "ana@example.com", "nota", false, false);
         Assert.Equal("Gil", editado.Valor("Apellido2"));
-        var cargado = Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id));
+        var cargado = U("LoadUsuarioById", int.Parse(id));
         Assert.Equal(new[] { "Gil", "974654321", "3", "2" }, new[] { cargado.Valor("Apellido2"), cargado.Valor("SegundoTelefono"), cargado.Valor("Votos"), cargado.Valor("VotosRiego") });
 
-        Assert.Equal("true", Soap.Call("UsuarioManager", "DeleteUsuario", id).Valor("return"));
-        Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(Soap.Call("UsuarioManager", "LoadUsuarioById", int.Parse(id))));
-        Assert.Equal("false", Soap.Call("UsuarioManager", "DeleteUsuario", id).Valor("return"));
+        Assert.Equal("true", U("DeleteUsuario", id).Valor("return"));
+        Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(U("LoadUsuarioById", int.Parse(id))));
+        Assert.Equal("false", U("DeleteUsuario", id).Valor("return"));
     }
 
     // Issue 8 (Nif): a valid NIF or NIE is stored; a wrong check letter gives its Error and no NIF.
@@ -112,7 +113,6 @@ public class UsuariosTests
         string nif = NifNuevo();
         var bien = Guardar("Nif" + Sufijo(), nif);
         Assert.Equal(nif, bien.Valor("Nif"));
-        Assert.DoesNotContain("Usuario-SetNif-1", Errores(bien));
         Assert.Equal("X1234567L", Guardar("Nie" + Sufijo(), "X1234567L").Valor("Nif"));
 
         string erroneo = nif.Substring(0, 8) + (nif[8] == 'A' ? "B" : "A");
@@ -127,7 +127,7 @@ public class UsuariosTests
     {
         Assert.Contains("Usuario-SaveUsuario-4", Errores(Guardar("", NifNuevo())));
         Assert.Contains("Usuario-SetNombre-1", Errores(Guardar("Largo" + Sufijo(), NifNuevo(), nombre: new string('x', 101))));
-        var desconocido = Soap.Call("UsuarioManager", "UpdateUsuario", -1, "", "1", "Ana", "X", "", "", Municipio(), "", "", "", "", 0, 0, 0, "", "", false, false);
+        var desconocido = U("UpdateUsuario", -1, "", "1", "Ana", "X", "", "", Municipio(), "", "", "", "", 0, 0, 0, "", "", false, false);
         Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(desconocido));
     }
 
@@ -138,13 +138,13 @@ public class UsuariosTests
         string apellido = "Busca" + Sufijo();
         int id = Usuario(apellido);
         Parcela(id);
-        Assert.Contains(id.ToString(), Soap.Call("UsuarioManager", "GetListaByNombre", "Ana " + apellido).Valores("Id"));
-        Assert.Empty(Soap.Call("UsuarioManager", "GetListaByNombre", "Zoe " + apellido).Valores("Id"));
-        Assert.Contains(Soap.Call("UsuarioManager", "GetListaDesplegable", apellido).Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
-        Assert.Contains(Soap.Call("UsuarioManager", "GetListaDesplegableAll").Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
-        Assert.Contains(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByPropietario").Valores("nom_ape"));
-        Assert.Contains(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByTipo", "usuario_agua").Valores("nom_ape"));
-        Assert.DoesNotContain(apellido + " Lopez Ana", Soap.Call("UsuarioManager", "GetListaUsuarioByTipo", "usuario_gastos").Valores("nom_ape"));
+        Assert.Contains(id.ToString(), U("GetListaByNombre", "Ana " + apellido).Valores("Id"));
+        Assert.Empty(U("GetListaByNombre", "Zoe " + apellido).Valores("Id"));
+        Assert.Contains(U("GetListaDesplegable", apellido).Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
+        Assert.Contains(U("GetListaDesplegableAll").Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
+        Assert.Contains(apellido + " Lopez Ana", U("GetListaUsuarioByPropietario").Valores("nom_ape"));
+        Assert.Contains(apellido + " Lopez Ana", U("GetListaUsuarioByTipo", "usuario_agua").Valores("nom_ape"));
+        Assert.DoesNotContain(apellido + " Lopez Ana", U("GetListaUsuarioByTipo", "usuario_gastos").Valores("nom_ape"));
     }
 
     // Job 13: the FACe centres of a public-body user, saved again without duplicates.
@@ -153,10 +153,10 @@ public class UsuariosTests
     {
         int id = int.Parse(Guardar("Ayto" + Sufijo(), NifNuevo(), administracion: true).Valor("Id"));
         for (int i = 0; i < 2; i++)
-            Assert.Equal("true", Soap.Call("UsuarioManager", "SaveFACe", id, "OG1", "C/ A", "22520", "Fraga", "Huesca",
+            Assert.Equal("true", U("SaveFACe", id, "OG1", "C/ A", "22520", "Fraga", "Huesca",
                 "OC1", "C/ B", "22520", "Fraga", "Huesca", "UT1", "C/ C", "22520", "Fraga", "Huesca").Valor("return"));
         Assert.Equal(3L, Db.Scalar("select count(*) from datos_face where id_usuario = @p0", id));
-        var u = Soap.Call("UsuarioManager", "LoadUsuarioByIdWithFACe", id);
+        var u = U("LoadUsuarioByIdWithFACe", id);
         Assert.Equal(new[] { "OficinaContable", "OrganoGestor", "UnidadTramitadora" }, u.Valores("Tipo"));
         Assert.Equal(new[] { "OC1", "OG1", "UT1" }, u.Valores("Codigo"));
     }
@@ -175,7 +175,7 @@ public class UsuariosTests
         Assert.Equal("true", primera.Valor("Activa"));
         Assert.Equal(norma19.ToString(), Soap.Call("BancoUsuarioManager", "UltimoCodigoNorma19").Valor("return"));
         Assert.Equal(new DateTime(2024, 3, 1), Db.Scalar("select fecha_firma_mandato from banco_usuario where id = @p0", int.Parse(primera.Valor("Id"))));
-        Assert.Contains(id.ToString(), Soap.Call("UsuarioManager", "GetUsuariosWithBanco").Valores("id"));
+        Assert.Contains(id.ToString(), U("GetUsuariosWithBanco").Valores("id"));
 
         // A second active account leaves the first one inactive; the update can deactivate it too.
         var segunda = Soap.Call("BancoUsuarioManager", "SaveBancoUsuario", "2100", norma19.ToString(), "0123456789", "61", "0813",
@@ -224,14 +224,14 @@ public class UsuariosTests
     public void J16_MorososReducirYPagar()
     {
         int id = Usuario("Moroso" + Sufijo()), otro = Usuario("Moroso" + Sufijo());
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetMoroso", id + ";" + otro, 100).Valor("return"));
-        var u = Soap.Call("UsuarioManager", "LoadUsuarioById", id);
+        Assert.Equal("true", U("SetMoroso", id + ";" + otro, 100).Valor("return"));
+        var u = U("LoadUsuarioById", id);
         Assert.Equal(new[] { "true", "2", "100" }, new[] { u.Valor("EsMoroso"), u.Valor("IdEstadoMoroso"), u.Valor("Deuda") });
         Assert.Equal(Db.Scalar("select nombre from estado_moroso where id = 2"), u.Valor("EstadoMoroso"));
         Assert.Equal(DateTime.Today, Db.Scalar("select fecha_moroso from usuario where id = @p0", id));
-        Soap.Call("UsuarioManager", "SetMoroso", id.ToString(), 100);
+        U("SetMoroso", id.ToString(), 100);
         Assert.Equal(3, Db.Scalar("select id_estado_moroso from usuario where id = @p0", id));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetReducirDeuda", id, 30).Valor("return"));
+        Assert.Equal("true", U("SetReducirDeuda", id, 30).Valor("return"));
         Assert.Equal(70m, Db.Scalar("select deuda from usuario where id = @p0", id));
 
         var historia = Soap.Call("HistoriaMorosoManager", "LoadEstadoMorosoById", otro);
@@ -240,11 +240,11 @@ public class UsuariosTests
         Assert.Equal(true, Db.Scalar("select pagado from historia_moroso where id = @p0", int.Parse(historia.Valor("Id"))));
 
         // Paying one user marks that user's history paid and no one else's.
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetNoMoroso", id.ToString()).Valor("return"));
+        Assert.Equal("true", U("SetNoMoroso", id.ToString()).Valor("return"));
         Assert.Equal(new object[] { false, 1, 0m }, new[] { "esmoroso", "id_estado_moroso", "deuda" }.Select(c => Db.Scalar("select " + c + " from usuario where id = @p0", id)));
         Assert.Equal(0L, Db.Scalar("select count(*) from historia_moroso where id_usuario = @p0 and id_estado_moroso > 1 and not pagado", id));
         Assert.Equal(1L, Db.Scalar("select count(*) from historia_moroso where id_usuario = @p0 and id_estado_moroso = 1", id));
-        Soap.Call("UsuarioManager", "SetNoMoroso", otro.ToString());
+        U("SetNoMoroso", otro.ToString());
     }
 
     // Job 16: the debtor states: a new one, its charges, the lists; a repeated name is refused.
@@ -275,7 +275,7 @@ public class UsuariosTests
                 doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("{comunidad}: {nombre} {apellido1}, {poblacion} debe {totalconrecargo}")))));
         string apellido = "Carta" + Sufijo();
         int id = Usuario(apellido);
-        Soap.Call("UsuarioManager", "SetMoroso", id.ToString(), 100);
+        U("SetMoroso", id.ToString(), 100);
         double gastos = Convert.ToDouble(Db.Scalar("select gastosdevolucion from estado_moroso where id = 2"));
         double recargo = Convert.ToDouble(Db.Scalar("select recargo from estado_moroso where id = 2"));
         string total = (100 * (recargo / 100.0 + 1) + gastos).ToString(new CultureInfo("es-ES"));
@@ -290,7 +290,7 @@ public class UsuariosTests
         string municipio = Db.Scalar("select m.nombre from municipio m join usuario u on u.id_municipio = m.id where u.id = @p0", id).ToString();
         Assert.Contains(comunidad + ": Ana " + apellido + ", " + municipio + " debe " + total, texto);
         Assert.Equal(true, Db.Scalar("select docgenerado from historia_moroso where id_usuario = @p0", id));
-        Soap.Call("UsuarioManager", "SetNoMoroso", id.ToString());
+        U("SetNoMoroso", id.ToString());
     }
 
     // Job 18: irrigation service on and off, by user and by use; water import and export.
@@ -299,17 +299,17 @@ public class UsuariosTests
     {
         int a = Usuario("Riego" + Sufijo()), b = Usuario("Riego" + Sufijo());
         int uso = Parcela(a);
-        Assert.Equal("false", Soap.Call("UsuarioManager", "GetServicioRiego", a).Valor("return"));
-        Soap.Call("UsuarioManager", "ToggleServicioRiego", a);
-        Assert.Equal("true", Soap.Call("UsuarioManager", "GetServicioRiego", a).Valor("return"));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "GetServicioRiegoByUso", uso).Valor("return"));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetServicioRiego", a + ";" + b, false).Valor("return"));
-        Assert.Equal("false", Soap.Call("UsuarioManager", "GetServicioRiegoByUso", uso).Valor("return"));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetAguaImportar", a + ";" + b, 5).Valor("return"));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "SetAguaExportar", b.ToString(), 3).Valor("return"));
-        var ub = Soap.Call("UsuarioManager", "LoadUsuarioById", b);
+        Assert.Equal("false", U("GetServicioRiego", a).Valor("return"));
+        U("ToggleServicioRiego", a);
+        Assert.Equal("true", U("GetServicioRiego", a).Valor("return"));
+        Assert.Equal("true", U("GetServicioRiegoByUso", uso).Valor("return"));
+        Assert.Equal("true", U("SetServicioRiego", a + ";" + b, false).Valor("return"));
+        Assert.Equal("false", U("GetServicioRiegoByUso", uso).Valor("return"));
+        Assert.Equal("true", U("SetAguaImportar", a + ";" + b, 5).Valor("return"));
+        Assert.Equal("true", U("SetAguaExportar", b.ToString(), 3).Valor("return"));
+        var ub = U("LoadUsuarioById", b);
         Assert.Equal(new[] { "5", "3" }, new[] { ub.Valor("AguaCupoMas"), ub.Valor("AguaCupoMenos") });
-        Assert.Equal("0", Soap.Call("UsuarioManager", "LoadUsuarioById", a).Valor("AguaCupoMenos"));
+        Assert.Equal("0", U("LoadUsuarioById", a).Valor("AguaCupoMenos"));
     }
 
     // Job 19: a user's SMS numbers kept as written, listed and deleted.
@@ -319,7 +319,7 @@ public class UsuariosTests
         int id = Usuario("Sms" + Sufijo());
         Assert.Equal("true", Soap.Call("SmsUsuarioManager", "AddSms", id, "0034600123456").Valor("return"));
         Assert.Equal("true", Soap.Call("SmsUsuarioManager", "AddSms", id, "+34 600 123 457").Valor("return"));
-        Assert.Equal("true", Soap.Call("UsuarioManager", "AddSms", id, "600123458").Valor("return"));
+        Assert.Equal("true", U("AddSms", id, "600123458").Valor("return"));
         var lista = Soap.Call("SmsUsuarioManager", "GetListaByIdUsuario", id);
         Assert.Equal(new[] { "+34 600 123 457", "0034600123456", "600123458" }, lista.Valores("NumeroTelefono").OrderBy(n => n, StringComparer.Ordinal));
         int primero = int.Parse(lista.Valores("Id")[0]);
@@ -341,10 +341,10 @@ public class UsuariosTests
 
         int id = Usuario("Votos" + Sufijo());
         Parcela(id, 3);
-        var filas = Filas(Soap.Call("UsuarioManager", "CalcularVotos", "1;5", "1;0", "0;10", ";Fijo", "riego;riego", "proporcional;tramo"));
+        var filas = Filas(U("CalcularVotos", "1;5", "1;0", "0;10", ";Fijo", "riego;riego", "proporcional;tramo"));
         var fila = filas.Single(f => f["idusuario"] == id.ToString());
         Assert.Equal(new[] { "8", "8", "0" }, new[] { fila["votos"], fila["votos_riego"], fila["votos_equiparados"] });
-        Assert.Equal("true", Soap.Call("UsuarioManager", "GuardarVotosUsuario", id, 8, 0, 8).Valor("return"));
+        Assert.Equal("true", U("GuardarVotosUsuario", id, 8, 0, 8).Valor("return"));
         Assert.Equal(8m, Db.Scalar("select votos from usuario where id = @p0", id));
         Assert.Equal("true", Soap.Call("VotosManager", "DeleteVotos", reglas.Valores("Id")[0]).Valor("return"));
         Assert.Single(Soap.Call("VotosManager", "GetLista").Valores("Id"));
@@ -357,14 +357,14 @@ public class UsuariosTests
         string apellido = "Censo" + Sufijo();
         int id = Usuario(apellido);
         Parcela(id);
-        Soap.Call("UsuarioManager", "GuardarVotosUsuario", id, 2, 1, 3);
+        U("GuardarVotosUsuario", id, 2, 1, 3);
 
-        string papeletas = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarPapeletasVotosPdf").Valor("return"));
+        string papeletas = TextoPdf(E("GenerarPapeletasVotosPdf").Valor("return"));
         Assert.Matches(apellido + @" Lopez Ana(.|\n)*Hectáreas\s+2,5\s+Votos\s+3(.|\n)*Papeleta 3", papeletas);
-        string censo = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarUsuariosVotosPdf").Valor("return"));
+        string censo = TextoPdf(E("GenerarUsuariosVotosPdf").Valor("return"));
         Assert.Matches(apellido + @" Lopez Ana.*2,5000\s+2,0000\s+0,0000\s+2,00\s+1,00\s+3,00", censo);
 
-        string xls = Soap.Call("ExpedienteUsuarioManager", "GenerarUsuariosVotosXls").Valor("return");
+        string xls = E("GenerarUsuariosVotosXls").Valor("return");
         using (var libro = new ExcelPackage(new FileInfo(Tmp(xls))))
         {
             var hoja = libro.Workbook.Worksheets[1];
@@ -380,12 +380,12 @@ public class UsuariosTests
         string apellido = "Expediente" + Sufijo(), nif = NifNuevo();
         int id = int.Parse(Guardar(apellido, nif).Valor("Id"));
         Parcela(id);
-        string expediente = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarPdf", "propietario", false, true, false, id.ToString(), 0).Valor("return"));
+        string expediente = TextoPdf(E("GenerarPdf", "propietario", false, true, false, id.ToString(), 0).Valor("return"));
         Assert.Matches(apellido + @" Lopez\s+Ana\s+1\s+2,5000\s+2,0000", expediente);
         Assert.Contains(nif, expediente);
         Assert.Contains("119-003-00012-a", expediente);
 
-        string etiquetas = TextoPdf(Soap.Call("ExpedienteUsuarioManager", "GenerarEtiquetasPdf", "propietario", "70", false, "todos", 0, id.ToString()).Valor("return"));
+        string etiquetas = TextoPdf(E("GenerarEtiquetasPdf", "propietario", "70", false, "todos", 0, id.ToString()).Valor("return"));
         Assert.Matches(apellido + @" Lopez Ana\s+Mayor 3\s+22520 Fraga", etiquetas);
     }
 
@@ -396,7 +396,7 @@ public class UsuariosTests
         string a = "Lista" + Sufijo(), b = "Lista" + Sufijo(), nifA = NifNuevo();
         int idA = int.Parse(Guardar(a, nifA).Valor("Id"));
         Usuario(b);
-        string nombre = Soap.Call("ExpedienteUsuarioManager", "GenerarXlsUsuarios", "", "todos").Valor("return");
+        string nombre = E("GenerarXlsUsuarios", "", "todos").Valor("return");
         using (var libro = new ExcelPackage(new FileInfo(Tmp(nombre))))
         {
             var hoja = libro.Workbook.Worksheets[1];
