@@ -182,14 +182,14 @@ CREATE TABLE historico_parcelas (
 CREATE TABLE usuario (
     id                         serial PRIMARY KEY,
     administracion             boolean,
-    agua_cupo_mas              integer,
-    agua_cupo_menos            integer,
+    agua_cupo_mas              integer DEFAULT 0,
+    agua_cupo_menos            integer DEFAULT 0,
     apellido1                  text,
     apellido2                  text,
     calle_numero               text,
     codigo_postal              text,
     codigo_usuario             integer,
-    deuda                      numeric,
+    deuda                      numeric DEFAULT 0,
     email                      text,
     emitir_factura_electronica boolean,
     esmoroso                   boolean,
@@ -202,7 +202,7 @@ CREATE TABLE usuario (
     nombre                     text,
     notas                      text,
     segundo_telefono           text,
-    servicio_riego             boolean,
+    servicio_riego             boolean DEFAULT false,
     telefono                   text,
     votos                      numeric,
     votos_equiparados          numeric,
@@ -237,7 +237,7 @@ CREATE TABLE estado_moroso (
 CREATE TABLE historia_moroso (
     id               serial PRIMARY KEY,
     deuda            numeric,
-    docgenerado      boolean,
+    docgenerado      boolean DEFAULT false,
     factura          text,
     fecha            date,
     id_estado_moroso integer,
@@ -1349,6 +1349,15 @@ CREATE TABLE gasto_aplicacion_ha_riego (
 
 -- The community's own row (Comunidad.LoadComunidad reads the first row; puerto_smtp must be set).
 INSERT INTO comunidad (nombre, puerto_smtp) VALUES ('Comunidad de Regantes', 587);
+
+-- Debtor states: 1 is every user's state until UsuarioManager.SetMoroso moves it up, one step a
+-- call, to 4 at most; EstadoMorosoManager.CreateDocMoroso fills the letter template of the
+-- state, read from upload/.
+INSERT INTO estado_moroso (nombre, texto_notificacion, gastosdevolucion, recargo) VALUES
+    ('No moroso', '', '0', '0'),
+    ('Primer aviso', 'moroso_aviso1.docx', '3', '5'),
+    ('Segundo aviso', 'moroso_aviso2.docx', '6', '10'),
+    ('Tercer aviso', 'moroso_aviso3.docx', '9', '20');
 
 -- The single settings row that CadorPropiedades.Load/Update read and update (never inserted by
 -- the code); every numeric field, debug and the last reception date must be set. The CADOR

@@ -275,6 +275,8 @@ public class UsuariosTests
                 doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("{comunidad}: {nombre} {apellido1}, {poblacion} debe {totalconrecargo}")))));
         string apellido = "Carta" + Sufijo();
         int id = Usuario(apellido);
+        // The letter prints the community's address, recorded by job 2 (which needs a weather station).
+        Db.Scalar("update comunidad set codigo_postal = coalesce(codigo_postal, '22520'), id_municipio = coalesce(id_municipio, @p0) where id = (select min(id) from comunidad)", int.Parse(Municipio()));
         U("SetMoroso", id.ToString(), 100);
         double gastos = Convert.ToDouble(Db.Scalar("select gastosdevolucion from estado_moroso where id = 2"));
         double recargo = Convert.ToDouble(Db.Scalar("select recargo from estado_moroso where id = 2"));
