@@ -30,7 +30,7 @@ namespace QUAVALIO
             PlantacionArbol p = new PlantacionArbol();
             bool res;
 
-            res = !p.LoadPlantacionArbol(int.Parse(id));
+            res = !p.LoadPlantacionArbol(int.Parse(id)) && !p.SetId(int.Parse(id));
             if (!res)
             {
                

@@ -18,13 +18,13 @@ namespace QUAVALIO {
         [SoapMethodAttribute(SoapAction="uri:PlantacionExtensivoManager/UpdatePlantacionExtensivo")]
             public object UpdatePlantacionExtensivo(string id, string altura) {
             PlantacionExtensivo obj = new PlantacionExtensivo();
-            if (obj.LoadPlantacionExtensivo(int.Parse(id))) {
+            if (obj.LoadPlantacionExtensivo(int.Parse(id)) || obj.SetId(int.Parse(id))) {
                 if (altura.Length > 0) {
                     obj.SetAltura(double.Parse(altura));
                 }
                 else
                     obj.SetAltura(null);
-                // The error object is returned when the save fails and also when the load fails.
+                // The error object is returned when the save fails; a use with no row yet gets one inserted.
                 if (obj.SavePlantacionExtensivo())
                     return obj;
             }

@@ -181,6 +181,8 @@ namespace QUAVALIO
                 {
                     A_IdParcela = int.Parse(hash_valores["id_parcela"].ToString());
                 }
+                if (hash_valores["id_finca"] != null && hash_valores["id_finca"].ToString().Length > 0)
+                    A_IdFinca = int.Parse(hash_valores["id_finca"].ToString());
                 if (hash_valores["id_usuario_agua"].ToString().Length > 0)
                 {
                     A_id_usuarioAgua = int.Parse(hash_valores["id_usuario_agua"].ToString());
@@ -447,6 +449,7 @@ namespace QUAVALIO
 				else
 					modificaciones+=" , id_punto_hidrante = "+ih.Value.ToString();
 			}
+			modificaciones+=", id_finca = "+Utilidades.ComprobarClaveAjena(ifi);
 			modificaciones+=", id_usuario_agua = "+Utilidades.ComprobarClaveAjena(pa);
 			modificaciones+=", id_usuario_gastos = "+Utilidades.ComprobarClaveAjena(pa3);
 			modificaciones+=", id_usuario_arrendatario = "+Utilidades.ComprobarClaveAjena(pa2);					
@@ -839,7 +842,7 @@ namespace QUAVALIO
 			return lista_query;
 		}
         private void Seleccionar() {
-            string select = "uso.id, uso.tipo, uso.id_parcela";
+            string select = "uso.id, uso.tipo, uso.id_parcela, uso.id_finca";
             select += ", uso.id_punto_hidrante, uso.id_usuario_agua, uso.id_usuario_gastos, uso.id_usuario_arrendatario, uso.fecha_alta, uso.fecha_baja";
             string from = "uso";
             if (withNombreUsuarios) {

@@ -302,7 +302,9 @@ namespace QUAVALIO
 
 			if(en2.LoadUsoAgricola(idUsoActualizar))
 			{
+				en2.AddNumTransaccion();
 				en2.UpdateSuperficie(superficie);
+				en2.EjecutaTransaccion(en2.GetNumTransaccion());
 				
 				return true;
 			}else

@@ -359,7 +359,9 @@ namespace QUAVALIO
             UsoPrecario uso = new UsoPrecario();
             if (uso.LoadUsoPrecario(idUsoActualizar))
             {
+                uso.AddNumTransaccion();
                 uso.UpdateSuperficie(superficie);                
+                uso.EjecutaTransaccion(uso.GetNumTransaccion());
                 return true;
             }
             
