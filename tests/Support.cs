@@ -57,7 +57,8 @@ public static class Soap
     public static XElement Call(string manager, string method, params object[] args)
     {
         MethodInfo m = Quavalio.GetType("QUAVALIO." + manager).GetMethods().First(x => x.Name == method && x.GetParameters().Length == args.Length);
-        string action = ((SoapMethodAttribute)m.GetCustomAttributes(typeof(SoapMethodAttribute), true).First()).SoapAction;
+        // The action a .NET client sends: the SoapMethod attribute's, or the default one of a method without it.
+        string action = System.Runtime.Remoting.SoapServices.GetSoapActionFromMethodBase(m);
         var body = new StringBuilder();
         ParameterInfo[] ps = m.GetParameters();
         for (int i = 0; i < args.Length; i++)
@@ -79,7 +80,9 @@ public static class Soap
         string texto = valor is DateTime ? ((DateTime)valor).ToString("yyyy-MM-ddTHH:mm:ss")
             : valor is bool ? ((bool)valor ? "true" : "false")
             : Convert.ToString(valor, System.Globalization.CultureInfo.InvariantCulture);
-        return "<" + nombre + ">" + System.Security.SecurityElement.Escape(texto) + "</" + nombre + ">";
+        // A double goes typed as a .NET client sends it; untyped, the server would read it with its es-ES culture.
+        string tipo = valor is double ? " xsi:type=\"xsd:double\"" : "";
+        return "<" + nombre + tipo + ">" + System.Security.SecurityElement.Escape(texto) + "</" + nombre + ">";
     }
 
     // The texts of every element with that name anywhere in the reply.
