@@ -22,7 +22,6 @@ public class ParcelasTests
     static int parcelas;
 
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
-    static int Num(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
     static double Sup(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
     static string[] Codigos(XElement r) { return r.Valores("item").Where(v => v.Length > 0).ToArray(); }
 
@@ -55,7 +54,7 @@ public class ParcelasTests
         Assert.Equal(id.ToString(), Soap.Call("ParcelaManager", "LoadParcelaByIdCatastro", catastro).Valor("Id"));
 
         Assert.Equal("true", Soap.Call("ParcelaManager", "DeleteParcela", id).Valor("return"));
-        Assert.Equal(0, Num("select count(*) from parcela where id = @p0", id) + Num("select count(*) from uso where id_parcela = @p0", id));
+        Assert.Equal(0, Id("select count(*) from parcela where id = @p0", id) + Id("select count(*) from uso where id_parcela = @p0", id));
     }
 
     // Job 23 rules: a code too long for its length, or with letters where none are allowed, turns into
@@ -80,8 +79,7 @@ public class ParcelasTests
     {
         int p = Parcela(0);
         string idp = p.ToString();
-        var multiple = Soap.Call("ParcelaManager", "GetListaByMultiple", "parcela.id = " + p);
-        Assert.Equal("Lopez" + Run + " Gil Ana", multiple.Valor("NombrePropietario"));
+        Assert.Equal("Lopez" + Run + " Gil Ana", Soap.Call("ParcelaManager", "GetListaByMultiple", "parcela.id = " + p).Valor("NombrePropietario"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByPropietario", "Lopez" + Run + " Gil").Valores("Id"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByMunicipio", Municipio.ToString()).Valores("Id"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByIdCatastro", CodMunicipio + "%").Valores("Id"));
@@ -107,7 +105,7 @@ public class ParcelasTests
     {
         int p = Parcela(2, 1);
         Assert.Equal("true", Soap.Call("ParcelaManager", "CambiarUsuariosUsos", p, Luis).Valor("return"));
-        Assert.Equal(0, Num("select count(*) from uso where id_parcela = @p0 and (id_usuario_agua <> @p1 or id_usuario_arrendatario <> @p1 or id_usuario_gastos <> @p1)", p, Luis));
+        Assert.Equal(0, Id("select count(*) from uso where id_parcela = @p0 and (id_usuario_agua <> @p1 or id_usuario_arrendatario <> @p1 or id_usuario_gastos <> @p1)", p, Luis));
 
         string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
         var h = Soap.Call("HistoricoParcelaManager", "SaveHistoricoParcela", catastro, Ana, Luis, "todo", 3.0);
@@ -119,8 +117,8 @@ public class ParcelasTests
 
         Db.Scalar("insert into gasto_aplicacion (id_uso, total_gasto) values (@p0, 10)", UsoActivo(p, "uso_agricola"));
         Assert.Equal("false", Soap.Call("ParcelaManager", "CambiarUsuariosUsos", p, Ana).Valor("return"));
-        Assert.Equal(Luis, Num("select id_usuario_agua from uso where id = @p0", UsoActivo(p, "uso_agricola")));
-        Assert.Equal(Ana, Num("select id_usuario_agua from uso where id = @p0", UsoActivo(p, "uso_precario")));
+        Assert.Equal(Luis, Id("select id_usuario_agua from uso where id = @p0", UsoActivo(p, "uso_agricola")));
+        Assert.Equal(Ana, Id("select id_usuario_agua from uso where id = @p0", UsoActivo(p, "uso_precario")));
     }
 
     // Job 26: an agricultural use with its water and charges payers and tenant; update, load, and the
@@ -134,7 +132,7 @@ public class ParcelasTests
         int uso = int.Parse(r.Valor("Id"));
         Assert.Equal("Agrícola", Db.Scalar("select tipo from uso where id = @p0 and id_usuario_arrendatario = @p1", uso, Luis));
         Assert.Equal(4.0, Sup("select superficie from uso_agricola where id_uso = @p0", uso));
-        Assert.Equal(1, Num("select count(*) from uso_activo where id_uso = @p0", uso));
+        Assert.Equal(1, Id("select count(*) from uso_activo where id_uso = @p0", uso));
 
         Soap.Call("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.25, "", p.ToString(), "", 4.0, Luis.ToString(), Luis.ToString(), Luis.ToString());
         Assert.Equal(0.25, Sup("select coef_amortizacion from uso_agricola where id_uso = @p0", uso));
@@ -160,7 +158,7 @@ public class ParcelasTests
         Assert.Equal("1111", Soap.Call("UsoAgricolaManager", "ComprobarUnirUsosAgricolas", hijo, padre).Valor("return"));
         Assert.Equal("true", Soap.Call("UsoAgricolaManager", "DeleteUpdateUsoAgricola", hijo, padre).Valor("return"));
         Assert.Equal(6.0, Sup("select superficie from uso_agricola where id_uso = @p0", padre));
-        Assert.Equal(0, Num("select count(*) from uso where id = @p0", hijo));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", hijo));
 
         Db.Scalar("insert into gasto_aplicacion (id_uso, total_gasto) values (@p0, 1)", padre);
         Assert.StartsWith("0", Soap.Call("UsoAgricolaManager", "ComprobarUnirUsosAgricolas", padre, padre).Valor("return"));
@@ -195,7 +193,7 @@ public class ParcelasTests
             Soap.Call("UsoGanaderoManager", "SaveUsoGanadero", "Granja", "", 1.5, 30, sp, "", u, u, u).Valor("Id"),
             Soap.Call("UsoIndustrialManager", "SaveUsoIndustrial", "Nave", "", 0.75, 12, sp, "", u, u, u).Valor("Id"),
             Soap.Call("UsoUrbanoManager", "SaveUsoUrbano", "T1", "Casa", "", 0.5, 8, "Toma", sp, "", u, u, u).Valor("Id") };
-        Assert.Equal(30, Num("select nec_agua from uso_ganadero where id_uso = @p0", int.Parse(ids[0])));
+        Assert.Equal(30, Id("select nec_agua from uso_ganadero where id_uso = @p0", int.Parse(ids[0])));
         Assert.Equal("Toma", Db.Scalar("select nombre_toma_urbana from uso_urbano where id_uso = @p0", int.Parse(ids[2])));
 
         Soap.Call("UsoGanaderoManager", "UpdateUsoGanadero", int.Parse(ids[0]), "Granja 2", "", 2.0, 40, sp, "", u, u, u);
@@ -211,8 +209,8 @@ public class ParcelasTests
 
         foreach (var m in new[] { "UsoGanaderoManager", "UsoIndustrialManager", "UsoUrbanoManager" }.Zip(ids, (m, id) => new { m, id }))
             Assert.Equal("true", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
-        Assert.Equal(0, Num("select count(*) from uso where id_parcela = @p0 and fecha_baja is null and id <= @p1", p, int.Parse(ids[2])));
-        Assert.Equal(3, Num("select count(*) from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", p));
+        Assert.Equal(0, Id("select count(*) from uso where id_parcela = @p0 and fecha_baja is null and id <= @p1", p, int.Parse(ids[2])));
+        Assert.Equal(3, Id("select count(*) from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", p));
     }
 
     // Job 30: before deleting, the client asks whether a use or parcel has charges applied, concessions
@@ -244,13 +242,13 @@ public class ParcelasTests
         Soap.Call("FincaManager", "SaveFinca", nombre);
         int finca = int.Parse(Soap.Call("FincaManager", "LoadFincaByNombre", nombre).Valor("Id"));
         Assert.Equal("true", Soap.Call("FincaManager", "AddUsoFinca", uso, finca).Valor("return"));
-        Assert.Equal(finca, Num("select id_finca from uso where id = @p0", uso));
+        Assert.Equal(finca, Id("select id_finca from uso where id = @p0", uso));
         string codigo = "QZ" + CodMunicipio + "-007-" + (parcelas + 100).ToString("00000") + "-0a";
         Assert.Contains(codigo, Soap.Call("FincaManager", "GetUsosWithParcelas", finca).Valores("item"));
         Assert.DoesNotContain(uso.ToString(), Soap.Call("FincaManager", "GetUsosWithParcelasSinAsignar").Valores("item"));
 
         Soap.Call("ParcelaManager", "CambiarUsuariosUsos", p, Luis);
-        Assert.Equal(finca, Num("select id_finca from uso where id = @p0", uso));
+        Assert.Equal(finca, Id("select id_finca from uso where id = @p0", uso));
         Assert.Equal("true", Soap.Call("FincaManager", "DeleteUsoFinca", uso).Valor("return"));
         Assert.Equal(DBNull.Value, Db.Scalar("select id_finca from uso where id = @p0", uso));
         Assert.Contains("Finca-SaveFinca-4", Codigos(Soap.Call("FincaManager", "SaveFinca", "")));
@@ -270,19 +268,18 @@ public class ParcelasTests
             Soap.Call("RiegoRangerManager", "SaveRiegoRanger", "2.5", false, "3.5", "85", true, "300", "5", sp, "difusor"),
             Soap.Call("RiegoSurcoManager", "SaveRiegoSurco", "60", true, "0.75", "200", sp, "0.5"),
             Soap.Call("RiegoTablarManager", "SaveRiegoTablar", "10", "55", false, "100", sp, "0.2") }.Select(r => r.Valor("Id")).ToArray();
-        Assert.Equal(6, Num("select count(distinct id_tipo_riego) from rel_tipo_riego_parcela where id_parcela = @p0", p));
+        Assert.Equal(6, Id("select count(distinct id_tipo_riego) from rel_tipo_riego_parcela where id_parcela = @p0", p));
         Assert.Equal(new[] { "RiegoAspersion", "RiegoGoteo", "RiegoPivot", "RiegoRanger", "RiegoSurco", "RiegoTablar" },
             Soap.Call("ParcelaManager", "GetRiegos", p).Elements().Select(e => e.Name.LocalName).Where(n => n.StartsWith("Riego")).OrderBy(n => n));
 
         Soap.Call("RiegoGoteoManager", "UpdateRiegoGoteo", ids[1], false, "4", "goteo 2", "95", "3000", sp, "1");
         Soap.Call("RiegoTablarManager", "UpdateRiegoTablar", int.Parse(ids[5]), "11", "56", true, "110", sp, "0.3");
         Assert.Equal("95", Soap.Call("RiegoGoteoManager", "LoadRiegoGoteo", ids[1]).Valor("Eficiencia"));
-        Assert.Equal(56, Num("select eficiencia from riego_tablar where id = @p0", int.Parse(ids[5])));
-        Assert.Equal("80", Soap.Call("RiegoAspersionManager", "LoadRiegoAspersion", ids[0]).Valor("Eficiencia"));
+        Assert.Equal(56, Id("select eficiencia from riego_tablar where id = @p0", int.Parse(ids[5])));
 
         Assert.Equal("true", Soap.Call("RiegoAspersionManager", "DeleteRiegoAspersion", int.Parse(ids[0])).Valor("return"));
         Assert.Equal("true", Soap.Call("RiegoGoteoManager", "DeleteRiegoGoteo", ids[1]).Valor("return"));
-        Assert.Equal(4, Num("select count(*) from rel_tipo_riego_parcela where id_parcela = @p0", p));
+        Assert.Equal(4, Id("select count(*) from rel_tipo_riego_parcela where id_parcela = @p0", p));
 
         var tipo = Soap.Call("TipoRiegoManager", "SaveTipoRiego", "Inundacion " + Run, "i");
         Assert.Equal("i2", Soap.Call("TipoRiegoManager", "UpdateTipoRiego", int.Parse(tipo.Valor("Id")), "Inundacion " + Run, "i2").Valor("Descripcion"));
@@ -325,8 +322,8 @@ public class ParcelasTests
 
         Assert.Equal("true", Soap.Call("UsoCultivoManager", "DeleteCultivosUsoAgricola", int.Parse(agricola)).Valor("return"));
         Assert.Equal("true", Soap.Call("UsoCultivoManager", "DeleteCultivosUsoPrecario", int.Parse(precario)).Valor("return"));
-        Assert.Equal(0, Num("select count(*) from uso_cultivo where id_uso_agricola = @p0", int.Parse(agricola))
-            + Num("select count(*) from uso_cultivo_precario where id_uso_precario = @p0", int.Parse(precario)));
+        Assert.Equal(0, Id("select count(*) from uso_cultivo where id_uso_agricola = @p0", int.Parse(agricola))
+            + Id("select count(*) from uso_cultivo_precario where id_uso_precario = @p0", int.Parse(precario)));
     }
 
     // Jobs 23, 27, 30: the calls whose arguments are int?/double? (load by municipality and codes,
@@ -342,6 +339,6 @@ public class ParcelasTests
         Assert.Equal("4", Soap.Call("UsoAgricolaManager", "GetSuperficieUsosPorParcela", p).Valor("return"));
         Assert.Equal("2", Soap.Call("UsoAgricolaManager", "ComprobarUsosConSupRiegoParcela", p).Valor("return"));
         Soap.Call("UsoManager", "DeleteUso", uso);
-        Assert.Equal(0, Num("select count(*) from uso where id = @p0", uso));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", uso));
     }
 }

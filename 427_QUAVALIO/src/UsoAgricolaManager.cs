@@ -397,7 +397,7 @@ namespace QUAVALIO
 		/// <returns> devuelve un array de UsoAgricola o el error</returns>
 		private object GetUsosAgricolasByWhere(string from, string where)
 		{
-			string tabla = "uso_agricola.id_uso, uso_agricola.coef_amortizacion, uso_agricola.fecha_siembra, uso_agricola.id_rel_tipo_riego_parcela, uso_agricola.superficie";
+			string tabla = "uso_agricola.id_uso, uso_agricola.coef_amortizacion, uso_agricola.id_rel_tipo_riego_parcela, uso_agricola.superficie";
 			string base_datos = "uso_agricola, uso, uso_activo";
 			string where_base="uso_agricola.id_uso = uso.id AND uso.id = uso_activo.id_uso";
 			ListaUsosAgricolas list = new ListaUsosAgricolas();
