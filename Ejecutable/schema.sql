@@ -1,7 +1,8 @@
 -- QUAVALIO: default database ("ador2", conf.xml basedatos/nombre)
 -- Loaded into an empty database: psql -v ON_ERROR_STOP=1 -d <db> -f <this file>.
 -- Tables and columns are the ones the QUAVALIO code's SQL reads and writes; types follow how the
--- code writes and reads each value. No foreign keys: the code keeps the links itself.
+-- code writes and reads each value. Foreign keys only where the code deletes a parent row and leaves
+-- its dependants to the database (ON DELETE CASCADE: a parcel's uses, a use's own rows).
 
 SET client_encoding = 'UTF8';
 
@@ -166,7 +167,7 @@ CREATE TABLE parcela (
 
 CREATE TABLE historico_parcelas (
     id               serial PRIMARY KEY,
-    fecha            date,
+    fecha            date DEFAULT current_date,
     id_catastral     text,
     regante_actual   text,
     regante_anterior text,
@@ -303,7 +304,7 @@ CREATE TABLE uso (
     fecha_alta              date,
     fecha_baja              date,
     id_finca                integer,
-    id_parcela              integer,
+    id_parcela              integer REFERENCES parcela ON DELETE CASCADE,
     id_punto_hidrante       integer,
     id_usuario_agua         integer,
     id_usuario_arrendatario integer,
@@ -312,35 +313,35 @@ CREATE TABLE uso (
 );
 
 CREATE TABLE uso_activo (
-    id_uso integer
+    id_uso integer REFERENCES uso ON DELETE CASCADE
 );
 
 -- uso_* rows share the id of their uso row (id_uso).
 CREATE TABLE uso_agricola (
     coef_amortizacion         numeric,
     id_rel_tipo_riego_parcela integer,
-    id_uso                    integer,
+    id_uso                    integer REFERENCES uso ON DELETE CASCADE,
     superficie                numeric
 );
 
 CREATE TABLE uso_precario (
     coef_amortizacion         numeric,
     id_rel_tipo_riego_parcela integer,
-    id_uso                    integer,
+    id_uso                    integer REFERENCES uso ON DELETE CASCADE,
     superficie                numeric
 );
 
 CREATE TABLE uso_ganadero (
     descripcion      text,
     hect_equiparadas numeric,
-    id_uso           integer,
+    id_uso           integer REFERENCES uso ON DELETE CASCADE,
     nec_agua         integer
 );
 
 CREATE TABLE uso_industrial (
     descripcion      text,
     hect_equiparadas numeric,
-    id_uso           integer,
+    id_uso           integer REFERENCES uso ON DELETE CASCADE,
     nec_agua         integer
 );
 
@@ -348,7 +349,7 @@ CREATE TABLE uso_urbano (
     clave_toma_urbana  text,
     descripcion        text,
     hect_equiparadas   numeric,
-    id_uso             integer,
+    id_uso             integer REFERENCES uso ON DELETE CASCADE,
     nec_agua           integer,
     nombre_toma_urbana text
 );
@@ -524,7 +525,7 @@ CREATE TABLE rel_cultivo_variedad (
 
 CREATE TABLE uso_cultivo (
     id                          serial PRIMARY KEY,
-    etc                         numeric,
+    etc                         numeric DEFAULT 0,
     fecha_nh                    date,
     fecha_siembra               date,
     id_cultivo                  integer,
@@ -532,21 +533,21 @@ CREATE TABLE uso_cultivo (
     id_rel_zona_regadio_cultivo integer,
     id_uso                      integer,
     id_uso_agricola             integer,
-    nhb                         numeric,
-    nhn                         numeric,
-    precipitacion               numeric
+    nhb                         numeric DEFAULT 0,
+    nhn                         numeric DEFAULT 0,
+    precipitacion               numeric DEFAULT 0
 );
 
 CREATE TABLE uso_cultivo_precario (
     id              serial PRIMARY KEY,
-    etc             numeric,
+    etc             numeric DEFAULT 0,
     fecha_nh        date,
     fecha_siembra   date,
     id_cultivo      integer,
     id_uso_precario integer,
-    nhb             numeric,
-    nhn             numeric,
-    precipitacion   numeric
+    nhb             numeric DEFAULT 0,
+    nhn             numeric DEFAULT 0,
+    precipitacion   numeric DEFAULT 0
 );
 
 CREATE TABLE rel_uso_cultivo_mes_nh (
@@ -1349,6 +1350,12 @@ CREATE TABLE gasto_aplicacion_ha_riego (
 
 -- The community's own row (Comunidad.LoadComunidad reads the first row; puerto_smtp must be set).
 INSERT INTO comunidad (nombre, puerto_smtp) VALUES ('Comunidad de Regantes', 587);
+
+-- The irrigation types a parcel's equipment is recorded under: each Riego* class finds its type by
+-- the name in its Riego*_conf.xml (tipo_riego/denominacion).
+INSERT INTO tipo_riego (riego, descripcion) VALUES ('Aspersión', 'Riego por aspersión'),
+    ('Goteo', 'Riego por goteo'), ('Pivot', 'Pívot'), ('Ranger', 'Ranger (lateral de avance)'),
+    ('Surco', 'Riego por surcos'), ('Tablar', 'Riego por tablares');
 
 -- The single settings row that CadorPropiedades.Load/Update read and update (never inserted by
 -- the code); every numeric field, debug and the last reception date must be set. The CADOR

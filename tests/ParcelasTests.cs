@@ -17,11 +17,16 @@ public class ParcelasTests
     static readonly int Paraje = Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + Run);
     static readonly int Sector = Id("insert into sector (nombre) values (@p0) returning id", "Sector " + Run);
     static readonly int Suelo = Id("insert into suelo (nombre) values (@p0) returning id", "Suelo " + Run);
-    static readonly int Ana = Id("insert into usuario (nombre, apellido1, apellido2) values ('Ana', @p0, 'Gil') returning id", "Lopez" + Run);
-    static readonly int Luis = Id("insert into usuario (nombre, apellido1, apellido2) values ('Luis', @p0, 'Sanz') returning id", "Perez" + Run);
+    static readonly int Ana = Usuario("Ana", "Lopez" + Run, "Gil");
+    static readonly int Luis = Usuario("Luis", "Perez" + Run, "Sanz");
     static int parcelas;
 
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
+    static int Usuario(string nombre, string apellido1, string apellido2)
+    {
+        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda) "
+            + "values (@p0, @p1, @p2, false, false, false, true, 0, 0, 0) returning id", nombre, apellido1, apellido2);
+    }
     static double Sup(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
     static string[] Codigos(XElement r) { return r.Valores("item").Where(v => v.Length > 0).ToArray(); }
 
