@@ -78,7 +78,8 @@ public class ParcelasTests
         Assert.Equal("3", NuevaParcela("17", 5, 3, 0).Valor("SupRiego"));
     }
 
-    // Job 24: searches by several conditions, owner's names, municipality, cadastral id, line and hydrant.
+    // Job 24: searches by several conditions, owner's names, municipality, cadastral id, hydrant and
+    // the line of the hydrant that serves the parcel's use.
     [Fact]
     public void J24_SearchParcels()
     {
@@ -89,17 +90,14 @@ public class ParcelasTests
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByMunicipio", Municipio.ToString()).Valores("Id"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByIdCatastro", CodMunicipio + "%").Valores("Id"));
 
-        // A hydrant on a line, tied to a parcel whose use is then served by it; another parcel's use
-        // names the hydrant itself.
+        // A hydrant on a line, tied to a parcel whose agricultural use it then serves.
         int linea = Id("insert into linea_hidraulica (nombre) values (@p0) returning id", "Linea " + Run);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
         int hidrante = Id("insert into punto_hidrante (nombre, id_secundario_toma) values (@p0, @p1) returning id", "H" + Run, secundario);
-        int conHidrante = Parcela(0);
-        Db.Scalar("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1)", hidrante, conHidrante);
-        Soap.Call("ParcelaManager", "UpdateParcela", conHidrante, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
+        Db.Scalar("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1)", hidrante, p);
+        Soap.Call("ParcelaManager", "UpdateParcela", p, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
             Paraje.ToString(), (parcelas + 100).ToString(), "7", "a", 2.0, 10.0, "", "", 0.0, "");
-        Assert.Contains(conHidrante.ToString(), Soap.Call("ParcelaManager", "GetListaByHidrante", "H" + Run).Valores("Id"));
-        Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", idp, hidrante.ToString(), 0.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
+        Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByHidrante", "H" + Run).Valores("Id"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByLinea", "Linea " + Run).Valores("Id"));
     }
 

@@ -719,8 +719,8 @@ namespace QUAVALIO
 		[ SoapMethod (SoapAction="uri:ParcelaManager/GetListaByLinea")]
 		public Parcela [] GetListaByLinea(string nombre_linea)
 		{
-			string where = "linea_hidraulica.nombre LIKE '%" + EscaparComillas(nombre_linea) + "%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = uso.id_punto_hidrante AND uso.id_parcela = parcela.id";
-			return this.GetListaByWhere("parcela, linea_hidraulica, secundario_linea, punto_hidrante, uso", where);
+			string where = "linea_hidraulica.nombre LIKE '%" + EscaparComillas(nombre_linea) + "%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante AND uso.id_parcela = parcela.id";
+			return this.GetListaByWhere("parcela, linea_hidraulica, secundario_linea, punto_hidrante, rel_hidrante_parcela, uso", where);
 		}
 		[ SoapMethod (SoapAction="uri:ParcelaManager/GetListaByHidrante")]
 		public Parcela [] GetListaByHidrante(string nombre_hidrante)
