@@ -51,20 +51,49 @@ namespace Servidor
         {
             string accion = requestHeaders["SOAPAction"] as string;
             string uri = requestHeaders[CommonTransportKeys.RequestUri] as string;
-            MethodInfo metodo = requestMsg == null && accion != null && uri != null ? Metodo(uri, accion.Trim('"')) : null;
+            MethodInfo metodo = null;
+            if (requestMsg == null && accion != null && uri != null)
+            {
+                var copia = new MemoryStream();
+                requestStream.CopyTo(copia);
+                copia.Position = 0;
+                requestStream = copia;
+                metodo = Metodo(uri, accion.Trim('"'), NombreLlamado(copia));
+                copia.Position = 0;
+            }
             if (metodo == null)
                 return siguiente.ProcessMessage(sinkStack, requestMsg, requestHeaders, requestStream, out responseMsg, out responseHeaders, out responseStream);
 
+            try { return Procesar(metodo, uri, requestStream, out responseMsg, out responseHeaders, out responseStream); }
+            catch (Exception e)
+            {
+                // A request whose arguments can't be read gets a SOAP fault, as from Mono's sink.
+                responseMsg = null;
+                responseStream = Escribir(metodo, new SoapFault("Server", " **** " + e.GetType() + " - " + e.Message, null, null));
+                responseHeaders = new TransportHeaders();
+                responseHeaders["Content-Type"] = "text/xml; charset=\"utf-8\"";
+                responseHeaders["__HttpStatusCode"] = "500";
+                return ServerProcessing.Complete;
+            }
+        }
+
+        ServerProcessing Procesar(MethodInfo metodo, string uri, Stream requestStream, out IMessage responseMsg, out ITransportHeaders responseHeaders, out Stream responseStream)
+        {
             ParameterInfo[] ps = metodo.GetParameters();
             var llamada = new SoapMessage
             {
                 MethodName = metodo.Name,
                 XmlNameSpace = SoapServices.GetXmlNamespaceForMethodCall(metodo),
                 ParamNames = ps.Select(p => p.Name).ToArray(),
-                ParamTypes = ps.Select(p => Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType).ToArray()
+                // Dates are read as text (Mono's reader can't build a DateTime from an element)
+                // and converted below, as Mono's own formatter sink does.
+                ParamTypes = ps.Select(p => Subyacente(p) == typeof(DateTime) ? typeof(string) : Subyacente(p)).ToArray()
             };
             var formato = new SoapFormatter { TopObject = llamada, FilterLevel = TypeFilterLevel.Full };
             formato.Deserialize(requestStream);
+            for (int i = 0; i < ps.Length; i++)
+                if (llamada.ParamValues[i] != null && !Subyacente(ps[i]).IsInstanceOfType(llamada.ParamValues[i]))
+                    llamada.ParamValues[i] = Convert.ChangeType(llamada.ParamValues[i], Subyacente(ps[i]));
 
             var cabeceras = new ArrayList
             {
@@ -76,39 +105,76 @@ namespace Servidor
             if (llamada.Headers != null) cabeceras.AddRange(llamada.Headers);
             var respuesta = (IMethodReturnMessage)ChannelServices.SyncDispatchMessage(new MethodCall((Header[])cabeceras.ToArray(typeof(Header))));
 
-            object salida;
-            if (respuesta.Exception != null)
-                salida = new SoapFault("Server", " **** " + respuesta.Exception.GetType() + " - " + respuesta.Exception.Message, null, null);
-            else
-                salida = new SoapMessage
+            Exception fallo = respuesta.Exception;
+            responseStream = null;
+            if (fallo == null)
+            {
+                try
                 {
-                    MethodName = metodo.Name + "Response",
-                    XmlNameSpace = SoapServices.GetXmlNamespaceForMethodResponse(metodo),
-                    ParamNames = metodo.ReturnType == typeof(void) ? new string[0] : new[] { "return" },
-                    ParamValues = metodo.ReturnType == typeof(void) ? new object[0] : new[] { respuesta.ReturnValue },
-                    ParamTypes = metodo.ReturnType == typeof(void) ? new Type[0] : new[] { metodo.ReturnType },
-                    Headers = new Header[0]
-                };
-            responseStream = new MemoryStream();
-            new SoapFormatter { SurrogateSelector = new CulturaServidor(metodo.DeclaringType.Assembly, System.Threading.Thread.CurrentThread.CurrentCulture) }.Serialize(responseStream, salida);
-            responseStream.Position = 0;
+                    responseStream = Escribir(metodo, new SoapMessage
+                    {
+                        MethodName = metodo.Name + "Response",
+                        XmlNameSpace = SoapServices.GetXmlNamespaceForMethodResponse(metodo),
+                        ParamNames = metodo.ReturnType == typeof(void) ? new string[0] : new[] { "return" },
+                        ParamValues = metodo.ReturnType == typeof(void) ? new object[0] : new[] { respuesta.ReturnValue },
+                        ParamTypes = metodo.ReturnType == typeof(void) ? new Type[0] : new[] { metodo.ReturnType },
+                        Headers = new Header[0]
+                    });
+                }
+                catch (Exception e) { fallo = e; }
+            }
+            if (fallo != null)
+                Console.Error.WriteLine(metodo.DeclaringType.Name + "." + metodo.Name + ": " + fallo);
+            if (fallo != null)
+                responseStream = Escribir(metodo, new SoapFault("Server", " **** " + fallo.GetType() + " - " + fallo.Message, null, null));
             responseHeaders = new TransportHeaders();
             responseHeaders["Content-Type"] = "text/xml; charset=\"utf-8\"";
-            if (respuesta.Exception != null) responseHeaders["__HttpStatusCode"] = "500";
+            if (fallo != null) responseHeaders["__HttpStatusCode"] = "500";
             responseMsg = respuesta;
             return ServerProcessing.Complete;
         }
 
+        static Stream Escribir(MethodInfo metodo, object salida)
+        {
+            var flujo = new MemoryStream();
+            new SoapFormatter { SurrogateSelector = new CulturaServidor(metodo.DeclaringType.Assembly, System.Threading.Thread.CurrentThread.CurrentCulture) }.Serialize(flujo, salida);
+            flujo.Position = 0;
+            return flujo;
+        }
+
+        static Type Subyacente(ParameterInfo p)
+        {
+            return Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType;
+        }
+
         // The manager method a SOAP call names: the type registered for the object URI, the method
-        // from the SOAPAction (its SoapMethod attribute, else "<namespace>#<method>").
-        static MethodInfo Metodo(string uri, string accion)
+        // named by the body's element (several methods share one SoapAction), the SOAPAction
+        // choosing among overloads.
+        static MethodInfo Metodo(string uri, string accion, string nombre)
         {
             string objeto = uri.TrimStart('/');
             var registrado = RemotingConfiguration.GetRegisteredWellKnownServiceTypes().FirstOrDefault(t => t.ObjectUri == objeto);
-            if (registrado == null) return null;
-            var metodos = registrado.ObjectType.GetMethods(BindingFlags.Public | BindingFlags.Instance);
-            return metodos.FirstOrDefault(m => SoapServices.GetSoapActionFromMethodBase(m) == accion)
-                ?? metodos.FirstOrDefault(m => accion.EndsWith("#" + m.Name) || accion.EndsWith("/" + m.Name));
+            if (registrado == null || nombre == null) return null;
+            var metodos = registrado.ObjectType.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == nombre).ToArray();
+            return metodos.FirstOrDefault(m => SoapServices.GetSoapActionFromMethodBase(m) == accion) ?? metodos.FirstOrDefault();
+        }
+
+        static string NombreLlamado(Stream peticion)
+        {
+            try
+            {
+                using (var lector = System.Xml.XmlReader.Create(peticion, new System.Xml.XmlReaderSettings { CloseInput = false }))
+                {
+                    while (lector.Read())
+                        if (lector.NodeType == System.Xml.XmlNodeType.Element && lector.LocalName == "Body")
+                        {
+                            while (lector.Read() && lector.NodeType != System.Xml.XmlNodeType.Element) { }
+                            return lector.NodeType == System.Xml.XmlNodeType.Element ? lector.LocalName : null;
+                        }
+                }
+            }
+            catch (System.Xml.XmlException) { }
+            return null;
         }
 
         public void AsyncProcessResponse(IServerResponseChannelSinkStack sinkStack, object state, IMessage msg, ITransportHeaders headers, Stream stream)

@@ -24,8 +24,8 @@ public class ParcelasTests
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
     static int Usuario(string nombre, string apellido1, string apellido2)
     {
-        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda) "
-            + "values (@p0, @p1, @p2, false, false, false, true, 0, 0, 0) returning id", nombre, apellido1, apellido2);
+        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego) "
+            + "values (@p0, @p1, @p2, false, false, false, true, 0, 0, 0, 0, 0, 0) returning id", nombre, apellido1, apellido2);
     }
     static double Sup(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
     static string[] Codigos(XElement r) { return r.Valores("item").Where(v => v.Length > 0).ToArray(); }
