@@ -116,30 +116,38 @@ namespace QUAVALIO {
             return c;
         }
 
+        // The client is the ClientID of the remoting call context; without one, the thread name
+        // (scheduled tasks). Mono names every pool thread "Thread Pool Worker", so the thread name
+        // alone cannot tell remoting clients apart.
+        private static string Cliente() {
+            object id = System.Runtime.Remoting.Messaging.CallContext.GetData("ClientID");
+            return id != null ? id.ToString() : Thread.CurrentThread.Name;
+        }
+
         public AccesoDB conexion() {
-            // The per-client database is keyed by thread name. Unnamed threads, and threads never
-            // passed to SetBaseDeDatos, get the database named in the XML.
-            if (Thread.CurrentThread.Name != null && tabla_conexiones.Contains(Thread.CurrentThread.Name)) {
-                return this.conexion((string)tabla_conexiones[Thread.CurrentThread.Name]);
+            // The per-client database is keyed by Cliente(). Calls without a client id, and clients
+            // never passed to SetBaseDeDatos, get the database named in the XML.
+            if (Cliente() != null && tabla_conexiones.Contains(Cliente())) {
+                return this.conexion((string)tabla_conexiones[Cliente()]);
             }
             else return conexion(nombre);
         }
 
         public bool SetBaseDeDatos(string nombre) {
-            // Hashtable throws on a null key, so this must run on a named thread. A later call
-            // replaces the earlier choice for that name.
-            tabla_conexiones[Thread.CurrentThread.Name]=nombre;
-            _logger.Info("Set DB: " + nombre +" for ClientID: "+Thread.CurrentThread.Name);
+            // Hashtable throws on a null key, so this needs a client id or a named thread. A later
+            // call replaces the earlier choice for that client.
+            tabla_conexiones[Cliente()]=nombre;
+            _logger.Info("Set DB: " + nombre +" for ClientID: "+Cliente());
 
             return true;
         }
 
         public string GetBaseDeDatos() {
             _logger.Info("entro en GetBaseDeDatos");
-            if (Thread.CurrentThread.Name != null) {
-                if (tabla_conexiones.Contains(Thread.CurrentThread.Name)) {
-                    _logger.Debug("ClientID: "+Thread.CurrentThread.Name);
-                    return tabla_conexiones[Thread.CurrentThread.Name].ToString();
+            if (Cliente() != null) {
+                if (tabla_conexiones.Contains(Cliente())) {
+                    _logger.Debug("ClientID: "+Cliente());
+                    return tabla_conexiones[Cliente()].ToString();
                 }
                 else {
                     _logger.Debug("No Thread Create for Client: ");
