@@ -186,7 +186,8 @@ namespace QUAVALIO
             codigoBat = codigoBat + "createdb.exe -U " + conf.getUsuario();
             codigoBat = codigoBat + " -h " + conf.getServidor();
             codigoBat = codigoBat + " -p " + conf.getPuerto();
-            codigoBat = codigoBat + " -O postgres  -T template0 -E UTF8 -D pg_default --lc-collate=Spanish_Spain.1252 --lc-ctype=Spanish_Spain.1252 " + nombreDestino;
+            // PostgreSQL here has no Windows locale names (Spanish_Spain.1252); C.UTF-8 is installed.
+            codigoBat = codigoBat + " -O postgres  -T template0 -E UTF8 -D pg_default --lc-collate=C.UTF-8 --lc-ctype=C.UTF-8 " + nombreDestino;
             codigoBat = codigoBat + "\r\n";
 
             PasoExportarHistorico = "A3";
