@@ -198,7 +198,7 @@ namespace QUAVALIO
                 if (A_Id == null)
                 {
 
-                    database.SetInsert("Sector");
+                    database.SetInsert("sector");
                     database.SetInsertCampos("nombre");
                     database.SetInsertValores(Utilidades.ComprobarNulo(A_Nombre));
 
