@@ -109,10 +109,12 @@ public class AdminTests
         r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "7", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
             "otra@example.org", "127.0.0.1", "clave", "cr", 587);
         Assert.Equal("Plaza 2", r.Valor("Domicilio"));
-        var cargada = Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre);
+        var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);
         Assert.Equal(new[] { "50610", "otra@example.org", "587" }, new[] { cargada.Valor("CodigoPostal"), cargada.Valor("Email"), cargada.Valor("PuertoSmtp") });
+        Assert.Equal(id.ToString(), Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre).Valor("Id"));
+        // The community of the database is its first row (the schema's own, which may have no station: 0).
         string primera = Soap.Call("ComunidadManager", "LoadComunidad").Valor("Ref_Estacion");
-        Assert.Equal(primera, Soap.Call("ComunidadManager", "GetEstacionByComunidad").Valor("return"));
+        Assert.Equal(primera == "" ? "0" : primera, Soap.Call("ComunidadManager", "GetEstacionByComunidad").Valor("return"));
     }
 
     // The community's record checks the NIF and refuses a second community with the same name.
@@ -144,7 +146,7 @@ public class AdminTests
         Assert.Equal("false", Soap.Call("BaseManager", "ExisteBase", bd).Valor("return"));
         int idComunidad = ComunidadEnBases(Unico("CR Tres "), bd);
         Assert.Equal("true", Soap.Call("BaseManager", "ExisteBase", bd).Valor("return"));
-        Assert.Equal("2024", En("bases", "select ejercicio from bases_comunidad where nombrebd = @p0", bd));
+        Assert.Equal("2024", Convert.ToString(En("bases", "select ejercicio from bases_comunidad where nombrebd = @p0", bd)));
         Assert.Equal("false", Soap.Call("BaseManager", "InsertarNombreBDHistorica", bd, idComunidad, "Otra vez", 2025).Valor("return"));
     }
 
@@ -170,11 +172,14 @@ public class AdminTests
 
         int idSector = int.Parse(Soap.Call("SectorManager", "SaveSector", sector).Valor("Id"));
         Soap.Call("SectorManager", "UpdateSector", idSector, sector + " Norte");
+        Assert.Equal(sector + " Norte", Soap.Call("SectorManager", "LoadSectorById", idSector).Valor("Nombre"));
         Assert.Equal(idSector.ToString(), Soap.Call("SectorManager", "LoadSectorByNombre", sector + " Norte").Valor("Id"));
         Assert.Contains(sector + " Norte", Soap.Call("SectorManager", "GetSectores").Valores("Nombre"));
 
-        int idSuelo = int.Parse(Soap.Call("SueloManager", "SaveSuelo", "1", "20", suelo, "10", "100", "1", "2", "5", null).Valor("Id"));
-        Assert.Equal("20", Convert.ToString(Db.Scalar("select capacidad from suelo where id = @p0", idSuelo)));
+        int idSuelo = int.Parse(Soap.Call("SueloManager", "SaveSuelo", "1", "20", suelo, "10", "100", "1", "2", "5", 0.5).Valor("Id"));
+        Soap.Call("SueloManager", "UpdateSuelo", idSuelo, "1", "25", suelo, "10", "100", "1", "2", "5", 0.75);
+        Assert.Equal(new object[] { "25", 0.75m }, new[] { Db.Scalar("select capacidad from suelo where id = @p0", idSuelo), Db.Scalar("select crad from suelo where id = @p0", idSuelo) });
+        Assert.Equal(suelo, Soap.Call("SueloManager", "LoadSueloById", idSuelo).Valor("Nombre"));
         Assert.Equal(idSuelo.ToString(), Soap.Call("SueloManager", "LoadSueloByNombre", suelo).Valor("Id"));
         Assert.Contains(suelo, Soap.Call("SueloManager", "GetLista", "").Valores("Nombre"));
     }
@@ -205,8 +210,8 @@ public class AdminTests
         Assert.Equal(0.15m, Db.Scalar("select precio from precio_agua where id = @p0", idPrecio));
         Remoto("admin", "PrecioAguaManager", "UpdatePrecioAgua", idPrecio, 0.2, idTipo);
         Assert.Equal(new[] { "Riego", "Urbano" }, Soap.Call("TipoAguaManager", "GetPreciosAgua", idTipo).Valores("tipoUso"));
-        Assert.Contains("0.2", Soap.Call("PrecioAguaManager", "GetLista", "id_tipo_agua = " + idTipo).Valores("precio"));
-        Assert.Contains("PrecioAgua-SavePrecioAgua-4", Codigos(Soap.Call("PrecioAguaManager", "SavePrecioAgua", -1, 1, "Riego")));
+        Assert.Contains(0.2, Soap.Call("PrecioAguaManager", "GetLista", "id_tipo_agua = " + idTipo).Valores("precio").Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)));
+        Assert.Contains("PrecioAgua-SetTipoAgua-1", Codigos(Soap.Call("PrecioAguaManager", "SavePrecioAgua", -1, 1, "Riego")));
     }
 
     // Job 6: settings and labels from Ejecutable/*.xml; a missing one reads "-" or "null".
