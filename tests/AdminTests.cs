@@ -27,6 +27,9 @@ public class AdminTests
         }
     }
 
+    // A row inserted in the database of conf.xml; its id.
+    static int Fila(string sql, params object[] valores) { return Convert.ToInt32(Db.Scalar(sql + " returning id", valores)); }
+
     static string[] Codigos(XElement r) { return r.Valores("item"); }
 
     // A .NET remoting client, as the program's clients are: each call carries the client's
@@ -97,7 +100,7 @@ public class AdminTests
     [Fact]
     public void J2_FichaDeLaComunidad()
     {
-        string estacion = Convert.ToString(Db.Scalar("insert into estacion(codigo, nombre) values ('9001', 'Estacion') returning id"));
+        string estacion = Fila("insert into estacion(codigo, nombre) values ('9001', 'Estacion')").ToString();
         string municipio = Municipio();
         string nombre = Unico("CR Bardenas ");
         var r = Soap.Call("ComunidadManager", "SaveComunidad", "7", "50600", "Calle Mayor 1", municipio, "G50000009", nombre, "976000000", estacion,
@@ -121,7 +124,7 @@ public class AdminTests
     [Fact]
     public void J2_NifNoValidoYNombreRepetido()
     {
-        string estacion = Convert.ToString(Db.Scalar("insert into estacion(codigo, nombre) values ('9002', 'Estacion') returning id"));
+        string estacion = Fila("insert into estacion(codigo, nombre) values ('9002', 'Estacion')").ToString();
         string municipio = Municipio();
         string nombre = Unico("CR Repetida ");
         Func<string, XElement> guardar = nif => Soap.Call("ComunidadManager", "SaveComunidad", "", "50600", "Calle", municipio, nif, nombre, "", estacion, "", "", "", "", 587);
@@ -282,9 +285,9 @@ public class AdminTests
         Assert.Equal(0L, Db.Scalar("select count(*) from gasto_especial"));
 
         // A billed concession is picked into tmpconcesiones, then deleted; an unbilled one stays.
-        int facturada = Convert.ToInt32(Db.Scalar("insert into concesion(numero_vale) values ('900001') returning id"));
-        int pendiente = Convert.ToInt32(Db.Scalar("insert into concesion(numero_vale) values ('900002') returning id"));
-        int uso = Convert.ToInt32(Db.Scalar("insert into uso(tipo) values ('A') returning id"));
+        int facturada = Fila("insert into concesion(numero_vale) values ('900001')");
+        int pendiente = Fila("insert into concesion(numero_vale) values ('900002')");
+        int uso = Fila("insert into uso(tipo) values ('A')");
         Db.Scalar("insert into rel_concesion_uso(id_concesion, id_uso, id_factura) values (@p0, @p2, 1), (@p1, @p2, null)", facturada, pendiente, uso);
         Assert.Equal("true", Soap.Call("UtilidadesManager", "SetConsumoPeticiones").Valor("return"));
         Assert.Equal(1L, Db.Scalar("select count(*) from tmpconcesiones where id = @p0", facturada));
@@ -293,13 +296,19 @@ public class AdminTests
         Assert.NotNull(Db.Scalar("select id from concesion where id = @p0", pendiente));
         Assert.Null(Db.Scalar("select 1 from information_schema.tables where table_name = 'tmpconcesiones'"));
 
-        // Meter consumption: the temp table of last billed readings is built, then used and dropped.
+        // Meter consumption: the temp table of last billed readings is built, then used and
+        // dropped; the consumption read on a retired meter goes.
+        int lectura = Fila("insert into lectura_punto_hidrante(id_contador_punto_hidrante, numero_lectura, lectura_contador) values (@p0, 1, 100)",
+            Fila("insert into contador_punto_hidrante(activo) values (false)"));
+        int consumo = Fila("insert into consumo_total_lecturas_contador(consumo_total) values (100)");
+        Db.Scalar("insert into lecturas_punto_hidrante_consumo_total_lecturas(id_lectura, id_consumo_total_lectura) values (@p0, @p1)", lectura, consumo);
         Assert.Equal("true", Soap.Call("UtilidadesManager", "SetConsumoContadores").Valor("return"));
         Assert.Equal("true", Soap.Call("UtilidadesManager", "DeleteConsumoContadores").Valor("return"));
+        Assert.Null(Db.Scalar("select id from consumo_total_lecturas_contador where id = @p0", consumo));
         Assert.Null(Db.Scalar("select 1 from information_schema.tables where table_name = 'tmp_lecturas_punto_hidrante'"));
 
         // Historic uses: a use that is neither active nor in a concession or a consumption goes.
-        int historico = Convert.ToInt32(Db.Scalar("insert into uso(tipo) values ('A') returning id"));
+        int historico = Fila("insert into uso(tipo) values ('A')");
         Assert.Equal("true", Soap.Call("UtilidadesManager", "DeleteUsosHistoricos").Valor("return"));
         Assert.Null(Db.Scalar("select id from uso where id = @p0", historico));
         Assert.NotNull(Db.Scalar("select id from uso where id = @p0", uso));
