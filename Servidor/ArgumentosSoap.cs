@@ -50,11 +50,20 @@ namespace Servidor
         public ServerProcessing ProcessMessage(IServerChannelSinkStack pila, IMessage peticion, ITransportHeaders cabeceras, Stream flujo,
             out IMessage respuesta, out ITransportHeaders cabecerasRespuesta, out Stream flujoRespuesta)
         {
-            string url = (string)cabeceras[CommonTransportKeys.RequestUri], uri, accion = cabeceras["SOAPAction"] as string;
+            string url = (string)cabeceras[CommonTransportKeys.RequestUri], uri;
             canal.Parse(url, out uri);
-            Type tipo = peticion == null && accion != null ? RemotingServices.GetServerTypeForUri(uri ?? url) : null;
-            string metodo = accion == null ? null : accion.Trim('"').Substring(accion.Trim('"').LastIndexOf('/') + 1);
-            MethodInfo m = tipo == null ? null : tipo.GetMethods().FirstOrDefault(x => x.Name == metodo && x.GetParameters().Any(p => Nullable.GetUnderlyingType(p.ParameterType) != null));
+            Type tipo = peticion == null && cabeceras["SOAPAction"] != null ? RemotingServices.GetServerTypeForUri(uri ?? url) : null;
+            MethodInfo m = null;
+            if (tipo != null)
+            {
+                var copia = new MemoryStream();
+                flujo.CopyTo(copia);
+                copia.Position = 0;
+                string metodo = Metodo(copia);
+                m = tipo.GetMethods().FirstOrDefault(x => x.Name == metodo && x.GetParameters().Any(p => Nullable.GetUnderlyingType(p.ParameterType) != null));
+                flujo = copia;
+                flujo.Position = 0;
+            }
             if (m == null)
                 return siguiente.ProcessMessage(pila, peticion, cabeceras, flujo, out respuesta, out cabecerasRespuesta, out flujoRespuesta);
 
@@ -81,6 +90,16 @@ namespace Servidor
             new SoapFormatter().Serialize(flujoRespuesta, sobre);
             flujoRespuesta.Position = 0;
             return fin;
+        }
+
+        // The name of the method called: the first element inside the SOAP Body.
+        static string Metodo(Stream flujo)
+        {
+            var lector = System.Xml.XmlReader.Create(flujo, new System.Xml.XmlReaderSettings { CloseInput = false });
+            if (!lector.ReadToFollowing("Body", "http://schemas.xmlsoap.org/soap/envelope/")) return null;
+            while (lector.Read())
+                if (lector.NodeType == System.Xml.XmlNodeType.Element) return lector.LocalName;
+            return null;
         }
 
         public void AsyncProcessResponse(IServerResponseChannelSinkStack pila, object estado, IMessage mensaje, ITransportHeaders cabeceras, Stream flujo)
