@@ -103,21 +103,26 @@ public class AdminTests
         string estacion = Fila("insert into estacion(codigo, nombre) values ('9001', 'Estacion')").ToString();
         string municipio = Municipio();
         string nombre = Unico("CR Bardenas ");
-        var r = Soap.Call("ComunidadManager", "SaveComunidad", "7", "50600", "Calle Mayor 1", municipio, "G50000009", nombre, "976000000", estacion,
-            "cr@example.org", "127.0.0.1", "clave", "cr", 2525);
-        int id = int.Parse(r.Valor("Id"));
-        Assert.Equal(nombre, Db.Scalar("select nombre from comunidad where id = @p0", id));
-        Assert.Equal(estacion, r.Valor("Ref_Estacion"));
+        // The database keeps one community, its own: the one saved here goes again at the end.
+        try
+        {
+            var r = Soap.Call("ComunidadManager", "SaveComunidad", "7", "50600", "Calle Mayor 1", municipio, "G50000009", nombre, "976000000", estacion,
+                "cr@example.org", "127.0.0.1", "clave", "cr", 2525);
+            int id = int.Parse(r.Valor("Id"));
+            Assert.Equal(nombre, Db.Scalar("select nombre from comunidad where id = @p0", id));
+            Assert.Equal(estacion, r.Valor("Ref_Estacion"));
 
-        r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "7", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
-            "otra@example.org", "127.0.0.1", "clave", "cr", 587);
-        Assert.Equal("Plaza 2", r.Valor("Domicilio"));
-        var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);
-        Assert.Equal(new[] { "50610", "otra@example.org", "587" }, new[] { cargada.Valor("CodigoPostal"), cargada.Valor("Email"), cargada.Valor("PuertoSmtp") });
-        Assert.Equal(id.ToString(), Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre).Valor("Id"));
-        // The community of the database is its first row (the schema's own, which may have no station: 0).
-        string primera = Soap.Call("ComunidadManager", "LoadComunidad").Valor("Ref_Estacion");
-        Assert.Equal(primera == "" ? "0" : primera, Soap.Call("ComunidadManager", "GetEstacionByComunidad").Valor("return"));
+            r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "7", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
+                "otra@example.org", "127.0.0.1", "clave", "cr", 587);
+            Assert.Equal("Plaza 2", r.Valor("Domicilio"));
+            var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);
+            Assert.Equal(new[] { "50610", "otra@example.org", "587" }, new[] { cargada.Valor("CodigoPostal"), cargada.Valor("Email"), cargada.Valor("PuertoSmtp") });
+            Assert.Equal(id.ToString(), Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre).Valor("Id"));
+            // LoadComunidad and GetEstacionByComunidad read the table's first row (no station: 0).
+            Assert.Equal(Convert.ToString(Db.Scalar("select id from comunidad limit 1")), Soap.Call("ComunidadManager", "LoadComunidad").Valor("Id"));
+            Assert.Equal(Convert.ToString(Db.Scalar("select coalesce(id_estacion, 0) from comunidad limit 1")), Soap.Call("ComunidadManager", "GetEstacionByComunidad").Valor("return"));
+        }
+        finally { Db.Scalar("delete from comunidad where nombre = @p0", nombre); }
     }
 
     // The community's record checks the NIF and refuses a second community with the same name.
@@ -128,9 +133,13 @@ public class AdminTests
         string municipio = Municipio();
         string nombre = Unico("CR Repetida ");
         Func<string, XElement> guardar = nif => Soap.Call("ComunidadManager", "SaveComunidad", "", "50600", "Calle", municipio, nif, nombre, "", estacion, "", "", "", "", 587);
-        Assert.Equal(new[] { "Comunidad-SetNif-1", "Comunidad-SaveComunidad-2" }, Codigos(guardar("G50000000")));
-        Assert.NotNull(guardar("G50000009").Valor("Id"));
-        Assert.Contains("Comunidad-SaveComunidad-1", Codigos(guardar("G50000009")));
+        try
+        {
+            Assert.Equal(new[] { "Comunidad-SetNif-1", "Comunidad-SaveComunidad-2" }, Codigos(guardar("G50000000")));
+            Assert.NotNull(guardar("G50000009").Valor("Id"));
+            Assert.Contains("Comunidad-SaveComunidad-1", Codigos(guardar("G50000009")));
+        }
+        finally { Db.Scalar("delete from comunidad where nombre = @p0", nombre); }
     }
 
     // Job 3: a fiscal year goes to the historic database, and its database is registered in
