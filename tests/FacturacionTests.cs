@@ -2,11 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
 using System.Xml.Linq;
 using Xunit;
 
@@ -27,18 +23,6 @@ public class FacturacionTests
         string id = r.Valor("Id");
         if (id == null) throw new Exception("no Id: " + string.Join(" ", r.Valores("item")) + r.Valor("faultstring") + r.Valor("StackTraceString"));
         return int.Parse(id);
-    }
-    // Methods with nullable parameters are called through a .NET remoting client with the binary
-    // formatter: Mono's SOAP sink converts each argument with Convert.ChangeType, which can't
-    // produce a Nullable<T>, so over SOAP only null reaches them.
-    static object B(string manager, string metodo, params object[] args)
-    {
-        if (ChannelServices.GetChannel("binario15") == null)
-            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "binario15" }, { "priority", 10 }, { "clientConnectionLimit", 50 } },
-                new BinaryClientFormatterSinkProvider()), false);
-        Type t = Assembly.LoadFrom(Path.Combine(Servidor.Raiz, "bin", "QUAVALIO.dll")).GetType("QUAVALIO." + manager);
-        object proxy = Activator.GetObject(t, "http://127.0.0.1:" + Servidor.Puerto + "/" + manager + ".soap");
-        return t.GetMethods().First(m => m.Name == metodo && m.GetParameters().Length == args.Length).Invoke(proxy, args);
     }
     static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
 
@@ -80,6 +64,45 @@ public class FacturacionTests
         return IdDe(C("ParcelaManager", "SaveParcela", usuario.ToString(), sector, suelo, Municipio(), paraje, Azar.Next(1, 99999).ToString(),
             Azar.Next(1, 999).ToString(), "a", riego, riego + 1, "", "", 0.0, ""));
     }
+    // A management unit with its water price for agricultural uses, a line, a secondary element,
+    // an intake and a hydrant (network rows, made directly); returns {unit, hydrant}.
+    static int[] Red(double precioAgua)
+    {
+        int agua = Id("insert into tipo_agua (nombre) values (@p0) returning id", "Agua " + Sufijo());
+        Db.Scalar("insert into precio_agua (id_tipo_agua, precio, tipo_uso) values (@p0, @p1, 'Agrícola')", agua, precioAgua);
+        int ug = Id("insert into unidad_gestion (nombre, id_tipo_agua) values (@p0, @p1) returning id", "UG " + Sufijo(), agua);
+        int linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "L " + Sufijo(), ug);
+        int sec = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
+        Db.Scalar("insert into secundario_toma (id_secundario_linea) values (@p0)", sec);
+        return new[] { ug, Id("insert into punto_hidrante (nombre, id_secundario_toma) values (@p0, @p1) returning id", "H" + Sufijo(), sec) };
+    }
+
+    // The use of the parcel served by the hydrant: through the hydrant-parcel link (the consumption
+    // charges' join) or the hydrant itself (the billing's join), as the managers set them.
+    static int UsoEnHidrante(int usuario, int parcela, int hidrante, bool porRelacion)
+    {
+        int uso = UsoDe(parcela);
+        if (porRelacion)
+        {
+            C("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, hidrante);
+            int rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0 and idpuntohidrante = @p1", parcela, hidrante);
+            IdDe(C("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.0, "", parcela.ToString(), rel.ToString(),
+                Num("select superficie from uso_agricola where id_uso = @p0", uso), usuario.ToString(), usuario.ToString(), usuario.ToString()));
+        }
+        else Assert.Equal("true", C("PuntoHidranteManager", "AddUsoHidrante", uso, hidrante).Valor("return"));
+        return uso;
+    }
+
+    // A concession of m3 for the use in March 2024 (ConcesionManager, in one transaction).
+    static int Concesion(int uso, double m3)
+    {
+        var r = C("ConcesionManager", "SaveConcesion", 20.0, (int)m3, "08:00", "20:00", "01/03/2024", "02/03/2024", "", "28/02/2024", "V" + Sufijo(), true);
+        int c = IdDe(r), tr = int.Parse(r.Valor("Transaccion"));
+        C("ConcesionManager", "SaveUltimoUsoPorConcesion", 1, 12.0, m3, uso, c, tr);
+        Assert.Equal("true", C("ConcesionManager", "EjecutaTransaccion", c, tr).Valor("return"));
+        return c;
+    }
+
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
 
     // Job 71: a charge per hectare on uses: one use, the uses of a parcel, all uses in a
@@ -124,11 +147,11 @@ public class FacturacionTests
         Assert.Equal("true", C("GastoEspecialUsuarioManager", "CopyGastoUsuario", gasto, "Abono " + Sufijo(), "abono").Valor("return"));
         Assert.Equal(-30.0, Num("select a.total from gasto_aplicacion_usuario a join gasto_especial_usuario g on g.id = a.id_gasto_especial_usuario where g.nombre like 'Abono%' and a.id_usuario = @p0", ana));
 
-        B("GastoAplicacionUsuarioManager", "SaveGastoAplicacionUsuario", (double?)3.0, (double?)4.0, (double?)12.0, "Extra", (int?)ana, (int?)gasto);
+        IdDe(C("GastoAplicacionUsuarioManager", "SaveGastoAplicacionUsuario", 3.0, 4.0, 12.0, "Extra", ana, gasto));
         int extra = Id("select id from gasto_aplicacion_usuario where concepto = 'Extra' and id_usuario = @p0", ana);
         Assert.Equal("true", C("GastoAplicacionUsuarioManager", "UpdatePartialGastoAplicacionUsuario", extra.ToString(), 1.0, 4.0, 4.0).Valor("return"));
         Assert.Equal(4.0, Num("select total from gasto_aplicacion_usuario where id = @p0", extra));
-        Assert.True((bool)B("GastoAplicacionUsuarioManager", "DeleteGastoAplicacionUsuario", (int?)extra));
+        Assert.Equal("true", C("GastoAplicacionUsuarioManager", "DeleteGastoAplicacionUsuario", extra).Valor("return"));
         Assert.Equal(0, Id("select count(*) from gasto_aplicacion_usuario where id = @p0", extra));
     }
 
@@ -147,5 +170,54 @@ public class FacturacionTests
         Assert.Equal(7.0, Num("select total_gasto from gasto_aplicacion_parcela where id_gasto_especial_parcela = @p0 and id_parcela = @p1", fijo, p));
         Assert.Equal(Id("select count(*) from parcela"), Id("select count(*) from gasto_aplicacion_parcela where id_gasto_especial_parcela = @p0", fijo));
         Assert.Equal(new[] { "10" }, C("GastoEspecialParcelaManager", "GetGastosAplicacionParcela", gasto).Valores("TotalGasto"));
+    }
+
+    // Job 74: charges on consumption: metered total, concessions total and tiers of m3 per hectare,
+    // each queued in a transaction and written by EjecutaTransaccion.
+    [Fact]
+    public void J74_GastoEspecialPorConsumoConTramos()
+    {
+        int ana = Usuario("Consumo" + Sufijo());
+        int[] red = Red(0.1);
+        int uso = UsoEnHidrante(ana, Parcela(ana, 2), red[1], true);
+        string total = IdDe(C("ConsumoTotalManager", "SaveConsumoTotal", "12346")).ToString();
+        IdDe(C("ConsumoUsoContadorManager", "SaveConsumoUsoContador", total, "", "01/03/2024", "31/03/2024", uso.ToString(), "12345,6"));
+        Concesion(uso, 10000);
+        string ug = red[0].ToString();
+
+        int gasto = IdDe(C("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Derrama " + Sufijo(), "", "01/01/2024", "31/12/2024", "contadores", ug));
+        int tramo = IdDe(C("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "total", 25.0, 0, 0, gasto));
+        int tr = int.Parse(C("GastoEspecialConsumoManager", "AddTransaccion").Valor("return"));
+        Assert.Equal("true", C("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoContadorTotal", "Contador", "", 25.0, "01/01/2024", "31/12/2024", tramo, gasto, tr, "Todos", ug).Valor("return"));
+        Assert.Equal("true", C("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesTotal", "Vales", "", 30.0, "01/01/2024", "31/12/2024", tramo, gasto, tr, "Todos", ug).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from gasto_aplicacion_consumo where id_usuario = @p0", ana));
+        Assert.Equal("true", C("GastoEspecialConsumoManager", "EjecutaTransaccion", gasto, tr).Valor("return"));
+        Assert.Equal(308.65, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Contador'", ana));
+        Assert.Equal(300.0, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Vales'", ana));
+
+        // Tiers on 5000 m3/ha over 2 ha: 0-1000 at 10, 1000-4000 at 20, 4000-9000 at 40 per 1000 m3.
+        int tramos = IdDe(C("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Tramos " + Sufijo(), "", "01/01/2024", "31/12/2024", "concesiones", ug));
+        foreach (var t in new[] { new[] { 0, 1000, 10 }, new[] { 1000, 4000, 20 }, new[] { 4000, 9000, 40 } })
+            IdDe(C("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", (double)t[2], t[0], t[1], tramos));
+        Assert.Equal("true", C("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesTramos", tramos, "Todos", ug, "pagadoragua", false).Valor("return"));
+        Assert.Equal(new[] { 20.0, 120.0, 80.0 }, Enumerable.Range(0, 3).Select(i => Num("select a.total from gasto_aplicacion_consumo a join tramo_consumo_derrama t on t.id = a.id_tramo_consumo_derrama "
+            + "where t.id_gasto_especial_consumo = @p0 and a.id_usuario = @p1 order by t.limite_inferior offset @p2 limit 1", tramos, ana, i)));
+    }
+
+    // Job 75: per irrigated hectare: the area of the concessions with irrigation service, rounded
+    // up to the next half hectare, at the charge's price; the concessions are stamped with it.
+    [Fact]
+    public void J75_GastoPorHectareaRegada()
+    {
+        int ana = Usuario("HaRiego" + Sufijo());
+        int uso = UsoEnHidrante(ana, Parcela(ana, 2.3), Red(0.1)[1], true);
+        int concesion = Concesion(uso, 500);
+        int gasto = IdDe(C("GastoHaRiegoManager", "SaveGastoHaRiego", "6300", "Riego " + Sufijo(), "", 40.0, "01/01/2024", "31/12/2024", "media"));
+        int tr = int.Parse(C("FacturacionManager", "ComenzarTransaccion").Valor("return"));
+        Assert.Equal("true", C("GastoHaRiegoManager", "SetGastoAplicacionHaRiegoMediaHectareaSuperior", gasto, "01/01/2024", "31/12/2024", 40.0, tr).Valor("return"));
+        Assert.Equal("true", C("GastoHaRiegoManager", "EjecutaTransaccion", gasto, tr).Valor("return"));
+        Assert.Equal(2.5, Num("select superficie from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana));
+        Assert.Equal(100.0, Num("select total from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana));
+        Assert.Equal(Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana), Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
     }
 }

@@ -591,8 +591,8 @@ namespace QUAVALIO
 			string select ="SELECT a.id_usuario,";
             // superficie and total are computed with the same rounded expression, so total always
             // equals the stored superficie times the price, rounded to 4 decimals.
-            select += " round(0.5*ceil(coalesce(a.superficieregada,a.superficieregada,0)+ coalesce(b.superficieregada,b.superficieregada,0)/0.5),4) as superficie,";
-            select += " round(round(0.5*ceil(coalesce(a.superficieregada,a.superficieregada,0)+ coalesce(b.superficieregada,b.superficieregada,0)/0.5),4)*"+precioDB+",4) as total,";
+            select += " round(0.5*ceil((coalesce(a.superficieregada,a.superficieregada,0)+ coalesce(b.superficieregada,b.superficieregada,0))/0.5),4) as superficie,";
+            select += " round(round(0.5*ceil((coalesce(a.superficieregada,a.superficieregada,0)+ coalesce(b.superficieregada,b.superficieregada,0))/0.5),4)*"+precioDB+",4) as total,";
             select += " " + idGasto + " as idgasto";
             select += " FROM";
             // Subquery a adds up the agricultural area per user, and subquery b below adds up the
