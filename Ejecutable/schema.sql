@@ -1177,10 +1177,10 @@ CREATE TABLE precio_agua (
 
 CREATE TABLE facturacion (
     id                        serial PRIMARY KEY,
-    completo_email            boolean,
+    completo_email            boolean DEFAULT false,
     coniva                    boolean,
     enviada_contabilidad      boolean,
-    enviar_por_email          boolean,
+    enviar_por_email          boolean DEFAULT false,
     fecha_emision             date,
     fecha_fin                 date,
     fecha_inicio              date,
@@ -1194,8 +1194,8 @@ CREATE TABLE facturacion (
 CREATE TABLE factura (
     id                serial PRIMARY KEY,
     consumo_total     numeric,
-    electronica       boolean,
-    enviada_email     boolean,
+    electronica       boolean DEFAULT false,
+    enviada_email     boolean DEFAULT false,
     id_facturacion    integer,
     id_usuario        integer,
     importe_consumo   numeric,

@@ -15,7 +15,7 @@ public class FacturacionTests
     static string Sufijo() { return Guid.NewGuid().ToString("N").Substring(0, 6); }
     static readonly Random Azar = new Random();
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
-    static double Num(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
+    static double Num(string sql, params object[] a) { return Math.Round(Convert.ToDouble(Db.Scalar(sql, a)), 6); }
     static XElement C(string manager, string metodo, params object[] args) { return Soap.Call(manager, metodo, args); }
     // The Id of a saved record, or the failure with the reply's error codes.
     static int IdDe(XElement r)
@@ -74,7 +74,7 @@ public class FacturacionTests
         int linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "L " + Sufijo(), ug);
         int sec = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
         Db.Scalar("insert into secundario_toma (id_secundario_linea) values (@p0)", sec);
-        return new[] { ug, Id("insert into punto_hidrante (nombre, id_secundario_toma) values (@p0, @p1) returning id", "H" + Sufijo(), sec) };
+        return new[] { ug, IdDe(C("PuntoHidranteManager", "SavePuntoHidrante", 30.0, false, "", sec, false, "H" + Sufijo(), "", 6.0, 4.0, false, "", "manual", "", "")) };
     }
 
     // The use of the parcel served by the hydrant: through the hydrant-parcel link (the consumption
@@ -93,15 +93,39 @@ public class FacturacionTests
         return uso;
     }
 
-    // A concession of m3 for the use in March 2024 (ConcesionManager, in one transaction).
-    static int Concesion(int uso, double m3)
+    // A concession of m3 for the use in March of the year (ConcesionManager, in one transaction).
+    static int Concesion(int uso, double m3, int anyo = 2024)
     {
-        var r = C("ConcesionManager", "SaveConcesion", 20.0, (int)m3, "08:00", "20:00", "01/03/2024", "02/03/2024", "", "28/02/2024", "V" + Sufijo(), true);
+        var r = C("ConcesionManager", "SaveConcesion", 20.0, (int)m3, "08:00", "20:00", "01/03/" + anyo, "02/03/" + anyo, "", "28/02/" + anyo, "V" + Sufijo(), true);
         int c = IdDe(r), tr = int.Parse(r.Valor("Transaccion"));
         C("ConcesionManager", "SaveUltimoUsoPorConcesion", 1, 12.0, m3, uso, c, tr);
         Assert.Equal("true", C("ConcesionManager", "EjecutaTransaccion", c, tr).Valor("return"));
         return c;
     }
+
+    // A billing run saved and committed as the client does (SaveFacturacion opens a transaction).
+    static int Facturacion(string nombre, bool iva)
+    {
+        var r = C("FacturacionManager", "SaveFacturacion", false, true, true, nombre, "15/01/2025", "15/02/2025", "01/01/2024", "31/12/2024", iva, false, "");
+        int f = IdDe(r);
+        Assert.Equal("true", C("FacturacionManager", "EjecutaTransaccion", f, int.Parse(r.Valor("Transaccion"))).Valor("return"));
+        return f;
+    }
+
+    // A billing run for 2024 (IVA as asked) with a per-user charge on each of the users, the
+    // charge's run set, and its invoices generated from number primero; returns the run's id.
+    static int Facturacion(bool iva, int primero, params int[] usuarios)
+    {
+        int f = Facturacion("Run " + Sufijo(), iva);
+        int gasto = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7050", "Cuota", "Cuota " + Sufijo()));
+        for (int i = 0; i < usuarios.Length; i++)
+            C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 100.0 * (i + 1), 100.0 * (i + 1), usuarios[i], "Cuota anual", true);
+        IdDe(C("GastoEspecialUsuarioManager", "SetFacturacionGastoEspecial", gasto, f));
+        C("FacturacionManager", "GenerarFacturacion", "01/01/2024", "31/12/2024", f, false, true, primero);
+        if (iva) C("FacturacionManager", "CheckIva", f);
+        return f;
+    }
+    static int FacturaDe(int usuario, int facturacion) { return Id("select id from factura where id_usuario = @p0 and id_facturacion = @p1", usuario, facturacion); }
 
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
 
@@ -219,5 +243,49 @@ public class FacturacionTests
         Assert.Equal(2.5, Num("select superficie from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana));
         Assert.Equal(100.0, Num("select total from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana));
         Assert.Equal(Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana), Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
+    }
+
+    // Job 77: a billing run is created, listed and updated (IVA, second due date); a name longer
+    // than Facturacion_conf.xml allows returns its Error.
+    [Fact]
+    public void J77_CrearFacturacion()
+    {
+        string nombre = "Primer semestre " + Sufijo();
+        int id = Facturacion(nombre, false);
+        Assert.Equal(new DateTime(2025, 2, 15), Db.Scalar("select fecha_vencimiento from facturacion where id = @p0", id));
+        Assert.Equal(nombre, C("FacturacionManager", "LoadFacturacion", id).Valor("Nombre"));
+        int tr = int.Parse(C("FacturacionManager", "ComenzarTransaccion").Valor("return"));
+        IdDe(C("FacturacionManager", "UpdateFacturacion", id, false, true, true, nombre, "15/07/2024", "15/08/2024", "01/01/2024", "30/06/2024", true, true, "15/09/2024", tr));
+        Assert.Equal("true", C("FacturacionManager", "EjecutaTransaccion", id, tr).Valor("return"));
+        Assert.Equal(new DateTime(2024, 9, 15), Db.Scalar("select fecha_segundo_vencimiento from facturacion where id = @p0 and coniva", id));
+        Assert.Contains("Facturacion-SetNombre-1", C("FacturacionManager", "SaveFacturacion", false, true, true, new string('x', 101),
+            "15/07/2024", "15/08/2024", "01/01/2024", "30/06/2024", false, false, "").Valores("item"));
+    }
+
+    // Job 79: the run bills each user's charges and the concessions of the period at the water
+    // price of the use's management unit, one invoice a user numbered on from the first number
+    // given; a user without either gets none (and takes no number); CheckIva adds 21 %; the run
+    // is then listed with its totals.
+    [Fact]
+    public void J79_GenerarFacturas()
+    {
+        int ana = Usuario("Fac" + Sufijo()), luis = Usuario("Fac" + Sufijo()), sin = Usuario("Fac" + Sufijo());
+        int anyo = Azar.Next(2100, 2900); // the run bills every concession of its period: one of its own
+        Concesion(UsoEnHidrante(luis, Parcela(luis, 1), Red(0.05)[1], false), 4000, anyo);
+        int f = Facturacion("Anual " + Sufijo(), true);
+        int gasto = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7050", "Cuota", "Cuota " + Sufijo()));
+        C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 100.0, 100.0, ana, "Cuota anual", true);
+        IdDe(C("GastoEspecialUsuarioManager", "SetFacturacionGastoEspecial", gasto, f));
+        C("FacturacionManager", "GenerarFacturacion", "01/01/" + anyo, "31/12/" + anyo, f, true, true, 7001);
+        Assert.Equal(2, Id("select count(*) from factura where id_facturacion = @p0", f));
+        Assert.Equal(0, Id("select count(*) from factura where id_usuario = @p0", sin));
+        Assert.Equal(new[] { 7001, 7002 }, Enumerable.Range(0, 2).Select(i => Id("select numero from factura where id_facturacion = @p0 order by numero offset @p1 limit 1", f, i)));
+        Assert.Equal(new[] { 4000.0, 200.0 }, new[] { "consumo_total", "importe_consumo" }.Select(c => Num("select " + c + " from factura where id = @p0", FacturaDe(luis, f))));
+
+        Assert.Equal("true", C("FacturacionManager", "CheckIva", f).Valor("return"));
+        Assert.Equal(121.0, Num("select total_factura from factura where id = @p0", FacturaDe(ana, f)));
+        Assert.Equal(42.0, Num("select iva from factura where id = @p0", FacturaDe(luis, f)));
+        var lista = C("FacturacionManager", "GetLista", "facturacion.id = factura.id_facturacion and facturacion.id = " + f);
+        Assert.Equal(363m, decimal.Parse(lista.Valor("ImporteTotal"), System.Globalization.CultureInfo.InvariantCulture));
     }
 }

@@ -437,8 +437,8 @@ namespace QUAVALIO
                 }
 
                 // Se guarda la factura en la base de datos
-                saveFactura(id, idFacturacion, numFactura);
-                numFactura++;
+                if (saveFactura(id, idFacturacion, numFactura))
+                    numFactura++;
 
             }
 
@@ -693,7 +693,7 @@ namespace QUAVALIO
 
         /// <summary>
         /// FacturacionManager - clearAtributos()
-        /// Limpia los atributos importeConsumoConcVerificada, importeConsumoContador, consumoContador, consumoConcVerificada
+        /// Limpia los atributos importeConsumoConcVerificada, importeConsumoContador, consumoContador, consumoConcVerificada y los importes de gastos
         /// </summary>
         public void clearAtributos()
         {
@@ -701,6 +701,9 @@ namespace QUAVALIO
             importeConsumoContador=0;
             consumoContador=0;
             consumoConcVerificada=0;
+            importeGastoUso=0;
+            importeGastoUsuario=0;
+            importeGastoConsumo=0;
         }
 
         ///<summary>
