@@ -125,6 +125,16 @@ public class FacturacionTests
         if (iva) C("FacturacionManager", "CheckIva", f);
         return f;
     }
+    // The rows of an ArrayList of Hashtables in a reply (keys and values are referenced by id).
+    static List<Dictionary<string, string>> Filas(XElement r)
+    {
+        var porId = r.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => e.Attribute("id").Value);
+        Func<XElement, XElement> d = e => e.Attribute("href") == null ? e : porId[e.Attribute("href").Value.Substring(1)];
+        return r.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h =>
+            d(h.Element("Keys")).Elements().Select(k => d(k).Value).Zip(d(h.Element("Values")).Elements().Select(v => d(v).Value), (k, v) => new { k, v })
+            .ToDictionary(x => x.k, x => x.v)).ToList();
+    }
+    static string Campo(XElement r, string clave) { return Filas(r)[0][clave]; }
     static int FacturaDe(int usuario, int facturacion) { return Id("select id from factura where id_usuario = @p0 and id_facturacion = @p1", usuario, facturacion); }
 
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
@@ -287,5 +297,70 @@ public class FacturacionTests
         Assert.Equal(42.0, Num("select iva from factura where id = @p0", FacturaDe(luis, f)));
         var lista = C("FacturacionManager", "GetLista", "facturacion.id = factura.id_facturacion and facturacion.id = " + f);
         Assert.Equal(363m, decimal.Parse(lista.Valor("ImporteTotal"), System.Globalization.CultureInfo.InvariantCulture));
+    }
+
+    // Job 78: what a run would bill: each kind of charge still without run, the unbilled metered
+    // consumption priced per user, the charges of a run per user and their accounting accounts.
+    [Fact]
+    public void J78_VistaPreviaFacturacion()
+    {
+        int ana = Usuario("Prev" + Sufijo());
+        // The preview joins uso.id_punto_hidrante to the hydrant itself (AddUsoHidrante's link);
+        // the saved consumption's reply looks the hydrant up through the hydrant-parcel link, so
+        // only its row is read here.
+        int contado = UsoEnHidrante(ana, Parcela(ana, 1), Red(0.05)[1], false);
+        C("ConsumoUsoContadorManager", "SaveConsumoUsoContador", IdDe(C("ConsumoTotalManager", "SaveConsumoTotal", "3000")).ToString(), "",
+            "01/03/2024", "31/03/2024", contado.ToString(), "3000");
+        var importe = C("FacturacionConsumoManager", "GetImporteConsumosUsosContador", "01/01/2024", "31/12/2024", ana);
+        Assert.Equal(new[] { "150", "3000" }, new[] { "sum_importe", "sum_consumo" }.Select(k => decimal.Parse(Campo(importe, k)).ToString("0.##")));
+
+        string sufijo = Sufijo();
+        int uso = IdDe(C("GastoEspecialManager", "SaveGastoEspecial", "6001", "hectarea", "PrevUso " + sufijo, "", 10.0, "agua"));
+        int usuario = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7001", "", "PrevUsu " + sufijo));
+        IdDe(C("GastoEspecialParcelaManager", "SaveGastoEspecialParcela", "6101", "fijo", "PrevPar " + sufijo, "", 0.0, 5.0));
+        IdDe(C("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6201", "PrevCon " + sufijo, "", "01/01/2024", "31/12/2024", "contadores", ""));
+        IdDe(C("GastoHaRiegoManager", "SaveGastoHaRiego", "6301", "PrevHa " + sufijo, "", 40.0, "01/01/2024", "31/12/2024", "media"));
+        foreach (var m in new[] { "FacturacionGastoUsoManager|GetGastosEspecialesUsosSinFacturar", "FacturacionGastoUsuarioManager|GetGastosEspecialesUsuarioSinFacturar",
+            "FacturacionGastoParcelaManager|GetGastosEspecialesParcelasSinFacturar", "FacturacionGastoDerramaManager|GetGastosDerramasSinFacturar",
+            "FacturacionGastoHaRiegoManager|GetGastosHaRiegoSinFacturar" })
+            Assert.Contains(Filas(C(m.Split('|')[0], m.Split('|')[1])), fila => fila["nombre"].EndsWith(sufijo));
+
+        C("GastoEspecialManager", "SaveGastoAplicacion", false, UsoDe(Parcela(ana, 3)), uso);
+        C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", usuario, 1.0, 20.0, 20.0, ana, "Cuota", true);
+        int f = Facturacion("Prev " + sufijo, false);
+        IdDe(C("GastoEspecialManager", "SetFacturacionGastoEspecial", uso, f));
+        IdDe(C("GastoEspecialUsuarioManager", "SetFacturacionGastoEspecial", usuario, f));
+        Assert.Equal("30", Campo(C("FacturacionGastoUsoManager", "GetGastosEspecialesUsos", f, ana), "sum_importe"));
+        Assert.Equal("20", Campo(C("FacturacionGastoUsuarioManager", "GetGastosEspecialesUsuario", f, ana), "sum_importe"));
+        Assert.Contains(Filas(C("FacturacionManager", "GetUsuariosConGastos")), fila => fila["usuario_id"] == ana.ToString());
+        Assert.Equal(new[] { "6001", "7001" }, Filas(C("FacturacionManager", "GetGastosFacturacion", f)).Select(fila => fila["cuenta_contabilidad"]).OrderBy(v => v));
+    }
+
+    // Job 79, billing by parts: the concessions of a user (not yet billed) and a charge applied
+    // to him go to his invoice of the run, each row stamped with it; a second pass bills nothing
+    // again; the invoice's concession detail lists them.
+    [Fact]
+    public void J79_FacturarPorPartes()
+    {
+        int ana = Usuario("Partes" + Sufijo());
+        int anyo = Azar.Next(2100, 2900);
+        int uso = UsoEnHidrante(ana, Parcela(ana, 2), Red(0.1)[1], true);
+        Concesion(uso, 1000, anyo);
+        Concesion(uso, 500, anyo);
+        int f = Facturacion("Partes " + Sufijo(), false);
+        string ini = "01/01/" + anyo, fin = "31/12/" + anyo;
+        C("FacturacionConsumoManager", "SetFacturaConcesionesUsuario", ana, f, ini, fin, 9001);
+        int factura = FacturaDe(ana, f);
+        Assert.Equal(new[] { 1500.0, 150.0, 150.0 }, new[] { "consumo_total", "importe_consumo", "total_factura" }.Select(c => Num("select " + c + " from factura where id = @p0", factura)));
+        Assert.Equal(0, Id("select count(*) from rel_concesion_uso where id_uso = @p0 and id_factura is null", uso));
+
+        int gasto = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7050", "", "Cuota " + Sufijo()));
+        C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 30.0, 30.0, ana, "Cuota", true);
+        int aplicado = Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", gasto);
+        C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialUsuario", ana, aplicado, f, 9001);
+        C("FacturacionConsumoManager", "SetFacturaConcesionesUsuario", ana, f, ini, fin, 9001);
+        Assert.Equal(180.0, Num("select total_factura from factura where id = @p0", factura));
+        Assert.Equal(factura, Id("select id_factura from gasto_aplicacion_usuario where id = @p0", aplicado));
+        Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(fila => fila["consumo_total"]));
     }
 }
