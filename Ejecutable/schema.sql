@@ -1200,9 +1200,9 @@ CREATE TABLE factura (
     id_usuario        integer,
     importe_consumo   numeric,
     importe_gasto     numeric,
-    iva               numeric,
+    iva               numeric DEFAULT 0,
     numero            integer,
-    porcentaje        integer,
+    porcentaje        integer DEFAULT 0,
     total_factura     numeric,
     usuario_con_email boolean
 );

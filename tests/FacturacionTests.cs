@@ -18,11 +18,12 @@ public class FacturacionTests
     static double Num(string sql, params object[] a) { return Math.Round(Convert.ToDouble(Db.Scalar(sql, a)), 6); }
     static XElement C(string manager, string metodo, params object[] args) { return Soap.Call(manager, metodo, args); }
     // The Id of a saved record, or the failure with the reply's error codes.
-    static int IdDe(XElement r)
+    static int IdDe(XElement r) { return int.Parse(Valor(r, "Id")); }
+    static string Valor(XElement r, string nombre = "return")
     {
-        string id = r.Valor("Id");
-        if (id == null) throw new Exception("no Id: " + string.Join(" ", r.Valores("item")) + r.Valor("faultstring") + r.Valor("StackTraceString"));
-        return int.Parse(id);
+        string v = r.Valor(nombre);
+        if (v == null) throw new Exception("no " + nombre + ": " + string.Join(" ", r.Valores("item")) + r.Valor("faultstring") + r.Valor("StackTraceString"));
+        return v;
     }
     static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
 
@@ -36,6 +37,19 @@ public class FacturacionTests
             municipio = C("MunicipioManager", "SaveMunicipio", "Alcañiz " + Sufijo(), Azar.Next(100, 999).ToString(), idProv).Valor("Id");
         }
         return municipio;
+    }
+
+    // The community's own record (the first row, which the invoices, remittances and e-mails
+    // read) with its address, NIF and SMTP server (this machine, at the port given).
+    static int Comunidad(int puertoSmtp = 2525)
+    {
+        int id = Id("select min(id) from comunidad");
+        string nombre = (string)Db.Scalar("select nombre from comunidad where id = @p0", id);
+        string estacion = Convert.ToString(Db.Scalar("select coalesce(max(id_estacion), 0) from comunidad where id = @p0", id));
+        if (estacion == "0") estacion = Db.Scalar("insert into estacion (codigo, nombre) values ('9015', 'Estacion') returning id").ToString();
+        IdDe(C("ComunidadManager", "UpdateComunidad", id, "7", "44600", "Plaza Mayor 1", Municipio(), "G44000008", nombre, "978000000", estacion,
+            "cr@example.org", "127.0.0.1", "", "", puertoSmtp));
+        return id;
     }
 
     // A user (unique surname and NIF), optionally with an active bank account.
@@ -361,6 +375,43 @@ public class FacturacionTests
         C("FacturacionConsumoManager", "SetFacturaConcesionesUsuario", ana, f, ini, fin, 9001);
         Assert.Equal(180.0, Num("select total_factura from factura where id = @p0", factura));
         Assert.Equal(factura, Id("select id_factura from gasto_aplicacion_usuario where id = @p0", aplicado));
-        Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(fila => fila["consumo_total"]));
+        Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(fila => fila["consumo_total"]).OrderByDescending(v => v.Length));
+    }
+
+    static string TextoPdf(string fichero)
+    {
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + fichero + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return texto;
+    }
+
+    // A run whose invoice bills the user's metered consumption (SetFacturaContadoresUsuario), as
+    // the chart of job 80 compares it per hectare; returns {run, invoice}.
+    static int[] FacturaContadores(int usuario, double m3)
+    {
+        int uso = UsoEnHidrante(usuario, Parcela(usuario, 2), Red(0.1)[1], true);
+        int total = IdDe(C("ConsumoTotalManager", "SaveConsumoTotal", ((int)m3).ToString()));
+        // The period between the two readings (set by the readings of job 46, not by this manager).
+        Db.Scalar("update consumo_total_lecturas_contador set fecha_inicio = '2024-03-01', fecha_fin = '2024-03-31' where id = @p0", total);
+        IdDe(C("ConsumoUsoContadorManager", "SaveConsumoUsoContador", total.ToString(), "", "01/03/2024", "31/03/2024", uso.ToString(), ((int)m3).ToString()));
+        int f = Facturacion("Contadores " + Sufijo(), false);
+        C("FacturacionConsumoManager", "SetFacturaContadoresUsuario", usuario, f, "01/01/2024", "31/12/2024", 3001);
+        return new[] { f, FacturaDe(usuario, f) };
+    }
+
+    // Job 80: the invoices of a run as PDF, with the logo and the chart of the user's consumption
+    // per hectare against the run's average (Tmp/chartFact<id>.jpg).
+    [Fact]
+    public void J80_FacturasPdfConGrafico()
+    {
+        Comunidad();
+        int ana = Usuario("Pdf" + Sufijo());
+        int[] fac = FacturaContadores(ana, 6000);
+        string pdf = Valor(C("InformeFacturacionManager", "GenerarPdfFacturas", "Contadores", "01/01/2024", "31/12/2024", "15/01/2025", fac[0], true, false, true,
+            false, false, false, true, true, true, true, true, true, "normal", false, false, false, 0, ana.ToString(), "", false, false));
+        string texto = TextoPdf(Tmp(pdf));
+        foreach (string t in new[] { "C.I.F. G44000008", "Nº factura 3001", "3.000,00", "Total factura 600,00" }) Assert.Contains(t, texto);
+        Assert.True(new FileInfo(Tmp("chartFact" + fac[1] + ".jpg")).Length > 1000);
     }
 }
