@@ -126,16 +126,19 @@ public class FacturacionTests
         return f;
     }
 
-    // A billing run for 2024 (IVA as asked) with a per-user charge on each of the users, the
-    // charge's run set, and its invoices generated from number primero; returns the run's id.
+    // A billing run for 2024 (IVA as asked) with a per-user charge of 100, 200... on each of the
+    // users, billed to each (numbers from primero on) with the row stamped; returns the run's id.
     static int Facturacion(bool iva, int primero, params int[] usuarios)
     {
         int f = Facturacion("Run " + Sufijo(), iva);
         int gasto = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7050", "Cuota", "Cuota " + Sufijo()));
-        for (int i = 0; i < usuarios.Length; i++)
-            C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 100.0 * (i + 1), 100.0 * (i + 1), usuarios[i], "Cuota anual", true);
         IdDe(C("GastoEspecialUsuarioManager", "SetFacturacionGastoEspecial", gasto, f));
-        C("FacturacionManager", "GenerarFacturacion", "01/01/2024", "31/12/2024", f, false, true, primero);
+        for (int i = 0; i < usuarios.Length; i++)
+        {
+            C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 100.0 * (i + 1), 100.0 * (i + 1), usuarios[i], "Cuota anual", true);
+            int aplicado = Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0 and id_usuario = @p1", gasto, usuarios[i]);
+            C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialUsuario", usuarios[i], aplicado, f, primero + i);
+        }
         if (iva) C("FacturacionManager", "CheckIva", f);
         return f;
     }
@@ -413,5 +416,54 @@ public class FacturacionTests
         string texto = TextoPdf(Tmp(pdf));
         foreach (string t in new[] { "C.I.F. G44000008", "Nº factura 3001", "3.000,00", "Total factura 600,00" }) Assert.Contains(t, texto);
         Assert.True(new FileInfo(Tmp("chartFact" + fac[1] + ".jpg")).Length > 1000);
+    }
+
+    // The cells' texts of the first sheet of an .xlsx in Tmp.
+    static List<string> Celdas(string fichero)
+    {
+        using (var x = new OfficeOpenXml.ExcelPackage(new FileInfo(Tmp(fichero))))
+            return x.Workbook.Worksheets[1].Cells.Select(c => Convert.ToString(c.Value)).ToList();
+    }
+
+    // Job 81: bank receipts for the run's invoices of users who pay without a bank account, with
+    // the receipt logo; a user paying by bank gets none.
+    [Fact]
+    public void J81_Recibos()
+    {
+        Comunidad();
+        string caja = "Caja" + Sufijo(), banco = "Banco" + Sufijo();
+        int f = Facturacion(false, 4101, Usuario(caja), Usuario(banco, true));
+        string texto = TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarRecibo", "nopreimpreso", f.ToString(), "", 1, "15/01/2025", "15/02/2025", "referencia"))));
+        Assert.Contains(caja, texto);
+        Assert.Contains("100,00", texto);
+        Assert.DoesNotContain(banco, texto);
+    }
+
+    // Job 82: the run's invoice list, totals and charge listings (PDF), and its spreadsheet.
+    [Fact]
+    public void J82_ListadosYTotales()
+    {
+        Comunidad();
+        string ana = "Lista" + Sufijo();
+        int f = Facturacion(false, 4201, Usuario(ana, true), Usuario("Lista" + Sufijo()));
+        Assert.Contains(ana, TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfListadoFacturas", f)))));
+        Assert.Contains("300,00", TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfTotalesFacturacion", f)))));
+        Assert.Contains("Cuota", TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfGastosEspecialesUsuarios", f)))));
+        foreach (string m in new[] { "GenerarPdfGastosEspecialesUsosConUsuarios", "GenerarPdfGastosEspecialesConsumo" })
+            Assert.EndsWith(".pdf", Valor(C("InformeFacturacionManager", m, f)));
+        Assert.Contains(Celdas(Valor(C("InformeFacturacionManager", "GenerarExcel", "conccc", f.ToString()))), c => c.Contains(ana));
+    }
+
+    // Job 83: the annual summary: every run's invoices per user (XLSX) and the year's invoices (PDF).
+    [Fact]
+    public void J83_ResumenAnual()
+    {
+        Comunidad();
+        int ana = Usuario("Anual" + Sufijo());
+        Facturacion(false, 4301, ana);
+        Assert.Contains(Celdas(Valor(C("InformeFacturacionManager", "GenerarExcelAnual"))), c => c.StartsWith("Anual") && c.Contains("Gil"));
+        string pdf = Valor(C("InformeFacturacionManager", "GenerarPDFFacturasAnual", false, false, false, false, false, false, false, true, true, true, true, true,
+            "normal", false, 0, ana.ToString(), "", false));
+        Assert.Contains("Anual", TextoPdf(Tmp(pdf)));
     }
 }
