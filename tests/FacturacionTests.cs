@@ -52,6 +52,14 @@ public class FacturacionTests
         return id;
     }
 
+    // The community's main account (BancoComunidadManager), as the remittances take it.
+    static int BancoPrincipal()
+    {
+        C("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
+        C("BancoComunidadManager", "SaveBancoComunidad", "2100", Comunidad().ToString(), "572000001", "0200051332", "45", true, "0418", true, "ES91", "001");
+        return IdDe(C("BancoComunidadManager", "GetBancoPrincipal"));
+    }
+
     // A user (unique surname and NIF), optionally with an active bank account.
     static int Usuario(string apellido, bool banco = false, string email = "", bool administracion = false)
     {
@@ -62,10 +70,20 @@ public class FacturacionTests
         if (banco)
         {
             C("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
-            C("BancoUsuarioManager", "SaveBancoUsuario", "2100", (9000 + id % 1000).ToString(), "0200051332", "45", "0418", id.ToString(), true,
-                "ES9121000418450200051332", "M-" + id, "01/03/2024");
+            string[] c = Cuenta(id);
+            // The account's iban field holds the IBAN's first four characters: the code appends
+            // the bank, branch, control digits and number to it.
+            C("BancoUsuarioManager", "SaveBancoUsuario", "2100", (9000 + id % 1000).ToString(), c[0], c[1], "0418", id.ToString(), true, c[2].Substring(0, 4), "M-" + id, "01/03/2024");
         }
         return id;
+    }
+
+    // The user's own account at 2100-0418: {number, control digits, IBAN}.
+    static string[] Cuenta(int id)
+    {
+        Func<string, int> dc = d => { int[] w = { 1, 2, 4, 8, 5, 10, 9, 7, 3, 6 }; int r = 11 - d.Select((ch, i) => (ch - '0') * w[i]).Sum() % 11; return r == 11 ? 0 : r == 10 ? 1 : r; };
+        string numero = id.ToString().PadLeft(10, '0'), control = "" + dc("0021000418") + dc(numero), ccc = "21000418" + control + numero;
+        return new[] { numero, control, "ES" + (98 - (int)(System.Numerics.BigInteger.Parse(ccc + "142800") % 97)).ToString("00") + ccc };
     }
 
     // A parcel of the user with an active agricultural use of riego ha (made by SaveParcela).
@@ -126,22 +144,23 @@ public class FacturacionTests
         return f;
     }
 
-    // A billing run for 2024 (IVA as asked) with a per-user charge of 100, 200... on each of the
+    // A billing run for 2024 with a per-user charge of importe, 2 x importe... on each of the
     // users, billed to each (numbers from primero on) with the row stamped; returns the run's id.
-    static int Facturacion(bool iva, int primero, params int[] usuarios)
+    static int Facturacion(double importe, int primero, params int[] usuarios)
     {
-        int f = Facturacion("Run " + Sufijo(), iva);
+        int f = Facturacion("Run " + Sufijo(), false);
         int gasto = IdDe(C("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7050", "Cuota", "Cuota " + Sufijo()));
         IdDe(C("GastoEspecialUsuarioManager", "SetFacturacionGastoEspecial", gasto, f));
         for (int i = 0; i < usuarios.Length; i++)
         {
-            C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 100.0 * (i + 1), 100.0 * (i + 1), usuarios[i], "Cuota anual", true);
+            C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, importe * (i + 1), importe * (i + 1), usuarios[i], "Cuota anual", true);
             int aplicado = Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0 and id_usuario = @p1", gasto, usuarios[i]);
             C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialUsuario", usuarios[i], aplicado, f, primero + i);
         }
-        if (iva) C("FacturacionManager", "CheckIva", f);
         return f;
     }
+    static int FacturaDe(int usuario, int facturacion) { return Id("select id from factura where id_usuario = @p0 and id_facturacion = @p1", usuario, facturacion); }
+
     // The rows of an ArrayList of Hashtables in a reply (keys and values are referenced by id).
     static List<Dictionary<string, string>> Filas(XElement r)
     {
@@ -152,8 +171,6 @@ public class FacturacionTests
             .ToDictionary(x => x.k, x => x.v)).ToList();
     }
     static string Campo(XElement r, string clave) { return Filas(r)[0][clave]; }
-    static int FacturaDe(int usuario, int facturacion) { return Id("select id from factura where id_usuario = @p0 and id_facturacion = @p1", usuario, facturacion); }
-
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
 
     // Job 71: a charge per hectare on uses: one use, the uses of a parcel, all uses in a
@@ -432,7 +449,7 @@ public class FacturacionTests
     {
         Comunidad();
         string caja = "Caja" + Sufijo(), banco = "Banco" + Sufijo();
-        int f = Facturacion(false, 4101, Usuario(caja), Usuario(banco, true));
+        int f = Facturacion(100, 4101, Usuario(caja), Usuario(banco, true));
         string texto = TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarRecibo", "nopreimpreso", f.ToString(), "", 1, "15/01/2025", "15/02/2025", "referencia"))));
         Assert.Contains(caja, texto);
         Assert.Contains("100,00", texto);
@@ -445,7 +462,7 @@ public class FacturacionTests
     {
         Comunidad();
         string ana = "Lista" + Sufijo();
-        int f = Facturacion(false, 4201, Usuario(ana, true), Usuario("Lista" + Sufijo()));
+        int f = Facturacion(100, 4201, Usuario(ana, true), Usuario("Lista" + Sufijo()));
         Assert.Contains(ana, TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfListadoFacturas", f)))));
         Assert.Contains("300,00", TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfTotalesFacturacion", f)))));
         Assert.Contains("Cuota", TextoPdf(Tmp(Valor(C("InformeFacturacionManager", "GenerarPdfGastosEspecialesUsuarios", f)))));
@@ -460,10 +477,42 @@ public class FacturacionTests
     {
         Comunidad();
         int ana = Usuario("Anual" + Sufijo());
-        Facturacion(false, 4301, ana);
+        Facturacion(100, 4301, ana);
         Assert.Contains(Celdas(Valor(C("InformeFacturacionManager", "GenerarExcelAnual"))), c => c.StartsWith("Anual") && c.Contains("Gil"));
         string pdf = Valor(C("InformeFacturacionManager", "GenerarPDFFacturasAnual", false, false, false, false, false, false, false, true, true, true, true, true,
             "normal", false, 0, ana.ToString(), "", false));
         Assert.Contains("Anual", TextoPdf(Tmp(pdf)));
+    }
+
+    // Job 84 (issue 6): the direct-debit remittance of a run, in Norma 19 fixed width (a record
+    // per debtor with his account and amount, and the control total), SEPA fixed width and SEPA
+    // pain.008 XML (NbOfTxs, CtrlSum, each debtor's IBAN and amount); a user without a bank
+    // account isn't in the file but in listado_sin_banco.pdf.
+    [Fact]
+    public void J84_RemesaNorma19()
+    {
+        int banco = BancoPrincipal();
+        string sin = "SinBanco" + Sufijo();
+        int ana = Usuario("N19" + Sufijo(), true), luis = Usuario("N19" + Sufijo(), true);
+        int f = Facturacion(100, 4401, ana, luis, Usuario(sin));
+        Func<string, string, string> remesa = (tipo, formato) => Valor(C("FacturacionManager", "GenerarNorma19UnoTodos", f, tipo, "Cuota anual", 0.0, "20/02/2025",
+            true, "CORE", "0", "ES", "", banco, false, formato, false, false));
+
+        Assert.Equal("listado_norma_19.pdf,recn19.dat,listado_sin_banco.pdf", remesa("NOSEPA", "txt"));
+        string[] lineas = File.ReadAllLines(Tmp("recn19.dat"));
+        Assert.Equal(new[] { "21000418" + Cuenta(ana)[1] + Cuenta(ana)[0] + "0000010000", "21000418" + Cuenta(luis)[1] + Cuenta(luis)[0] + "0000020000" },
+            lineas.Where(l => l.StartsWith("5680")).Select(l => l.Substring(68, 30)).OrderBy(l => l));
+        Assert.Equal("0000030000", lineas.Single(l => l.StartsWith("5880")).Substring(88, 10));
+        Assert.Contains(sin, TextoPdf(Tmp("listado_sin_banco.pdf")));
+
+        remesa("SEPA", "txt");
+        Assert.Equal(2, File.ReadAllLines(Tmp("recn19.dat")).Count(l => l.StartsWith("03") && (l.Contains(Cuenta(ana)[2]) || l.Contains(Cuenta(luis)[2]))));
+
+        Assert.Contains("recn19.xml", remesa("SEPA", "xml"));
+        XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.008.001.02";
+        var xml = XDocument.Load(Tmp("recn19.xml"));
+        Assert.Equal(new[] { "2", "300" }, new[] { "NbOfTxs", "CtrlSum" }.Select(n => xml.Descendants(ns + "GrpHdr").Elements(ns + n).Single().Value));
+        Assert.Equal(new[] { Cuenta(ana)[2] + " 100", Cuenta(luis)[2] + " 200" }, xml.Descendants(ns + "DrctDbtTxInf")
+            .Select(t => t.Element(ns + "DbtrAcct").Descendants(ns + "IBAN").Single().Value + " " + t.Element(ns + "InstdAmt").Value).OrderBy(v => v));
     }
 }

@@ -48,6 +48,8 @@ namespace QUAVALIO
 
         private int tamanyo_fuente = 9;
         private float leftPaddingCell = 0;
+        // The file the writer writes to: iTextSharp.LGPLv2.Core's Document.Close leaves it open.
+        private FileStream flujo;
         private static readonly ILog _logger = LogManager.GetLogger("UtilidadesPDF");
         public Pdf()
         {
@@ -77,7 +79,7 @@ namespace QUAVALIO
                 // If the file cannot be opened, the failure is only printed to the console and
                 // escritor stays null. Later calls to AbrirPdf, SetHeaderFooter or CerrarTabla
                 // then fail instead.
-                escritor = PdfWriter.GetInstance(documento, new FileStream(nombre_fichero, System.IO.FileMode.Create));
+                escritor = PdfWriter.GetInstance(documento, flujo = new FileStream(nombre_fichero, System.IO.FileMode.Create));
             }
             catch
             {
@@ -103,7 +105,7 @@ namespace QUAVALIO
 
             try
             {
-                escritor = PdfWriter.GetInstance(documento, new FileStream(nombre_fichero, System.IO.FileMode.Create));
+                escritor = PdfWriter.GetInstance(documento, flujo = new FileStream(nombre_fichero, System.IO.FileMode.Create));
             }
             catch
             {
@@ -125,7 +127,7 @@ namespace QUAVALIO
 
             try
             {
-                escritor = PdfWriter.GetInstance(documento, new FileStream(nombre_fichero, System.IO.FileMode.Create));
+                escritor = PdfWriter.GetInstance(documento, flujo = new FileStream(nombre_fichero, System.IO.FileMode.Create));
             }
 
             catch
@@ -148,7 +150,7 @@ namespace QUAVALIO
 
             try
             {
-                escritor = PdfWriter.GetInstance(documento, new FileStream(nombre_fichero, System.IO.FileMode.Create));
+                escritor = PdfWriter.GetInstance(documento, flujo = new FileStream(nombre_fichero, System.IO.FileMode.Create));
             }
             catch
             {
@@ -174,6 +176,7 @@ namespace QUAVALIO
             // Closing the document also completes the output file that was opened with
             // FileMode.Create.
             documento.Close();
+            if (flujo != null) flujo.Close();
         }
         /// <summary>
         /// Añade el objeto iTextSharp.text.pdf.IPdfPageEvent la interface que implementa
