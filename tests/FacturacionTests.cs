@@ -500,7 +500,7 @@ public class FacturacionTests
 
         Assert.Equal("listado_norma_19.pdf,recn19.dat,listado_sin_banco.pdf", remesa("NOSEPA", "txt"));
         string[] lineas = File.ReadAllLines(Tmp("recn19.dat"));
-        Assert.Equal(new[] { "21000418" + Cuenta(ana)[1] + Cuenta(ana)[0] + "0000010000", "21000418" + Cuenta(luis)[1] + Cuenta(luis)[0] + "0000020000" },
+        Assert.Equal(new[] { "21000418" + Cuenta(ana)[1] + Cuenta(ana)[0] + "0000010000", "21000418" + Cuenta(luis)[1] + Cuenta(luis)[0] + "0000020000" }.OrderBy(l => l),
             lineas.Where(l => l.StartsWith("5680")).Select(l => l.Substring(68, 30)).OrderBy(l => l));
         Assert.Equal("0000030000", lineas.Single(l => l.StartsWith("5880")).Substring(88, 10));
         Assert.Contains(sin, TextoPdf(Tmp("listado_sin_banco.pdf")));
@@ -512,7 +512,30 @@ public class FacturacionTests
         XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.008.001.02";
         var xml = XDocument.Load(Tmp("recn19.xml"));
         Assert.Equal(new[] { "2", "300" }, new[] { "NbOfTxs", "CtrlSum" }.Select(n => xml.Descendants(ns + "GrpHdr").Elements(ns + n).Single().Value));
-        Assert.Equal(new[] { Cuenta(ana)[2] + " 100", Cuenta(luis)[2] + " 200" }, xml.Descendants(ns + "DrctDbtTxInf")
+        Assert.Equal(new[] { Cuenta(ana)[2] + " 100", Cuenta(luis)[2] + " 200" }.OrderBy(v => v), xml.Descendants(ns + "DrctDbtTxInf")
             .Select(t => t.Element(ns + "DbtrAcct").Descendants(ns + "IBAN").Single().Value + " " + t.Element(ns + "InstdAmt").Value).OrderBy(v => v));
+    }
+
+    // Job 85 (issue 6): the transfer remittance of a run's credit notes (negative invoices):
+    // fixed width and SEPA pain.001 XML with each creditor's IBAN and amount, and its listing.
+    [Fact]
+    public void J85_RemesaNorma34()
+    {
+        int banco = BancoPrincipal();
+        int ana = Usuario("N34" + Sufijo(), true), luis = Usuario("N34" + Sufijo(), true);
+        int f = Facturacion(-50, 4501, ana, luis);
+        Func<string, string, string> remesa = (tipo, formato) => Valor(C("FacturacionManager", "GenerarNorma34Uno", f, tipo, "20/02/2025", "15/02/2025", "ES", "", banco, formato));
+        Assert.Equal("listado_norma_34.pdf,recn34.dat", remesa("NOSEPA", "txt"));
+        // A record 010 per beneficiary: amount (12 digits, cents), bank, branch and account number.
+        var registros = File.ReadAllLines(Tmp("recn34.dat")).Where(l => l.StartsWith("0656") && l.Substring(26, 3) == "010").Select(l => l.Substring(29, 30)).ToList();
+        Assert.Equal(new[] { "000000005000" + "21000418" + Cuenta(ana)[0], "000000010000" + "21000418" + Cuenta(luis)[0] }, registros.OrderBy(v => v));
+        Assert.Contains("N34", TextoPdf(Tmp("listado_norma_34.pdf")));
+
+        Assert.Contains("recn34.xml", remesa("SEPA", "xml"));
+        XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.001.001.03";
+        var xml = XDocument.Load(Tmp("recn34.xml"));
+        Assert.Equal(new[] { "2", "150" }, new[] { "NbOfTxs", "CtrlSum" }.Select(n => xml.Descendants(ns + "GrpHdr").Elements(ns + n).Single().Value));
+        Assert.Equal(new[] { Cuenta(ana)[2] + " 50", Cuenta(luis)[2] + " 100" }.OrderBy(v => v), xml.Descendants(ns + "CdtTrfTxInf")
+            .Select(t => t.Element(ns + "CdtrAcct").Descendants(ns + "IBAN").Single().Value + " " + t.Descendants(ns + "InstdAmt").Single().Value).OrderBy(v => v));
     }
 }
