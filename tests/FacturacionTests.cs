@@ -3,6 +3,10 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Xml;
 using System.Xml.Linq;
 using Xunit;
 
@@ -90,8 +94,8 @@ public class FacturacionTests
     static string sector, suelo;
     static int Parcela(int usuario, double riego)
     {
-        string paraje = C("ParajeManager", "SaveParaje", "Paraje " + Sufijo()).Valor("Id");
-        sector = sector ?? C("SectorManager", "SaveSector", "Sector " + Sufijo()).Valor("Id");
+        string paraje = IdDe(C("ParajeManager", "SaveParaje", "Paraje " + Sufijo())).ToString();
+        sector = sector ?? IdDe(C("SectorManager", "SaveSector", "Sector " + Sufijo())).ToString();
         suelo = suelo ?? Db.Scalar("insert into suelo (nombre) values (@p0) returning id", "Franco " + Sufijo()).ToString();
         return IdDe(C("ParcelaManager", "SaveParcela", usuario.ToString(), sector, suelo, Municipio(), paraje, Azar.Next(1, 99999).ToString(),
             Azar.Next(1, 999).ToString(), "a", riego, riego + 1, "", "", 0.0, ""));
@@ -537,5 +541,69 @@ public class FacturacionTests
         Assert.Equal(new[] { "2", "150" }, new[] { "NbOfTxs", "CtrlSum" }.Select(n => xml.Descendants(ns + "GrpHdr").Elements(ns + n).Single().Value));
         Assert.Equal(new[] { Cuenta(ana)[2] + " 50", Cuenta(luis)[2] + " 100" }.OrderBy(v => v), xml.Descendants(ns + "CdtTrfTxInf")
             .Select(t => t.Element(ns + "CdtrAcct").Descendants(ns + "IBAN").Single().Value + " " + t.Descendants(ns + "InstdAmt").Single().Value).OrderBy(v => v));
+    }
+
+    // A self-signed certificate with its private key in Mono's LocalMachine/My store, where
+    // GetListaCertificados looks: the key pair is kept under the container Mono's store looks for
+    // (the hex of Mono.Security's certificate hash), since X509Store.Add keeps only the certificate.
+    static X509Certificate2 Certificado()
+    {
+        string dir = Tmp("cert" + Sufijo());
+        Directory.CreateDirectory(dir);
+        foreach (string args in new[] { "req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -days 30 -subj /CN=Regantes-jobs15",
+            "pkcs12 -export -inkey k.pem -in c.pem -out c.pfx -passout pass:clave -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1" })
+            Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+        var c = new X509Certificate2(Path.Combine(dir, "c.pfx"), "clave", X509KeyStorageFlags.Exportable);
+        Type mono = Type.GetType("Mono.Security.X509.X509Certificate, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
+        byte[] hash = (byte[])mono.GetProperty("Hash").GetValue(Activator.CreateInstance(mono, c.RawData));
+        using (var clave = new RSACryptoServiceProvider(new CspParameters { KeyContainerName = string.Concat(hash.Select(b => b.ToString("X2"))), Flags = CspProviderFlags.UseMachineKeyStore }))
+        {
+            clave.ImportParameters(((RSA)c.PrivateKey).ExportParameters(true));
+            clave.PersistKeyInCsp = true; // saves the imported key (set before, it saves a new one)
+        }
+        var almacen = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+        almacen.Open(OpenFlags.ReadWrite);
+        almacen.Add(c);
+        almacen.Close();
+        return c;
+    }
+
+    // Job 86 (issue 5): a public-body user with FACe centres; his invoice (over Electronica's
+    // lower bound) is marked electronic, another user's isn't; the Facturae XML carries the
+    // invoice number, the buyer's NIF and the total; signed with a certificate of the store, the
+    // signature checks.
+    [Fact]
+    public void J86_FacturaElectronicaFirmada()
+    {
+        Comunidad();
+        int ana = Usuario("Ayto" + Sufijo(), administracion: true), luis = Usuario("Face" + Sufijo());
+        Assert.Equal("true", C("UsuarioManager", "SaveFACe", ana, "L01440001", "Plaza 1", "44600", "Alcañiz", "Teruel", "L01440002", "Plaza 1", "44600",
+            "Alcañiz", "Teruel", "L01440003", "Plaza 1", "44600", "Alcañiz", "Teruel").Valor("return"));
+        int f = Facturacion(6000, 8601, ana, luis);
+        Assert.Equal("true", C("FacturacionManager", "SetFacturasElectronicas", f).Valor("return"));
+        Assert.Equal(new[] { true, false }, new[] { ana, luis }.Select(u => (bool)Db.Scalar("select electronica from factura where id = @p0", FacturaDe(u, f))));
+
+        string xml = Valor(C("FacturacionManager", "GenerarFacturasElectronicas", f, ""));
+        XNamespace fe = "http://www.facturae.es/Facturae/2009/v3.2/Facturae";
+        var doc = XDocument.Load(Tmp(xml));
+        string nif = (string)Db.Scalar("select nif from usuario where id = @p0", ana);
+        Assert.Equal("8601", doc.Descendants("InvoiceNumber").Single().Value);
+        Assert.Equal(nif, doc.Descendants("BuyerParty").Descendants("TaxIdentificationNumber").Single().Value);
+        Assert.Equal("6000.00", doc.Descendants("InvoiceTotal").Single().Value);
+
+        X509Certificate2 cert = Certificado();
+        Assert.Contains(cert.GetSerialNumberString(), C("FacturacionManager", "GetListaCertificados").Valores("id"));
+        string firmado = Valor(C("FacturacionManager", "GenerarFacturasElectronicas", f, cert.GetSerialNumberString()));
+        var almacen = new X509Store(StoreName.My, StoreLocation.LocalMachine);
+        almacen.Open(OpenFlags.ReadWrite);
+        almacen.Remove(cert);
+        almacen.Close();
+        Assert.EndsWith(".xsig", firmado);
+        var firmada = new XmlDocument { PreserveWhitespace = true };
+        firmada.Load(Tmp(firmado));
+        var firma = new SignedXml(firmada);
+        firma.LoadXml((XmlElement)firmada.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
+        Assert.True(firma.CheckSignature(cert, true));
+        Assert.Contains(nif, firmada.OuterXml);
     }
 }
