@@ -606,4 +606,97 @@ public class FacturacionTests
         Assert.True(firma.CheckSignature(cert, true));
         Assert.Contains(nif, firmada.OuterXml);
     }
+
+    // Job 87: e-mailing a run's invoices: the mail text is set, the invoices of users with an
+    // e-mail are marked, the 'Facturas Email' task is queued and its Quartz job started (under the
+    // database's name, as TaskEmail switches to it); its first run, right away, sends one invoice
+    // PDF through the community's SMTP server (the stand-in stubs/smtpsink) and marks it sent.
+    // The next runs come every 180 s (fixed in TaskAdor; the client names only the job and the
+    // trigger), so the run's completion, at the run after the last invoice, isn't waited for.
+    [Fact]
+    public void J87_EnvioFacturasPorEmail()
+    {
+        int puerto = new Random().Next(26000, 27000);
+        string buzon = Tmp("smtp" + Sufijo()), textos = Path.Combine(Servidor.Raiz, "Ejecutable", "TextoEmailFacturas.xml"), original = File.ReadAllText(textos);
+        var sumidero = Process.Start(new ProcessStartInfo("python3", Path.Combine(Servidor.Raiz, "stubs", "smtpsink", "smtpsink.py") + " " + puerto + " " + buzon) { UseShellExecute = false });
+        int f = 0;
+        try
+        {
+            Comunidad(puerto);
+            int ana = Usuario("Mail" + Sufijo(), email: "ana@example.org"), luis = Usuario("Mail" + Sufijo());
+            f = Facturacion(100, 8701, ana, luis);
+            Assert.Equal("true", C("FacturacionManager", "SetTextoEmailFacturas", "Su factura", "Le adjuntamos su factura.").Valor("return"));
+            Assert.Equal(new[] { "Su factura", "Le adjuntamos su factura." }, C("FacturacionManager", "GetTextoEmailFacturas").Valores("item").Where(v => v.Length > 0));
+            Assert.Equal("true", C("FacturacionManager", "SetEnviarPorEmail", f).Valor("return"));
+            Assert.Equal(new[] { FacturaDe(ana, f).ToString() }, C("FacturacionManager", "GetFacturasUsuariosConEmailByFacturacion", f, "").Valores("Id"));
+
+            string opciones = "{facturacion:'Run',fechaInicio:'01/01/2024',fechaFin:'31/12/2024',fechaEmision:'15/01/2025',idFacturacion:" + f + ",logotipo:true,"
+                + "impreso:false,grafico:false,sinSaltoDetalles:false,peticionesParcela:false,peticionesHidrante:false,contadores:false,gastosUsos:true,gastosUsuarios:true,"
+                + "gastosConsumo:true,gastosHaRiego:true,gastosParcela:true,opContentDetalle:'normal',incRteFacturas:false,opCodDIR3:false,opCodUser:false,orden:0,"
+                + "listaGastosUsos:'',dobleCara:false}";
+            Assert.Equal("true", C("TaskAdorManager", "CreateTaskSendMailFacturacion", f, opciones).Valor("return"));
+            Assert.Equal("true", C("TaskAdorManager", "StartTaskSendMail", Servidor.BaseDatos, "envio" + f).Valor("return"));
+
+            string eml = Path.Combine(buzon, "1.eml");
+            for (int i = 0; i < 120 && !File.Exists(eml); i++) System.Threading.Thread.Sleep(500);
+            string mensaje = File.ReadAllText(eml);
+            Assert.Contains("X-Envelope-To: <ana@example.org>", mensaje);
+            Assert.Contains("Subject: Su factura", mensaje);
+            int adjunto = mensaje.IndexOf("\r\n\r\n", mensaje.IndexOf("disposition: attachment", StringComparison.OrdinalIgnoreCase)) + 4;
+            string base64 = mensaje.Substring(adjunto, mensaje.IndexOf("--", adjunto) - adjunto);
+            Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String(base64)));
+            for (int i = 0; i < 20 && !(bool)Db.Scalar("select enviada_email from factura where id = @p0", FacturaDe(ana, f)); i++) System.Threading.Thread.Sleep(250);
+            Assert.True((bool)Db.Scalar("select enviada_email from factura where id = @p0", FacturaDe(ana, f)));
+            Assert.False(File.Exists(Path.Combine(buzon, "2.eml")));
+        }
+        finally
+        {
+            sumidero.Kill();
+            File.WriteAllText(textos, original);
+            // The job would close the task at its next run, 180 s on; the server ends with the tests.
+            Db.Scalar("update task_ador set completada = true where id_externo = @p0", f);
+        }
+    }
+
+    // Job 88: the free text printed on the invoices goes to InformeFacturacionPersonalizado.xml,
+    // which the invoices then read.
+    [Fact]
+    public void J88_TextoLibreFacturas()
+    {
+        string personalizado = Path.Combine(Servidor.Raiz, "Ejecutable", "InformeFacturacionPersonalizado.xml");
+        try
+        {
+            Comunidad();
+            int ana = Usuario("Texto" + Sufijo());
+            int f = Facturacion(100, 8801, ana);
+            Assert.Equal("true", C("FacturacionManager", "ConfigurarTextoLibreFacturas", "Pague en la oficina del canal").Valor("return"));
+            Assert.Equal("Pague en la oficina del canal", XDocument.Load(personalizado).Descendants("TxtLibre").Single().Value);
+            string pdf = Valor(C("InformeFacturacionManager", "GenerarPdfFacturas", "Run", "01/01/2024", "31/12/2024", "15/01/2025", f, false, false, false,
+                false, false, false, false, true, true, true, true, true, "normal", false, false, false, 0, ana.ToString(), "", false, false));
+            Assert.Contains("Pague en la oficina del canal", TextoPdf(Tmp(pdf)));
+        }
+        finally { File.Delete(personalizado); }
+    }
+
+    // Job 89: invoices looked up (by id, list, last number, the user's last total, the accounting
+    // detail, the run's invoices and the runs not exported) and deleted; a missing one returns
+    // its Error.
+    [Fact]
+    public void J89_ConsultarFacturas()
+    {
+        int ana = Usuario("Consulta" + Sufijo());
+        int f = Facturacion(150, 8901, ana), factura = FacturaDe(ana, f);
+        Assert.Equal("8901", C("FacturaManager", "LoadFactura", factura).Valor("Numero"));
+        Assert.Contains(factura.ToString(), C("FacturaManager", "GetLista", "id_facturacion = " + f).Valores("Id"));
+        Assert.True(int.Parse(C("FacturaManager", "GetUltimoNumeroFactura").Valor("return")) >= 8901);
+        Assert.Equal("150", C("FacturaManager", "GetTotalUltimaFacturaByUsuario", ana).Valor("return"));
+        Assert.Equal("7050", Campo(C("FacturaManager", "GetDetalleGastosFacturaContabilidad", factura, ana), "cuenta_contabilidad"));
+        Assert.Equal(ana.ToString(), Campo(C("FacturacionManager", "GetFacturasByFacturacion", f, "factura.numero"), "id_usuario"));
+        Assert.Contains(Filas(C("FacturacionManager", "GetListaNoExportadas", "id = " + f)), fila => fila["id"] == f.ToString());
+        Assert.Equal("true", C("FacturaManager", "DeleteFactura", factura).Valor("return"));
+        Assert.Contains("Factura-LoadFactura-int?-2", C("FacturaManager", "LoadFactura", factura).Valores("item"));
+        Assert.Contains("Factura-LoadFactura-int?-3", C("FacturaManager", "LoadFactura", new object[] { null }).Valores("item"));
+        Assert.Equal("true", C("FacturacionManager", "DeleteFacturacion", f).Valor("return"));
+        Assert.Equal(0L, Db.Scalar("select count(*) from facturacion where id = @p0", f));
+    }
 }
