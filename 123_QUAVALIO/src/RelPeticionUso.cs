@@ -193,7 +193,7 @@ namespace QUAVALIO
                 // Only the id of the use is kept on the row; the related object is loaded in full
                 // from it, which means a further query.
                 idGenerico = int.Parse(hash_valores["id_uso"].ToString());
-                A_obj_uso.LoadUso(idGenerico);
+                SetUso(idGenerico);
             }
 
             // Always true once every parse succeeds; a bad value throws instead of returning

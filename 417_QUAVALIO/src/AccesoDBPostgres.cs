@@ -513,6 +513,7 @@ namespace QUAVALIO
 								_logger.Debug("Recuerpo el valor id_actual");
 								
 							}
+							lector.Close();
 						}
 						_logger.Debug("id_actual: "+int.Parse(id_actual.ToString()));
 						return int.Parse(id_actual.ToString());
@@ -609,6 +610,7 @@ namespace QUAVALIO
 
 							lineas_resultado.Add(temp);
 						}
+						lector.Close();
 
 						return lineas_resultado;
 					}
