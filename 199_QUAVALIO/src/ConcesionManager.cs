@@ -97,7 +97,7 @@ namespace QUAVALIO
 			{
 				_logger.Debug("Entro en el IF");
 				Hashtable tabla = Utilidades.LeerArray(lista);
-				id = Convert.ToInt32(tabla["max_concesion_idagrupada"])+1;
+				id = ((tabla["max_concesion_idagrupada"] as int?) ?? 0)+1;
 				_logger.Debug("Devuelvo el Valor "+id.ToString());
 			}
 			return id;

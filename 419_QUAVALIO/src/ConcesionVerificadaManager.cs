@@ -264,6 +264,7 @@ namespace QUAVALIO
 				Boolean salvadoUsos;
 				
 				int cont=0;
+				conces2_unitario.LoadUsosPorConcesion();
 				RelConcesionUso[] Usos = conces2_unitario.GetUsosPorConcesion();
 				
 				Boolean consumoIgual;
