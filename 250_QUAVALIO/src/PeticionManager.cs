@@ -360,7 +360,7 @@ namespace QUAVALIO
             else
             {
                 //metemos punto hidrante para poder escoger de la lista de lineas
-                sql_from2 = ", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica ";
+                sql_from2 += ", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica ";
                 sql_where_linea = " and punto_hidrante.id = uso.id_punto_hidrante " +
                     " and secundario_toma.id_secundario_linea = punto_hidrante.id_secundario_toma " +
                     " and secundario_linea.id = secundario_toma.id_secundario_linea " +

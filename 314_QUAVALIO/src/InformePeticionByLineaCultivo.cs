@@ -47,6 +47,7 @@ namespace QUAVALIO
             int num = rnd.Next();
             string pdf = Utilidades.GetPathTmp() + "TmpInformePeticionByLineaCultivo" + num + ".pdf";
             pdf_documento.CrearPdfHorizontal(pdf);
+            pdf_documento.AbrirPdf();
 
             int tablaCabecera = pdf_documento.CrearTabla(1);
             ArrayList tituloCabecera = new ArrayList();

@@ -107,6 +107,7 @@ namespace QUAVALIO
             int i_random = r.Next();
             string temp = Utilidades.GetPathTmp() + "TmpInformeVale" + i_random + ".pdf";
             pdf_documento.CrearPdf(temp);
+            pdf_documento.AbrirPdf();
 
             // The title and community tables stay open while the user section is built. Every exit
             // path closes them, and also TabalaParcela when it exists, before CerrarPdf.
@@ -307,6 +308,7 @@ namespace QUAVALIO
             int i_random = r.Next();
             string temp = Utilidades.GetPathTmp() + "TmpInformeVale" + i_random + ".pdf";
             pdf_documento.CrearPdf(temp);
+            pdf_documento.AbrirPdf();
 
             int Tabala1 = pdf_documento.CrearTabla(1);
              
@@ -489,6 +491,7 @@ namespace QUAVALIO
             int i_random = r.Next();
             string temp = Utilidades.GetPathTmp() + "TmpInformeVale" + i_random + ".pdf";
             pdf_documento.CrearPdfHorizontal(temp);
+            pdf_documento.AbrirPdf();
 
             int Tabala1 = pdf_documento.CrearTabla(1);
             ArrayList celdas2 = new ArrayList();
