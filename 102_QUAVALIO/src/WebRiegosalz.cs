@@ -42,7 +42,7 @@ namespace QUAVALIO
             // The JSON dates are parsed with an English culture so their format does not depend on
             // the server culture. They are later saved through ToShortDateString, which does use
             // the server culture.
-            IFormatProvider culture = new System.Globalization.CultureInfo("en-EN", true);
+            IFormatProvider culture = new System.Globalization.CultureInfo("en-US", true);
 
             ConcesionManager concesMangager = new ConcesionManager();
 

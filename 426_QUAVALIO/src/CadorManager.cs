@@ -184,7 +184,7 @@ namespace QUAVALIO
 			
 			//----------------------------
 			//Poner Texto Dentro fichero
-			string stringFichero  = @"c:\j2sdk1.4.2_06\jre\bin\java -cp ";
+			string stringFichero  = "java -cp ";
 			stringFichero += "\"" + pathZonaCom+".;";
 			stringFichero += pathZonaCom+"libs"+@"\"+"jsse.jar;";
 			stringFichero += pathZonaCom+"libs"+@"\"+"jnet.jar;";
@@ -202,6 +202,7 @@ namespace QUAVALIO
 			stringFichero += " com.soster.riegos.ador.Aplicacion ";
 			stringFichero += System.DateTime.Now.ToShortDateString() ;
 			stringFichero += " \"" + pathZonaCom + @"\" + "\" 2 1";
+			stringFichero = stringFichero.Replace(';', Path.PathSeparator);
 
 
 			_logger.Info("Texto asociado de dentro del fichero bat");
