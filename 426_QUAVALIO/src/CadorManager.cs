@@ -263,7 +263,7 @@ namespace QUAVALIO
 				sendCADORProcess= new Process();
 				sendCADORProcess.StartInfo.FileName = pathWindir+@"\system32\cmd.exe";
 				sendCADORProcess.StartInfo.Arguments = "/C \"" + pathZonaCom+nombreFileBat + "\"";
-				sendCADORProcess.StartInfo.WorkingDirectory =pathZonaCom;
+				sendCADORProcess.StartInfo.WorkingDirectory =pathZonaCom.Replace('\\', Path.DirectorySeparatorChar);
 				//--------------------
 				sendCADORProcess.Start();
 				_logger.Info("Se ha lanzado ya el proceso ejecutar.bat");
