@@ -360,8 +360,8 @@ namespace QUAVALIO
             else
             {
                 //metemos punto hidrante para poder escoger de la lista de lineas
-                sql_from2 += ", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica ";
-                sql_where_linea = " and punto_hidrante.id = uso.id_punto_hidrante " +
+                sql_from2 += ", rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica ";
+                sql_where_linea = " and rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante and punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante " +
                     " and secundario_toma.id_secundario_linea = punto_hidrante.id_secundario_toma " +
                     " and secundario_linea.id = secundario_toma.id_secundario_linea " +
                     " and secundario_linea.id_linea_hidraulica = linea_hidraulica.id ";

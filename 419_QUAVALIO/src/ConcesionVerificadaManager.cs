@@ -252,7 +252,7 @@ namespace QUAVALIO
 			Concesion conces2_unitario;
 			ConcesionVerificada concesion;
 			
-			foreach (Concesion item in conces){
+			foreach (Concesion item in conces ?? new Concesion[0]){
 				conces2_unitario = item;
 				concesion = new ConcesionVerificada();
 				
