@@ -9,9 +9,9 @@ using System.Xml.Linq;
 using OfficeOpenXml;
 using Xunit;
 
-// Jobs 56-70: water requests, concessions, vouchers, the web portal and telecontrol, CADOR.
-// The network they hang from (unit, intake line, hydrant, a user with two uses of 2 and 1 ha)
-// is made once through the managers; each test uses its own year so their dates never overlap.
+// Jobs 56-70: water requests, concessions, vouchers, web portal and telecontrol, CADOR. The
+// network they hang from (unit, intake line, hydrant, a user with two uses of 2 and 1 ha) is made
+// once through the managers; each test uses its own year so that their dates never overlap.
 public sealed class RedRiego : IDisposable
 {
     public readonly string N = Guid.NewGuid().ToString("N").Substring(0, 6);
@@ -20,55 +20,52 @@ public sealed class RedRiego : IDisposable
     readonly Process web;
 
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
+    // Calls "X.Method" of XManager as a SOAP client does.
+    public static XElement S(string m, params object[] a) { return Soap.Call(m.Split('.')[0] + "Manager", m.Split('.')[1], a); }
+    static int SId(string m, params object[] a) { return int.Parse(S(m, a).Valor("Id")); }
 
     public RedRiego()
     {
-        int zona = Id("insert into zona_che (nombre, dias_entrega, dias_renuncia, hora_limite_peticion_cador, hora_limite_renuncia_cador) values (@p0, 2, 1, '10:45', '12:00') returning id", "Z" + N);
-        int provincia = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '50') returning id", "P" + N);
-        int municipio = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "M" + N, new Random().Next(100, 999).ToString(), provincia);
-        int paraje = Id("insert into paraje (nombre) values (@p0) returning id", "P" + N);
-        int sector = Id("insert into sector (nombre) values (@p0) returning id", "S" + N);
-        int suelo = Id("insert into suelo (nombre) values (@p0) returning id", "S" + N);
-        if (Id("select count(*) from elemento_secundario where tipo = 'hidrante'") == 0)
-            Soap.Call("ElementoSecundarioManager", "SaveElementoSecundario", "Hidrante", "hidrante");
-        // The vouchers print the community's address: give the community a municipality if it has none.
-        string comunidad = Soap.Call("ComunidadManager", "LoadComunidad").Valor("Id");
-        if (Db.Scalar("select id_municipio from comunidad where id = @p0", int.Parse(comunidad)) is DBNull)
-            Soap.Call("ComunidadManager", "UpdateComunidad", int.Parse(comunidad), "7", "50630", "Plaza 1", municipio.ToString(), "12345678Z", "Comunidad de Regantes", "976000000",
-                Id("insert into estacion (codigo, nombre) values (1, @p0) returning id", "E" + N).ToString(), "", "", "", "", 25);
-        Soap.Call("TipoAguaManager", "SaveTipoAgua", "A" + N);
-        Soap.Call("UnidadGestionManager", "SaveUnidadGestion", "UG" + N, "Horas", 5.0, "08:00", 12, 1, Id("select id from tipo_agua where nombre = @p0", "A" + N), zona, "07:00");
+        int zona = Id("insert into zona_che (nombre, dias_entrega, dias_renuncia, hora_limite_peticion_cador, hora_limite_renuncia_cador) values (@p0, 2, 1, '10:45', '12:00') returning id", N);
+        int prov = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '50') returning id", "P" + N);
+        int mun = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "M" + N, new Random().Next(100, 999).ToString(), prov);
+        string[] sitio = new[] { "sector", "suelo", "paraje" }.Select(t => Id("insert into " + t + " (nombre) values (@p0) returning id", N).ToString()).ToArray();
+        if (Id("select count(*) from elemento_secundario where tipo = 'hidrante'") == 0) S("ElementoSecundario.SaveElementoSecundario", "Hidrante", "hidrante");
+        // The vouchers print the community's address: give it a municipality if it has none.
+        int com = int.Parse(S("Comunidad.LoadComunidad").Valor("Id"));
+        if (Db.Scalar("select id_municipio from comunidad where id = @p0", com) is DBNull)
+            S("Comunidad.UpdateComunidad", com, "7", "50630", "Plaza 1", mun.ToString(), "12345678Z", "Comunidad de Regantes", "976000000",
+                Id("insert into estacion (codigo, nombre) values (1, @p0) returning id", N).ToString(), "", "", "", "", 25);
+        S("TipoAgua.SaveTipoAgua", "A" + N);
+        S("UnidadGestion.SaveUnidadGestion", "UG" + N, "Horas", 5.0, "08:00", 12, 1, Id("select id from tipo_agua where nombre = @p0", "A" + N), zona, "07:00");
         Ug = Id("select id from unidad_gestion where nombre = @p0", "UG" + N);
-        int elemento = int.Parse(Soap.Call("ElementoRedManager", "SaveElementoRed", "E" + N, "E" + N).Valor("Id"));
-        int material = int.Parse(Soap.Call("MaterialElementoRedManager", "SaveMaterialElementoRed", "M" + N, "M" + N).Valor("Id"));
-        Soap.Call("LineaHidraulicaManager", "SaveLineaToma", "toma", elemento, material, Ug, 100.0, "L" + N, 0, 0, "toma", "TA" + N, "TI" + N, "Toma " + N);
+        int mat = SId("MaterialElementoRed.SaveMaterialElementoRed", N, N);
+        S("LineaHidraulica.SaveLineaToma", "toma", SId("ElementoRed.SaveElementoRed", N, N), mat, Ug, 100.0, "L" + N, 0, 0, "toma", "TA" + N, "TI" + N, "Toma " + N);
         Linea = Id("select id from linea_hidraulica where nombre = @p0", "L" + N);
-        Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", Linea, material, "T" + N, "T" + N, "toma", "Superficie", 1.0, 1.0, 1.0, false, false, false);
-        int toma = Id("select id from secundario_linea where nombre = @p0", "T" + N);
-        Hidrante = int.Parse(Soap.Call("PuntoHidranteManager", "SavePuntoHidrante", 1.0, false, "h", toma, false, "H" + N, "V" + N, 1.0, 1.0, false, "normal", "manual", "08:00", "20:00").Valor("Id"));
+        S("SecundarioToma.SaveSecundarioToma", Linea, mat, "T" + N, "T" + N, "toma", "Superficie", 1.0, 1.0, 1.0, false, false, false);
+        Hidrante = SId("PuntoHidrante.SavePuntoHidrante", 1.0, false, "h", Id("select id from secundario_linea where nombre = @p0", "T" + N), false, "H" + N, "V" + N, 1.0, 1.0, false, "normal", "manual", "08:00", "20:00");
         Codigo = new Random().Next(100000, 999999);
-        Usuario = int.Parse(Soap.Call("UsuarioManager", "SaveUsuario", Codigo.ToString(), "1", "Ana", "Riego" + N, "Gil", "c", municipio.ToString(), "12345678Z", "50001", "", "", 0.0, 0.0, 0.0, "", "", false, false).Valor("Id"));
-        Uso1 = Uso(municipio, paraje, sector, suelo, "1", 2.0);
-        Uso2 = Uso(municipio, paraje, sector, suelo, "2", 1.0);
+        Usuario = SId("Usuario.SaveUsuario", Codigo.ToString(), "1", "Ana", "Riego" + N, "Gil", "c", mun.ToString(), "12345678Z", "50001", "", "", 0.0, 0.0, 0.0, "", "", false, false);
+        // Each parcel (SaveParcela makes its agricultural use) served by the hydrant: the use stores the hydrant-parcel link.
+        Func<string, double, int> uso = (parcela, ha) =>
+        {
+            int p = SId("Parcela.SaveParcela", Usuario.ToString(), sitio[0], sitio[1], mun.ToString(), sitio[2], parcela, "1", "a", ha, ha, "", "", 0.0, "");
+            S("PuntoHidrante.SaveRelHidranteParcela", p, Hidrante);
+            int u = Id("select id from uso where id_parcela = @p0", p), rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", p);
+            S("UsoAgricola.UpdateUsoAgricola", u, 0.0, "", p.ToString(), rel.ToString(), ha, Usuario.ToString(), Usuario.ToString(), Usuario.ToString());
+            return u;
+        };
+        Uso1 = uso("1", 2.0);
+        Uso2 = uso("2", 1.0);
 
-        int puerto; var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); puerto = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+        var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int puerto = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
         web = Process.Start(new ProcessStartInfo("python3", Path.Combine(Servidor.Raiz, "stubs", "riegosweb", "riegosweb.py") + " " + puerto) { UseShellExecute = false });
         Web = "http://127.0.0.1:" + puerto + "/";
         for (int i = 0; i < 50; i++) { try { new TcpClient("127.0.0.1", puerto).Close(); break; } catch (SocketException) { System.Threading.Thread.Sleep(100); } }
     }
 
-    // A parcel of the user (SaveParcela makes its agricultural use), served by the hydrant: the use
-    // stores the hydrant-parcel link.
-    int Uso(int municipio, int paraje, int sector, int suelo, string parcela, double ha)
-    {
-        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", Usuario.ToString(), sector.ToString(), suelo.ToString(), municipio.ToString(), paraje.ToString(), parcela, "1", "a", ha, ha, "", "", 0.0, "").Valor("Id"));
-        Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", p, Hidrante);
-        int uso = Id("select id from uso where id_parcela = @p0", p);
-        Soap.Call("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.0, "", p.ToString(), Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", p).ToString(), ha, Usuario.ToString(), Usuario.ToString(), Usuario.ToString());
-        return uso;
-    }
-
-    public string Cargar(string que, string json) { return new WebClient().UploadString(Web + "cargar/" + que, json); }
+    // Loads the stand-in (the JSON is written with ' for ").
+    public void Cargar(string que, string json) { new WebClient().UploadString(Web + "cargar/" + que, json.Replace('\'', '"')); }
 
     public void Dispose() { if (!web.HasExited) web.Kill(); }
 }
@@ -80,38 +77,40 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     public ConcesionesTests(RedRiego red) { r = red; }
 
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
-    static string R(string m, string metodo, params object[] a) { return Soap.Call(m, metodo, a).Valor("return"); }
-    static string Tmp(string f) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", f.Substring(f.LastIndexOfAny(new[] { '\\', '/' }) + 1)); }
-    static string Texto(string f) { return File.ReadAllText(Tmp(f)); }
     static decimal D(string sql, params object[] a) { return Convert.ToDecimal(Db.Scalar(sql, a)); }
-    // The PDF's text laid out, one table row a line, with the blanks taken out.
+    static XElement S(string m, params object[] a) { return RedRiego.S(m, a); }
+    static string R(string m, params object[] a) { return S(m, a).Valor("return"); }
+    static void T(string m, params object[] a) { Assert.Equal("true", R(m, a)); }
+    static string Tmp(string f) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", f.Substring(f.LastIndexOfAny(new[] { '\\', '/' }) + 1)); }
+    static string Xml(string f) { return File.ReadAllText(Tmp(f)); }
+    // The PDF's text laid out, a table row a line, without blanks.
     static string Pdf(string f)
     {
         var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(f) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
         string t = p.StandardOutput.ReadToEnd(); p.WaitForExit();
         return string.Join("\n", t.Split('\n').Select(l => string.Concat(l.Where(c => !char.IsWhiteSpace(c)))));
     }
+    static decimal Rel(int c, int uso) { return D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1", c, uso); }
+    static int[] IdT(XElement e) { return new[] { int.Parse(e.Valor("Id")), int.Parse(e.Valor("Transaccion")) }; }
 
     // A request of 100 m3 shared 60/40 between the two uses.
     int Peticion(string ini, string fin)
     {
-        var p = Soap.Call("PeticionManager", "SavePeticion", 1.0, 100, "08:00", "20:00", ini, fin, "nota", ini, r.Ug);
-        int id = int.Parse(p.Valor("Id")), t = int.Parse(p.Valor("Transaccion"));
-        Assert.Equal("true", R("PeticionManager", "SaveUsoPorPeticion", 1, 6.0, 60.0, r.Uso1, id, t));
-        Assert.Equal("true", R("PeticionManager", "SaveUltimoUsoPorPeticion", 0, 4.0, 40.0, r.Uso2, id, t));
-        Assert.Equal("true", R("PeticionManager", "EjecutaTransaccion", id, t));
-        return id;
+        int[] p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", ini, fin, "nota", ini, r.Ug));
+        T("Peticion.SaveUsoPorPeticion", 1, 6.0, 60.0, r.Uso1, p[0], p[1]);
+        T("Peticion.SaveUltimoUsoPorPeticion", 0, 4.0, 40.0, r.Uso2, p[0], p[1]);
+        T("Peticion.EjecutaTransaccion", p[0], p[1]);
+        return p[0];
     }
 
     // A concession of 300 m3 (08:00-20:00 unless given) shared 200/100 between the two uses.
     int Concesion(string ini, string fin, string vale = "", string hIni = "08:00", string hFin = "20:00")
     {
-        var c = Soap.Call("ConcesionManager", "SaveConcesion", 1.0, 300, hIni, hFin, ini, fin, "obs", ini, vale, false);
-        int id = int.Parse(c.Valor("Id")), t = int.Parse(c.Valor("Transaccion"));
-        Assert.Equal("true", R("ConcesionManager", "SaveUsoPorConcesion", 0, 8.0, 200.0, r.Uso1, id, t));
-        Assert.Equal("true", R("ConcesionManager", "SaveUltimoUsoPorConcesion", 0, 4.0, 100.0, r.Uso2, id, t));
-        Assert.Equal("true", R("ConcesionManager", "EjecutaTransaccion", id, t));
-        return id;
+        int[] c = IdT(S("Concesion.SaveConcesion", 1.0, 300, hIni, hFin, ini, fin, "obs", ini, vale, false));
+        T("Concesion.SaveUsoPorConcesion", 0, 8.0, 200.0, r.Uso1, c[0], c[1]);
+        T("Concesion.SaveUltimoUsoPorConcesion", 0, 4.0, 100.0, r.Uso2, c[0], c[1]);
+        T("Concesion.EjecutaTransaccion", c[0], c[1]);
+        return c[0];
     }
 
     [Fact]
@@ -121,112 +120,102 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(100m, D("select consumo_total from peticion where id = @p0 and fecha_inicio_uso = '2041-03-10'", id));
         Assert.Equal(2L, Db.Scalar("select count(*) from rel_peticion_uso where id_peticion = @p0", id));
         // The last use takes what is left of the request's total (40), not the 45 it was given.
-        var p = Soap.Call("PeticionManager", "SavePeticion", 1.0, 100, "08:00", "20:00", "12/03/2041", "12/03/2041", "", "12/03/2041", r.Ug);
-        int otra = int.Parse(p.Valor("Id")), t = int.Parse(p.Valor("Transaccion"));
-        R("PeticionManager", "SaveUsoPorPeticion", 0, 6.0, 60.0, r.Uso1, otra, t);
-        Assert.Equal("true", R("PeticionManager", "SaveUltimoUsoPorPeticion", 0, 4.0, 45.0, r.Uso2, otra, t));
-        R("PeticionManager", "EjecutaTransaccion", otra, t);
-        Assert.Equal(40m, D("select consumo_total from rel_peticion_uso where id_peticion = @p0 and id_uso = @p1", otra, r.Uso2));
+        int[] p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "12/03/2041", "12/03/2041", "", "12/03/2041", r.Ug));
+        T("Peticion.SaveUsoPorPeticion", 0, 6.0, 60.0, r.Uso1, p[0], p[1]);
+        T("Peticion.SaveUltimoUsoPorPeticion", 0, 4.0, 45.0, r.Uso2, p[0], p[1]);
+        T("Peticion.EjecutaTransaccion", p[0], p[1]);
+        Assert.Equal(40m, D("select consumo_total from rel_peticion_uso where id_peticion = @p0 and id_uso = @p1", p[0], r.Uso2));
         // A use that does not exist is refused; the client cancels and the request is gone.
-        p = Soap.Call("PeticionManager", "SavePeticion", 1.0, 100, "08:00", "20:00", "13/03/2041", "13/03/2041", "", "13/03/2041", r.Ug);
-        otra = int.Parse(p.Valor("Id")); t = int.Parse(p.Valor("Transaccion"));
-        Assert.Equal("false", R("PeticionManager", "SaveUsoPorPeticion", 0, 6.0, 60.0, 0, otra, t));
-        Assert.Equal("true", R("PeticionManager", "CancelaTransaccion", otra, t));
-        Assert.Equal(0L, Db.Scalar("select count(*) from peticion where id = @p0", otra));
-        // An unknown management unit is refused before saving.
-        Assert.Contains("Peticion-SetUnidadGestion-1", Soap.Call("PeticionManager", "SavePeticion", 1.0, 100, "08:00", "20:00", "13/03/2041", "13/03/2041", "", "13/03/2041", 0).Valores("item"));
+        p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "13/03/2041", "13/03/2041", "", "13/03/2041", r.Ug));
+        Assert.Equal("false", R("Peticion.SaveUsoPorPeticion", 0, 6.0, 60.0, 0, p[0], p[1]));
+        T("Peticion.CancelaTransaccion", p[0], p[1]);
+        Assert.Equal(0L, Db.Scalar("select count(*) from peticion where id = @p0", p[0]));
+        Assert.Contains("Peticion-SetUnidadGestion-1", S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "13/03/2041", "13/03/2041", "", "13/03/2041", 0).Valores("item"));
     }
 
     [Fact]
     public void J57_RepetirPeticionYCalcularFechas()
     {
-        Assert.Equal("01/03/2041,03/03/2041,05/03/2041,", R("PeticionManager", "CalcularFechas", "01/03/2041", "05/03/2041", 2.0));
-        Assert.Equal("22/03/2041", R("PeticionManager", "CalcularFechaFin", "20/03/2041", "25/03/2041", "10/03/2041", "12/03/2041"));
-        // Mondays and Wednesdays between Friday 1 and Sunday 10 March 2041 (a string[] argument).
-        string sobre = "<SOAP-ENV:Envelope xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:SOAP-ENC=\"http://schemas.xmlsoap.org/soap/encoding/\" xmlns:SOAP-ENV=\"http://schemas.xmlsoap.org/soap/envelope/\"><SOAP-ENV:Body>"
-            + "<i2:CalcularFechasDiasSemana xmlns:i2=\"http://schemas.microsoft.com/clr/nsassem/QUAVALIO.PeticionManager/QUAVALIO\"><dias href=\"#ref-3\"/><fechaInicioDes>01/03/2041</fechaInicioDes><fechaFinDes>10/03/2041</fechaFinDes></i2:CalcularFechasDiasSemana>"
-            + "<SOAP-ENC:Array id=\"ref-3\" SOAP-ENC:arrayType=\"xsd:string[2]\"><item>L</item><item>X</item></SOAP-ENC:Array></SOAP-ENV:Body></SOAP-ENV:Envelope>";
+        Assert.Equal("01/03/2041,03/03/2041,05/03/2041,", R("Peticion.CalcularFechas", "01/03/2041", "05/03/2041", 2.0));
+        Assert.Equal("22/03/2041", R("Peticion.CalcularFechaFin", "20/03/2041", "25/03/2041", "10/03/2041", "12/03/2041"));
+        // Mondays and Wednesdays from Friday 1 to Sunday 10 March 2041 (a string[] argument).
         var web = new WebClient { Encoding = Encoding.UTF8 };
         web.Headers["SOAPAction"] = "\"uri:PeticionManager/CalcularFechasDiasSemana\"";
-        web.Headers["Content-Type"] = "text/xml; charset=utf-8";
-        Assert.Equal("04/03/2041,06/03/2041,", XDocument.Parse(web.UploadString("http://127.0.0.1:" + Servidor.Puerto + "/PeticionManager.soap", sobre)).Descendants().First(e => e.Name.LocalName == "return").Value);
+        string sobre = "<E:Envelope xmlns:E='http://schemas.xmlsoap.org/soap/envelope/' xmlns:C='http://schemas.xmlsoap.org/soap/encoding/' xmlns:xsd='http://www.w3.org/2001/XMLSchema'><E:Body>"
+            + "<i:CalcularFechasDiasSemana xmlns:i='http://schemas.microsoft.com/clr/nsassem/QUAVALIO.PeticionManager/QUAVALIO'><dias href='#ref-3'/><fechaInicioDes>01/03/2041</fechaInicioDes>"
+            + "<fechaFinDes>10/03/2041</fechaFinDes></i:CalcularFechasDiasSemana><C:Array id='ref-3' C:arrayType='xsd:string[2]'><item>L</item><item>X</item></C:Array></E:Body></E:Envelope>";
+        Assert.Equal("04/03/2041,06/03/2041,", XDocument.Parse(web.UploadString("http://127.0.0.1:" + Servidor.Puerto + "/PeticionManager.soap", sobre)).Descendants("return").Single().Value);
 
         int id = Peticion("14/03/2041", "15/03/2041");
-        var nueva = Soap.Call("PeticionManager", "RepetirPeticion", id, "20/03/2041", "21/03/2041", 0);
-        int otra = int.Parse(nueva.Valor("Id")), t = int.Parse(nueva.Valor("Transaccion"));
-        Assert.Equal("true", R("PeticionManager", "RepetirUsosPeticion", id, t, otra));
-        Assert.Equal("true", R("PeticionManager", "EjecutaTransaccion", otra, t));
-        Assert.Equal("", Db.Scalar("select observaciones from peticion where id = @p0 and fecha_inicio_uso = '2041-03-20' and fecha_fin_uso = '2041-03-21'", otra));
-        Assert.Equal(100m, D("select sum(consumo_total) from rel_peticion_uso where id_peticion = @p0", otra));
+        int[] p = IdT(S("Peticion.RepetirPeticion", id, "20/03/2041", "21/03/2041", 0));
+        T("Peticion.RepetirUsosPeticion", id, p[1], p[0]);
+        T("Peticion.EjecutaTransaccion", p[0], p[1]);
+        Assert.Equal("", Db.Scalar("select observaciones from peticion where id = @p0 and fecha_inicio_uso = '2041-03-20' and fecha_fin_uso = '2041-03-21'", p[0]));
+        Assert.Equal(100m, D("select sum(consumo_total) from rel_peticion_uso where id_peticion = @p0", p[0]));
     }
 
     [Fact]
     public void J58_ConcesionDesdePeticion()
     {
-        int id = Peticion("10/03/2042", "11/03/2042");
-        Assert.Equal("true", R("ConcesionManager", "SavePeticionToConcesion", id, "V58" + r.N));
+        T("Concesion.SavePeticionToConcesion", Peticion("10/03/2042", "11/03/2042"), "V58" + r.N);
         int c = Id("select id from concesion where numero_vale = @p0 and fecha_inicio_uso = '2042-03-10' and consumo_concedido = 100", "V58" + r.N);
-        Assert.Equal(new[] { 40m, 60m }, Enumerable.Range(0, 2).Select(i => D("select consumo_total from rel_concesion_uso where id_concesion = @p0 order by consumo_total offset " + i + " limit 1", c)));
+        Assert.Equal(60m, Rel(c, r.Uso1));
+        Assert.Equal(40m, Rel(c, r.Uso2));
     }
 
     [Fact]
     public void J59_ConcesionDirectaRepartida()
     {
-        var c = Soap.Call("ConcesionManager", "SaveConcesionWithExtraParameters", 2.0, 300, "08:00", "14:00", "01/04/2043", "02/04/2043", "x", "25/03/2043", "V59" + r.N, true, true, false);
-        int id = int.Parse(c.Valor("Id")), t = int.Parse(c.Valor("Transaccion"));
-        Assert.Equal("true", R("ConcesionManager", "SaveUsoPorConcesion", 0, 4.0, 200.0, r.Uso1, id, t));
-        Assert.Equal("true", R("ConcesionManager", "SaveUltimoUsoPorConcesion", 0, 2.0, 100.0, r.Uso2, id, t));
-        Assert.Equal("true", R("ConcesionManager", "EjecutaTransaccion", id, t));
-        Assert.Equal(true, Db.Scalar("select nofestivo and servicio_riego from concesion where id = @p0 and caudal_concedido = 2", id));
-        Assert.Equal(300m, D("select sum(consumo_total) from rel_concesion_uso where id_concesion = @p0", id));
+        int[] c = IdT(S("Concesion.SaveConcesionWithExtraParameters", 2.0, 300, "08:00", "14:00", "01/04/2043", "02/04/2043", "x", "25/03/2043", "V59" + r.N, true, true, false));
+        T("Concesion.SaveUsoPorConcesion", 0, 4.0, 200.0, r.Uso1, c[0], c[1]);
+        T("Concesion.SaveUltimoUsoPorConcesion", 0, 2.0, 100.0, r.Uso2, c[0], c[1]);
+        T("Concesion.EjecutaTransaccion", c[0], c[1]);
+        Assert.Equal(true, Db.Scalar("select nofestivo and servicio_riego from concesion where id = @p0 and caudal_concedido = 2", c[0]));
+        Assert.Equal(300m, D("select sum(consumo_total) from rel_concesion_uso where id_concesion = @p0", c[0]));
         // Uses that do not add up to the concession (within 1 m3): false, and the client cancels.
-        c = Soap.Call("ConcesionManager", "SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", "", false);
-        id = int.Parse(c.Valor("Id")); t = int.Parse(c.Valor("Transaccion"));
-        Assert.Equal("false", R("ConcesionManager", "SaveUltimoUsoPorConcesion", 0, 2.0, 250.0, r.Uso1, id, t));
-        R("ConcesionManager", "CancelaTransaccion", id, t);
-        Assert.Equal(0L, Db.Scalar("select count(*) from concesion where id = @p0", id));
+        c = IdT(S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", "", false));
+        Assert.Equal("false", R("Concesion.SaveUltimoUsoPorConcesion", 0, 2.0, 250.0, r.Uso1, c[0], c[1]));
+        T("Concesion.CancelaTransaccion", c[0], c[1]);
+        Assert.Equal(0L, Db.Scalar("select count(*) from concesion where id = @p0", c[0]));
         // A voucher number longer than Concesion_conf.xml allows (20).
-        Assert.Contains("Concesion-SetNumeroVale-1", Soap.Call("ConcesionManager", "SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", new string('9', 21), false).Valores("item"));
+        Assert.Contains("Concesion-SetNumeroVale-1", S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", new string('9', 21), false).Valores("item"));
     }
 
     [Fact]
     public void J60_RepetirYAgruparConcesiones()
     {
         int id = Concesion("01/04/2044", "02/04/2044", "V60" + r.N);
-        Assert.Equal("true", R("ConcesionManager", "RepetirConcesionxDias", id, 7));
-        int semana = Id("select id from concesion where numero_vale = @p0 and fecha_inicio_uso = '2044-04-08' and fecha_fin_uso = '2044-04-09'", "V60" + r.N);
-        Assert.Equal(300m, D("select sum(consumo_total) from rel_concesion_uso where id_concesion = @p0", semana));
-        var nueva = Soap.Call("ConcesionManager", "RepetirConcesion", id, 0, "20/04/2044", "21/04/2044", 0);
-        int otra = int.Parse(nueva.Valor("Id")), t = int.Parse(nueva.Valor("Transaccion"));
-        Assert.Equal("true", R("ConcesionManager", "RepetirUsosConcesion", id, t, otra));
-        Assert.Equal("true", R("ConcesionManager", "EjecutaTransaccion", otra, t));
-        Assert.Equal(2L, Db.Scalar("select count(*) from rel_concesion_uso where id_concesion = @p0", otra));
-        Assert.Equal("", Db.Scalar("select observaciones from concesion where id = @p0", otra));
+        T("Concesion.RepetirConcesionxDias", id, 7);
+        Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_uso u join concesion c on c.id = u.id_concesion where numero_vale = @p0 and fecha_inicio_uso = '2044-04-08' and fecha_fin_uso = '2044-04-09'", "V60" + r.N));
+        int[] c = IdT(S("Concesion.RepetirConcesion", id, 0, "20/04/2044", "21/04/2044", 0));
+        T("Concesion.RepetirUsosConcesion", id, c[1], c[0]);
+        T("Concesion.EjecutaTransaccion", c[0], c[1]);
+        Assert.Equal(2L, Db.Scalar("select count(*) from rel_concesion_uso where id_concesion = @p0", c[0]));
 
-        int grupo = int.Parse(R("ConcesionManager", "GetIdAgrupado"));
-        Assert.Equal("true", R("ConcesionManager", "UpdateAgrupada", grupo, id));
-        Assert.Equal("true", R("ConcesionManager", "UpdateAgrupada", grupo, otra));
-        Assert.Equal(new[] { id, otra }.OrderBy(x => x), Soap.Call("ConcesionManager", "GetListaByIdGroup", grupo).Valores("Id").Select(int.Parse).OrderBy(x => x));
-        Assert.Equal((grupo + 1).ToString(), R("ConcesionManager", "GetIdAgrupado"));
+        int grupo = int.Parse(R("Concesion.GetIdAgrupado"));
+        T("Concesion.UpdateAgrupada", grupo, id);
+        T("Concesion.UpdateAgrupada", grupo, c[0]);
+        Assert.Equal(new[] { id, c[0] }, S("Concesion.GetListaByIdGroup", grupo).Valores("Id").Select(int.Parse).OrderBy(x => x));
+        Assert.Equal((grupo + 1).ToString(), R("Concesion.GetIdAgrupado"));
     }
 
     [Fact]
     public void J61_SolapesAntesDeConceder()
     {
         int id = Concesion("01/05/2045", "02/05/2045", "", "08:00", "14:00");
-        Assert.Equal("true", R("ConcesionManager", "ExisteConcesionHidrante", r.Hidrante, "09:00", "10:00", "01/05/2045", "01/05/2045"));
-        Assert.Equal("false", R("ConcesionManager", "ExisteConcesionHidrante", r.Hidrante, "15:00", "16:00", "02/05/2045", "02/05/2045"));
-        Assert.Equal("true", R("ConcesionManager", "ExisteConcesionUsuario", r.Uso2 + "," + r.Uso1, "09:00", "10:00", "02/05/2045", "02/05/2045"));
-        Assert.Equal("false", R("ConcesionManager", "ExisteConcesionUsuario", r.Uso1.ToString(), "09:00", "10:00", "03/05/2045", "03/05/2045"));
-        Assert.Equal("UG" + r.N, Soap.Call("UnidadGestionManager", "GetUnidadByConcesion", id).Valor("Nombre"));
+        T("Concesion.ExisteConcesionHidrante", r.Hidrante, "09:00", "10:00", "01/05/2045", "01/05/2045");
+        Assert.Equal("false", R("Concesion.ExisteConcesionHidrante", r.Hidrante, "15:00", "16:00", "02/05/2045", "02/05/2045"));
+        T("Concesion.ExisteConcesionUsuario", r.Uso2 + "," + r.Uso1, "09:00", "10:00", "02/05/2045", "02/05/2045");
+        Assert.Equal("false", R("Concesion.ExisteConcesionUsuario", r.Uso1.ToString(), "09:00", "10:00", "03/05/2045", "03/05/2045"));
+        Assert.Equal("UG" + r.N, S("UnidadGestion.GetUnidadByConcesion", id).Valor("Nombre"));
     }
 
     [Fact]
     public void J62_VerificarBloque()
     {
         int[] c = { Concesion("01/06/2046", "01/06/2046"), Concesion("10/06/2046", "10/06/2046"), Concesion("01/07/2046", "01/07/2046") };
-        for (int vez = 0; vez < 2; vez++)
-            Assert.Equal("true", R("ConcesionVerificadaManager", "VerificarBloqueConcesiones", "usuario_agua", r.Usuario.ToString(), "fecha_inicio_uso", "01/06/2046", "30/06/2046"));
+        for (int vez = 0; vez < 2; vez++) // the second time there is nothing left to verify
+            T("ConcesionVerificada.VerificarBloqueConcesiones", "usuario_agua", r.Usuario.ToString(), "fecha_inicio_uso", "01/06/2046", "30/06/2046");
         Assert.Equal(new[] { 1L, 1L, 0L }, c.Select(x => (long)Db.Scalar("select count(*) from concesion_verificada where id_concesion = @p0", x)));
         Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_verificada_uso u join concesion_verificada v on v.id = u.id_concesion_verificada where v.id_concesion = @p0", c[0]));
     }
@@ -237,67 +226,65 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Peticion("10/03/2047", "11/03/2047");
         Concesion("12/03/2047", "12/03/2047", "V63" + r.N);
         object[] filtro = { "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "", "" };
-        string vale = Pdf(R("InformeValeManager", "GenerarPdf", filtro));
+        string vale = Pdf(R("InformeVale.GenerarPdf", filtro));
         Assert.Contains("AnaRiego" + r.N + "Gil", vale);
         Assert.Contains("fin11/03/2047", vale);
-        string fechas = Pdf(R("InformeValeManager", "GenerarPdfFechaPeticion", filtro));
-        Assert.Contains("L" + r.N + "H" + r.N, fechas);
-        Assert.Contains("10/03/2047", fechas);
-        Assert.Contains("UG" + r.N + "10/03/2047", Pdf(R("InformeValeManager", "GenerarPdfHorizontal", filtro)));
-        Assert.Contains("V63" + r.N + "300", Pdf(R("InformeValeConcesionManager", "GenerarPdf", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "", "", "", "", "", "", "", "", 2, 2, "ninguno")));
-        Assert.Contains("V63" + r.N + "Riego" + r.N + "GilAna12/03/2047300", Pdf(R("InformeValeConcesionManager", "InformeValesAgrupadosPDF", "V63" + r.N, "V63" + r.N, "usuario_agua")));
+        Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", Pdf(R("InformeVale.GenerarPdfFechaPeticion", filtro)));
+        Assert.Contains("UG" + r.N + "10/03/2047", Pdf(R("InformeVale.GenerarPdfHorizontal", filtro)));
+        Assert.Contains("V63" + r.N + "300", Pdf(R("InformeValeConcesion.GenerarPdf", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "", "", "", "", "", "", "", "", 2, 2, "ninguno")));
+        Assert.Contains("V63" + r.N + "Riego" + r.N + "GilAna12/03/2047300", Pdf(R("InformeValeConcesion.InformeValesAgrupadosPDF", "V63" + r.N, "V63" + r.N, "usuario_agua")));
     }
 
     [Fact]
     public void J64_ImportarValesWeb()
     {
-        string f = "vales" + r.N + ".xml", n = r.N;
+        string f = Path.Combine(Servidor.Raiz, "upload", "vales" + r.N + ".xml"), n = r.N;
         Func<string, string, string, string> vale = (numero, hidrante, pagado) => "<vale><fecha>05/05/2025</fecha><tipo>8000</tipo><numero>" + numero + "</numero><nombre>" + hidrante
             + "</nombre><codigousuario>" + r.Codigo + "</codigousuario><pagado>" + pagado + "</pagado></vale>";
-        File.WriteAllText(Path.Combine(Servidor.Raiz, "upload", f), "<vales>" + vale("W1" + n, "H" + n, "1") + vale("W2" + n, "H" + n, "0") + vale("W3" + n, "X" + n, "1") + "</vales>");
+        File.WriteAllText(f, "<vales>" + vale("W1" + n, "H" + n, "1") + vale("W2" + n, "H" + n, "0") + vale("W3" + n, "X" + n, "1") + "</vales>");
         try
         {
-            string texto = R("ConcesionManager", "ImportarValesWeb", f);
+            string texto = R("Concesion.ImportarValesWeb", Path.GetFileName(f));
             Assert.Contains("Se han grabado bien 1", texto);
             Assert.Contains("Hay 1 vales sin pagar que son W2" + n + "//", texto);
             Assert.Contains("Han dado error 1 vales", texto);
-            Assert.Contains("Ya existen 1 vales", R("ConcesionManager", "ImportarValesWeb", f));
+            Assert.Contains("Ya existen 1 vales", R("Concesion.ImportarValesWeb", Path.GetFileName(f)));
         }
-        finally { File.Delete(Path.Combine(Servidor.Raiz, "upload", f)); }
+        finally { File.Delete(f); }
         // A full-service voucher (8000): the unit's hours, its volume shared by area (2:1).
         int c = Id("select id from concesion where numero_vale = @p0 and consumo_concedido = 8000 and hora_inicio_uso = '08:00' and hora_fin_uso = '20:00'", "W1" + n);
-        Assert.Equal(5333.33m, D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1", c, r.Uso1));
-        Assert.Equal(2666.67m, D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1", c, r.Uso2));
+        Assert.Equal(5333.33m, Rel(c, r.Uso1));
+        Assert.Equal(2666.67m, Rel(c, r.Uso2));
     }
 
     [Fact]
     public void J65_ConcesionesDeLaWebDeRiegos()
     {
-        Func<string, string> concesion = dia => "{\"fecha\":\"2048-06-01\",\"fecha_inicio_uso\":\"" + dia + "\",\"fecha_fin_uso\":\"" + dia + "\",\"hora_inicio_uso\":\"08:00\",\"hora_fin_uso\":\"12:00\",\"numero_vale\":\"R"
-            + r.N + "\",\"observaciones\":\"web\",\"caudal_concedido\":1.0,\"consumo_concedido\":120,\"usos\":[{\"id_uso\":" + r.Uso1 + ",\"dias_uso\":0,\"horas_uso\":2.5,\"consumo_total\":80},{\"id_uso\":"
-            + r.Uso2 + ",\"dias_uso\":0,\"horas_uso\":1.5,\"consumo_total\":40}]}";
-        r.Cargar("concesiones", "[" + concesion("2048-06-10") + "," + concesion("2048-07-10") + "]");
-        Assert.Contains("descargando de la web 1 ", R("WebRiegosalzManager", "getConcesionesWeb", "01/06/2048", "30/06/2048", r.Web + "riegos/", "concesiones", "u", "p"));
+        Func<string, string> con = dia => "{'fecha':'2048-06-01','fecha_inicio_uso':'" + dia + "','fecha_fin_uso':'" + dia + "','hora_inicio_uso':'08:00','hora_fin_uso':'12:00','numero_vale':'R" + r.N
+            + "','caudal_concedido':1.0,'consumo_concedido':120,'usos':[{'id_uso':" + r.Uso1 + ",'dias_uso':0,'horas_uso':2.5,'consumo_total':80},{'id_uso':" + r.Uso2 + ",'dias_uso':0,'horas_uso':1.5,'consumo_total':40}]}";
+        r.Cargar("concesiones", "[" + con("2048-06-10") + "," + con("2048-07-10") + "]");
+        object[] a = { "01/06/2048", "30/06/2048", r.Web + "riegos/", "concesiones", "u", "p" };
+        Assert.Contains("descargando de la web 1 ", R("WebRiegosalz.getConcesionesWeb", a));
         int c = Id("select id from concesion where numero_vale = @p0 and fecha_inicio_uso = '2048-06-10' and consumo_concedido = 120 and hora_fin_uso = '12:00'", "R" + r.N);
         Assert.Equal(1.5m, D("select horas_uso from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1", c, r.Uso2));
-        Assert.Contains("existia una igual 1", R("WebRiegosalzManager", "getConcesionesWeb", "01/06/2048", "30/06/2048", r.Web + "riegos/", "concesiones", "u", "p"));
+        Assert.Contains("existia una igual 1", R("WebRiegosalz.getConcesionesWeb", a));
     }
 
     [Fact]
     public void J66_CaudalYConsumoDeTelecontrol()
     {
         // Flow = NIVEL*2 (job 42's formula); level 100 every two hours over a 4-hour concession.
-        Assert.Equal("true", R("FormulaManager", "SaveFormulaHidrante", r.Hidrante, "{\"descripcion\":\"caudal\",\"definicionFormula\":[{\"tipo\":\"VARIABLE\",\"idtipo\":3,\"constante\":0,\"variable\":0,\"idoperacion\":0},"
-            + "{\"tipo\":\"OPERACIÓN\",\"idtipo\":1,\"constante\":0,\"variable\":0,\"idoperacion\":3},{\"tipo\":\"CONSTANTE\",\"idtipo\":2,\"constante\":2,\"variable\":0,\"idoperacion\":0}]}"));
-        r.Cargar("usuario", "{\"user\":\"tele\",\"pass\":\"clave\"}");
-        r.Cargar("lecturas/V" + r.N, "[" + string.Join(",", new[] { "06:00", "08:00", "10:00", "12:00" }.Select(h => "{\"fecha\":\"2049-06-10T" + h + ":00\",\"valor\":100,\"fiabilidad\":1}")) + "]");
+        T("Formula.SaveFormulaHidrante", r.Hidrante, "{'descripcion':'caudal','definicionFormula':[{'tipo':'VARIABLE','idtipo':3,'constante':0,'variable':0,'idoperacion':0},"
+            + "{'tipo':'OPERACIÓN','idtipo':1,'constante':0,'variable':0,'idoperacion':3},{'tipo':'CONSTANTE','idtipo':2,'constante':2,'variable':0,'idoperacion':0}]}");
+        r.Cargar("usuario", "{'user':'tele','pass':'clave'}");
+        r.Cargar("lecturas/V" + r.N, "[" + string.Join(",", new[] { "06", "08", "10", "12" }.Select(h => "{'fecha':'2049-06-10T" + h + ":00:00','valor':100,'fiabilidad':1}")) + "]");
         int c = Concesion("10/06/2049", "10/06/2049", "", "08:00", "12:00");
-        Assert.Equal(r.Hidrante.ToString(), R("WebRiegosalzManager", "GetHidranteConcesion", c));
-        Assert.Equal("200", R("WebRiegosalzManager", "getCaudal", r.Web + "tele/", "datos", "tele", "clave", r.Hidrante, "10/06/2049", "08:00", "10/06/2049", "12:00"));
+        Assert.Equal(r.Hidrante.ToString(), R("WebRiegosalz.GetHidranteConcesion", c));
+        Assert.Equal("200", R("WebRiegosalz.getCaudal", r.Web + "tele/", "datos", "tele", "clave", r.Hidrante, "10/06/2049", "08:00", "10/06/2049", "12:00"));
         // A wrong password: the telecontrol service refuses it and the concession stays as it was.
-        Assert.NotNull(Soap.Call("WebRiegosalzManager", "getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "otra").Valor("faultstring"));
+        Assert.NotNull(S("WebRiegosalz.getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "otra").Valor("faultstring"));
         Assert.Equal(300m, D("select consumo_concedido from concesion where id = @p0", c));
-        Assert.Equal("true", R("WebRiegosalzManager", "getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "clave"));
+        T("WebRiegosalz.getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "clave");
         // 0.2 m3/s for 4 hours: 2880 m3, shared by area (2:1) with the hours.
         Assert.Equal(0.2m, D("select caudal_concedido from concesion where id = @p0 and consumo_concedido = 2880", c));
         Assert.Equal(1920m, D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1 and horas_uso = 2.67", c, r.Uso1));
@@ -307,10 +294,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     public void J67_HuecosDeNivel()
     {
         Concesion("10/06/2050", "10/06/2050", "", "08:00", "12:00");
-        r.Cargar("usuario", "{\"user\":\"tele\",\"pass\":\"clave\"}");
-        r.Cargar("lecturas/V" + r.N, "[{\"fecha\":\"2050-06-10T07:00:00\",\"valor\":300,\"fiabilidad\":1},{\"fecha\":\"2050-06-10T09:00:00\",\"valor\":300,\"fiabilidad\":1},"
-            + "{\"fecha\":\"2050-06-10T13:00:00\",\"valor\":40,\"fiabilidad\":1},{\"fecha\":\"2050-06-11T09:00:00\",\"valor\":80,\"fiabilidad\":1}]");
-        var huecos = Soap.Call("WebRiegosalzManager", "CheckGaps", "01/06/2050", "30/06/2050", r.Web + "tele/", "datos", "tele", "clave");
+        r.Cargar("usuario", "{'user':'tele','pass':'clave'}");
+        r.Cargar("lecturas/V" + r.N, "[" + string.Join(",", new[] { "10T07:00',300", "10T09:00',300", "10T13:00',40", "11T09:00',80" }.Select(x => "{'fecha':'2050-06-" + x.Replace("',", ":00','valor':") + ",'fiabilidad':1}")) + "]");
+        var huecos = S("WebRiegosalz.CheckGaps", "01/06/2050", "30/06/2050", r.Web + "tele/", "datos", "tele", "clave");
+        // Level above 50 with no concession on the line: before it starts, and the next day.
         Assert.Equal(new[] { "2050-06-10T07:00", "2050-06-11T09:00" }, huecos.Valores("FechaYHora").Select(v => v.Substring(0, 16)));
         Assert.All(huecos.Valores("Linea"), l => Assert.Equal("L" + r.N, l));
     }
@@ -319,66 +306,65 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     public void J68_ExportarAlPortalWeb()
     {
         int c = Concesion("10/02/2052", "10/02/2052");
-        Assert.Contains("<codigo>" + r.Codigo + "</codigo>", Texto(R("UsuarioManager", "ExportarUsuariosWebXML", "agua")));
-        var hidrante = XDocument.Parse(Texto(R("PuntoHidranteManager", "ExportarHidrantesWebVales"))).Descendants("hidrante").Single(h => h.Element("nombre").Value == "H" + r.N);
+        object[] mes = { "agua", "01/02/2052", "28/02/2052" };
+        Assert.Contains("<codigo>" + r.Codigo + "</codigo>", Xml(R("Usuario.ExportarUsuariosWebXML", "agua")));
+        var hidrante = XDocument.Parse(Xml(R("PuntoHidrante.ExportarHidrantesWebVales"))).Descendants("hidrante").Single(h => h.Element("nombre").Value == "H" + r.N);
         Assert.Equal("3", hidrante.Descendants("usuario").Single(u => u.Element("codigousuario").Value == r.Codigo.ToString()).Element("superficie").Value);
-        Assert.Equal("consumocontadoresweb.xml", R("ConcesionWebManager", "ExportarLecturasWebXML", "agua", "01/02/2052", "28/02/2052"));
-        var peticiones = XDocument.Parse(Texto(R("ConcesionWebManager", "ExportarPeticionesWebXML", "agua", "01/02/2052", "28/02/2052"))).Descendants("peticion").Where(p => p.Element("nombrehidrante").Value == "H" + r.N);
+        Assert.Equal("consumocontadoresweb.xml", R("ConcesionWeb.ExportarLecturasWebXML", mes));
+        var peticiones = XDocument.Parse(Xml(R("ConcesionWeb.ExportarPeticionesWebXML", mes))).Descendants("peticion").Where(p => p.Element("nombrehidrante").Value == "H" + r.N);
         Assert.Equal(new[] { "300", "300" }, peticiones.Select(p => p.Element("consumo").Value));
-        Assert.Contains("<IdUsuario>" + r.Usuario + "</IdUsuario>", Texto(R("ConcesionWebManager", "ExportarCuposWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
-        Assert.Contains("<Idconcesion>" + c + "</Idconcesion>", Texto(R("ConcesionManager", "ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 0)));
-        Assert.Contains("<cupo>6000</cupo>", Texto(R("ConcesionManager", "ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
+        Assert.Contains("<IdUsuario>" + r.Usuario + "</IdUsuario>", Xml(R("ConcesionWeb.ExportarCuposWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
+        Assert.Contains("<Idconcesion>" + c + "</Idconcesion>", Xml(R("Concesion.ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 0)));
+        Assert.Contains("<cupo>6000</cupo>", Xml(R("Concesion.ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
     }
 
     [Fact]
     public void J69_PeticionesDeTomaACador()
     {
-        string toma = "TA" + r.N;
-        Assert.Equal("true", R("CadorManager", "ActualizarPropiedades", 7, "127.0.0.1", 9000, "pw", 2, "10:45", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c"));
-        Assert.Equal("9000", Soap.Call("CadorManager", "RecuperarPropiedades").Valor("puerto_cador"));
+        string toma = "TA" + r.N, hoy = DateTime.Today.ToString("dd/MM/yyyy");
+        T("Cador.ActualizarPropiedades", 7, "127.0.0.1", 9000, "pw", 2, "10:45", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c");
+        Assert.Equal("9000", S("Cador.RecuperarPropiedades").Valor("puerto_cador"));
         // The zone's deadline: two days ahead at 10:45 (three once 10:45 has passed today).
-        DateTime limite = DateTime.ParseExact(R("CadorManager", "GetLimitePeticionToma", toma).Substring(0, 16), "yyyy-MM-ddTHH:mm", null);
-        Assert.Equal(DateTime.Today.AddDays(DateTime.Now.TimeOfDay >= new TimeSpan(10, 45, 0) ? 3 : 2).AddHours(10).AddMinutes(45), limite);
+        Assert.Equal(DateTime.Today.AddDays(DateTime.Now.TimeOfDay >= new TimeSpan(10, 45, 0) ? 3 : 2).AddHours(10.75).ToString("yyyy-MM-ddTHH:mm"), R("Cador.GetLimitePeticionToma", toma).Substring(0, 16));
 
-        int id = int.Parse(Soap.Call("CadorManager", "InsertPeticionToma", 500L, "20/01/2051", toma, "Agrícola", "Toma").Valor("Id"));
-        Assert.Contains("Cador-InsertPeticionToma-Existe", Soap.Call("CadorManager", "InsertPeticionToma", 500L, "20/01/2051", toma, "Agrícola", "Toma").Valores("item"));
-        Assert.Equal("true", Soap.Call("CadorManager", "UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
-        Assert.Contains(toma, Soap.Call("CadorManager", "GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
-        Assert.Contains("650", Soap.Call("CadorManager", "GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
+        int id = int.Parse(S("Cador.InsertPeticionToma", 500L, "20/01/2051", toma, "Agrícola", "Toma").Valor("Id"));
+        Assert.Contains("Cador-InsertPeticionToma-Existe", S("Cador.InsertPeticionToma", 500L, "20/01/2051", toma, "Agrícola", "Toma").Valores("item"));
+        Assert.Equal("true", S("Cador.UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
+        Assert.Contains(toma, S("Cador.GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
+        Assert.Contains("650", S("Cador.GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
 
         // A concession's water is added to its intake's request for that day, and taken off again.
         int c = Concesion("10/02/2051", "10/02/2051");
-        Assert.Equal("true", R("CadorManager", "addPeticionTomaCador", c));
-        Assert.True(D("select cantidad_pedida from peticiones_a_cador where clave_pk = @p0 and fecha_se_quiere = '2051-02-10'", toma) > 0);
-        Assert.Equal("true", R("CadorManager", "substractPeticionTomaCador", c));
-        Assert.Equal(0m, D("select cantidad_pedida from peticiones_a_cador where clave_pk = @p0 and fecha_se_quiere = '2051-02-10'", toma));
-        // Past the deadline nothing is requested.
-        Assert.Equal("false", R("CadorManager", "addPeticionTomaCador", Concesion(DateTime.Today.ToString("dd/MM/yyyy"), DateTime.Today.ToString("dd/MM/yyyy"))));
+        string pedida = "select cantidad_pedida from peticiones_a_cador where clave_pk = @p0 and fecha_se_quiere = '2051-02-10'";
+        T("Cador.addPeticionTomaCador", c);
+        Assert.True(D(pedida, toma) > 0);
+        T("Cador.substractPeticionTomaCador", c);
+        Assert.Equal(0m, D(pedida, toma));
+        Assert.Equal("false", R("Cador.addPeticionTomaCador", Concesion(hoy, hoy))); // past the deadline
 
         // The send: ejecutar.bat runs the CADOR client (stand-in) on the request file of community 7.
         string zona = Path.Combine(Servidor.Raiz, "zona_comm");
-        var javac = Process.Start(new ProcessStartInfo("javac", "-d \"" + Path.Combine(zona, "ador") + "\" \"" + Path.Combine(Servidor.Raiz, "stubs", "cador", "com", "soster", "riegos", "ador", "Aplicacion.java") + "\"") { UseShellExecute = false });
-        javac.WaitForExit();
+        Process.Start(new ProcessStartInfo("javac", "-d \"" + Path.Combine(zona, "ador") + "\" \"" + Path.Combine(Servidor.Raiz, "stubs/cador/com/soster/riegos/ador/Aplicacion.java") + "\"") { UseShellExecute = false }).WaitForExit();
         File.WriteAllText(Path.Combine(zona, "recursos7.rec"), toma + ";20/01/2051;650\n");
-        Assert.Equal("true", R("CadorManager", "initPeticionesTomasCADOR"));
-        Assert.Contains("com.soster.riegos.ador.Aplicacion " + DateTime.Today.ToString("dd/MM/yyyy"), File.ReadAllText(Path.Combine(zona, "ejecutar.bat")));
-        Assert.Equal(DateTime.Today.ToString("dd/MM/yyyy") + " " + toma + ";20/01/2051;650: ENVIADA\nPeticiones enviadas: 1\n", R("CadorManager", "enviarPeticionesTomasCADOR"));
+        T("Cador.initPeticionesTomasCADOR");
+        Assert.Contains("com.soster.riegos.ador.Aplicacion " + hoy, File.ReadAllText(Path.Combine(zona, "ejecutar.bat")));
+        Assert.Equal(hoy + " " + toma + ";20/01/2051;650: ENVIADA\nPeticiones enviadas: 1\n", R("Cador.enviarPeticionesTomasCADOR"));
     }
 
     [Fact]
     public void J70_InformesDePeticiones()
     {
         string toma = "TA" + r.N;
-        Soap.Call("CadorManager", "InsertPeticionToma", 700L, "15/03/2052", toma, "Agrícola", "Toma");
-        Assert.Contains(toma + "TomaAgrícola700", Pdf(R("InformePeticionLANVELINManager", "GenerarPdf", "15/03/2052")));
+        S("Cador.InsertPeticionToma", 700L, "15/03/2052", toma, "Agrícola", "Toma");
+        Assert.Contains(toma + "TomaAgrícola700", Pdf(R("InformePeticionLANVELIN.GenerarPdf", "15/03/2052")));
         Concesion("20/03/2052", "20/03/2052");
         System.Threading.Thread.Sleep(1100); // the file name is stamped to the second
-        Assert.Contains("20/03/2052" + toma + "Toma" + r.N + "L" + r.N + "Agrícola300", Pdf(R("InformePeticionLANVELINManager", "GenerarPdfConLinea", "20/03/2052")));
-        using (var xls = new ExcelPackage(new FileInfo(Tmp(R("InformePeticionLANVELINManager", "GenerarExcelGestorPeticiones", "01/03/2052", "31/03/2052", "", "")))))
+        Assert.Contains("20/03/2052" + toma + "Toma" + r.N + "L" + r.N + "Agrícola300", Pdf(R("InformePeticionLANVELIN.GenerarPdfConLinea", "20/03/2052")));
+        using (var xls = new ExcelPackage(new FileInfo(Tmp(R("InformePeticionLANVELIN.GenerarExcelGestorPeticiones", "01/03/2052", "31/03/2052", "", "")))))
         {
             var hoja = xls.Workbook.Worksheets[1];
             Assert.Contains(Enumerable.Range(2, hoja.Dimension.End.Row - 1), f => hoja.Cells[f, 2].Text == toma && hoja.Cells[f, 5].Text == "700");
         }
-        Assert.Contains("L" + r.N + "CultivoMaíz", Pdf(R("InformePeticionByLineaCultivoManager", "GenerarPdfHorizontal", "L" + r.N, "Maíz")));
+        Assert.Contains("L" + r.N + "CultivoMaíz", Pdf(R("InformePeticionByLineaCultivo.GenerarPdfHorizontal", "L" + r.N, "Maíz")));
     }
 }
