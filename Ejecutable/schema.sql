@@ -746,6 +746,7 @@ CREATE TABLE unidad_gestion (
     hora_fin           time,
     hora_inicio_che    time,
     horas_servicio     integer,
+    id_configuracion_votos integer,
     id_tipo_agua       integer,
     id_zona_che        integer,
     niveles_contadores integer,
@@ -1362,3 +1363,25 @@ VALUES (1, '127.0.0.1', 0, '', 0, 0, 0, 0, 0, 0, 0, false, current_date, '', '',
 -- these type names; the operations are the arithmetic the formula text is evaluated with).
 INSERT INTO tipo_dato_formula (tipo) VALUES ('OPERACIÓN'), ('CONSTANTE'), ('VARIABLE'), ('SEÑAL');
 INSERT INTO operacion (operacion) VALUES ('+'), ('-'), ('*'), ('/'), ('('), (')');
+
+-- Network catalogues. Each line class looks up its element row by the type named in its
+-- Linea*_conf.xml (LoadLinea/DeleteLinea switch on these names); the secondary elements likewise
+-- (SecundarioLineaManager.LoadElemento), and SecundarioTomaManager.SaveSecundarioToma types the
+-- intakes that feed hydrants as 'hidrante'. A line or secondary element given no material, and a
+-- line given no management unit, falls back to the row named '<Sin asignar>'
+-- (MaterialElementoRed_conf.xml, LineaHidraulica_conf.xml).
+INSERT INTO elemento_red_hidraulica (tipo, descripcion) VALUES ('aforador', 'Aforador'),
+    ('tuberiaalta', 'Tubería de alta presión'), ('tuberiabaja', 'Tubería de baja presión'),
+    ('bombeo', 'Bombeo'), ('canal', 'Canal'), ('contador', 'Contador'), ('embalse', 'Embalse'),
+    ('toma', 'Toma');
+INSERT INTO elemento_secundario (tipo, descripcion) VALUES ('arqueta', 'Arqueta'),
+    ('regulador', 'Regulador'), ('sifon', 'Sifón'), ('toma', 'Toma'), ('valvula', 'Válvula'),
+    ('ventosa', 'Ventosa'), ('hidrante', 'Hidrante');
+INSERT INTO material_elemento_red (nombre, descripcion) VALUES ('<Sin asignar>', '');
+INSERT INTO unidad_gestion (nombre, tipo, caudal_max, hora_comienzo, hora_fin, horas_servicio,
+    niveles_contadores, cupo, hora_inicio_che) VALUES ('<Sin asignar>', '', 0, '00:00', '00:00', 0, 1, 0, '08:00');
+
+-- The CHE zone a management unit belongs to (UnidadGestion.SetIdZonaCHE requires an existing row;
+-- ZonaCHEManager only reads them).
+INSERT INTO zona_che (nombre, dias_entrega, dias_renuncia, hora_limite_peticion_cador,
+    hora_limite_renuncia_cador) VALUES ('Zona regable', 1, 1, '12:00', '12:00');

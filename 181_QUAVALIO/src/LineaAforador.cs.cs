@@ -16,7 +16,6 @@ namespace QUAVALIO
 		
 		private double? A_Capacidad = null;
 		private string A_Tipo = "";
-		private bool A_nuevo = true;
 		
 		static private bool check_init = false;
 		private void InitParameters()

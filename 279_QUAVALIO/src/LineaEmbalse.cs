@@ -81,7 +81,6 @@ namespace QUAVALIO
     //===================
     // CONTROL DE CAMPOS 
     //===================
-    private bool A_nuevo = true;
 
 
     //==========

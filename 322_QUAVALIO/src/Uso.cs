@@ -435,6 +435,8 @@ namespace QUAVALIO
 			database.SetUpdate("uso");
 			string modificaciones;
 			modificaciones="tipo = '"+A_tipo.Replace("'", "''")+"', id_parcela = "+Utilidades.ComprobarClaveAjena(ip);
+			if(!ih.HasValue) // a use taken off its hydrant (DeleteUsoHidrante) is left without one
+				modificaciones+=", id_punto_hidrante = NULL";
 			if(ih.HasValue && ih.Value>0) //compruebo que no sea nulo o que no se ha dado de baja el hidrante
 			{
 				PuntoHidranteParcela pp_hidrante=new PuntoHidranteParcela();

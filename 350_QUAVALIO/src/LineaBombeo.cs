@@ -21,7 +21,6 @@ namespace QUAVALIO {
         bool A_Electrificado;
         private int? A_NumeroGrupos;
         private int? A_Potencia;
-        bool A_nuevo = true;
 
         /// <summary>
         /// Shared by every instance: the configuration file is read once per process, on the first
@@ -187,8 +186,8 @@ namespace QUAVALIO {
 			// id_linea.
 			if (SaveLineaHidraulica()) {
 				
-				// A_nuevo picks INSERT or UPDATE; it starts true and becomes false only after a
-				// successful insert or load.
+				// A_nuevo picks INSERT or UPDATE; SaveLineaHidraulica has just set it (true for a
+				// new line, false for an existing one).
 				if (A_nuevo) {
 					database.SetInsert("linea_bombeo");
 					database.SetInsertCampos("id_linea, caudal, presion, numero_grupos, potencia, electrificado");

@@ -21,7 +21,6 @@ namespace QUAVALIO
             }
         }
 
-        private bool A_nuevo=true;
 
         protected LineaContador(SerializationInfo info, StreamingContext context)
 		{

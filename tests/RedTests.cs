@@ -1,0 +1,445 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting.Activation;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Xml.Linq;
+using OfficeOpenXml;
+using QUAVALIO;
+using Xunit;
+
+// Jobs 35-43: management units, the network of lines and its tree, secondary elements, hydrants,
+// their parcels and uses, meter-reading routes, hydrant formulas and the network reports.
+[Collection("servidor")]
+public class RedTests
+{
+    static readonly string Url = "http://127.0.0.1:" + Servidor.Puerto;
+
+    // A .NET remoting client for what SOAP can't carry: Mono's SOAP server formatter converts each
+    // argument with Convert.ChangeType, which fails on Nullable<T> parameters, so those calls and the
+    // client-activated managers go through the binary formatter the server's channel also takes.
+    // Mono's binary client sink leaves each reply open, hence the connection limit.
+    static RedTests()
+    {
+        System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
+        System.Net.ServicePointManager.FindServicePoint(new Uri(Url)).ConnectionLimit = 1000;
+        if (ChannelServices.GetChannel("red") == null)
+            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "red" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
+    }
+
+    static T W<T>() { return (T)Activator.GetObject(typeof(T), Url + "/" + typeof(T).Name + ".soap"); }
+    static object A(Type t) { return Activator.CreateInstance(t, null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
+    static T A<T>() { return (T)A(typeof(T)); }
+    static object C(object o, string metodo, params object[] args) { return o.GetType().GetMethod(metodo).Invoke(o, args); }
+    static string[] Codigos(object error) { return ((Error)error).GetLista().Cast<object>().Select(x => x.ToString()).ToArray(); }
+
+    static string Sufijo() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+    static int Id(string sql, params object[] args) { return Convert.ToInt32(Db.Scalar(sql, args)); }
+    static int IdDe(string tabla, string nombre) { return Id("select max(id) from " + tabla + " where nombre = @p0", nombre); }
+    static int Elemento(string tipo) { return Id("select id from elemento_red_hidraulica where tipo = @p0", tipo); }
+    static int Secundario(string tipo) { return Id("select id from elemento_secundario where tipo = @p0", tipo); }
+    static int Material(string nombre) { return int.Parse(Soap.Call("MaterialElementoRedManager", "SaveMaterialElementoRed", nombre, "").Valor("Id")); }
+
+    // The objects of a reply (each line, each route meter...) whose element is named so, as
+    // name -> value maps of their own fields.
+    static XElement[] Objetos(XElement cuerpo, string prefijo) { return cuerpo.Elements().Where(e => e.Name.LocalName.StartsWith(prefijo)).ToArray(); }
+    static string Campo(XElement o, string nombre) { return o.Elements().First(e => e.Name.LocalName == nombre).Value; }
+    static string[] IdsLineas(XElement cuerpo) { return Objetos(cuerpo, "Linea").Select(o => Campo(o, "Id")).ToArray(); }
+
+    static int Unidad(string nombre)
+    {
+        Soap.Call("TipoAguaManager", "SaveTipoAgua", "Agua " + nombre);
+        int agua = IdDe("tipo_agua", "Agua " + nombre);
+        var r = Soap.Call("UnidadGestionManager", "SaveUnidadGestion", nombre, "riego", 120.0, "08:00", 12, 1, agua, Id("select min(id) from zona_che"), "09:00");
+        Assert.Equal(nombre, r.Valor("Nombre"));
+        return IdDe("unidad_gestion", nombre);
+    }
+
+    static int Canal(string nombre, int unidad)
+    {
+        var r = Soap.Call("LineaHidraulicaManager", "SaveLineaCanal", "canal", Elemento("canal"), 1, unidad, 100.0, nombre, 1, 2, "canal", 3.0, 500.0, 2.0, 1.0, 1.0);
+        return int.Parse(IdsLineas(r).Single());
+    }
+
+    static int Toma(string nombre, int linea)
+    {
+        var r = Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, 1, nombre, "T" + nombre, "toma", "Superficie", 10.0, 5.0, 20.0, false, false, true);
+        return int.Parse(r.Valor("IdSecundarioToma"));
+    }
+
+    static XElement Hidrante(string nombre, int toma, string tipoLectura = "manual")
+    {
+        return Soap.Call("PuntoHidranteManager", "SavePuntoHidrante", 20.0, true, "hidrante", toma, false, nombre, "H" + nombre, 10.0, 5.0, false, "riego", tipoLectura, "08:00", "20:00");
+    }
+
+    // A parcel of an owner of its own (province, municipality and user come from other jobs).
+    static int Parcela(string s, string numero)
+    {
+        return Id("with p as (insert into provincia (nombre, codigo_catastral) values ('Prov ' || @p0, '50') returning id), "
+            + "m as (insert into municipio (nombre, codigo_catastral, id_provincia) select 'Muni ' || @p0, '001', id from p returning id), "
+            + "u as (insert into usuario (nombre, apellido1, apellido2, nif, id_municipio) select 'Ana', 'Gil' || @p0, 'Sanz', '12345678Z', id from m returning id) "
+            + "insert into parcela (id_municipio, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, id_catastro) "
+            + "select m.id, u.id, '7', @p1, 'a', 2.5, 2, 0, '50001A007' || @p1 from m, u returning id", s, numero);
+    }
+
+    // An active agricultural use of the parcel's owner, on no hydrant yet.
+    static int Uso(int parcela)
+    {
+        return Id("with u as (insert into uso (tipo, id_parcela, id_usuario_agua, id_usuario_gastos, id_usuario_arrendatario, fecha_alta) "
+            + "select 'Agrícola', id, id_usuario_propietario, id_usuario_propietario, id_usuario_propietario, current_date from parcela where id = @p0 returning id), "
+            + "a as (insert into uso_activo (id_uso) select id from u) insert into uso_agricola (id_uso, superficie) select id, 2 from u returning id_uso", parcela);
+    }
+
+    static string Tmp(string fichero) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", Path.GetFileName(fichero.Replace('\\', '/'))); }
+
+    // Job 35: a management unit is saved, updated (its end hour follows start + hours) and listed,
+    // with the canal/pipe lines it holds and the CHE zones it can belong to.
+    [Fact]
+    public void J35_UnidadesDeGestion()
+    {
+        string s = Sufijo();
+        int ug = Unidad("Sector " + s);
+        Assert.Equal("20:00:00", Db.Scalar("select hora_fin::text from unidad_gestion where id = @p0", ug));
+        int agua = Id("select id_tipo_agua from unidad_gestion where id = @p0", ug);
+        var r = Soap.Call("UnidadGestionManager", "UpdateUnidadGestion", ug, "Sector " + s + "b", "riego", 100.0, "07:30", 10, 2, agua, Id("select min(id) from zona_che"), "09:00");
+        Assert.Equal("17:30:00", r.Valor("hora_fin"));
+        Assert.Equal("2", r.Valor("NivelesContadores"));
+        Assert.Contains("Sector " + s + "b", Soap.Call("UnidadGestionManager", "GetLista", "").Valores("Nombre"));
+        Assert.NotEmpty(Soap.Call("ZonaCHEManager", "GetLista").Valores("Nombre"));
+
+        int canal = Canal("Canal " + s, ug);
+        Soap.Call("LineaHidraulicaManager", "SaveLineaToma", "toma", Elemento("toma"), 1, ug, 0.0, "Toma " + s, 1, 1, "toma", "A" + s, "I" + s, "Toma del río");
+        Assert.Equal(new[] { canal.ToString() }, IdsLineas(Soap.Call("UnidadGestionManager", "GetLineasHidraulicas", ug)));
+    }
+
+    [Fact]
+    public void J35_UnaUnidadMalDadaDevuelveSuError()
+    {
+        int agua = Id("select min(id) from tipo_agua");
+        int zona = Id("select min(id) from zona_che");
+        Func<string, int, int, int, string> error = (nombre, niveles, tipoAgua, zonaChe) =>
+            Soap.Call("UnidadGestionManager", "SaveUnidadGestion", nombre, "riego", 10.0, "08:00", 8, niveles, tipoAgua, zonaChe, "09:00").Valor("item");
+        Assert.Equal("UnidadGestion-SetNombre-1", error(new string('x', 101), 1, agua, zona));
+        Assert.Equal("UnidadGestion-SetNivelesContadores-1", error("Sector", 3, agua, zona));
+        Assert.Equal("UnidadGestion-SetTipoAgua-1", error("Sector", 1, -1, zona));
+        Assert.Equal("UnidadGestion-SetZonaCHE-1", error("Sector", 1, agua, -1));
+    }
+
+    // Job 36: one line of every kind through LineaHidraulicaManager (the ones whose parameters are
+    // nullable through the binary client), each with its own row and loaded back as its kind;
+    // parents and children linked; updates reach the kind's own row.
+    [Fact]
+    public void J36_LineasDeCadaTipoYSusEnlaces()
+    {
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s);
+        int pvc = Material("PVC " + s);
+        var m = W<LineaHidraulicaManager>();
+        int canal = Canal("Canal " + s, ug);
+        Func<XElement, int> id = r => int.Parse(IdsLineas(r).Single());
+        int alta = id(Soap.Call("LineaHidraulicaManager", "SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
+        int baja = id(Soap.Call("LineaHidraulicaManager", "SaveLineaBajaPresion", "b", Elemento("tuberiabaja"), pvc, ug, 50.0, "Baja " + s, 3, 2, "tuberia", 100.0, 200.0, 1.0));
+        int toma = id(Soap.Call("LineaHidraulicaManager", "SaveLineaToma", "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "Toma del río"));
+        m.SaveLineaBombeo("b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 50, true, 2, 300, 6);
+        m.SaveLineaEmbalse("e", Elemento("embalse"), pvc, ug, 0, "Embalse " + s, 6, 2, "embalse", 90000);
+        m.SaveLineaAforador("f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 10, "parshall");
+        m.SaveLineaContador("c", Elemento("contador"), pvc, ug, 0, "Contador " + s, 8, 2, "contador");
+        int bombeo = IdDe("linea_hidraulica", "Bombeo " + s), embalse = IdDe("linea_hidraulica", "Embalse " + s);
+        int aforador = IdDe("linea_hidraulica", "Aforador " + s), contador = IdDe("linea_hidraulica", "Contador " + s);
+
+        var lineas = new[] { Tuple.Create(canal, "canal", "LineaCanal"), Tuple.Create(alta, "alta", "LineaAltaPresion"), Tuple.Create(baja, "baja", "LineaBajaPresion"),
+            Tuple.Create(toma, "toma", "LineaToma"), Tuple.Create(bombeo, "bombeo", "LineaBombeo"), Tuple.Create(embalse, "embalse", "LineaEmbalse"),
+            Tuple.Create(aforador, "aforador", "LineaAforador"), Tuple.Create(contador, "contador", "LineaContador") };
+        foreach (var l in lineas)
+        {
+            Assert.Equal(1L, Db.Scalar("select count(*) from linea_" + l.Item2 + " where id_linea = @p0", l.Item1));
+            Assert.Equal(l.Item3, Objetos(Soap.Call("LineaHidraulicaManager", "LoadLinea", l.Item1), "Linea").Single().Name.LocalName);
+        }
+        Assert.Equal(pvc, Id("select id_material from linea_hidraulica where id = @p0", alta));
+
+        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, canal).Valor("return"));
+        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "SetHijo", canal, baja).Valor("return"));
+        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, canal).Valor("return"));
+        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, alta).Valor("return"));
+        Assert.Equal(2L, Db.Scalar("select count(*) from grafo_red where superior = @p0", canal));
+
+        m.UpdateLineaAforador(aforador, "f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 12, "venturi");
+        m.UpdateLineaBombeo(bombeo, "b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 40, false, 3, 200, 5);
+        m.UpdateLineaEmbalse(embalse, "e", Elemento("embalse"), pvc, ug, 0, "Embalse " + s, 6, 2, "embalse", 80000);
+        Assert.Equal("venturi", Db.Scalar("select string_agg(tipo, ',') from linea_aforador where id_linea = @p0", aforador));
+        Assert.Equal("3", Db.Scalar("select string_agg(numero_grupos::text, ',') from linea_bombeo where id_linea = @p0", bombeo));
+        Assert.Equal("80000", Db.Scalar("select string_agg(capacidad::text, ',') from linea_embalse where id_linea = @p0", embalse));
+    }
+
+    // Job 36 through the line element managers, client-activated: each keeps its line between
+    // calls, Set* then Save*, then Load* in another one and a parent link.
+    [Fact]
+    public void J36_GestoresDeCadaElementoDeLinea()
+    {
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s);
+        int padre = Canal("Padre " + s, ug);
+        var tablas = new[] { "Aforador:aforador", "AltaPresion:alta", "BajaPresion:baja", "Bombeo:bombeo", "Canal:canal", "Contador:contador", "Embalse:embalse", "Toma:toma" };
+        foreach (var t in tablas.Select(x => x.Split(':')))
+        {
+            Type tipo = typeof(LineaCanalManager).Assembly.GetType("QUAVALIO.Linea" + t[0] + "Manager");
+            object m = A(tipo);
+            string nombre = t[0] + " " + s;
+            foreach (var set in new object[] { "SetNombre", nombre, "SetDescripcion", "d", "SetTipoLinea", t[1], "SetLongitud", 5, "SetPosXNodo", 1,
+                "SetPosYNodo", 2, "SetMaterialElementoRed", 1, "SetUnidadGestion", ug }.Select((x, i) => new { x, i }).GroupBy(p => p.i / 2, p => p.x))
+                Assert.True((bool)C(m, (string)set.First(), set.Last()), t[0] + " " + set.First());
+            if (t[0] == "Toma") { C(m, "SetClaveTomaAgricola", "A" + s); C(m, "SetClaveTomaIndustrial", "I" + s); C(m, "SetDenominacion", "Toma"); }
+            if (t[0] == "Canal") Assert.True((bool)C(m, "SetBase", 2.0));
+            Assert.True((bool)C(m, "SaveLinea" + t[0]), t[0]);
+            int id = int.Parse((string)C(m, "GetId"));
+            Assert.Equal(1L, Db.Scalar("select count(*) from linea_" + t[1] + " where id_linea = @p0", id));
+            Assert.True((bool)C(m, "SetPadre", padre));
+            Assert.Single((Array)C(m, "GetPadres"));
+
+            object otro = A(tipo);
+            Assert.True((bool)C(otro, "LoadLinea" + t[0], id));
+            Assert.Equal(nombre, C(otro, "GetNombre"));
+        }
+        var sinClaves = A<LineaTomaManager>();
+        sinClaves.SetNombre("Sin claves " + s); sinClaves.SetPosXNodo(1); sinClaves.SetPosYNodo(1); sinClaves.SetMaterialElementoRed(1); sinClaves.SetUnidadGestion(ug);
+        Assert.False(sinClaves.SaveLineaToma());
+        Assert.Contains("LineaToma-SaveLineaToma-2", Codigos(sinClaves.GetError()));
+        Assert.Equal(0L, Db.Scalar("select count(*) from linea_hidraulica where nombre = @p0", "Sin claves " + s));
+
+        var canal = A<LineaCanalManager>();
+        Assert.True(canal.LoadLineaCanal(IdDe("linea_hidraulica", "Canal " + s)));
+        Assert.Equal("2", canal.GetBase());
+        Assert.False(canal.SetBase(1000));
+        Assert.Contains("LineaCanal-SetBase-2", Codigos(canal.GetError()));
+    }
+
+    // Job 37: the tree of a root with two children, one with a child of its own, and a line on its
+    // own: roots, children, path to the root, unrelated lines, the whole network (RedHidraulicaManager)
+    // and a node with its children (NodoLineaManager); a linked line can't be deleted.
+    [Fact]
+    public void J37_ArbolDeLaRed()
+    {
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s);
+        int raiz = Canal("Raiz " + s, ug), hijo1 = Canal("Hijo1 " + s, ug), hijo2 = Canal("Hijo2 " + s, ug), nieto = Canal("Nieto " + s, ug), suelta = Canal("Suelta " + s, ug);
+        Soap.Call("LineaHidraulicaManager", "SetHijo", raiz, hijo1);
+        Soap.Call("LineaHidraulicaManager", "SetHijo", raiz, hijo2);
+        Soap.Call("LineaHidraulicaManager", "SetPadre", nieto, hijo2);
+
+        var raices = IdsLineas(Soap.Call("LineaHidraulicaManager", "GetRaices"));
+        Assert.Contains(raiz.ToString(), raices);
+        Assert.DoesNotContain(nieto.ToString(), raices);
+        Assert.Equal(new[] { hijo1, hijo2 }.Select(x => x.ToString()).OrderBy(x => x), IdsLineas(Soap.Call("LineaHidraulicaManager", "GetHijos", raiz)).OrderBy(x => x));
+        Assert.Equal(new[] { hijo2.ToString() }, IdsLineas(Soap.Call("LineaHidraulicaManager", "GetPadres", nieto)));
+        Assert.Equal(2, W<LineaHidraulicaManager>().GetCaminoRaiz(nieto).Length);
+        var sueltas = IdsLineas(Soap.Call("LineaHidraulicaManager", "GetSinRelacionar"));
+        Assert.Contains(suelta.ToString(), sueltas);
+        Assert.DoesNotContain(raiz.ToString(), sueltas);
+
+        var red = A<RedHidraulicaManager>();
+        Assert.True(red.LoadRed());
+        Assert.Equal(Id("select count(*) from linea_hidraulica where id not in (select inferior from grafo_red)"), red.GetNodos().Length);
+
+        var nodo = A<NodoLineaManager>();
+        Assert.True(nodo.SetLinea(raiz));
+        nodo.LoadHijos();
+        Assert.Equal(raiz.ToString(), nodo.GetId());
+        Assert.Equal(2, nodo.GetHijos().Length);
+        Assert.True(nodo.SetLinea(nieto));
+        nodo.LoadHijos();
+        Assert.Empty(nodo.GetHijos());
+        Assert.False(nodo.SetLinea(-1));
+
+        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "DeleteLinea", hijo2).Valor("return"));
+        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "DeleteLinea", suelta).Valor("return"));
+        Assert.Equal(0L, Db.Scalar("select count(*) from linea_hidraulica where id = @p0", suelta));
+    }
+
+    // Job 38: every kind of secondary element placed along a line takes the next position; moving
+    // one shifts the others; each is loaded back as its kind.
+    [Fact]
+    public void J38_SecundariosALoLargoDeUnaLinea()
+    {
+        string s = Sufijo();
+        int linea = Canal("Canal " + s, Unidad("Unidad " + s));
+        var m = W<SecundarioLineaManager>();
+        m.SaveSecundarioArqueta(Secundario("arqueta"), linea, 1, "Arqueta " + s, "d");
+        m.SaveSecundarioSifon(Secundario("sifon"), linea, 1, "Sifon " + s, "d");
+        m.SaveSecundarioRegulador(Secundario("regulador"), linea, 1, "Regulador " + s, "d");
+        m.SaveSecundarioValvula(Secundario("valvula"), linea, 1, "Valvula " + s, "d");
+        m.SaveSecundarioVentosa(Secundario("ventosa"), linea, 1, "Ventosa " + s, "d");
+        Toma("Toma " + s, linea);
+        Func<string> orden = () => (string)Db.Scalar("select string_agg(split_part(nombre, ' ', 1), ',' order by orden_linea) from secundario_linea where id_linea_hidraulica = @p0", linea);
+        Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa,Toma", orden());
+
+        int ventosa = IdDe("secundario_linea", "Ventosa " + s);
+        Assert.True(m.CambiarPosiciones(ventosa, 1));
+        Assert.Equal("Ventosa,Arqueta,Sifon,Regulador,Valvula,Toma", orden());
+        Assert.True(m.CambiarPosiciones(ventosa, 6));
+        Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
+
+        foreach (var t in new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" })
+        {
+            int id = IdDe("secundario_linea", t + " " + s);
+            Assert.Equal(1L, Db.Scalar("select count(*) from secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
+            Assert.Equal("Secundario" + t, m.LoadElemento(id).GetType().Name);
+        }
+        var tipos = Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo");
+        Assert.Subset(new System.Collections.Generic.HashSet<string>(tipos), new System.Collections.Generic.HashSet<string> { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" });
+
+        Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", Codigos(m.SaveSecundarioArqueta(Secundario("arqueta"), linea, 1, "Arqueta " + s, "otra")));
+        Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", Codigos(m.SaveSecundarioSifon(Secundario("sifon"), -1, 1, "Sifon", "d")));
+        Assert.Equal("SecundarioToma-SetFormaCalculo-1", Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, 1, "T2 " + s, "T", "d", "A ojo", 10.0, 5.0, 20.0, false, false, true).Valor("item"));
+    }
+
+    // Job 39: a hydrant on an intake serves two parcels, is updated (its intake too), moved to
+    // another line and given another material; one parcel is detached.
+    [Fact]
+    public void J39_HidrantesYSusParcelas()
+    {
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s);
+        int linea = Canal("Canal " + s, ug), otra = Canal("Otra " + s, ug);
+        int toma = Toma("H " + s, linea);
+        int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
+        int p1 = Parcela(s, "1"), p2 = Parcela(s + "b", "2");
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", p1, h).Valor("return"));
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", p2, h).Valor("return"));
+        Assert.Equal(2L, Db.Scalar("select count(*) from rel_hidrante_parcela where idpuntohidrante = @p0", h));
+        Assert.Equal("Canal " + s, Soap.Call("PuntoHidranteManager", "LoadPuntoHidrante", h).Valor("NombreLineaHidraulica"));
+
+        var r = Soap.Call("PuntoHidranteManager", "UpdatePuntoHidrante", h, 25.0, true, "d", true, "H2 " + s, "H" + s, 10.0, 5.0, false, "riego", "calculada", "07:00", "19:00");
+        Assert.Equal("H2 " + s, r.Valor("Nombre"));
+        Assert.Equal("H2 " + s, Db.Scalar("select nombre from secundario_linea where id = @p0", toma));
+        Assert.Equal(true, Db.Scalar("select limitador_caudal from secundario_toma where id_secundario_linea = @p0", toma));
+
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "CambiarLineaHidrante", h, otra).Valor("return"));
+        Assert.Equal(otra.ToString(), Soap.Call("PuntoHidranteManager", "GetIdLineaHidraulica", h.ToString()).Valor("return"));
+        int pvc = Material("PVC " + s);
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "CambiarMaterialSecundarioHidrante", h, pvc).Valor("return"));
+        Assert.Equal(pvc.ToString(), Soap.Call("PuntoHidranteManager", "GetIdMaterialSecundarioHidrante", h).Valor("return"));
+
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "DeleteRelHidranteParcela", p2, h).Valor("return"));
+        Assert.Equal(p1, Id("select idparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h));
+
+        Assert.Equal("PuntoHidrante-SavePuntoHidrante-7", Hidrante("H2 " + s, toma).Valor("item"));
+        Assert.Equal("PuntoHidrante-SetTipoLectura-2", Hidrante("H3 " + s, toma, "a ojo").Valor("item"));
+    }
+
+    // Job 40: a use of a served parcel is attached to the hydrant (through the hydrant-parcel
+    // link), leaves the list of uses without hydrant, and is taken off again.
+    [Fact]
+    public void J40_UsosDeLosHidrantes()
+    {
+        string s = Sufijo();
+        int toma = Toma("H " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
+        int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
+        int parcela = Parcela(s, "1");
+        Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, h);
+        int uso = Uso(parcela);
+        var m = W<PuntoHidranteManager>();
+        Func<bool> sinAsignar = () => m.GetUsosWithParcelasSinAsignar().Any(u => u["id"].ToString() == uso.ToString());
+        Assert.True(sinAsignar());
+
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "AddUsoHidrante", uso, h).Valor("return"));
+        Assert.Equal(Id("select idhidranteparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h), Id("select id_punto_hidrante from uso where id = @p0", uso));
+        Assert.False(sinAsignar());
+
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "DeleteUsoHidrante", uso).Valor("return"));
+        Assert.Equal(DBNull.Value, Db.Scalar("select id_punto_hidrante from uso where id = @p0", uso));
+        Assert.True(sinAsignar());
+        Assert.Equal("false", Soap.Call("PuntoHidranteManager", "AddUsoHidrante", uso, -1).Valor("return"));
+    }
+
+    // Job 41: a route orders its meters (hydrants); inserting at a position shifts the later ones,
+    // removing closes the gap.
+    [Fact]
+    public void J41_RecorridosDeLectura()
+    {
+        string s = Sufijo();
+        int toma = Toma("T " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
+        int[] h = Enumerable.Range(1, 3).Select(i => int.Parse(Hidrante("H" + i + " " + s, toma).Valor("Id"))).ToArray();
+        int ruta = int.Parse(Soap.Call("RecorridoManager", "SaveRecorrido", "Ruta " + s).Valor("Id"));
+        Assert.Contains("Ruta " + s, Soap.Call("RecorridoManager", "GetLista").Valores("Nombre"));
+        foreach (var x in new[] { Tuple.Create(h[0], 1), Tuple.Create(h[1], 2), Tuple.Create(h[2], 1) })
+            Assert.Equal("true", Soap.Call("RecorridoManager", "AddContadorRecorrido", ruta, x.Item1, x.Item2).Valor("return"));
+        Func<XElement[]> lista = () => Objetos(Soap.Call("RecorridoManager", "GetListaContadoresRecorrido", ruta), "RecorridoContador");
+        Assert.Equal(new[] { "H3", "H1", "H2" }, lista().Select(o => Campo(o, "NombreContador").Split(' ')[0]));
+        Assert.Equal(new[] { "1", "2", "3" }, lista().Select(o => Campo(o, "Orden")));
+
+        var primero = lista()[0];
+        Assert.Equal("true", Soap.Call("RecorridoManager", "RemoveContadorRecorrido", int.Parse(Campo(primero, "Id")), ruta, 1).Valor("return"));
+        Assert.Equal(new[] { "H1:1", "H2:2" }, lista().Select(o => Campo(o, "NombreContador").Split(' ')[0] + ":" + Campo(o, "Orden")));
+
+        Assert.Equal("false", Soap.Call("RecorridoManager", "AddContadorRecorrido", ruta, h[2], 0).Valor("return"));
+        Assert.Equal("Recorrido-SaveRecorrido-4", Soap.Call("RecorridoManager", "SaveRecorrido", "").Valor("item"));
+    }
+
+    // Job 42: a hydrant's formula (signal * constant) from the client's JSON, read back as text;
+    // saving another replaces it.
+    [Fact]
+    public void J42_FormulaDeUnHidrante()
+    {
+        string s = Sufijo();
+        int h = int.Parse(Hidrante("H " + s, Toma("T " + s, Canal("Canal " + s, Unidad("Unidad " + s)))).Valor("Id"));
+        var tipos = Objetos(Soap.Call("TipoDatoFormulaManager", "GetLista", ""), "TipoDatoFormula").ToDictionary(o => Campo(o, "Tipo"), o => Campo(o, "Id"));
+        Assert.Equal(new[] { "CONSTANTE", "OPERACIÓN", "SEÑAL", "VARIABLE" }, tipos.Keys.OrderBy(k => k));
+        Func<string, int, string> json = (descripcion, constante) => "{\"descripcion\":\"" + descripcion + "\",\"definicionFormula\":["
+            + "{\"tipo\":\"SEÑAL\",\"idtipo\":" + tipos["SEÑAL"] + ",\"constante\":\"0\",\"variable\":7,\"idoperacion\":0},"
+            + "{\"tipo\":\"OPERACIÓN\",\"idtipo\":" + tipos["OPERACIÓN"] + ",\"constante\":\"0\",\"variable\":0,\"idoperacion\":" + Id("select id from operacion where operacion = '*'") + "},"
+            + "{\"tipo\":\"CONSTANTE\",\"idtipo\":" + tipos["CONSTANTE"] + ",\"constante\":\"" + constante + "\",\"variable\":0,\"idoperacion\":0}]}";
+
+        Assert.Equal("true", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("Nivel " + s, 2)).Valor("return"));
+        var f = Soap.Call("FormulaManager", "LoadFormulaByHidrante", h);
+        Assert.Equal("NIVEL*2", f.Valor("FormulaDescripcion"));
+        Assert.Equal("H " + s, f.Valor("Hidrante"));
+        var conFormula = Objetos(Soap.Call("FormulaManager", "GetHidrantesWithFormula"), "Formula").Single(o => Campo(o, "IdHidrante") == h.ToString());
+        Assert.Equal("Nivel " + s, Campo(conFormula, "Descripcion"));
+
+        Assert.Equal("true", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("Otra " + s, 3)).Valor("return"));
+        Assert.Equal("NIVEL*3", Soap.Call("FormulaManager", "LoadFormulaByHidrante", h).Valor("FormulaDescripcion"));
+        Assert.Equal(0L, Db.Scalar("select count(*) from formula where descripcion = @p0", "Nivel " + s));
+        Assert.Equal("false", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("", 4)).Valor("return"));
+    }
+
+    // Job 43: the three network reports show the unit, line, hydrant, owner and parcel served, and
+    // the parcel no hydrant serves.
+    [Fact]
+    public void J43_InformesDeLaRed()
+    {
+        string s = Sufijo();
+        int toma = Toma("T " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
+        int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
+        int servida = Parcela(s, "1");
+        Parcela(s + "h", "2");
+        Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", servida, h);
+        Soap.Call("PuntoHidranteManager", "AddUsoHidrante", Uso(servida), h);
+
+        string pdf = Soap.Call("InformesRedHidraulicaManager", "UnidadLineaPropietarioParcelasPdf", false, "").Valor("return");
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(pdf) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        Assert.Contains("Unidad: Unidad " + s, texto);
+        Assert.Contains("Línea Hidraulica: Canal " + s, texto);
+        Assert.Contains("Propietario: Gil" + s + " Sanz Ana", texto);
+
+        string xls = Soap.Call("InformesRedHidraulicaManager", "UnidadLineaHidranteXls", false, "usuario_agua", "uso").Valor("return");
+        using (var libro = new ExcelPackage(new FileInfo(Tmp(xls))))
+        {
+            var hoja = libro.Workbook.Worksheets[1];
+            int fila = Enumerable.Range(2, hoja.Dimension.End.Row).First(f => hoja.Cells[f, 3].Text == "H " + s);
+            Assert.Equal(new[] { "Unidad " + s, "Canal " + s, "Gil" + s + " Sanz Ana", "Agrícola" }, new[] { 1, 2, 5, 15 }.Select(c => hoja.Cells[fila, c].Text));
+            Assert.Equal(20000.0, hoja.Cells[fila, 4].Value);
+        }
+        string huerfanos = Soap.Call("InformesRedHidraulicaManager", "ExcelHidrantesUsosParcelasHuerfanosXls").Valor("return");
+        using (var libro = new ExcelPackage(new FileInfo(Tmp(huerfanos))))
+        {
+            var textos = libro.Workbook.Worksheets[1].Cells.Select(c => c.Text).ToList();
+            Assert.Contains("Prov " + s + "h", textos);
+            Assert.DoesNotContain("Prov " + s, textos);
+        }
+    }
+}
