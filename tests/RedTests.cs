@@ -36,15 +36,22 @@ public class RedTests
     static object C(object o, string metodo, params object[] args) { return o.GetType().GetMethod(metodo).Invoke(o, args); }
     static string[] Codigos(object error) { return ((Error)error).GetLista().Cast<object>().Select(x => x.ToString()).ToArray(); }
 
+    static XElement Red(string metodo, params object[] a) { return Soap.Call("LineaHidraulicaManager", metodo, a); }
+    static XElement Hid(string metodo, params object[] a) { return Soap.Call("PuntoHidranteManager", metodo, a); }
+    static XElement Rec(string metodo, params object[] a) { return Soap.Call("RecorridoManager", metodo, a); }
+    static XElement For(string metodo, params object[] a) { return Soap.Call("FormulaManager", metodo, a); }
+    static void Si(XElement respuesta) { Assert.Equal("true", respuesta.Valor("return")); }
+    static void No(XElement respuesta) { Assert.Equal("false", respuesta.Valor("return")); }
+
     static string Sufijo() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
     static int Id(string sql, params object[] args) { return Convert.ToInt32(Db.Scalar(sql, args)); }
+    static long Cuenta(string tablaYFiltro, params object[] args) { return (long)Db.Scalar("select count(*) from " + tablaYFiltro, args); }
     static int IdDe(string tabla, string nombre) { return Id("select max(id) from " + tabla + " where nombre = @p0", nombre); }
     static int Elemento(string tipo) { return Id("select id from elemento_red_hidraulica where tipo = @p0", tipo); }
     static int Secundario(string tipo) { return Id("select id from elemento_secundario where tipo = @p0", tipo); }
     static int Material(string nombre) { return int.Parse(Soap.Call("MaterialElementoRedManager", "SaveMaterialElementoRed", nombre, "").Valor("Id")); }
 
-    // The objects of a reply (each line, each route meter...) whose element is named so, as
-    // name -> value maps of their own fields.
+    // The objects of a reply whose element name starts so (each line, each route meter...), and their fields.
     static XElement[] Objetos(XElement cuerpo, string prefijo) { return cuerpo.Elements().Where(e => e.Name.LocalName.StartsWith(prefijo)).ToArray(); }
     static string Campo(XElement o, string nombre) { return o.Elements().First(e => e.Name.LocalName == nombre).Value; }
     static string[] IdsLineas(XElement cuerpo) { return Objetos(cuerpo, "Linea").Select(o => Campo(o, "Id")).ToArray(); }
@@ -60,7 +67,7 @@ public class RedTests
 
     static int Canal(string nombre, int unidad)
     {
-        var r = Soap.Call("LineaHidraulicaManager", "SaveLineaCanal", "canal", Elemento("canal"), 1, unidad, 100.0, nombre, 1, 2, "canal", 3.0, 500.0, 2.0, 1.0, 1.0);
+        var r = Red("SaveLineaCanal", "canal", Elemento("canal"), 1, unidad, 100.0, nombre, 1, 2, "canal", 3.0, 500.0, 2.0, 1.0, 1.0);
         return int.Parse(IdsLineas(r).Single());
     }
 
@@ -72,17 +79,17 @@ public class RedTests
 
     static XElement Hidrante(string nombre, int toma, string tipoLectura = "manual")
     {
-        return Soap.Call("PuntoHidranteManager", "SavePuntoHidrante", 20.0, true, "hidrante", toma, false, nombre, "H" + nombre, 10.0, 5.0, false, "riego", tipoLectura, "08:00", "20:00");
+        return Hid("SavePuntoHidrante", 20.0, true, "hidrante", toma, false, nombre, "H" + nombre, 10.0, 5.0, false, "riego", tipoLectura, "08:00", "20:00");
     }
 
     // A parcel of an owner of its own (province, municipality and user come from other jobs).
     static int Parcela(string s, string numero)
     {
         return Id("with p as (insert into provincia (nombre, codigo_catastral) values ('Prov ' || @p0, '50') returning id), "
-            + "m as (insert into municipio (nombre, codigo_catastral, id_provincia) select 'Muni ' || @p0, '001', id from p returning id), "
-            + "u as (insert into usuario (nombre, apellido1, apellido2, nif, id_municipio) select 'Ana', 'Gil' || @p0, 'Sanz', '12345678Z', id from m returning id) "
+            + "m as (insert into municipio (nombre, codigo_catastral, id_provincia) select 'Muni', '001', id from p returning id), "
+            + "u as (insert into usuario (nombre, apellido1, apellido2, id_municipio) select 'Ana', 'Gil' || @p0, 'Sanz', id from m returning id) "
             + "insert into parcela (id_municipio, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, id_catastro) "
-            + "select m.id, u.id, '7', @p1, 'a', 2.5, 2, 0, '50001A007' || @p1 from m, u returning id", s, numero);
+            + "select m.id, u.id, '7', @p1, 'a', 2.5, 2, 0, 'R' || @p1 from m, u returning id", s, numero);
     }
 
     // An active agricultural use of the parcel's owner, on no hydrant yet.
@@ -111,7 +118,7 @@ public class RedTests
         Assert.NotEmpty(Soap.Call("ZonaCHEManager", "GetLista").Valores("Nombre"));
 
         int canal = Canal("Canal " + s, ug);
-        Soap.Call("LineaHidraulicaManager", "SaveLineaToma", "toma", Elemento("toma"), 1, ug, 0.0, "Toma " + s, 1, 1, "toma", "A" + s, "I" + s, "Toma del río");
+        Red("SaveLineaToma", "toma", Elemento("toma"), 1, ug, 0.0, "Toma " + s, 1, 1, "toma", "A" + s, "I" + s, "Toma del río");
         Assert.Equal(new[] { canal.ToString() }, IdsLineas(Soap.Call("UnidadGestionManager", "GetLineasHidraulicas", ug)));
     }
 
@@ -128,9 +135,8 @@ public class RedTests
         Assert.Equal("UnidadGestion-SetZonaCHE-1", error("Sector", 1, agua, -1));
     }
 
-    // Job 36: one line of every kind through LineaHidraulicaManager (the ones whose parameters are
-    // nullable through the binary client), each with its own row and loaded back as its kind;
-    // parents and children linked; updates reach the kind's own row.
+    // Job 36: a line of every kind through LineaHidraulicaManager (nullable parameters through the
+    // binary client), each with its own row and loaded back as its kind; links; updates.
     [Fact]
     public void J36_LineasDeCadaTipoYSusEnlaces()
     {
@@ -140,9 +146,9 @@ public class RedTests
         var m = W<LineaHidraulicaManager>();
         int canal = Canal("Canal " + s, ug);
         Func<XElement, int> id = r => int.Parse(IdsLineas(r).Single());
-        int alta = id(Soap.Call("LineaHidraulicaManager", "SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
-        int baja = id(Soap.Call("LineaHidraulicaManager", "SaveLineaBajaPresion", "b", Elemento("tuberiabaja"), pvc, ug, 50.0, "Baja " + s, 3, 2, "tuberia", 100.0, 200.0, 1.0));
-        int toma = id(Soap.Call("LineaHidraulicaManager", "SaveLineaToma", "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "Toma del río"));
+        int alta = id(Red("SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
+        int baja = id(Red("SaveLineaBajaPresion", "b", Elemento("tuberiabaja"), pvc, ug, 50.0, "Baja " + s, 3, 2, "tuberia", 100.0, 200.0, 1.0));
+        int toma = id(Red("SaveLineaToma", "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "Toma del río"));
         m.SaveLineaBombeo("b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 50, true, 2, 300, 6);
         m.SaveLineaEmbalse("e", Elemento("embalse"), pvc, ug, 0, "Embalse " + s, 6, 2, "embalse", 90000);
         m.SaveLineaAforador("f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 10, "parshall");
@@ -150,21 +156,20 @@ public class RedTests
         int bombeo = IdDe("linea_hidraulica", "Bombeo " + s), embalse = IdDe("linea_hidraulica", "Embalse " + s);
         int aforador = IdDe("linea_hidraulica", "Aforador " + s), contador = IdDe("linea_hidraulica", "Contador " + s);
 
-        var lineas = new[] { Tuple.Create(canal, "canal", "LineaCanal"), Tuple.Create(alta, "alta", "LineaAltaPresion"), Tuple.Create(baja, "baja", "LineaBajaPresion"),
-            Tuple.Create(toma, "toma", "LineaToma"), Tuple.Create(bombeo, "bombeo", "LineaBombeo"), Tuple.Create(embalse, "embalse", "LineaEmbalse"),
-            Tuple.Create(aforador, "aforador", "LineaAforador"), Tuple.Create(contador, "contador", "LineaContador") };
-        foreach (var l in lineas)
+        var lineas = new[] { canal + " canal Canal", alta + " alta AltaPresion", baja + " baja BajaPresion", toma + " toma Toma", bombeo + " bombeo Bombeo",
+            embalse + " embalse Embalse", aforador + " aforador Aforador", contador + " contador Contador" };
+        foreach (var l in lineas.Select(x => x.Split(' ')))
         {
-            Assert.Equal(1L, Db.Scalar("select count(*) from linea_" + l.Item2 + " where id_linea = @p0", l.Item1));
-            Assert.Equal(l.Item3, Objetos(Soap.Call("LineaHidraulicaManager", "LoadLinea", l.Item1), "Linea").Single().Name.LocalName);
+            Assert.Equal(1L, Cuenta("linea_" + l[1] + " where id_linea = @p0", int.Parse(l[0])));
+            Assert.Equal("Linea" + l[2], Objetos(Red("LoadLinea", int.Parse(l[0])), "Linea").Single().Name.LocalName);
         }
         Assert.Equal(pvc, Id("select id_material from linea_hidraulica where id = @p0", alta));
 
-        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, canal).Valor("return"));
-        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "SetHijo", canal, baja).Valor("return"));
-        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, canal).Valor("return"));
-        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "SetPadre", alta, alta).Valor("return"));
-        Assert.Equal(2L, Db.Scalar("select count(*) from grafo_red where superior = @p0", canal));
+        Si(Red("SetPadre", alta, canal));
+        Si(Red("SetHijo", canal, baja));
+        No(Red("SetPadre", alta, canal));
+        No(Red("SetPadre", alta, alta));
+        Assert.Equal(2L, Cuenta("grafo_red where superior = @p0", canal));
 
         m.UpdateLineaAforador(aforador, "f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 12, "venturi");
         m.UpdateLineaBombeo(bombeo, "b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 40, false, 3, 200, 5);
@@ -188,14 +193,13 @@ public class RedTests
             Type tipo = typeof(LineaCanalManager).Assembly.GetType("QUAVALIO.Linea" + t[0] + "Manager");
             object m = A(tipo);
             string nombre = t[0] + " " + s;
-            foreach (var set in new object[] { "SetNombre", nombre, "SetDescripcion", "d", "SetTipoLinea", t[1], "SetLongitud", 5, "SetPosXNodo", 1,
-                "SetPosYNodo", 2, "SetMaterialElementoRed", 1, "SetUnidadGestion", ug }.Select((x, i) => new { x, i }).GroupBy(p => p.i / 2, p => p.x))
-                Assert.True((bool)C(m, (string)set.First(), set.Last()), t[0] + " " + set.First());
+            Assert.All(new[] { C(m, "SetNombre", nombre), C(m, "SetDescripcion", "d"), C(m, "SetTipoLinea", t[1]), C(m, "SetLongitud", 5), C(m, "SetPosXNodo", 1),
+                C(m, "SetPosYNodo", 2), C(m, "SetMaterialElementoRed", 1), C(m, "SetUnidadGestion", ug) }, x => Assert.True((bool)x));
             if (t[0] == "Toma") { C(m, "SetClaveTomaAgricola", "A" + s); C(m, "SetClaveTomaIndustrial", "I" + s); C(m, "SetDenominacion", "Toma"); }
             if (t[0] == "Canal") Assert.True((bool)C(m, "SetBase", 2.0));
             Assert.True((bool)C(m, "SaveLinea" + t[0]), t[0]);
             int id = int.Parse((string)C(m, "GetId"));
-            Assert.Equal(1L, Db.Scalar("select count(*) from linea_" + t[1] + " where id_linea = @p0", id));
+            Assert.Equal(1L, Cuenta("linea_" + t[1] + " where id_linea = @p0", id));
             Assert.True((bool)C(m, "SetPadre", padre));
             Assert.Single((Array)C(m, "GetPadres"));
 
@@ -207,7 +211,7 @@ public class RedTests
         sinClaves.SetNombre("Sin claves " + s); sinClaves.SetPosXNodo(1); sinClaves.SetPosYNodo(1); sinClaves.SetMaterialElementoRed(1); sinClaves.SetUnidadGestion(ug);
         Assert.False(sinClaves.SaveLineaToma());
         Assert.Contains("LineaToma-SaveLineaToma-2", Codigos(sinClaves.GetError()));
-        Assert.Equal(0L, Db.Scalar("select count(*) from linea_hidraulica where nombre = @p0", "Sin claves " + s));
+        Assert.Equal(0L, Cuenta("linea_hidraulica where nombre = @p0", "Sin claves " + s));
 
         var canal = A<LineaCanalManager>();
         Assert.True(canal.LoadLineaCanal(IdDe("linea_hidraulica", "Canal " + s)));
@@ -216,26 +220,25 @@ public class RedTests
         Assert.Contains("LineaCanal-SetBase-2", Codigos(canal.GetError()));
     }
 
-    // Job 37: the tree of a root with two children, one with a child of its own, and a line on its
-    // own: roots, children, path to the root, unrelated lines, the whole network (RedHidraulicaManager)
-    // and a node with its children (NodoLineaManager); a linked line can't be deleted.
+    // Job 37: a root with two children, one with a child, and a line on its own: roots, children,
+    // path to the root, unrelated lines, the network and a node; a linked line can't be deleted.
     [Fact]
     public void J37_ArbolDeLaRed()
     {
         string s = Sufijo();
         int ug = Unidad("Unidad " + s);
         int raiz = Canal("Raiz " + s, ug), hijo1 = Canal("Hijo1 " + s, ug), hijo2 = Canal("Hijo2 " + s, ug), nieto = Canal("Nieto " + s, ug), suelta = Canal("Suelta " + s, ug);
-        Soap.Call("LineaHidraulicaManager", "SetHijo", raiz, hijo1);
-        Soap.Call("LineaHidraulicaManager", "SetHijo", raiz, hijo2);
-        Soap.Call("LineaHidraulicaManager", "SetPadre", nieto, hijo2);
+        Red("SetHijo", raiz, hijo1);
+        Red("SetHijo", raiz, hijo2);
+        Red("SetPadre", nieto, hijo2);
 
-        var raices = IdsLineas(Soap.Call("LineaHidraulicaManager", "GetRaices"));
+        var raices = IdsLineas(Red("GetRaices"));
         Assert.Contains(raiz.ToString(), raices);
         Assert.DoesNotContain(nieto.ToString(), raices);
-        Assert.Equal(new[] { hijo1, hijo2 }.Select(x => x.ToString()).OrderBy(x => x), IdsLineas(Soap.Call("LineaHidraulicaManager", "GetHijos", raiz)).OrderBy(x => x));
-        Assert.Equal(new[] { hijo2.ToString() }, IdsLineas(Soap.Call("LineaHidraulicaManager", "GetPadres", nieto)));
+        Assert.Equal(new[] { hijo1, hijo2 }.Select(x => x.ToString()).OrderBy(x => x), IdsLineas(Red("GetHijos", raiz)).OrderBy(x => x));
+        Assert.Equal(new[] { hijo2.ToString() }, IdsLineas(Red("GetPadres", nieto)));
         Assert.Equal(2, W<LineaHidraulicaManager>().GetCaminoRaiz(nieto).Length);
-        var sueltas = IdsLineas(Soap.Call("LineaHidraulicaManager", "GetSinRelacionar"));
+        var sueltas = IdsLineas(Red("GetSinRelacionar"));
         Assert.Contains(suelta.ToString(), sueltas);
         Assert.DoesNotContain(raiz.ToString(), sueltas);
 
@@ -253,9 +256,9 @@ public class RedTests
         Assert.Empty(nodo.GetHijos());
         Assert.False(nodo.SetLinea(-1));
 
-        Assert.Equal("false", Soap.Call("LineaHidraulicaManager", "DeleteLinea", hijo2).Valor("return"));
-        Assert.Equal("true", Soap.Call("LineaHidraulicaManager", "DeleteLinea", suelta).Valor("return"));
-        Assert.Equal(0L, Db.Scalar("select count(*) from linea_hidraulica where id = @p0", suelta));
+        No(Red("DeleteLinea", hijo2));
+        Si(Red("DeleteLinea", suelta));
+        Assert.Equal(0L, Cuenta("linea_hidraulica where id = @p0", suelta));
     }
 
     // Job 38: every kind of secondary element placed along a line takes the next position; moving
@@ -284,11 +287,10 @@ public class RedTests
         foreach (var t in new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" })
         {
             int id = IdDe("secundario_linea", t + " " + s);
-            Assert.Equal(1L, Db.Scalar("select count(*) from secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
+            Assert.Equal(1L, Cuenta("secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
             Assert.Equal("Secundario" + t, m.LoadElemento(id).GetType().Name);
         }
-        var tipos = Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo");
-        Assert.Subset(new System.Collections.Generic.HashSet<string>(tipos), new System.Collections.Generic.HashSet<string> { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" });
+        Assert.Empty(new[] { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" }.Except(Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo")));
 
         Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", Codigos(m.SaveSecundarioArqueta(Secundario("arqueta"), linea, 1, "Arqueta " + s, "otra")));
         Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", Codigos(m.SaveSecundarioSifon(Secundario("sifon"), -1, 1, "Sifon", "d")));
@@ -306,23 +308,23 @@ public class RedTests
         int toma = Toma("H " + s, linea);
         int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
         int p1 = Parcela(s, "1"), p2 = Parcela(s + "b", "2");
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", p1, h).Valor("return"));
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", p2, h).Valor("return"));
-        Assert.Equal(2L, Db.Scalar("select count(*) from rel_hidrante_parcela where idpuntohidrante = @p0", h));
-        Assert.Equal("Canal " + s, Soap.Call("PuntoHidranteManager", "LoadPuntoHidrante", h).Valor("NombreLineaHidraulica"));
+        Si(Hid("SaveRelHidranteParcela", p1, h));
+        Si(Hid("SaveRelHidranteParcela", p2, h));
+        Assert.Equal(2L, Cuenta("rel_hidrante_parcela where idpuntohidrante = @p0", h));
+        Assert.Equal("Canal " + s, Hid("LoadPuntoHidrante", h).Valor("NombreLineaHidraulica"));
 
-        var r = Soap.Call("PuntoHidranteManager", "UpdatePuntoHidrante", h, 25.0, true, "d", true, "H2 " + s, "H" + s, 10.0, 5.0, false, "riego", "calculada", "07:00", "19:00");
+        var r = Hid("UpdatePuntoHidrante", h, 25.0, true, "d", true, "H2 " + s, "H" + s, 10.0, 5.0, false, "riego", "calculada", "07:00", "19:00");
         Assert.Equal("H2 " + s, r.Valor("Nombre"));
         Assert.Equal("H2 " + s, Db.Scalar("select nombre from secundario_linea where id = @p0", toma));
         Assert.Equal(true, Db.Scalar("select limitador_caudal from secundario_toma where id_secundario_linea = @p0", toma));
 
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "CambiarLineaHidrante", h, otra).Valor("return"));
-        Assert.Equal(otra.ToString(), Soap.Call("PuntoHidranteManager", "GetIdLineaHidraulica", h.ToString()).Valor("return"));
+        Si(Hid("CambiarLineaHidrante", h, otra));
+        Assert.Equal(otra.ToString(), Hid("GetIdLineaHidraulica", h.ToString()).Valor("return"));
         int pvc = Material("PVC " + s);
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "CambiarMaterialSecundarioHidrante", h, pvc).Valor("return"));
-        Assert.Equal(pvc.ToString(), Soap.Call("PuntoHidranteManager", "GetIdMaterialSecundarioHidrante", h).Valor("return"));
+        Si(Hid("CambiarMaterialSecundarioHidrante", h, pvc));
+        Assert.Equal(pvc.ToString(), Hid("GetIdMaterialSecundarioHidrante", h).Valor("return"));
 
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "DeleteRelHidranteParcela", p2, h).Valor("return"));
+        Si(Hid("DeleteRelHidranteParcela", p2, h));
         Assert.Equal(p1, Id("select idparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h));
 
         Assert.Equal("PuntoHidrante-SavePuntoHidrante-7", Hidrante("H2 " + s, toma).Valor("item"));
@@ -338,20 +340,20 @@ public class RedTests
         int toma = Toma("H " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
         int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
         int parcela = Parcela(s, "1");
-        Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, h);
+        Hid("SaveRelHidranteParcela", parcela, h);
         int uso = Uso(parcela);
         var m = W<PuntoHidranteManager>();
         Func<bool> sinAsignar = () => m.GetUsosWithParcelasSinAsignar().Any(u => u["id"].ToString() == uso.ToString());
         Assert.True(sinAsignar());
 
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "AddUsoHidrante", uso, h).Valor("return"));
+        Si(Hid("AddUsoHidrante", uso, h));
         Assert.Equal(Id("select idhidranteparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h), Id("select id_punto_hidrante from uso where id = @p0", uso));
         Assert.False(sinAsignar());
 
-        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "DeleteUsoHidrante", uso).Valor("return"));
+        Si(Hid("DeleteUsoHidrante", uso));
         Assert.Equal(DBNull.Value, Db.Scalar("select id_punto_hidrante from uso where id = @p0", uso));
         Assert.True(sinAsignar());
-        Assert.Equal("false", Soap.Call("PuntoHidranteManager", "AddUsoHidrante", uso, -1).Valor("return"));
+        No(Hid("AddUsoHidrante", uso, -1));
     }
 
     // Job 41: a route orders its meters (hydrants); inserting at a position shifts the later ones,
@@ -362,20 +364,20 @@ public class RedTests
         string s = Sufijo();
         int toma = Toma("T " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
         int[] h = Enumerable.Range(1, 3).Select(i => int.Parse(Hidrante("H" + i + " " + s, toma).Valor("Id"))).ToArray();
-        int ruta = int.Parse(Soap.Call("RecorridoManager", "SaveRecorrido", "Ruta " + s).Valor("Id"));
-        Assert.Contains("Ruta " + s, Soap.Call("RecorridoManager", "GetLista").Valores("Nombre"));
+        int ruta = int.Parse(Rec("SaveRecorrido", "Ruta " + s).Valor("Id"));
+        Assert.Contains("Ruta " + s, Rec("GetLista").Valores("Nombre"));
         foreach (var x in new[] { Tuple.Create(h[0], 1), Tuple.Create(h[1], 2), Tuple.Create(h[2], 1) })
-            Assert.Equal("true", Soap.Call("RecorridoManager", "AddContadorRecorrido", ruta, x.Item1, x.Item2).Valor("return"));
-        Func<XElement[]> lista = () => Objetos(Soap.Call("RecorridoManager", "GetListaContadoresRecorrido", ruta), "RecorridoContador");
+            Si(Rec("AddContadorRecorrido", ruta, x.Item1, x.Item2));
+        Func<XElement[]> lista = () => Objetos(Rec("GetListaContadoresRecorrido", ruta), "RecorridoContador");
         Assert.Equal(new[] { "H3", "H1", "H2" }, lista().Select(o => Campo(o, "NombreContador").Split(' ')[0]));
         Assert.Equal(new[] { "1", "2", "3" }, lista().Select(o => Campo(o, "Orden")));
 
         var primero = lista()[0];
-        Assert.Equal("true", Soap.Call("RecorridoManager", "RemoveContadorRecorrido", int.Parse(Campo(primero, "Id")), ruta, 1).Valor("return"));
+        Si(Rec("RemoveContadorRecorrido", int.Parse(Campo(primero, "Id")), ruta, 1));
         Assert.Equal(new[] { "H1:1", "H2:2" }, lista().Select(o => Campo(o, "NombreContador").Split(' ')[0] + ":" + Campo(o, "Orden")));
 
-        Assert.Equal("false", Soap.Call("RecorridoManager", "AddContadorRecorrido", ruta, h[2], 0).Valor("return"));
-        Assert.Equal("Recorrido-SaveRecorrido-4", Soap.Call("RecorridoManager", "SaveRecorrido", "").Valor("item"));
+        No(Rec("AddContadorRecorrido", ruta, h[2], 0));
+        Assert.Equal("Recorrido-SaveRecorrido-4", Rec("SaveRecorrido", "").Valor("item"));
     }
 
     // Job 42: a hydrant's formula (signal * constant) from the client's JSON, read back as text;
@@ -392,17 +394,17 @@ public class RedTests
             + "{\"tipo\":\"OPERACIÓN\",\"idtipo\":" + tipos["OPERACIÓN"] + ",\"constante\":\"0\",\"variable\":0,\"idoperacion\":" + Id("select id from operacion where operacion = '*'") + "},"
             + "{\"tipo\":\"CONSTANTE\",\"idtipo\":" + tipos["CONSTANTE"] + ",\"constante\":\"" + constante + "\",\"variable\":0,\"idoperacion\":0}]}";
 
-        Assert.Equal("true", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("Nivel " + s, 2)).Valor("return"));
-        var f = Soap.Call("FormulaManager", "LoadFormulaByHidrante", h);
+        Si(For("SaveFormulaHidrante", h, json("Nivel " + s, 2)));
+        var f = For("LoadFormulaByHidrante", h);
         Assert.Equal("NIVEL*2", f.Valor("FormulaDescripcion"));
         Assert.Equal("H " + s, f.Valor("Hidrante"));
-        var conFormula = Objetos(Soap.Call("FormulaManager", "GetHidrantesWithFormula"), "Formula").Single(o => Campo(o, "IdHidrante") == h.ToString());
+        var conFormula = Objetos(For("GetHidrantesWithFormula"), "Formula").Single(o => Campo(o, "IdHidrante") == h.ToString());
         Assert.Equal("Nivel " + s, Campo(conFormula, "Descripcion"));
 
-        Assert.Equal("true", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("Otra " + s, 3)).Valor("return"));
-        Assert.Equal("NIVEL*3", Soap.Call("FormulaManager", "LoadFormulaByHidrante", h).Valor("FormulaDescripcion"));
-        Assert.Equal(0L, Db.Scalar("select count(*) from formula where descripcion = @p0", "Nivel " + s));
-        Assert.Equal("false", Soap.Call("FormulaManager", "SaveFormulaHidrante", h, json("", 4)).Valor("return"));
+        Si(For("SaveFormulaHidrante", h, json("Otra " + s, 3)));
+        Assert.Equal("NIVEL*3", For("LoadFormulaByHidrante", h).Valor("FormulaDescripcion"));
+        Assert.Equal(0L, Cuenta("formula where descripcion = @p0", "Nivel " + s));
+        No(For("SaveFormulaHidrante", h, json("", 4)));
     }
 
     // Job 43: the three network reports show the unit, line, hydrant, owner and parcel served, and
@@ -415,8 +417,8 @@ public class RedTests
         int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
         int servida = Parcela(s, "1");
         Parcela(s + "h", "2");
-        Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", servida, h);
-        Soap.Call("PuntoHidranteManager", "AddUsoHidrante", Uso(servida), h);
+        Hid("SaveRelHidranteParcela", servida, h);
+        Hid("AddUsoHidrante", Uso(servida), h);
 
         string pdf = Soap.Call("InformesRedHidraulicaManager", "UnidadLineaPropietarioParcelasPdf", false, "").Valor("return");
         var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(pdf) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
