@@ -18,9 +18,9 @@ public class RedTests
 {
     static readonly string Url = "http://127.0.0.1:" + Servidor.Puerto;
 
-    // A .NET remoting client for what SOAP can't carry: Mono's SOAP server formatter converts each
-    // argument with Convert.ChangeType, which fails on Nullable<T> parameters, so those calls and the
-    // client-activated managers go through the binary formatter the server's channel also takes.
+    // A .NET remoting client for the client-activated managers (and a list of Hashtables): their
+    // calls don't pass the server's SOAP argument sink, and Mono's SOAP formatter can't give their
+    // Nullable<T> parameters, so they go through the binary formatter the channel also takes.
     // Mono's binary client sink leaves each reply open, hence the connection limit.
     static RedTests()
     {
@@ -82,14 +82,17 @@ public class RedTests
         return Hid("SavePuntoHidrante", 20.0, true, "hidrante", toma, false, nombre, "H" + nombre, 10.0, 5.0, false, "riego", tipoLectura, "08:00", "20:00");
     }
 
-    // A parcel of an owner of its own (province, municipality and user come from other jobs).
+    // A parcel of an owner of its own, in a province of its own (as jobs 4, 11 and 23 make them).
     static int Parcela(string s, string numero)
     {
-        return Id("with p as (insert into provincia (nombre, codigo_catastral) values ('Prov ' || @p0, '50') returning id), "
-            + "m as (insert into municipio (nombre, codigo_catastral, id_provincia) select 'Muni', '001', id from p returning id), "
-            + "u as (insert into usuario (nombre, apellido1, apellido2, id_municipio) select 'Ana', 'Gil' || @p0, 'Sanz', id from m returning id) "
-            + "insert into parcela (id_municipio, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, id_catastro) "
-            + "select m.id, u.id, '7', @p1, 'a', 2.5, 2, 0, 'R' || @p1 from m, u returning id", s, numero);
+        Soap.Call("ProvinciaManager", "SaveProvincia", "Prov " + s, "50");
+        string muni = Soap.Call("MunicipioManager", "SaveMunicipio", "Muni " + s, "001", IdDe("provincia", "Prov " + s).ToString()).Valor("Id");
+        int n = new Random().Next(10000000, 99999999);
+        string nif = n + "TRWAGMYFPDXBNJZSQVHLCKE"[n % 23].ToString();
+        string usuario = Soap.Call("UsuarioManager", "SaveUsuario", "", "430001", "Ana", "Gil" + s, "Sanz", "Mayor 3", muni, nif, "50001", "", "", 0.0, 0.0, 0.0, "", "", false, false).Valor("Id");
+        string paraje = Soap.Call("ParajeManager", "SaveParaje", "Paraje " + s).Valor("Id");
+        return Id("insert into parcela (id_municipio, id_paraje, id_usuario_propietario, poligono, parcela, subparcela, sup_catastral, sup_riego, sup_precario, precario, id_catastro) "
+            + "values (@p0, @p1, @p2, '7', @p3, 'a', 2.5, 2, 0, false, 'R' || @p3) returning id", int.Parse(muni), int.Parse(paraje), int.Parse(usuario), numero);
     }
 
     // An active agricultural use of the parcel's owner, on no hydrant yet.
@@ -135,26 +138,23 @@ public class RedTests
         Assert.Equal("UnidadGestion-SetZonaCHE-1", error("Sector", 1, agua, -1));
     }
 
-    // Job 36: a line of every kind through LineaHidraulicaManager (nullable parameters through the
-    // binary client), each with its own row and loaded back as its kind; links; updates.
+    // Job 36: a line of every kind through LineaHidraulicaManager, each with its own row and loaded
+    // back as its kind; parents and children; updates reach the kind's own row.
     [Fact]
     public void J36_LineasDeCadaTipoYSusEnlaces()
     {
         string s = Sufijo();
         int ug = Unidad("Unidad " + s);
         int pvc = Material("PVC " + s);
-        var m = W<LineaHidraulicaManager>();
         int canal = Canal("Canal " + s, ug);
         Func<XElement, int> id = r => int.Parse(IdsLineas(r).Single());
         int alta = id(Red("SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
         int baja = id(Red("SaveLineaBajaPresion", "b", Elemento("tuberiabaja"), pvc, ug, 50.0, "Baja " + s, 3, 2, "tuberia", 100.0, 200.0, 1.0));
         int toma = id(Red("SaveLineaToma", "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "Toma del río"));
-        m.SaveLineaBombeo("b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 50, true, 2, 300, 6);
-        m.SaveLineaEmbalse("e", Elemento("embalse"), pvc, ug, 0, "Embalse " + s, 6, 2, "embalse", 90000);
-        m.SaveLineaAforador("f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 10, "parshall");
-        m.SaveLineaContador("c", Elemento("contador"), pvc, ug, 0, "Contador " + s, 8, 2, "contador");
-        int bombeo = IdDe("linea_hidraulica", "Bombeo " + s), embalse = IdDe("linea_hidraulica", "Embalse " + s);
-        int aforador = IdDe("linea_hidraulica", "Aforador " + s), contador = IdDe("linea_hidraulica", "Contador " + s);
+        int bombeo = id(Red("SaveLineaBombeo", "b", Elemento("bombeo"), pvc, ug, 0.0, "Bombeo " + s, 5, 2, "bombeo", 50.0, true, 2, 300, 6.0));
+        int embalse = id(Red("SaveLineaEmbalse", "e", Elemento("embalse"), pvc, ug, 0.0, "Embalse " + s, 6, 2, "embalse", 90000.0));
+        int aforador = id(Red("SaveLineaAforador", "f", Elemento("aforador"), pvc, ug, 0.0, "Aforador " + s, 7, 2, "aforador", 10.0, "parshall"));
+        int contador = id(Red("SaveLineaContador", "c", Elemento("contador"), pvc, ug, 0.0, "Contador " + s, 8, 2, "contador"));
 
         var lineas = new[] { canal + " canal Canal", alta + " alta AltaPresion", baja + " baja BajaPresion", toma + " toma Toma", bombeo + " bombeo Bombeo",
             embalse + " embalse Embalse", aforador + " aforador Aforador", contador + " contador Contador" };
@@ -171,9 +171,9 @@ public class RedTests
         No(Red("SetPadre", alta, alta));
         Assert.Equal(2L, Cuenta("grafo_red where superior = @p0", canal));
 
-        m.UpdateLineaAforador(aforador, "f", Elemento("aforador"), pvc, ug, 0, "Aforador " + s, 7, 2, "aforador", 12, "venturi");
-        m.UpdateLineaBombeo(bombeo, "b", Elemento("bombeo"), pvc, ug, 0, "Bombeo " + s, 5, 2, "bombeo", 40, false, 3, 200, 5);
-        m.UpdateLineaEmbalse(embalse, "e", Elemento("embalse"), pvc, ug, 0, "Embalse " + s, 6, 2, "embalse", 80000);
+        Red("UpdateLineaAforador", aforador, "f", Elemento("aforador"), pvc, ug, 0.0, "Aforador " + s, 7, 2, "aforador", 12.0, "venturi");
+        Red("UpdateLineaBombeo", bombeo, "b", Elemento("bombeo"), pvc, ug, 0.0, "Bombeo " + s, 5, 2, "bombeo", 40.0, false, 3, 200, 5.0);
+        Red("UpdateLineaEmbalse", embalse, "e", Elemento("embalse"), pvc, ug, 0.0, "Embalse " + s, 6, 2, "embalse", 80000.0);
         Assert.Equal("venturi", Db.Scalar("select string_agg(tipo, ',') from linea_aforador where id_linea = @p0", aforador));
         Assert.Equal("3", Db.Scalar("select string_agg(numero_grupos::text, ',') from linea_bombeo where id_linea = @p0", bombeo));
         Assert.Equal("80000", Db.Scalar("select string_agg(capacidad::text, ',') from linea_embalse where id_linea = @p0", embalse));
@@ -237,7 +237,7 @@ public class RedTests
         Assert.DoesNotContain(nieto.ToString(), raices);
         Assert.Equal(new[] { hijo1, hijo2 }.Select(x => x.ToString()).OrderBy(x => x), IdsLineas(Red("GetHijos", raiz)).OrderBy(x => x));
         Assert.Equal(new[] { hijo2.ToString() }, IdsLineas(Red("GetPadres", nieto)));
-        Assert.Equal(2, W<LineaHidraulicaManager>().GetCaminoRaiz(nieto).Length);
+        Assert.Equal(new[] { hijo2.ToString(), raiz.ToString() }, IdsLineas(Red("GetCaminoRaiz", nieto)));
         var sueltas = IdsLineas(Red("GetSinRelacionar"));
         Assert.Contains(suelta.ToString(), sueltas);
         Assert.DoesNotContain(raiz.ToString(), sueltas);
@@ -268,32 +268,29 @@ public class RedTests
     {
         string s = Sufijo();
         int linea = Canal("Canal " + s, Unidad("Unidad " + s));
-        var m = W<SecundarioLineaManager>();
-        m.SaveSecundarioArqueta(Secundario("arqueta"), linea, 1, "Arqueta " + s, "d");
-        m.SaveSecundarioSifon(Secundario("sifon"), linea, 1, "Sifon " + s, "d");
-        m.SaveSecundarioRegulador(Secundario("regulador"), linea, 1, "Regulador " + s, "d");
-        m.SaveSecundarioValvula(Secundario("valvula"), linea, 1, "Valvula " + s, "d");
-        m.SaveSecundarioVentosa(Secundario("ventosa"), linea, 1, "Ventosa " + s, "d");
+        var tipos = new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" };
+        Func<string, int, string, XElement> guardar = (t, l, nombre) => Soap.Call("SecundarioLineaManager", "SaveSecundario" + t, Secundario(t.ToLower()), l, 1, nombre, "d");
+        foreach (var t in tipos) guardar(t, linea, t + " " + s);
         Toma("Toma " + s, linea);
         Func<string> orden = () => (string)Db.Scalar("select string_agg(split_part(nombre, ' ', 1), ',' order by orden_linea) from secundario_linea where id_linea_hidraulica = @p0", linea);
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa,Toma", orden());
 
         int ventosa = IdDe("secundario_linea", "Ventosa " + s);
-        Assert.True(m.CambiarPosiciones(ventosa, 1));
+        Si(Soap.Call("SecundarioLineaManager", "CambiarPosiciones", ventosa, 1));
         Assert.Equal("Ventosa,Arqueta,Sifon,Regulador,Valvula,Toma", orden());
-        Assert.True(m.CambiarPosiciones(ventosa, 6));
+        Si(Soap.Call("SecundarioLineaManager", "CambiarPosiciones", ventosa, 6));
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
 
-        foreach (var t in new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" })
+        foreach (var t in tipos)
         {
             int id = IdDe("secundario_linea", t + " " + s);
             Assert.Equal(1L, Cuenta("secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
-            Assert.Equal("Secundario" + t, m.LoadElemento(id).GetType().Name);
+            Assert.Equal("Secundario" + t, Objetos(Soap.Call("SecundarioLineaManager", "LoadElemento", id), "Secundario").Single().Name.LocalName);
         }
         Assert.Empty(new[] { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" }.Except(Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo")));
 
-        Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", Codigos(m.SaveSecundarioArqueta(Secundario("arqueta"), linea, 1, "Arqueta " + s, "otra")));
-        Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", Codigos(m.SaveSecundarioSifon(Secundario("sifon"), -1, 1, "Sifon", "d")));
+        Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", guardar("Arqueta", linea, "Arqueta " + s).Valores("item"));
+        Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", guardar("Sifon", -1, "Sifon").Valores("item"));
         Assert.Equal("SecundarioToma-SetFormaCalculo-1", Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, 1, "T2 " + s, "T", "d", "A ojo", 10.0, 5.0, 20.0, false, false, true).Valor("item"));
     }
 
