@@ -19,7 +19,7 @@ namespace Servidor
     /// int?/double?/DateTime? parameter failed; and it writes the reply under the en-US culture, so
     /// the texts that the entities' GetObjectData format (dates as ToShortDateString) came out as
     /// 12/13/2026. This sink, placed before the SOAP formatter in remoting.config, takes the SOAP
-    /// calls to the well-known managers: it reads the arguments as their underlying types with the
+    /// calls to the managers: it reads the arguments as their underlying types with the
     /// same SoapFormatter, dispatches the call, and writes the SOAP reply with each project object's
     /// GetObjectData run in the server's culture. Every other request goes on to the formatters.
     /// </summary>
@@ -52,13 +52,16 @@ namespace Servidor
             string accion = requestHeaders["SOAPAction"] as string;
             string uri = requestHeaders[CommonTransportKeys.RequestUri] as string;
             MethodInfo metodo = null;
-            if (requestMsg == null && accion != null && uri != null)
+            // The framework's own calls (activation of a client-activated manager) are left alone.
+            Type tipo = uri == null || accion == null || accion.Contains("/clr/ns/System.") ? null
+                : RemotingServices.GetServerTypeForUri(uri.TrimStart('/')) ?? RemotingServices.GetServerTypeForUri(uri);
+            if (requestMsg == null && accion != null && tipo != null && !tipo.Assembly.GlobalAssemblyCache)
             {
                 var copia = new MemoryStream();
                 requestStream.CopyTo(copia);
                 copia.Position = 0;
                 requestStream = copia;
-                metodo = Metodo(uri, accion.Trim('"'), NombreLlamado(copia));
+                metodo = Metodo(tipo, accion.Trim('"'), NombreLlamado(copia));
                 copia.Position = 0;
             }
             if (metodo == null)
@@ -147,15 +150,13 @@ namespace Servidor
             return Nullable.GetUnderlyingType(p.ParameterType) ?? p.ParameterType;
         }
 
-        // The manager method a SOAP call names: the type registered for the object URI, the method
+        // The manager method a SOAP call names: the type of the object at the URI (a well-known
+        // manager or a client-activated one; not the framework's own services), the method
         // named by the body's element (several methods share one SoapAction), the SOAPAction
         // choosing among overloads.
-        static MethodInfo Metodo(string uri, string accion, string nombre)
+        static MethodInfo Metodo(Type tipo, string accion, string nombre)
         {
-            string objeto = uri.TrimStart('/');
-            var registrado = RemotingConfiguration.GetRegisteredWellKnownServiceTypes().FirstOrDefault(t => t.ObjectUri == objeto);
-            if (registrado == null || nombre == null) return null;
-            var metodos = registrado.ObjectType.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == nombre).ToArray();
+            var metodos = tipo.GetMethods(BindingFlags.Public | BindingFlags.Instance).Where(m => m.Name == nombre).ToArray();
             return metodos.FirstOrDefault(m => SoapServices.GetSoapActionFromMethodBase(m) == accion) ?? metodos.FirstOrDefault();
         }
 
