@@ -38,7 +38,8 @@ namespace QUAVALIO
 			DateTime fechaInstalacionT=DateTime.Parse(fechaInstalacion, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			bool operacionOK =
 					contadorPuntoHidrante.SetPuntoHidrante(idPuntoHidrante) &&
-					contadorPuntoHidrante.SetFechaInstalacion(fechaInstalacionT);
+					contadorPuntoHidrante.SetFechaInstalacion(fechaInstalacionT) &&
+					contadorPuntoHidrante.SetActivo(activo);
 			if (operacionOK)
 			{
 				operacionOK = contadorPuntoHidrante.SaveContadorPuntoHidrante();
@@ -67,7 +68,8 @@ namespace QUAVALIO
 					contadorPuntoHidrante.SetId(id) &&
 					contadorPuntoHidrante.SetPuntoHidrante (idPuntoHidrante) &&
 					contadorPuntoHidrante.SetFechaInstalacion(fechaInstalacionT) &&
-					contadorPuntoHidrante.SetFechaBaja (fechaBajaT);
+					contadorPuntoHidrante.SetFechaBaja (fechaBajaT) &&
+					contadorPuntoHidrante.SetActivo(activo);
 
 			if(operacionOK)
 			{

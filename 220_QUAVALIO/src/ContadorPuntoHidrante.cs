@@ -717,13 +717,20 @@ namespace QUAVALIO
 		}//Fin DeleteContadorPuntoHidrante
 
 		/// <summary>
-		/// Inserta o actualiza el contador y guarda despues sus incidencias y lecturas. Un contador
-		/// activo deja inactivos a los demas del mismo punto hidrante, como ContadorToma.
+		/// Inserta o actualiza el contador y guarda sus incidencias y lecturas: las de un contador ya
+		/// grabado antes de cambiar su fila (una lectura solo se graba con el contador activo, asi que
+		/// dar de baja un contador no rechaza sus lecturas), las de uno nuevo despues de insertarlo.
+		/// Un contador activo deja inactivos a los demas del mismo punto hidrante, como ContadorToma.
 		/// </summary>
 		public bool SaveContadorPuntoHidrante()
 		{
 			if(A_FechaInstalacion!=null && A_IdPuntoHidrante!=null)
 			{
+				if(A_Id!=null && !(SaveIncidencias() && SaveLecturas()))
+				{
+					err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-3");
+					return false;
+				}
 				if(A_Activo==true)
 				{
 					database.SetUpdate("contador_punto_hidrante");
@@ -768,12 +775,6 @@ namespace QUAVALIO
 					if(database.EjecutaUpdate()==-1)
 					{
 						err.AddListaErrores(database.GetError().GetLista());
-						return false;
-					}
-
-					if(!(SaveIncidencias() && SaveLecturas()))
-					{
-						err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-3");
 						return false;
 					}
 				}
