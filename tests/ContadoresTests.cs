@@ -1,0 +1,181 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Xml.Linq;
+using Xunit;
+
+// Jobs 44-55: hydrant and intake meters, readings, consumption and its reports.
+[Collection("servidor")]
+public class ContadoresTests
+{
+    static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
+    static string Nuevo(string prefijo) { return prefijo + Guid.NewGuid().ToString("N").Substring(0, 8); }
+    static string[] Errores(XElement r) { return r.Valores("item").ToArray(); }
+
+    // Calls as a .NET remoting client with the binary formatter does: the call carries its
+    // signature and typed arguments, which the int? parameters and the overloaded AddLectura need
+    // (Mono's SOAP server binds neither: it converts each argument with Convert.ChangeType).
+    static readonly Assembly Quavalio = Assembly.LoadFrom(Path.Combine(Servidor.Raiz, "bin", "QUAVALIO.dll"));
+    // (Mono's client channel leaves each binary reply's connection open: the limit is raised.)
+    static readonly HttpClientChannel Canal = new HttpClientChannel(new Hashtable { { "name", "contadores" }, { "clientConnectionLimit", 1000 } }, new BinaryClientFormatterSinkProvider());
+    class Cliente : RealProxy
+    {
+        readonly IMessageSink sumidero; readonly string url;
+        public Cliente(Type t, string manager) : base(t)
+        {
+            string uri;
+            url = "http://127.0.0.1:" + Servidor.Puerto + "/" + manager + ".soap";
+            sumidero = (IMessageSink)Canal.CreateMessageSink(url, null, out uri);
+        }
+        public override IMessage Invoke(IMessage llamada) { llamada.Properties["__Uri"] = url; return sumidero.SyncProcessMessage(llamada); }
+    }
+    static object Remoto(string manager, string metodo, Type[] firma, params object[] args)
+    {
+        Type t = Quavalio.GetType("QUAVALIO." + manager);
+        try { return t.GetMethod(metodo, firma).Invoke(new Cliente(t, manager).GetTransparentProxy(), args); }
+        catch (TargetInvocationException e) { throw e.InnerException; }
+    }
+
+    // The network a hydrant hangs from: management unit, line and an intake (secondary element
+    // of the line); each call makes a new intake on the same line.
+    static int linea, material;
+    static int Toma()
+    {
+        if (linea == 0)
+        {
+            if (Id("select count(*) from zona_che") == 0) Db.Scalar("insert into zona_che (nombre) values ('Zona contadores')");
+            if (Id("select count(*) from elemento_secundario where tipo = 'hidrante'") == 0)
+                Soap.Call("ElementoSecundarioManager", "SaveElementoSecundario", "Hidrante", "hidrante");
+            string n = Nuevo("C");
+            Soap.Call("TipoAguaManager", "SaveTipoAgua", n);
+            Soap.Call("UnidadGestionManager", "SaveUnidadGestion", n, "Presion", 100.0, "08:00", 12, 1,
+                Id("select max(id) from tipo_agua where nombre = @p0", n), Id("select min(id) from zona_che"), "08:00");
+            int ug = Id("select id from unidad_gestion where nombre = @p0", n);
+            int elemento = int.Parse(Soap.Call("ElementoRedManager", "SaveElementoRed", n, n).Valor("Id"));
+            material = int.Parse(Soap.Call("MaterialElementoRedManager", "SaveMaterialElementoRed", n, n).Valor("Id"));
+            Soap.Call("LineaHidraulicaManager", "SaveLineaCanal", n, elemento, material, ug, 100.0, n, 0, 0, "canal", 1.0, 1.0, 1.0, 1.0, 1.0);
+            linea = Id("select id from linea_hidraulica where nombre = @p0", n);
+        }
+        string nombre = Nuevo("T");
+        Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, material, nombre, nombre, "toma", "Superficie", 5.0, 3.0, 10.0, false, false, true);
+        return Id("select id from secundario_linea where nombre = @p0", nombre);
+    }
+
+    static int Hidrante(int toma, bool contador, string nombre = null)
+    {
+        nombre = nombre ?? Nuevo("H");
+        Soap.Call("PuntoHidranteManager", "SavePuntoHidrante", 5.0, contador, "hidrante", toma, false, nombre, "tc" + nombre, 5.0, 3.0, false, "normal", "manual", "08:00", "20:00");
+        return Id("select id from punto_hidrante where nombre = @p0", nombre);
+    }
+
+    // Job 44 as the client does it: the meter installed today with its first reading.
+    static int Contador(int hidrante, int primera)
+    {
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "AddContador", hidrante, primera).Valor("return"));
+        return Id("select id from contador_punto_hidrante where id_punto_hidrante = @p0 and activo", hidrante);
+    }
+
+    static XElement Lectura(int contador, string fecha, long lectura)
+    {
+        return Soap.Call("LecturaPuntoHidranteManager", "SaveLecturaPuntoHidrante", contador, fecha, lectura.ToString());
+    }
+
+    static long[] Lecturas(int contador)
+    {
+        return (Db.Scalar("select string_agg(lectura_contador::text, ' ' order by numero_lectura) from lectura_punto_hidrante where id_contador_punto_hidrante = @p0", contador) as string ?? "")
+            .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(long.Parse).ToArray();
+    }
+
+    // Job 44: a meter installed on a hydrant, with its first reading; SaveContadorPuntoHidrante
+    // installs one on a date, active or not.
+    [Fact]
+    public void J44_InstallMeter()
+    {
+        int toma = Toma();
+        int h = Hidrante(toma, true);
+        int c = Contador(h, 120);
+        Assert.Equal(new long[] { 120 }, Lecturas(c));
+        Assert.Equal(DateTime.Today, (DateTime)Db.Scalar("select fecha_instalacion from contador_punto_hidrante where id = @p0", c));
+
+        int h2 = Hidrante(toma, true);
+        var r = Soap.Call("ContadorPuntoHidranteManager", "SaveContadorPuntoHidrante", "01/03/2025", h2, true);
+        Assert.Equal("true", r.Valor("Activo"));
+        Assert.Equal(new DateTime(2025, 3, 1), (DateTime)Db.Scalar("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo", int.Parse(r.Valor("Id"))));
+        Assert.Equal(h2.ToString(), Soap.Call("ContadorPuntoHidranteManager", "GetContadorActivoByPuntoHidrante", h2).Valor("PuntoHidrante"));
+    }
+
+    // Job 45: replacing a meter closes the old one on the given date and installs the new one
+    // with its first reading; the hydrant is listed for the change while it has an active meter.
+    [Fact]
+    public void J45_ReplaceMeter()
+    {
+        int h = Hidrante(Toma(), true);
+        int viejo = Contador(h, 100);
+        Assert.Equal(0, Errores(Lectura(viejo, DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), 400)).Length);
+        Assert.Contains(h.ToString(), Soap.Call("PuntoHidranteManager", "GetHidrantesByCambioContador").Valores("id"));
+
+        string baja = DateTime.Today.AddDays(2).ToString("dd/MM/yyyy");
+        Assert.Equal("true", Soap.Call("ContadorPuntoHidranteManager", "CambiarContadorPuntoHidrante", viejo, h, baja, 7).Valor("return"));
+        Assert.Equal(DateTime.Today.AddDays(2), (DateTime)Db.Scalar("select fecha_baja from contador_punto_hidrante where id = @p0 and not activo", viejo));
+        int nuevo = Id("select id from contador_punto_hidrante where id_punto_hidrante = @p0 and activo", h);
+        Assert.Equal(new long[] { 100, 400 }, Lecturas(viejo));
+        Assert.Equal(new long[] { 7 }, Lecturas(nuevo));
+        Assert.Equal(DateTime.Today.AddDays(2), (DateTime)Db.Scalar("select fecha_instalacion from contador_punto_hidrante where id = @p0", nuevo));
+        // An unknown meter changes nothing.
+        Assert.Equal("false", Soap.Call("ContadorPuntoHidranteManager", "CambiarContadorPuntoHidrante", -1, h, baja, 7).Valor("return"));
+    }
+
+    // Job 46: readings entered by date, by the meter's own AddLectura (today), and the last one;
+    // a reading must go up in value and date and belong to an active meter.
+    [Fact]
+    public void J46_EnterReadings()
+    {
+        int h = Hidrante(Toma(), true);
+        int c = Id("select id from contador_punto_hidrante where id = @p0", int.Parse(
+            Soap.Call("ContadorPuntoHidranteManager", "SaveContadorPuntoHidrante", "01/01/2025", h, true).Valor("Id")));
+        var r = Lectura(c, "10/01/2025", 100);
+        Assert.Equal("1", r.Valor("NumeroLectura"));
+        Assert.Equal("2", Lectura(c, "20/01/2025", 150).Valor("NumeroLectura"));
+        Remoto("ContadorPuntoHidranteManager", "AddLectura", new[] { typeof(string), typeof(string) }, c.ToString(), "180");
+        Assert.Equal(new long[] { 100, 150, 180 }, Lecturas(c));
+        Assert.Equal(DateTime.Today, (DateTime)Db.Scalar("select fecha_lectura from lectura_punto_hidrante where id_contador_punto_hidrante = @p0 and numero_lectura = 3", c));
+        Assert.Contains("180", Soap.Call("LecturaPuntoHidranteManager", "GetUltimaLecturaContadorPH", c).Valores("item"));
+
+        Assert.Contains("LecturaPuntoHidrante-SaveLecturaPuntoHidrante-3", Errores(Lectura(c, DateTime.Today.AddDays(1).ToString("dd/MM/yyyy"), 170)));
+        Assert.Contains("LecturaPuntoHidrante-SaveLecturaPuntoHidrante-3", Errores(Lectura(c, "15/01/2025", 500)));
+        Assert.Contains("LecturaPuntoHidrante-SaveLecturaPuntoHidrante-1", Errores(Lectura(c, "15/02/2026", -5)));
+        Db.Scalar("update contador_punto_hidrante set activo = false where id = @p0", c);
+        Assert.Contains("LecturaPuntoHidrante-SaveLecturaPuntoHidrante-2", Errores(Lectura(c, DateTime.Today.AddDays(3).ToString("dd/MM/yyyy"), 900)));
+        Assert.Equal(3, Lecturas(c).Length);
+    }
+
+    // Job 48: correcting readings: value, the date of the day's last unassigned readings, deleting
+    // one (through the reading or its meter) and the last reading of every meter but its first.
+    [Fact]
+    public void J48_CorrectReadings()
+    {
+        int h = Hidrante(Toma(), true);
+        int c = int.Parse(Soap.Call("ContadorPuntoHidranteManager", "SaveContadorPuntoHidrante", "01/01/2024", h, true).Valor("Id"));
+        int l1 = int.Parse(Lectura(c, "10/01/2024", 10).Valor("Id"));
+        int l2 = int.Parse(Lectura(c, "20/01/2024", 20).Valor("Id"));
+        int l3 = int.Parse(Lectura(c, "30/01/2024", 30).Valor("Id"));
+        Assert.Equal("25", Soap.Call("LecturaPuntoHidranteManager", "UpdateLecturaPuntoHidrante", l2, c, "", "25").Valor("LecturaContador"));
+        Assert.Contains("LecturaPuntoHidrante-SaveLecturaPuntoHidrante-3", Errores(Soap.Call("LecturaPuntoHidranteManager", "UpdateLecturaPuntoHidrante", l3, c, "", "5")));
+        Assert.Equal("true", Soap.Call("LecturaPuntoHidranteManager", "CambiarFecha", "30/01/2024", "31/01/2024").Valor("return"));
+        Assert.Equal(new DateTime(2024, 1, 31), (DateTime)Db.Scalar("select fecha_lectura from lectura_punto_hidrante where id = @p0", l3));
+        Assert.Equal(new long[] { 10, 25, 30 }, Lecturas(c));
+
+        Assert.Equal("true", Soap.Call("LecturaPuntoHidranteManager", "BorrarUltimaLectura").Valor("return"));
+        Assert.Equal(new long[] { 10, 25 }, Lecturas(c));
+        Assert.True((bool)Remoto("ContadorPuntoHidranteManager", "DeleteLectura", new[] { typeof(int?), typeof(int?) }, c, l2));
+        Assert.Equal("true", Soap.Call("LecturaPuntoHidranteManager", "DeleteLecturaPuntoHidrante", l1).Valor("return"));
+        Assert.Empty(Lecturas(c));
+        Assert.Equal("false", Soap.Call("LecturaPuntoHidranteManager", "DeleteLecturaPuntoHidrante", l1).Valor("return"));
+    }
+}
