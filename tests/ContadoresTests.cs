@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -8,6 +9,7 @@ using System.Runtime.Remoting.Channels.Http;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
+using OfficeOpenXml;
 using Xunit;
 
 // Jobs 44-55: hydrant and intake meters, readings, consumption and its reports.
@@ -79,6 +81,20 @@ public class ContadoresTests
     {
         Assert.Equal("true", Soap.Call("PuntoHidranteManager", "AddContador", hidrante, primera).Valor("return"));
         return Id("select id from contador_punto_hidrante where id_punto_hidrante = @p0 and activo", hidrante);
+    }
+
+    // A meter installed on a past date (SaveContadorPuntoHidrante), its readings entered after it.
+    static int Contador(int hidrante, string desde)
+    {
+        return int.Parse(Soap.Call("ContadorPuntoHidranteManager", "SaveContadorPuntoHidrante", desde, hidrante, true).Valor("Id"));
+    }
+
+    static string Pdf(string nombre)
+    {
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return texto;
     }
 
     static XElement Lectura(int contador, string fecha, long lectura)
@@ -177,5 +193,46 @@ public class ContadoresTests
         Assert.Equal("true", Soap.Call("LecturaPuntoHidranteManager", "DeleteLecturaPuntoHidrante", l1).Valor("return"));
         Assert.Empty(Lecturas(c));
         Assert.Equal("false", Soap.Call("LecturaPuntoHidranteManager", "DeleteLecturaPuntoHidrante", l1).Valor("return"));
+    }
+
+    // Job 47: readings imported from a spreadsheet in upload/ (hydrant name in column 1, reading in
+    // column 3, a header row): each row's outcome in the returned PDF; a hydrant without an active
+    // meter is skipped; a file outside upload/ is refused.
+    [Fact]
+    public void J47_ImportReadingsFromSpreadsheet()
+    {
+        int toma = Toma();
+        string bien = Nuevo("H"), baja = Nuevo("H"), sinContador = Nuevo("H");
+        int c1 = Contador(Hidrante(toma, true, bien), "01/01/2025");
+        int c2 = Contador(Hidrante(toma, true, baja), "01/01/2025");
+        Hidrante(toma, true, sinContador);
+        Lectura(c1, "01/02/2025", 100);
+        Lectura(c2, "01/02/2025", 500);
+        string fichero = Nuevo("lecturas") + ".xlsx";
+        using (var libro = new ExcelPackage(new FileInfo(Path.Combine(Servidor.Raiz, "upload", fichero))))
+        {
+            var hoja = libro.Workbook.Worksheets.Add("Lecturas");
+            object[,] filas = { { "Hidrante", "Fecha", "Lectura" }, { bien, "", 150 }, { baja, "", 400 }, { "NoHay" + bien, "", 10 },
+                { sinContador, "", 20 }, { bien, "", null }, { null, "", 30 } };
+            for (int f = 0; f < filas.GetLength(0); f++)
+                for (int col = 0; col < 3; col++) hoja.Cells[f + 1, col + 1].Value = filas[f, col];
+            libro.Save();
+        }
+        string informe = Pdf(Soap.Call("LecturaPuntoHidranteManager", "ImportarLecturasPuntoHidranteXLS", fichero).Valor("return"));
+        Assert.Equal(new long[] { 100, 150 }, Lecturas(c1));
+        Assert.Equal(new long[] { 500 }, Lecturas(c2));
+        Assert.Matches(bien + @"\s+Bien grabada Lectura", informe);
+        Assert.Matches(baja + @"\s+Fallo al grabar Lectura", informe);
+        Assert.Matches("NoHay" + bien + @"\s+No Existe Hidrante", informe);
+        Assert.Matches(bien + @"\s+No tiene Lectura", informe);
+        Assert.Matches(@"Celda Sin Hidrante\s+No Existe Hidrante", informe);
+        Assert.DoesNotContain(sinContador, informe);
+
+        File.Copy(Path.Combine(Servidor.Raiz, "upload", fichero), Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", fichero));
+        System.Threading.Thread.Sleep(1000); // the report's name has the second of its start
+        informe = Pdf(Soap.Call("LecturaPuntoHidranteManager", "ImportarLecturasPuntoHidranteXLS", "..\\Ejecutable\\Tmp\\" + fichero).Valor("return"));
+        Assert.Contains("No existe el fichero XLS en el directorio de carga", informe);
+        Assert.Equal(new long[] { 100, 150 }, Lecturas(c1));
+        File.Delete(Path.Combine(Servidor.Raiz, "upload", fichero));
     }
 }
