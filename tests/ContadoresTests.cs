@@ -97,6 +97,26 @@ public class ContadoresTests
         return texto;
     }
 
+    // A use of a new parcel served by the hydrant (uso.id_punto_hidrante holds the hydrant–parcel
+    // relation, as the consumption queries join it), active, with its area; set up in the tables.
+    static int Uso(int hidrante, string tabla, double superficie, string tipo = "Agrícola")
+    {
+        int parcela = Id("insert into parcela (id_catastro, sup_riego) values (@p0, @p1) returning id", Nuevo("P"), superficie);
+        int usuario = Id("insert into usuario (nombre, codigo_usuario) values (@p0, 1) returning id", Nuevo("U"));
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, hidrante).Valor("return"));
+        int rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", parcela);
+        int uso = Id("insert into uso (fecha_alta, id_parcela, id_punto_hidrante, id_usuario_agua, id_usuario_gastos, tipo) values ('2000-01-01', @p0, @p1, @p2, @p2, @p3) returning id", parcela, rel, usuario, tipo);
+        Db.Scalar("insert into uso_activo (id_uso) values (@p0)", uso);
+        Db.Scalar("insert into " + tabla + (tabla == "uso_agricola" ? " (id_uso, superficie)" : " (id_uso, hect_equiparadas)") + " values (@p0, @p1)", uso, superficie);
+        return uso;
+    }
+
+    static double[] Consumos(int uso)
+    {
+        return (Db.Scalar("select string_agg(volumen_consumo::text, ' ' order by id) from consumo_uso_contador where id_uso = @p0", uso) as string ?? "")
+            .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+    }
+
     static XElement Lectura(int contador, string fecha, long lectura)
     {
         return Soap.Call("LecturaPuntoHidranteManager", "SaveLecturaPuntoHidrante", contador, fecha, lectura.ToString());
@@ -234,5 +254,54 @@ public class ContadoresTests
         Assert.Contains("No existe el fichero XLS en el directorio de carga", informe);
         Assert.Equal(new long[] { 100, 150 }, Lecturas(c1));
         File.Delete(Path.Combine(Servidor.Raiz, "upload", fichero));
+    }
+
+    // Job 49: a meter's consumption since its last assigned reading shared among the hydrant's
+    // uses: by area, manually per use (a new total, then more uses on it), automatically to a
+    // hydrant's one use; by crop assigns nothing (it only returns true); read back per use.
+    [Fact]
+    public void J49_ShareConsumptionAmongUses()
+    {
+        int toma = Toma();
+        int h = Hidrante(toma, true);
+        int c = Contador(h, "01/01/2003");
+        int a = Uso(h, "uso_agricola", 2), b = Uso(h, "uso_agricola", 1);
+        Lectura(c, "01/02/2003", 100);
+        Lectura(c, "01/03/2003", 400);
+        var datos = Soap.Call("PuntoHidranteManager", "GetDatosAsignacionManualHidrante", h).Valores("item");
+        Assert.Contains("400", datos);
+        Assert.Contains("300", datos);
+
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SetConsumosBySuperficie", h.ToString(), "01/03/2003").Valor("return"));
+        Assert.Equal(new[] { 200.0 }, Consumos(a));
+        Assert.Equal(new[] { 100.0 }, Consumos(b));
+        int total = Id("select id_consumo_total_lecturas_contador from consumo_uso_contador where id_uso = @p0", a);
+        Assert.Equal(300L, Convert.ToInt64(Db.Scalar("select consumo_total from consumo_total_lecturas_contador where id = @p0", total)));
+        Assert.Equal(2, Id("select count(*) from lecturas_punto_hidrante_consumo_total_lecturas where id_consumo_total_lectura = @p0", total));
+
+        Lectura(c, "01/04/2003", 550);
+        int total2 = int.Parse(Soap.Call("PuntoHidranteManager", "SetConsumoByUso", h, a, "01/04/2003", 100.0, 0).Valor("return"));
+        Assert.Equal(total2.ToString(), Soap.Call("PuntoHidranteManager", "SetConsumoByUso", h, b, "01/04/2003", 50.0, total2).Valor("return"));
+        Assert.Equal(new[] { 200.0, 100 }, Consumos(a));
+        Assert.Equal(new[] { 100.0, 50 }, Consumos(b));
+        Assert.Equal(150L, Convert.ToInt64(Db.Scalar("select consumo_total from consumo_total_lecturas_contador where id = @p0", total2)));
+        Assert.Equal(new DateTime(2003, 3, 1), (DateTime)Db.Scalar("select fecha_inicio from consumo_uso_contador where id_uso = @p0 and id_consumo_total_lecturas_contador = @p1", a, total2));
+
+        int h2 = Hidrante(toma, true);
+        int c2 = Contador(h2, "01/01/2003");
+        int unico = Uso(h2, "uso_agricola", 3);
+        Lectura(c2, "01/02/2003", 10);
+        Lectura(c2, "01/03/2003", 70);
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SetConsumosAutomatico", h2.ToString(), "01/03/2003").Valor("return"));
+        Assert.Equal(new[] { 60.0 }, Consumos(unico));
+        Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SetConsumosByCultivo", h2.ToString(), "01/03/2003").Valor("return"));
+        Assert.Equal(new[] { 60.0 }, Consumos(unico));
+
+        var porUso = Soap.Call("ConsumoUsoContadorManager", "GetConsumosUsosContador", "01/04/2003");
+        Assert.Contains(unico.ToString(), porUso.Valores("IdUso"));
+        Assert.Contains(b.ToString(), porUso.Valores("IdUso"));
+        // Without an active meter, or without readings to share, nothing is assigned.
+        Assert.Equal("false", Soap.Call("PuntoHidranteManager", "SetConsumosBySuperficie", Hidrante(toma, true).ToString(), "01/03/2003").Valor("return"));
+        Assert.Equal("false", Soap.Call("PuntoHidranteManager", "SetConsumosAutomatico", h2.ToString(), "01/01/2003").Valor("return"));
     }
 }
