@@ -304,4 +304,66 @@ public class ContadoresTests
         Assert.Equal("false", Soap.Call("PuntoHidranteManager", "SetConsumosBySuperficie", Hidrante(toma, true).ToString(), "01/03/2003").Valor("return"));
         Assert.Equal("false", Soap.Call("PuntoHidranteManager", "SetConsumosAutomatico", h2.ToString(), "01/01/2003").Valor("return"));
     }
+
+    // Job 50: incidents of a hydrant meter and of an intake meter: saved, listed through the
+    // meter, updated, loaded and deleted; the meter's AddIncidencia hands back a blank incident.
+    [Fact]
+    public void J50_MeterIncidents()
+    {
+        int c = Contador(Hidrante(Toma(), true), "01/01/2025");
+        var r = Soap.Call("IncidenciaContadorPuntoHidranteManager", "SaveIncidenciaContadorPuntoHidrante", c, "05/01/2025", "Fuga", "Junta rota");
+        int i = int.Parse(r.Valor("Id"));
+        Assert.Equal(new DateTime(2025, 1, 5), (DateTime)Db.Scalar("select fecha from incidencia_contador_punto_hidrante where id = @p0 and nombre = 'Fuga'", i));
+        Assert.Equal("Cristal", Soap.Call("IncidenciaContadorPuntoHidranteManager", "UpdateIncidenciaContadorPuntoHidrante", i, c, "", "Cristal", "Roto").Valor("Nombre"));
+        Soap.Call("IncidenciaContadorPuntoHidranteManager", "SaveIncidenciaContadorPuntoHidrante", c, "06/01/2025", "Parado", "No gira");
+        Assert.Contains("ContadorPuntoHidrante-SaveContadorPuntoHidrante-1", Errores(Soap.Call("IncidenciaContadorPuntoHidranteManager", "SaveIncidenciaContadorPuntoHidrante", c, "", "Sin fecha", "x")));
+        var doble = new[] { typeof(int?) };
+        Assert.Equal(2, ((Array)Remoto("ContadorPuntoHidranteManager", "GetIncidencias", doble, (int?)c)).Length);
+        Assert.Equal(2, ((Array)Remoto("ContadorPuntoHidranteManager", "GetIncidenciasContadorPuntoHidrante", doble, (int?)c)).Length);
+        Assert.NotNull(Remoto("ContadorPuntoHidranteManager", "AddIncidencia", doble, (int?)c));
+        Assert.Equal(2, Id("select count(*) from incidencia_contador_punto_hidrante where id_contador_punto_hidrante = @p0", c));
+        Assert.Equal("Roto", Db.Scalar("select descripcion from incidencia_contador_punto_hidrante where id = @p0", i));
+        Assert.True((bool)Remoto("ContadorPuntoHidranteManager", "DeleteIncidencia", new[] { typeof(int?), typeof(int?) }, (int?)c, (int?)i));
+        int otra = Id("select id from incidencia_contador_punto_hidrante where id_contador_punto_hidrante = @p0", c);
+        Assert.Equal("true", Soap.Call("IncidenciaContadorPuntoHidranteManager", "DeleteIncidenciaContadorPuntoHidrante", otra).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from incidencia_contador_punto_hidrante where id_contador_punto_hidrante = @p0", c));
+        Assert.Equal("Error", Remoto("IncidenciaContadorPuntoHidranteManager", "LoadIncidenciaContadorPuntoHidrante", doble, (int?)otra).GetType().Name);
+
+        int toma = Toma();
+        Soap.Call("ContadorTomaManager", "SaveContadorToma", true, "", "01/01/2025", toma, false);
+        int ct = Id("select id from contador_toma where id_toma = @p0", toma);
+        int it = int.Parse(Soap.Call("IncidenciaContadorTomaManager", "SaveIncidenciaContadorToma", ct, "02/01/2025", "Aviso", "Lectura dudosa").Valor("Id"));
+        Assert.Equal("Revisado", Soap.Call("IncidenciaContadorTomaManager", "UpdateIncidenciaContadorToma", it, ct, "03/01/2025", "Aviso", "Revisado").Valor("Descripcion"));
+        Assert.Equal(new DateTime(2025, 1, 3), (DateTime)Db.Scalar("select fecha from incidencia_contador_toma where id = @p0", it));
+        Assert.Equal("true", Soap.Call("IncidenciaContadorTomaManager", "DeleteIncidenciaContadorToma", it).Valor("return"));
+        Assert.Equal("false", Soap.Call("IncidenciaContadorTomaManager", "DeleteIncidenciaContadorToma", it).Valor("return"));
+    }
+
+    // Job 51: an intake meter with its readings (by date and today's), an incident, listed by
+    // intake; an intake reading must not go below the meter's highest.
+    [Fact]
+    public void J51_IntakeMetersAndReadings()
+    {
+        int toma = Toma();
+        var r = Soap.Call("ContadorTomaManager", "SaveContadorToma", true, "", "01/01/2025", toma, false);
+        int ct = int.Parse(r.Valor("Id"));
+        Assert.Equal(toma.ToString(), r.Valor("Toma"));
+        Assert.Equal("1", Soap.Call("LecturaTomaManager", "SaveLecturaToma", ct, "01/02/2025", "1000").Valor("NumeroLectura"));
+        Assert.Equal("1500", Soap.Call("ContadorTomaManager", "AddLectura", ct, "1500").Valor("LecturaContador"));
+        Assert.Equal(DateTime.Today, (DateTime)Db.Scalar("select fecha_lectura from lectura_toma where id_contador_toma = @p0 and numero_lectura = 2", ct));
+        Assert.Contains("LecturaToma-SaveLecturaToma-2", Errores(Soap.Call("LecturaTomaManager", "SaveLecturaToma", ct, "01/03/2025", "900")));
+        Assert.Equal("Rotura", Soap.Call("ContadorTomaManager", "AddIncidencia", ct, "Rotura de la tapa", "05/02/2025", "Rotura").Valor("Nombre"));
+        Assert.Equal("Rotura de la tapa", Db.Scalar("select descripcion from incidencia_contador_toma where id_contador_toma = @p0", ct));
+        r = Soap.Call("ContadorTomaManager", "GetListaByToma", toma);
+        Assert.Contains(ct.ToString(), r.Valores("Id"));
+        Assert.Equal(new[] { toma.ToString() }, r.Valores("Toma"));
+        // A second active meter leaves the first inactive.
+        int ct2 = int.Parse(Soap.Call("ContadorTomaManager", "SaveContadorToma", true, "", "01/06/2025", toma, true).Valor("Id"));
+        Assert.Equal(ct2, Id("select id from contador_toma where id_toma = @p0 and activo", toma));
+
+        File.WriteAllBytes(Path.Combine(Servidor.Raiz, "upload", "cartapago.pdf"), new byte[] { 37, 80, 68, 70, 45, 49 });
+        Assert.Equal("6", Soap.Call("ContadorTomaManager", "GetLengthFile").Valor("return"));
+        Assert.Equal(Convert.ToBase64String(new byte[] { 80, 68, 70 }), Soap.Call("ContadorTomaManager", "GimmeMyFile", "1", "4").Valor("Array"));
+        File.Delete(Path.Combine(Servidor.Raiz, "upload", "cartapago.pdf"));
+    }
 }

@@ -164,13 +164,13 @@ namespace QUAVALIO
 
 	[SoapMethod(SoapAction = "uri:ContadorTomaManager/GetLengthFile")]
 	public int GetLengthFile() {
-		string archivo="C:\\Documents and Settings\\usuario1\\Escritorio\\cartapago.pdf";
+		string archivo=Utilidades.GetPathUPLOAD()+"cartapago.pdf";
 		byte[] myFile = File.ReadAllBytes(archivo);
 		return myFile.Length;
 	}
 	[SoapMethod(SoapAction = "uri:ContadorTomaManager/GimmeMyFile")]
 	public byte[] GimmeMyFile(string linea_i, string linea_f) {
-		string archivo="C:\\Documents and Settings\\usuario1\\Escritorio\\cartapago.pdf";
+		string archivo=Utilidades.GetPathUPLOAD()+"cartapago.pdf";
 		int inicio=int.Parse(linea_i);
 		int fin=int.Parse(linea_f);
 		byte[] myFile;
