@@ -98,14 +98,15 @@ public class ContadoresTests
     }
 
     // A use of a new parcel served by the hydrant (uso.id_punto_hidrante holds the hydrant–parcel
-    // relation, as the consumption queries join it), active, with its area; set up in the tables.
-    static int Uso(int hidrante, string tabla, double superficie, string tipo = "Agrícola")
+    // relation, as the consumption queries join it, or the hydrant itself, as the intake's virtual
+    // readings read it), active, with its area; set up in the tables.
+    static int Uso(int hidrante, string tabla, double superficie, string tipo = "Agrícola", bool relacion = true)
     {
         int parcela = Id("insert into parcela (id_catastro, sup_riego) values (@p0, @p1) returning id", Nuevo("P"), superficie);
         int usuario = Id("insert into usuario (nombre, codigo_usuario) values (@p0, 1) returning id", Nuevo("U"));
         Assert.Equal("true", Soap.Call("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, hidrante).Valor("return"));
         int rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", parcela);
-        int uso = Id("insert into uso (fecha_alta, id_parcela, id_punto_hidrante, id_usuario_agua, id_usuario_gastos, tipo) values ('2000-01-01', @p0, @p1, @p2, @p2, @p3) returning id", parcela, rel, usuario, tipo);
+        int uso = Id("insert into uso (fecha_alta, id_parcela, id_punto_hidrante, id_usuario_agua, id_usuario_gastos, tipo) values ('2000-01-01', @p0, @p1, @p2, @p2, @p3) returning id", parcela, relacion ? rel : hidrante, usuario, tipo);
         Db.Scalar("insert into uso_activo (id_uso) values (@p0)", uso);
         Db.Scalar("insert into " + tabla + (tabla == "uso_agricola" ? " (id_uso, superficie)" : " (id_uso, hect_equiparadas)") + " values (@p0, @p1)", uso, superficie);
         return uso;
@@ -365,5 +366,37 @@ public class ContadoresTests
         Assert.Equal("6", Soap.Call("ContadorTomaManager", "GetLengthFile").Valor("return"));
         Assert.Equal(Convert.ToBase64String(new byte[] { 80, 68, 70 }), Soap.Call("ContadorTomaManager", "GimmeMyFile", "1", "4").Valor("Array"));
         File.Delete(Path.Combine(Servidor.Raiz, "upload", "cartapago.pdf"));
+    }
+
+    // Job 52: at an intake whose meter gave 600 m3, a real hydrant meter gave 200; the other 400
+    // become a virtual reading of the hydrant without a real meter (shared by its agricultural
+    // area); then each hydrant's consumption is generated. By crop no reading is made.
+    [Fact]
+    public void J52_IntakeConsumptionAndVirtualReadings()
+    {
+        int toma = Toma();
+        int ct = int.Parse(Soap.Call("ContadorTomaManager", "SaveContadorToma", true, "", "01/12/2003", toma, false).Valor("Id"));
+        Soap.Call("LecturaTomaManager", "SaveLecturaToma", ct, "01/01/2004", "1000");
+        Soap.Call("LecturaTomaManager", "SaveLecturaToma", ct, "01/02/2004", "1600");
+        int real = Contador(Hidrante(toma, true), "01/12/2003");
+        Lectura(real, "01/01/2004", 100);
+        Lectura(real, "01/02/2004", 300);
+        int h = Hidrante(toma, false);
+        int virtual_ = Contador(h, "01/12/2003");
+        Lectura(virtual_, "01/01/2004", 50);
+        Uso(h, "uso_agricola", 2, "Agrícola", false);
+        Uso(h, "uso_urbano", 1, "Urbano", false);
+
+        Assert.Equal("false", Soap.Call("SecundarioTomaManager", "GenerarLecturasVitualesByCultivo", toma.ToString(), "01/01/2004", "01/02/2004").Valor("return"));
+        Assert.Equal(new long[] { 50 }, Lecturas(virtual_));
+        Assert.Equal("true", Soap.Call("SecundarioTomaManager", "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/01/2004", "01/02/2004").Valor("return"));
+        Assert.Equal(new long[] { 50, 450 }, Lecturas(virtual_));
+        Assert.Equal("true", Soap.Call("SecundarioTomaManager", "GenerarConsumos", toma.ToString(), "01/01/2004", "01/02/2004").Valor("return"));
+        foreach (var contador in new[] { new[] { real, 200 }, new[] { virtual_, 400 } })
+            Assert.Equal(contador[1], Id("select t.consumo_total from consumo_total_lecturas_contador t join lecturas_punto_hidrante_consumo_total_lecturas e on e.id_consumo_total_lectura = t.id "
+                + "join lectura_punto_hidrante l on l.id = e.id_lectura where l.id_contador_punto_hidrante = @p0 and l.numero_lectura = 2", contador[0]));
+        // A real meter without a reading on the first day: no virtual reading, no consumption.
+        Assert.Equal("false", Soap.Call("SecundarioTomaManager", "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/12/2003", "01/02/2004").Valor("return"));
+        Assert.Equal("false", Soap.Call("SecundarioTomaManager", "GenerarConsumos", toma.ToString(), "01/12/2003", "01/02/2004").Valor("return"));
     }
 }

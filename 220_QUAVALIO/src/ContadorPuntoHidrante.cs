@@ -477,8 +477,9 @@ namespace QUAVALIO
 			where+=" AND secundario_toma.id_secundario_linea = secundario_linea.id AND secundario_linea.id_linea_hidraulica = linea_hidraulica.id";
 			where+=" AND contador_punto_hidrante.id = " + A_Id ;
 			database.SetWhere(where);
-			Hashtable p = Utilidades.LeerArray(database.EjecutaSelect());
-			return (p["nombre"].ToString());
+			ArrayList filas = database.EjecutaSelect();
+			// A hydrant without a real meter (contador = false) finds no row: no line name.
+			return filas.Count > 0 ? Utilidades.LeerArray(filas)["nombre"].ToString() : "";
 
 		}
 		#endregion Métodos de Serializable
