@@ -399,4 +399,18 @@ public class ContadoresTests
         Assert.Equal("false", Soap.Call("SecundarioTomaManager", "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/12/2003", "01/02/2004").Valor("return"));
         Assert.Equal("false", Soap.Call("SecundarioTomaManager", "GenerarConsumos", toma.ToString(), "01/12/2003", "01/02/2004").Valor("return"));
     }
+
+    // Job 53: a consumption total saved, corrected, loaded and deleted; a total needs an amount.
+    [Fact]
+    public void J53_EditConsumptionTotal()
+    {
+        int t = int.Parse(Soap.Call("ConsumoTotalManager", "SaveConsumoTotal", "250").Valor("Id"));
+        Assert.Equal("300", Soap.Call("ConsumoTotalManager", "UpdateConsumoTotal", t, "300").Valores("ConsumoTotal").Last());
+        Assert.Equal(300L, Convert.ToInt64(Db.Scalar("select consumo_total from consumo_total_lecturas_contador where id = @p0", t)));
+        Assert.Equal("ConsumoTotal", Remoto("ConsumoTotalManager", "LoadConsumoTotal", new[] { typeof(int?) }, (int?)t).GetType().Name);
+        Assert.Contains("ConsumoTotal-SaveConsumoTotal-1", Errores(Soap.Call("ConsumoTotalManager", "SaveConsumoTotal", "")));
+        Assert.Equal("true", Soap.Call("ConsumoTotalManager", "DeleteConsumoTotal", t).Valor("return"));
+        Assert.Contains("ConsumoTotal-LoadConsumoTotal-1", Errores(Soap.Call("ConsumoTotalManager", "UpdateConsumoTotal", t, "5")));
+        Assert.Equal("false", Soap.Call("ConsumoTotalManager", "DeleteConsumoTotal", t).Valor("return"));
+    }
 }
