@@ -3,6 +3,8 @@ using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Http;
@@ -412,5 +414,44 @@ public class ContadoresTests
         Assert.Equal("true", Soap.Call("ConsumoTotalManager", "DeleteConsumoTotal", t).Valor("return"));
         Assert.Contains("ConsumoTotal-LoadConsumoTotal-1", Errores(Soap.Call("ConsumoTotalManager", "UpdateConsumoTotal", t, "5")));
         Assert.Equal("false", Soap.Call("ConsumoTotalManager", "DeleteConsumoTotal", t).Valor("return"));
+    }
+
+    // Job 54: counter and flow of each metered hydrant read live from Hidroconta (the stand-in in
+    // stubs/hidroconta, told every metered hydrant's values); wrong credentials give no list.
+    [Fact]
+    public void J54_LiveCountersFromHidroconta()
+    {
+        int toma = Toma();
+        string nombre = Nuevo("H");
+        int h = Hidrante(toma, true, nombre);
+        string sinContador = Nuevo("H");
+        Hidrante(toma, false, sinContador);
+        int puerto;
+        var l = new TcpListener(IPAddress.Loopback, 0);
+        l.Start(); puerto = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
+        var servicio = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(Servidor.Raiz, "stubs", "hidroconta", "hidroconta.py") + "\" " + puerto) { UseShellExecute = false });
+        try
+        {
+            string url = "http://127.0.0.1:" + puerto + "/";
+            var web = new WebClient();
+            for (int i = 0; i < 50 && !Escucha(puerto); i++) System.Threading.Thread.Sleep(100);
+            foreach (string t in ((string)Db.Scalar("select string_agg(coalesce(nombre_telecontrol, ''), chr(1)) from punto_hidrante where contador")).Split('\u0001'))
+                web.UploadString(url + "hydrants/" + Uri.EscapeDataString(t), "{\"globalCounter\": 10, \"flow\": 0}");
+            web.UploadString(url + "hydrants/tc" + nombre, "{\"globalCounter\": 1234.5, \"flow\": 3.25}");
+
+            var r = Soap.Call("HidrocontaManager", "getDatosHidrantes", url, "hidroconta", "hidroconta");
+            var valores = r.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(e => r.Descendants().First(a => (string)a.Attribute("id") == ((string)e.Element("Values").Attribute("href")).Substring(1)).Elements().Select(v => v.Value).ToArray()).ToList();
+            Assert.Equal(Id("select count(*) from punto_hidrante where contador"), valores.Count);
+            Assert.Contains(valores, v => v.Contains(h.ToString()) && v.Contains(nombre) && v.Contains("tc" + nombre) && v.Contains("1234.5") && v.Contains("3.25"));
+            Assert.DoesNotContain(valores, v => v.Contains(sinContador));
+            Assert.NotNull(Soap.Call("HidrocontaManager", "getDatosHidrantes", url, "hidroconta", "otra").Valor("faultstring"));
+        }
+        finally { servicio.Kill(); }
+    }
+
+    static bool Escucha(int puerto)
+    {
+        try { using (var c = new TcpClient()) { c.Connect("127.0.0.1", puerto); return true; } }
+        catch (SocketException) { return false; }
     }
 }

@@ -43,7 +43,7 @@ namespace QUAVALIO
             puntos.EjecutaSelect();
             // Parses the service's numbers with '.' as the decimal separator whatever the server
             // culture is. For example, "1234.5" becomes 1234.5.
-            IFormatProvider culture = new CultureInfo("en-EN", true);
+            IFormatProvider culture = new CultureInfo("en-US", true);
 
 
             PuntoHidrante[] phs = puntos.LoadPuntosHidrantes();

@@ -11,7 +11,7 @@ import json
 import sys
 import threading
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
-from urllib.parse import urlparse, parse_qs
+from urllib.parse import urlparse, parse_qs, unquote
 
 datos = {"user": "hidroconta", "password": "hidroconta", "hydrants": {}}
 if len(sys.argv) > 2:
@@ -31,7 +31,7 @@ class Manejador(BaseHTTPRequestHandler):
 
     def partes(self):
         url = urlparse(self.path)
-        return [p for p in url.path.split("/") if p], parse_qs(url.query)
+        return [unquote(p) for p in url.path.split("/")], parse_qs(url.query)
 
     def do_GET(self):
         partes, consulta = self.partes()
