@@ -48,7 +48,7 @@ public class ContadoresTests
 
     // The network a hydrant hangs from: management unit, line and an intake (secondary element
     // of the line); each call makes a new intake on the same line.
-    static int linea, material;
+    static int linea, material, unidad;
     static int Toma()
     {
         if (linea == 0)
@@ -60,7 +60,7 @@ public class ContadoresTests
             Soap.Call("TipoAguaManager", "SaveTipoAgua", n);
             Soap.Call("UnidadGestionManager", "SaveUnidadGestion", n, "Presion", 100.0, "08:00", 12, 1,
                 Id("select max(id) from tipo_agua where nombre = @p0", n), Id("select min(id) from zona_che"), "08:00");
-            int ug = Id("select id from unidad_gestion where nombre = @p0", n);
+            int ug = unidad = Id("select id from unidad_gestion where nombre = @p0", n);
             int elemento = int.Parse(Soap.Call("ElementoRedManager", "SaveElementoRed", n, n).Valor("Id"));
             material = int.Parse(Soap.Call("MaterialElementoRedManager", "SaveMaterialElementoRed", n, n).Valor("Id"));
             Soap.Call("LineaHidraulicaManager", "SaveLineaCanal", n, elemento, material, ug, 100.0, n, 0, 0, "canal", 1.0, 1.0, 1.0, 1.0, 1.0);
@@ -118,6 +118,17 @@ public class ContadoresTests
     {
         return (Db.Scalar("select string_agg(volumen_consumo::text, ' ' order by id) from consumo_uso_contador where id_uso = @p0", uso) as string ?? "")
             .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(v => double.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+    }
+
+    // The rows of a generated workbook in Ejecutable/Tmp, as text.
+    static string[][] Filas(string nombre)
+    {
+        using (var libro = new ExcelPackage(new FileInfo(Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre))))
+        {
+            var hoja = libro.Workbook.Worksheets[1];
+            return Enumerable.Range(1, hoja.Dimension.End.Row).Select(f => Enumerable.Range(1, hoja.Dimension.End.Column)
+                .Select(c => Convert.ToString(hoja.Cells[f, c].Value, System.Globalization.CultureInfo.InvariantCulture)).ToArray()).ToArray();
+        }
     }
 
     static XElement Lectura(int contador, string fecha, long lectura)
@@ -453,5 +464,40 @@ public class ContadoresTests
     {
         try { using (var c = new TcpClient()) { c.Connect("127.0.0.1", puerto); return true; } }
         catch (SocketException) { return false; }
+    }
+
+    // Job 55: the readings workbook (every reading, or the last one with the uses' areas), the
+    // min/max readings PDF of a hydrant and of its line, and the meter consumption per use and
+    // per crop workbooks of a management unit.
+    [Fact]
+    public void J55_ReadingsAndConsumptionReports()
+    {
+        int toma = Toma();
+        string nombre = Nuevo("H");
+        int h = Hidrante(toma, true, nombre);
+        int c = Contador(h, "01/01/2005");
+        Uso(h, "uso_agricola", 2);
+        Uso(h, "uso_agricola", 1);
+        Lectura(c, "01/02/2005", 100);
+        Lectura(c, "01/03/2005", 400);
+        Soap.Call("PuntoHidranteManager", "SetConsumosBySuperficie", h.ToString(), "01/03/2005");
+
+        var todas = Filas(Soap.Call("InformeLecturasManager", "ExportarLecturasXLS", "todas", false, false, false, false).Valor("return"));
+        Assert.Equal(new[] { "Hidrante", "Fecha", "Lectura" }, todas[0].Take(3));
+        Assert.Contains(todas, f => f.Take(5).SequenceEqual(new[] { nombre, "01/02/2005", "100", "01/03/2005", "400" }));
+        var ultima = Filas(Soap.Call("InformeLecturasManager", "ExportarLecturasXLS", "ultima", false, true, false, false).Valor("return"));
+        Assert.Contains(ultima, f => f[0] == nombre && f[1] == "400");
+
+        string pdf = Soap.Call("InformeGestorConsumoUsoManager", "GenerarPdf", h, 1).Valor("return");
+        Assert.Matches(nombre + @"\s+\S+\s+01/02/2005.*100\s+01/03/2005.*400\s+300", Pdf(Path.GetFileName(pdf.Replace('\\', '/'))));
+        pdf = Soap.Call("InformeGestorConsumoUsoManager", "GenerarPdf", linea, 2).Valor("return");
+        Assert.Contains(nombre, Pdf(Path.GetFileName(pdf.Replace('\\', '/'))));
+
+        var usos = Filas(Soap.Call("InformeConsumoContadorManager", "InformeExcelHidranteConsumoCultivos", "01/01/2005", "31/12/2005", unidad, "hidrante", false, "01/01/2005").Valor("return"));
+        Assert.Equal(3, usos.Length);
+        Assert.Equal(new[] { nombre, "Agrícola", "", "2", "100", "01/02/2005", "400", "01/03/2005", "200", "100" }, usos[1]);
+        Assert.Equal(new[] { nombre, "Agrícola", "", "1", "100", "01/02/2005", "400", "01/03/2005", "100", "100" }, usos[2]);
+        var cultivos = Filas(Soap.Call("InformeConsumoContadorManager", "InformeExcelConsumoCultivosTotales", "01/01/2005", "31/12/2005", unidad, "hidrante", "01/01/2005").Valor("return"));
+        Assert.Equal(new[] { "no cultivo", "3", "300", "100" }, cultivos[1]);
     }
 }

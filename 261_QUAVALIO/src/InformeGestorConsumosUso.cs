@@ -52,6 +52,7 @@ namespace QUAVALIO
 			string path_pdf = Utilidades.GetPathTmp() + "TmpInformeGestorConsumoUso" + num_aleatorio + ".pdf";
 
 			pdf_documento.CrearPdfHorizontal(path_pdf);
+			pdf_documento.AbrirPdf();
 
 			int tabla_titulo = pdf_documento.CrearTabla(1);
 			ArrayList aux_titulo = new ArrayList();
