@@ -1,16 +1,10 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using System.Xml.Linq;
 using OfficeOpenXml;
 using Xunit;
@@ -31,30 +25,6 @@ public class ContadoresTests
     static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", Path.GetFileName(nombre.Replace('\\', '/'))); }
     static string Upload(string nombre) { return Path.Combine(Servidor.Raiz, "upload", nombre); }
 
-    // A .NET remoting client's call with the binary formatter: it carries the signature and typed
-    // arguments that int? parameters and the overloaded AddLectura need (Mono's SOAP server binds
-    // neither). Mono's client channel leaves each binary reply's connection open: limit raised.
-    static readonly Assembly Quavalio = Assembly.LoadFrom(Path.Combine(Servidor.Raiz, "bin", "QUAVALIO.dll"));
-    static readonly HttpClientChannel Canal = new HttpClientChannel(new Hashtable { { "name", "contadores" }, { "clientConnectionLimit", 1000 } }, new BinaryClientFormatterSinkProvider());
-    class Cliente : RealProxy
-    {
-        readonly IMessageSink sumidero; readonly string url;
-        public Cliente(Type t, string manager) : base(t)
-        {
-            string uri;
-            url = "http://127.0.0.1:" + Servidor.Puerto + "/" + manager + ".soap";
-            sumidero = (IMessageSink)Canal.CreateMessageSink(url, null, out uri);
-        }
-        public override IMessage Invoke(IMessage llamada) { llamada.Properties["__Uri"] = url; return sumidero.SyncProcessMessage(llamada); }
-    }
-    static object Remoto(string manager, string metodo, Type[] firma, params object[] args)
-    {
-        Type t = Quavalio.GetType("QUAVALIO." + manager);
-        try { return t.GetMethod(metodo, firma).Invoke(new Cliente(t, manager).GetTransparentProxy(), args); }
-        catch (TargetInvocationException e) { throw e.InnerException; }
-    }
-    static readonly Type[] Entero = { typeof(int?) }, DosEnteros = { typeof(int?), typeof(int?) };
-
     // The network a hydrant hangs from: management unit, line and an intake on it (a new intake
     // each call, on the same line).
     static int linea, material, unidad;
@@ -63,6 +33,9 @@ public class ContadoresTests
         if (linea == 0)
         {
             if (Id("select count(*) from zona_che") == 0) Db.Scalar("insert into zona_che (nombre) values ('Zona contadores')");
+            // Hydrant–parcel relation ids kept apart from hydrant ids: uso.id_punto_hidrante holds
+            // either (see Uso), and a use of another hydrant must not join these relations.
+            Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
             if (Id("select count(*) from elemento_secundario where tipo = 'hidrante'") == 0)
                 Soap.Call("ElementoSecundarioManager", "SaveElementoSecundario", "Hidrante", "hidrante");
             string n = Nuevo("C");
@@ -188,7 +161,7 @@ public class ContadoresTests
         int c = Contador(Hidrante(Toma(), true), "01/01/2025");
         Assert.Equal("1", Lectura(c, "10/01/2025", 100).Valor("NumeroLectura"));
         Assert.Equal("2", Lectura(c, "20/01/2025", 150).Valor("NumeroLectura"));
-        Remoto(CPH, "AddLectura", new[] { typeof(string), typeof(string) }, c.ToString(), "180");
+        Assert.Equal("180", Soap.Call(CPH, "AddLectura", c.ToString(), "180").Valor("LecturaContador"));
         Assert.Equal(new double[] { 100, 150, 180 }, Lecturas(c));
         Assert.Equal(DateTime.Today, Dia("select fecha_lectura from lectura_punto_hidrante where id_contador_punto_hidrante = @p0 and numero_lectura = 3", c));
         Assert.Contains("180", Soap.Call(LPH, "GetUltimaLecturaContadorPH", c).Valores("item"));
@@ -250,7 +223,7 @@ public class ContadoresTests
 
         Assert.Equal("true", Ret(LPH, "BorrarUltimaLectura"));
         Assert.Equal(new double[] { 10, 25 }, Lecturas(c));
-        Assert.True((bool)Remoto(CPH, "DeleteLectura", DosEnteros, c, l2));
+        Assert.Equal("true", Ret(CPH, "DeleteLectura", c, l2));
         Assert.Equal("true", Ret(LPH, "DeleteLecturaPuntoHidrante", l1));
         Assert.Empty(Lecturas(c));
         Assert.Equal("false", Ret(LPH, "DeleteLecturaPuntoHidrante", l1));
@@ -311,12 +284,12 @@ public class ContadoresTests
         Assert.Equal("Roto", Db.Scalar("select descripcion from incidencia_contador_punto_hidrante where id = @p0", i));
         Soap.Call(ICPH, "SaveIncidenciaContadorPuntoHidrante", c, "06/01/2025", "Parado", "No gira");
         Assert.Contains("ContadorPuntoHidrante-SaveContadorPuntoHidrante-1", Errores(Soap.Call(ICPH, "SaveIncidenciaContadorPuntoHidrante", c, "", "Sin fecha", "x")));
-        Assert.Equal(2, ((Array)Remoto(CPH, "GetIncidencias", Entero, c)).Length);
-        Assert.NotNull(Remoto(CPH, "AddIncidencia", Entero, c));
-        Assert.True((bool)Remoto(CPH, "DeleteIncidencia", DosEnteros, c, i));
+        Assert.Equal(new[] { "Cristal", "Parado" }, Soap.Call(CPH, "GetIncidencias", c).Valores("Nombre").OrderBy(n => n));
+        Assert.Equal("", Soap.Call(CPH, "AddIncidencia", c).Valor("Nombre"));
+        Assert.Equal("true", Ret(CPH, "DeleteIncidencia", c, i));
         int otra = Id("select id from incidencia_contador_punto_hidrante where id_contador_punto_hidrante = @p0", c);
         Assert.Equal("true", Ret(ICPH, "DeleteIncidenciaContadorPuntoHidrante", otra));
-        Assert.Equal("Error", Remoto(ICPH, "LoadIncidenciaContadorPuntoHidrante", Entero, otra).GetType().Name);
+        Assert.Contains("IncidenciaContadorPuntoHidrante-LoadIncidenciaContadorPuntoHidrante-1", Errores(Soap.Call(ICPH, "LoadIncidenciaContadorPuntoHidrante", otra)));
 
         int ct = int.Parse(Soap.Call(CT, "SaveContadorToma", true, "", "01/01/2025", Toma(), false).Valor("Id"));
         int it = int.Parse(Soap.Call(ICT, "SaveIncidenciaContadorToma", ct, "02/01/2025", "Aviso", "Lectura dudosa").Valor("Id"));
@@ -389,7 +362,7 @@ public class ContadoresTests
         int t = int.Parse(Soap.Call(M, "SaveConsumoTotal", "250").Valor("Id"));
         Assert.Equal("300", Soap.Call(M, "UpdateConsumoTotal", t, "300").Valores("ConsumoTotal").Last());
         Assert.Equal(300, Id("select consumo_total from consumo_total_lecturas_contador where id = @p0", t));
-        Assert.Equal("ConsumoTotal", Remoto(M, "LoadConsumoTotal", Entero, t).GetType().Name);
+        Assert.Equal("300", Soap.Call(M, "LoadConsumoTotal", t).Valores("ConsumoTotal").Last());
         Assert.Contains("ConsumoTotal-SaveConsumoTotal-1", Errores(Soap.Call(M, "SaveConsumoTotal", "")));
         Assert.Equal("true", Ret(M, "DeleteConsumoTotal", t));
         Assert.Contains("ConsumoTotal-LoadConsumoTotal-1", Errores(Soap.Call(M, "UpdateConsumoTotal", t, "5")));
