@@ -1378,3 +1378,9 @@ VALUES (1, '127.0.0.1', 0, '', 0, 0, 0, 0, 0, 0, 0, false, current_date, '', '',
 -- these type names; the operations are the arithmetic the formula text is evaluated with).
 INSERT INTO tipo_dato_formula (tipo) VALUES ('OPERACIÓN'), ('CONSTANTE'), ('VARIABLE'), ('SEÑAL');
 INSERT INTO operacion (operacion) VALUES ('+'), ('-'), ('*'), ('/'), ('('), (')');
+
+-- The agro-climatic irrigation zones ADOR ships (ZonaRegadioManager only lists them; the crops'
+-- phenological dates and general Kc are recorded per zone).
+INSERT INTO zona_agroclimatica (nombre, descripcion, tipo, predefinido_en_ador) VALUES
+    ('Valle del Ebro', 'Depresión central del Ebro', 'Semiárida', true),
+    ('Somontano', 'Piedemonte prepirenaico', 'Subhúmeda', true);

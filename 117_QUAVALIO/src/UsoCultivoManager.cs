@@ -522,10 +522,8 @@ namespace QUAVALIO
 			_logger.Info("Entro en SaveUsoCultivoPrecarioMesNH");
 			RelUsoCultivoPrecarioMesNH resultadoNH = new RelUsoCultivoPrecarioMesNH();
 			_logger.Debug("Genero Nuevo SaveUsoCultivoPrecarioMesNH");
-			String where = "id_uso_cultivo = "+id_uso_cultivo 
+			String where = "id_uso_cultivo_precario = "+id_uso_cultivo 
 						+ " AND id_mes_nh = "+id_mes;
-			// The lookup filter names the column id_uso_cultivo, which differs from the
-			// id_uso_cultivo_precario column used when listing rainfed monthly rows.
 			if(!resultadoNH.LoadRelUsoCultivoPrecarioMesNHByWhere(where))
 			{
 				// Los datos mensuales de nh no existen

@@ -109,7 +109,7 @@ namespace QUAVALIO
 			capa.database.SetFrom(aux, "", "");
 			string aux2="rel_estacion_cultivo.id_cultivo = cultivo.id ";
 			aux2+=" and estacion.id = rel_estacion_cultivo.id_estacion ";
-            aux2+=" and comunidad.id_estacion = comunidad.id ";
+            aux2+=" and comunidad.id_estacion = estacion.id ";
 			capa.database.SetWhere(aux2);
 			ArrayList lista=capa.database.EjecutaSelect();
 			return lista;
@@ -137,7 +137,7 @@ namespace QUAVALIO
 			capa.database.SetFrom(aux2, "", "");
 			string aux3="rel_estacion_cultivo.id_cultivo = cultivo.id ";
 			aux3+=" and estacion.id = rel_estacion_cultivo.id_estacion ";
-			aux3+=" and comunidad.id_estacion = comunidad.id ";
+			aux3+=" and comunidad.id_estacion = estacion.id ";
 			aux3+=" and rel_estacion_cultivo.id_cultivo = "+idCultivo;
 			capa.database.SetWhere(aux3);
 			lista=capa.database.EjecutaSelect();

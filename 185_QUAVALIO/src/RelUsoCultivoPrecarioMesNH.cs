@@ -154,11 +154,12 @@ namespace QUAVALIO
 				database.SetWhere(where);
 
 				// The loaded row is handed to the Hashtable overload, which also fills the base
-				// class fields.
-				LoadRelUsoCultivoPrecarioMesNH(Utilidades.LeerArray(database.EjecutaSelect()));
+				// class fields; with no row (or a failed query) nothing is loaded and false is
+				// returned, as in RelUsoCultivoAgricolaMesNH.
+				ArrayList filas = database.EjecutaSelect();
 				err.AddListaErrores(database.GetError().GetLista());
-				// This always returns true, even when no row matched or the query failed; callers
-				// must check err for database errors.
+				if (filas.Count == 0) return false;
+				LoadRelUsoCultivoPrecarioMesNH(Utilidades.LeerArray(filas));
 				return true;
 			}
 

@@ -136,7 +136,7 @@ namespace QUAVALIO
         /// <returns>True si se pudo setear correctamente nombre.</returns>
         public bool SetNombre(string p_Nombre)
         {
-            if (ExisteTipoCultivo(p_Nombre))
+            if (!ExisteTipoCultivo(p_Nombre))
             {
                 if (p_Nombre.Length <= A_Nombre_Tamanyo)
                 {

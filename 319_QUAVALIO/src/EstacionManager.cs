@@ -45,10 +45,10 @@ namespace QUAVALIO
 		}
 
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:EstacionManager/SaveEstacion")]
-		public bool SaveEstacion()
+		public bool SaveEstacion(string nombre, int? codigo, double? latitud, double? longitud, double? elevacion)
 		{
 			Estacion est = new Estacion();
-			return est.SaveEstacion();
+			return est.SetNombre(nombre) && est.SetCodigo(codigo) && est.SetLatitud(latitud) && est.SetLongitud(longitud) && est.SetElevacion(elevacion) && est.SaveEstacion();
 		}
 		
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:EstacionManager/GetEstacion")]

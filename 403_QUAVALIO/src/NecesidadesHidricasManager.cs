@@ -93,11 +93,11 @@ namespace QUAVALIO
             double kIni = 1;
             double HC = 75;
             double HP = 90;
-            string url = "http://datos-estaciones.example/siar/exportador2.cgi?T=DD";
+            string url = Utilidades.GetCadenaXml("NecesidadesHidricas_conf.xml", "es", "urlSiar");
 
             _logger.Debug("Antes llamada a ClassDatos necesidades Hidricas ");
             // The totals are taken from this monthly object, so both come from one computation.
-            ClassNHMensuales oNH = oDatos.GetNecesidadesHidricas(idEstacion, idCultivo, fechaInicio, fechaFin, kIni, HC, HP, url, @"c:\infoSIAR.txt", A_archivoDB);
+            ClassNHMensuales oNH = oDatos.GetNecesidadesHidricas(idEstacion, idCultivo, fechaInicio, fechaFin, kIni, HC, HP, url, Utilidades.GetPathTmp() + "infoSIAR.txt", A_archivoDB);
 
             ClassNHTotales objetoclassNH = oNH.GetNHFinal();                        
             _logger.Debug("Datos de Necesidades Hidricas " + objetoclassNH.ToString());
