@@ -1089,7 +1089,7 @@ CREATE TABLE concesion (
     hora_inicio_uso   time,
     id_factura        integer,
     id_gasto_ha_riego integer,
-    id_peticion       integer,
+    id_peticion       integer DEFAULT 0, -- no insert writes it; 0, not NULL, so 'peticion.id not in (select id_peticion from concesion)' can be true
     idagrupada        integer,
     nofestivo         boolean,
     numero_vale       text,
