@@ -1401,3 +1401,9 @@ INSERT INTO unidad_gestion (nombre, tipo, caudal_max, hora_comienzo, hora_fin, h
 -- ZonaCHEManager only reads them).
 INSERT INTO zona_che (nombre, dias_entrega, dias_renuncia, hora_limite_peticion_cador,
     hora_limite_renuncia_cador) VALUES ('Zona regable', 1, 1, '12:00', '12:00');
+
+-- The agro-climatic irrigation zones ADOR ships (ZonaRegadioManager only lists them; the crops'
+-- phenological dates and general Kc are recorded per zone).
+INSERT INTO zona_agroclimatica (nombre, descripcion, tipo, predefinido_en_ador) VALUES
+    ('Valle del Ebro', 'Depresión central del Ebro', 'Semiárida', true),
+    ('Somontano', 'Piedemonte prepirenaico', 'Subhúmeda', true);
