@@ -1,0 +1,22 @@
+using System;
+using Xunit;
+
+[Collection("servidor")]
+public class CultivoTests
+{
+    // Issue 7: the crop as a database record, through CultivoManager: saved, loaded by id and by
+    // name, renamed, deleted; a deleted crop no longer loads.
+    [Fact]
+    public void Crop_SavedLoadedUpdatedDeleted()
+    {
+        string nombre = "Almendro " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        string id = Soap.Call("CultivoManager", "SaveCultivo", nombre, "frutal", "AL1").Valor("Id");
+        var cargado = Soap.Call("CultivoManager", "LoadCultivoById", int.Parse(id));
+        Assert.Equal(new[] { nombre, "frutal", "AL1" }, new[] { cargado.Valor("Nombre"), cargado.Valor("Descripcion"), cargado.Valor("IdPac") });
+        Assert.Equal(id, Soap.Call("CultivoManager", "LoadCultivoByNombre", nombre.ToLower()).Valor("Id"));
+        Soap.Call("CultivoManager", "UpdateCultivo", int.Parse(id), nombre + "b", "leñoso", "AL2");
+        Assert.Equal("AL2", Convert.ToString(Db.Scalar("select id_pac from cultivo where id = @p0", int.Parse(id))));
+        Assert.Equal("true", Soap.Call("CultivoManager", "DeleteCultivo", int.Parse(id)).Valor("return"));
+        Assert.Contains("Cultivo-LoadCultivo-int?-2", Soap.Call("CultivoManager", "LoadCultivoById", int.Parse(id)).Valores("item"));
+    }
+}
