@@ -477,8 +477,9 @@ namespace QUAVALIO
 			where+=" AND secundario_toma.id_secundario_linea = secundario_linea.id AND secundario_linea.id_linea_hidraulica = linea_hidraulica.id";
 			where+=" AND contador_punto_hidrante.id = " + A_Id ;
 			database.SetWhere(where);
-			Hashtable p = Utilidades.LeerArray(database.EjecutaSelect());
-			return (p["nombre"].ToString());
+			ArrayList filas = database.EjecutaSelect();
+			// A hydrant without a real meter (contador = false) finds no row: no line name.
+			return filas.Count > 0 ? Utilidades.LeerArray(filas)["nombre"].ToString() : "";
 
 		}
 		#endregion Métodos de Serializable
@@ -717,13 +718,20 @@ namespace QUAVALIO
 		}//Fin DeleteContadorPuntoHidrante
 
 		/// <summary>
-		/// Inserta o actualiza el contador y guarda despues sus incidencias y lecturas. Un contador
-		/// activo deja inactivos a los demas del mismo punto hidrante, como ContadorToma.
+		/// Inserta o actualiza el contador y guarda sus incidencias y lecturas: las de un contador ya
+		/// grabado antes de cambiar su fila (una lectura solo se graba con el contador activo, asi que
+		/// dar de baja un contador no rechaza sus lecturas), las de uno nuevo despues de insertarlo.
+		/// Un contador activo deja inactivos a los demas del mismo punto hidrante, como ContadorToma.
 		/// </summary>
 		public bool SaveContadorPuntoHidrante()
 		{
 			if(A_FechaInstalacion!=null && A_IdPuntoHidrante!=null)
 			{
+				if(A_Id!=null && !(SaveIncidencias() && SaveLecturas()))
+				{
+					err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-3");
+					return false;
+				}
 				if(A_Activo==true)
 				{
 					database.SetUpdate("contador_punto_hidrante");
@@ -768,12 +776,6 @@ namespace QUAVALIO
 					if(database.EjecutaUpdate()==-1)
 					{
 						err.AddListaErrores(database.GetError().GetLista());
-						return false;
-					}
-
-					if(!(SaveIncidencias() && SaveLecturas()))
-					{
-						err.SetCodigo("ContadorPuntoHidrante-SaveContadorPuntoHidrante-3");
 						return false;
 					}
 				}
