@@ -121,7 +121,8 @@ public class FacturacionTests
         int agua = Id("insert into tipo_agua (nombre) values (@p0) returning id", "Agua " + Suf());
         Db.Scalar("insert into precio_agua (id_tipo_agua, precio, tipo_uso) values (@p0, @p1, 'Agrícola')", agua, precioAgua);
         int ug = Id("insert into unidad_gestion (nombre, id_tipo_agua) values (@p0, @p1) returning id", "UG " + Suf(), agua);
-        int linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values ('L', @p0) returning id", ug);
+        int linea = Id("insert into linea_hidraulica (nombre, tipo_linea, id_elemento_red, id_material, id_unidad_gestion, pos_x_nodo, pos_y_nodo) select 'L', 'toma', "
+            + "(select min(id) from elemento_red_hidraulica), (select min(id) from material_elemento_red), @p0, 0, 0 returning id", ug);
         int sec = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
         Db.Scalar("insert into secundario_toma (id_secundario_linea) values (@p0)", sec);
         return new[] { ug, N("PuntoHidranteManager", "SavePuntoHidrante", 30.0, false, "", sec, false, "H" + Suf(), "", 6.0, 4.0, false, "", "manual", "", "") };
@@ -217,7 +218,7 @@ public class FacturacionTests
         Ok("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 2.0, 15.0, 30.0, ana, "Cuota", true);
         int todos = N("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7000", "", "Todos " + Suf());
         Ok("GastoEspecialUsuarioManager", "SaveAllUsuarios", todos, 1.0, 5.0, 5.0, "Socio", true, -1);
-        Assert.Equal(Id("select count(*) from usuario"), Id("select count(*) from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", todos));
+        Assert.Equal(Id("select count(*) from usuario where apellido1 <> '<no asignado>'"), Id("select count(*) from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", todos));
         string abono = "Abono " + Suf();
         Ok("GastoEspecialUsuarioManager", "CopyGastoUsuario", gasto, abono, "abono");
         Assert.Equal(-30.0, Num("select a.total from gasto_aplicacion_usuario a join gasto_especial_usuario g on g.id = a.id_gasto_especial_usuario where g.nombre = @p0", abono));
