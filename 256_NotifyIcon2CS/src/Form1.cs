@@ -148,9 +148,10 @@ namespace NotifyIcon2CS
 			// check remote version
 			try 
 			{
+				string servidor = cv.GetElementsByTagName("servidorActualizaciones")[0].InnerText;
 				XmlDocument doc = new XmlDocument();
 				_logger.Info("Recuperando el numero de la ultima version de Ador 2");
-				doc.Load("http://203.0.113.10/adorserver/update.xml");
+				doc.Load(servidor + "update.xml");
 				XmlNodeList rversions = doc.GetElementsByTagName("update");
 				
 				if (rversions.Count > 0)
@@ -186,11 +187,11 @@ namespace NotifyIcon2CS
 							if (expectedsum == downloadedsum)
 							{
 								_logger.Info("Fetching Db update file");
-								remote = "http://203.0.113.10/adorserver/update-sql.pl";			  			
+								remote = servidor + "update-sql.pl";			  			
 			  			client.DownloadFile(remote + "?ver=" + current, "update.sql");
 			  			
 				  		MessageBox.Show("El servidor se ha actualizado. Presione Aceptar para reiniciar el servicio.", "Notificador de Ador2 Server",MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
-				  			fs = new FileStream("notify.exe", FileMode.Open);
+				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open);
   							md5 = new MD5CryptoServiceProvider();
 								hash = md5.ComputeHash(fs);
 								fs.Close();
@@ -226,7 +227,7 @@ namespace NotifyIcon2CS
 									MessageBox.Show("Error unzipping the update " + vai.Message);
 							  }
 							  			_logger.Info("Fetching Db update file");
-							  			remote = "http://203.0.113.10/adorserver/update-sql.pl";				  			
+							  			remote = servidor + "update-sql.pl";				  			
 				  			client.DownloadFile(remote + "?ver=" + current, "update.sql");
 				  			_logger.Info("Starting the server");
 				  			if (service != null && service.Status == ServiceControllerStatus.Stopped)
@@ -235,7 +236,7 @@ namespace NotifyIcon2CS
 					  			service.WaitForStatus(ServiceControllerStatus.Running);
 					  			service.Close();
 					  		}
-				  			fs = new FileStream("notify.exe", FileMode.Open);
+				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open);
   							md5 = new MD5CryptoServiceProvider();
 							hash = md5.ComputeHash(fs);
 							fs.Close();

@@ -1,9 +1,10 @@
 // Stand-in for the Windows service manager as NotifyIcon2CS reaches it through System.ServiceProcess.ServiceController
 // (Mono's ServiceController throws NotImplementedException on Linux). NotifyIcon2CS compiles this file instead of
 // referencing the framework's System.ServiceProcess. Only the members Form1.cs calls.
-// The one service it knows is "ador2-server", the QUAVALIO server: `mono Servidor.exe` (MONO_IOMAP=all) run in the
-// program's folder (bin/). Installed = bin/Servidor.exe exists. Start writes the process id to bin/Servidor.pid;
-// Running = that id names a live process whose command line holds Servidor.exe. Stop sends it SIGTERM.
+// The one service it knows is "ador2-server", the QUAVALIO server bin/Servidor.exe, started and stopped the way
+// the project does it by hand: scripts/start-server.sh (starts `mono Servidor.exe` in bin/, writes its process id
+// to bin/Servidor.pid, returns once it listens) and scripts/stop-server.sh. Installed = bin/Servidor.exe exists;
+// Running = bin/Servidor.pid names a live process whose command line holds Servidor.exe.
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -14,8 +15,7 @@ namespace System.ServiceProcess
 
     public class ServiceController
     {
-        static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string PidFile = Path.Combine(Dir, "Servidor.pid");
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
 
         public ServiceController(string name) { ServiceName = name; }
 
@@ -23,26 +23,26 @@ namespace System.ServiceProcess
 
         public static ServiceController[] GetServices()
         {
-            return File.Exists(Path.Combine(Dir, "Servidor.exe"))
+            return File.Exists(Path.Combine(Bin, "Servidor.exe"))
                 ? new[] { new ServiceController("ador2-server") } : new ServiceController[0];
         }
 
         public ServiceControllerStatus Status
         {
-            get { return Pid() != 0 ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped; }
+            get { return IsServer(Pid()) ? ServiceControllerStatus.Running : ServiceControllerStatus.Stopped; }
         }
 
         public void Start()
         {
-            var psi = new ProcessStartInfo("mono", "Servidor.exe") { WorkingDirectory = Dir, UseShellExecute = false };
-            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            File.WriteAllText(PidFile, Process.Start(psi).Id.ToString());
+            if (Script("start-server.sh") != 0)
+                throw new InvalidOperationException("Cannot start service ador2-server on computer '.'.");
         }
 
         public void Stop()
         {
             int pid = Pid();
-            if (pid != 0) Process.Start("kill", pid.ToString()).WaitForExit();
+            Script("stop-server.sh");
+            while (IsServer(pid)) Thread.Sleep(200);   // gone, so its port is free again
         }
 
         public void WaitForStatus(ServiceControllerStatus desired)
@@ -52,13 +52,25 @@ namespace System.ServiceProcess
 
         public void Close() { }
 
-        // The server's process id, or 0 when it is not running (a dead or reaped process has no command line).
+        static int Script(string name)
+        {
+            var p = Process.Start(new ProcessStartInfo("bash", Path.Combine(Bin, "..", "scripts", name)) { UseShellExecute = false });
+            p.WaitForExit();
+            return p.ExitCode;
+        }
+
         static int Pid()
         {
             int pid;
-            if (!File.Exists(PidFile) || !int.TryParse(File.ReadAllText(PidFile).Trim(), out pid)) return 0;
-            string cmdline = "/proc/" + pid + "/cmdline";
-            return File.Exists(cmdline) && File.ReadAllText(cmdline).Contains("Servidor.exe") ? pid : 0;
+            try { return int.TryParse(File.ReadAllText(Path.Combine(Bin, "Servidor.pid")).Trim(), out pid) ? pid : 0; }
+            catch (IOException) { return 0; }
+        }
+
+        // A dead or reaped process has no command line.
+        static bool IsServer(int pid)
+        {
+            try { return pid != 0 && File.ReadAllText("/proc/" + pid + "/cmdline").Contains("Servidor.exe"); }
+            catch (IOException) { return false; }
         }
     }
 }

@@ -1,0 +1,3 @@
+-- Database changes from the caller's version (update-sql.pl?ver=<version>) up to 2.0.1.
+-- The tray program only saves this reply as bin/update.sql; nothing in the project applies it.
+-- Version 2.0.1 brings no schema change.
