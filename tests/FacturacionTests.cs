@@ -585,7 +585,8 @@ public class FacturacionTests
             Ok("TaskAdorManager", "StartTaskSendMail", Servidor.BaseDatos, "envio" + f);
 
             string eml = Path.Combine(buzon, "1.eml");
-            for (int i = 0; i < 120 && !File.Exists(eml); i++) System.Threading.Thread.Sleep(500);
+            // Right away; if the server already runs the job (a start before, within 180 s), its next run.
+            for (int i = 0; i < 400 && !File.Exists(eml); i++) System.Threading.Thread.Sleep(500);
             string mensaje = File.ReadAllText(eml);
             Assert.Contains("X-Envelope-To: <ana@example.org>", mensaje);
             Assert.Contains("Subject: Su factura", mensaje);
