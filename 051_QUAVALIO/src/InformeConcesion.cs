@@ -174,7 +174,7 @@ namespace QUAVALIO
 
 
             // 6) Recuperamos los datos del fichero
-            if( tipo_usuario.Equals("usuario_agua"))
+            if( tipo_usuario.Equals("agua"))
                 RellenarParcelaConcesionesPDF(CabPagadorAgua, verCaudal, infoAdicional, cupoVal);
             else
                 RellenarParcelaConcesionesPDF(CabArrendatario, verCaudal, infoAdicional, cupoVal);
@@ -221,7 +221,7 @@ namespace QUAVALIO
             pdf_documento.AbrirPdf();
 
             // 6) Recuperamos los datos del fichero
-            if (tipo_usuario.Equals("usuario_agua"))
+            if (tipo_usuario.Equals("agua"))
                 RellenarParcelaTotalizadoPDF(CabPagadorAgua, infoAdicional, cupoVal);
             else
                 RellenarParcelaTotalizadoPDF(CabArrendatario, infoAdicional, cupoVal);
@@ -278,7 +278,7 @@ namespace QUAVALIO
             _logger.Debug("RellenarLineaConcesionesPDF Información Adicional " + infoAdicional);
 
             // 6) Recuperamos los datos del fichero
-            if( tipo_usuario.Equals("usuario_agua"))
+            if( tipo_usuario.Equals("agua"))
                 RellenarLineaConcesionesPDF(CabPagadorAgua, verCaudal, infoAdicional, cupoVal);
             else
                 RellenarLineaConcesionesPDF(CabArrendatario, verCaudal, infoAdicional, cupoVal);
@@ -332,7 +332,7 @@ namespace QUAVALIO
             pdf_documento.AbrirPdf();
 
             // 6) Recuperamos los datos del fichero
-            if (tipo_usuario.Equals("usuario_agua"))
+            if (tipo_usuario.Equals("agua"))
                 RellenarLineaTotalizadoPDF(CabPagadorAgua, infoAdicional, cupoVal);
             else
                 RellenarLineaTotalizadoPDF(CabArrendatario, infoAdicional, cupoVal);
@@ -359,7 +359,7 @@ namespace QUAVALIO
             else
             {
                 _logger.Info("no tengo where usuario");
-                whereUsuario = "uso.id_usuario_gastos = usuario.id";
+                whereUsuario = " uso.id_usuario_gastos = usuario.id";
             }
             return whereUsuario;
         }
@@ -447,7 +447,7 @@ namespace QUAVALIO
             else
             {
                 _logger.Info("no tengo where usuario");
-                whereUsuario = "uso.id_usuario_gastos = usuario.id";
+                whereUsuario = " uso.id_usuario_gastos = usuario.id";
             }
 
             if (fechaInicio.ToString().Length > 0 && fechaFin.ToString().Length > 0)

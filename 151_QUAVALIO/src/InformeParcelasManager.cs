@@ -33,7 +33,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:InformeParcelasManager/GenerarPdf")]
         public string GenerarPdf(string idUsuario, string tipoUsuario)
         {
-            return "hola";
+            return new InformeParajeParcelasUsos().GenerarPdf(idUsuario, tipoUsuario);
         }
 
         [SoapMethod(SoapAction = "uri:InformeParcelasManager/CultivosPorUsuario")]

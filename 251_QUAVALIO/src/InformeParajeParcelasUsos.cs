@@ -270,6 +270,7 @@ namespace QUAVALIO
 			string path_salida = Utilidades.GetPathTmp() + "TmpParajeParcelasUso" + random + ".pdf";
 			// The document has to be opened before any table is created on it.
 			pdf_documento.CrearPdf(path_salida);
+			pdf_documento.AbrirPdf();
 			
 			Comunidad comunidad = new Comunidad();
 			comunidad.LoadComunidad();

@@ -63,9 +63,9 @@ namespace QUAVALIO
         private UsoAgricola[] GenerarUsosAgricolasByPuntoHidrante(int? id)
         {
             ListaUsosAgricolas lista_usos_agricolas = new ListaUsosAgricolas();
-            lista_usos_agricolas.SetFrom("uso, uso_agricola", "", "");
+            lista_usos_agricolas.SetFrom("uso, uso_agricola, rel_hidrante_parcela", "", "");
             lista_usos_agricolas.SetWhere("uso_agricola.id_uso = uso.id "
-            + "AND uso.id_punto_hidrante = " + id);
+            + "AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = " + id);
             lista_usos_agricolas.EjecutaSelect();
             UsoAgricola[] lista_uso = lista_usos_agricolas.LoadUsoAgricola();
             return lista_uso;
@@ -114,6 +114,7 @@ namespace QUAVALIO
             String nombreArchivo = Utilidades.GetPathTmp(
             ) + "TmpConsumoHidranteUsuario" + i + ".pdf";
             pdf_documento.CrearPdf(nombreArchivo);
+            pdf_documento.AbrirPdf();
 
             Comunidad comunidad = new Comunidad();
             comunidad.LoadComunidad();
@@ -217,8 +218,8 @@ namespace QUAVALIO
         DateTime fechaInicio, DateTime fechaFin, int id_tabla_cab)
         {
             ListaPuntoHidrante lista_puntos = new ListaPuntoHidrante();
-            lista_puntos.SetFrom("uso, punto_hidrante", "", "");
-            lista_puntos.SetWhere("uso.id_punto_hidrante = punto_hidrante.id "
+            lista_puntos.SetFrom("uso, rel_hidrante_parcela, punto_hidrante", "", "");
+            lista_puntos.SetWhere("uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id "
             + "AND uso.id_usuario_agua = " + id_usuario);
             lista_puntos.EjecutaSelect();
             PuntoHidrante[] puntos_hidrantes = lista_puntos.LoadPuntosHidrantes();
@@ -274,6 +275,7 @@ namespace QUAVALIO
                                     {
                                         cultivo = cultivo + ",";
                                     }
+                                    cultivo = cultivo + cultivos[k].GetNombreCultivo();
                                 }
                                 fila.Add(pdf_documento.CrearDatosCelda("", cultivo));
                             }

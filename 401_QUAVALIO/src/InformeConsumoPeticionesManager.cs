@@ -29,9 +29,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction="uri:InformeConsumoPeticionesManager/InformeExcelHidranteConsumoCultivos")]
 		public string InformeExcelHidranteConsumoCultivos(string fechaInicio, string fechaFin, Int32 unidadGestion, string orden)
 		{
-			// Fixed placeholder result: the date range, management unit and order arguments are
-			// ignored, so callers receive this literal text instead of a report.
-			return "hola";
+			return new QUAVALIO.InformeConsumoPeticiones().GenerarHidranteConsumoCultivos(fechaInicio,fechaFin,unidadGestion,orden);
 			
 		}
 

@@ -971,6 +971,15 @@ namespace QUAVALIO
 				return false;
 			}			
 		}
+		// A time column as the driver the code was written for gave it: a DateTime (today at that
+		// hour), whose text has a date and the hour (the reports split it at the space); Npgsql 4
+		// gives a TimeSpan.
+		private static object Valor(IDataRecord lector, int f)
+		{
+			object v = lector.GetValue(f);
+			return v is TimeSpan && lector.GetDataTypeName(f) == "time" ? (object)DateTime.Today.Add((TimeSpan)v) : v;
+		}
+
 		/// <summary>
 		/// Método para Ejecutar una consulta de tipo SELECT utilizando los appends de cada variable en concreto
 		/// </summary>
@@ -1016,7 +1025,7 @@ namespace QUAVALIO
 						for( int f = 0 ; f < Lector.FieldCount ; f++ )
 						{
 							_logger.Info("tabla_res: "+f.ToString()+" /-/ "+Lector.GetName(f)+ " - "+Lector.GetValue(f));
-							temp.Add(Lector.GetName(f), Lector.GetValue(f));
+							temp.Add(Lector.GetName(f), Valor(Lector, f));
 						}
 						lista_resultado_select.Add(temp);
 					}
@@ -1088,7 +1097,7 @@ namespace QUAVALIO
 						for( i = 0 ; i < a_args_select.Length ; i++ )
 						{
 							_logger.Info("tabla_res: "+i.ToString()+" /-/ "+Lector.GetName(i)+ " - "+Lector.GetValue(i));
-							temp.Add(Lector.GetName(i), Lector.GetValue(i));
+							temp.Add(Lector.GetName(i), Valor(Lector, i));
 						}
 						lista_resultado_select.Add(temp);
 					}

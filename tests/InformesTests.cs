@@ -1,0 +1,176 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml.Linq;
+using OfficeOpenXml;
+using Xunit;
+
+// Jobs 90-98 (JOBS.md): consumption, quota, parcel and crop reports, indicators. Each report is
+// made on the running server through SOAP as a client does and read back from Ejecutable/Tmp.
+// One set of rows serves them all: a unit, line and hydrant, Ana's parcel (2.5 ha irrigated,
+// 0.5 ha provisional) on it with a crop, a 12-hour concession at 15 l/s (648 m3) and a meter
+// reading of 1000 m3, all in a year of its own so the date-bound reports hold only these rows.
+[Collection("servidor")]
+public class InformesTests
+{
+    static readonly string Run = Guid.NewGuid().ToString("N").Substring(0, 6);
+    static readonly int Anyo = 2100 + new Random().Next(800);
+    static readonly int Ana = Usuario("Ana", "Lopez" + Run);
+    static readonly int Unidad = Id("insert into unidad_gestion (nombre, cupo, caudal_max, horas_servicio, hora_comienzo, hora_fin, hora_inicio_che, tipo, niveles_contadores) values (@p0, 6000, 100, 24, '00:00', '23:59', '08:00', 'presion', 1) returning id", "UG" + Run);
+    static readonly int Linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "Linea" + Run, Unidad);
+    static readonly int Hidrante = NuevoHidrante();
+    static readonly string Cultivo = "Maiz" + Run;
+    static readonly int Paraje, Parcela, Agricola, Precario;
+    static DateTime ultimo;
+
+    static InformesTests()
+    {
+        int provincia = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '46') returning id", "Prov " + Run);
+        int municipio = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "Mun " + Run, new Random().Next(10000, 99999).ToString(), provincia);
+        Paraje = Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + Run);
+        Parcela = NuevaParcela(municipio, 2.5, 0.5);
+        Agricola = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
+        Precario = Id("select u.id from uso u join uso_precario a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
+        string cultivo = Soap.Call("CultivoManager", "SaveCultivo", Cultivo, "m", "10").Valor("Id");
+        Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", Agricola.ToString(), cultivo, D(15, 4));
+        Concesion(Agricola, 1, "08:00", "20:00", 648, 12);
+        // A meter on the hydrant read 100 and 1100 in June; the 1000 m3 are the agricultural use's.
+        int contador = Id("insert into contador_punto_hidrante (id_punto_hidrante, activo, fecha_instalacion) values (@p0, true, @p1) returning id", Hidrante, new DateTime(Anyo, 1, 1));
+        int total = Id("insert into consumo_total_lecturas_contador (consumo_total, fecha_inicio, fecha_fin) values (1000, @p0, @p1) returning id", new DateTime(Anyo, 6, 1), new DateTime(Anyo, 6, 30));
+        foreach (var l in new[] { Tuple.Create(100, 1), Tuple.Create(1100, 30) })
+        {
+            int lectura = Id("insert into lectura_punto_hidrante (id_contador_punto_hidrante, lectura_contador, fecha_lectura, id_consumo_total_lecturas_contador, numero_lectura) values (@p0, @p1, @p2, @p3, 1) returning id", contador, l.Item1, new DateTime(Anyo, 6, l.Item2), total);
+            Db.Scalar("insert into lecturas_punto_hidrante_consumo_total_lecturas (id_consumo_total_lectura, id_lectura) values (@p0, @p1)", total, lectura);
+        }
+        Db.Scalar("insert into consumo_uso_contador (id_uso, id_consumo_total_lecturas_contador, volumen_consumo, fecha_inicio, fecha_fin) values (@p0, @p1, 1000, @p2, @p3)", Agricola, total, new DateTime(Anyo, 6, 1), new DateTime(Anyo, 6, 30));
+    }
+
+    static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
+    static string D(int dia, int mes = 6) { return dia.ToString("00") + "/" + mes.ToString("00") + "/" + Anyo; }
+    static int Usuario(string nombre, string apellido1)
+    {
+        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego, codigo_usuario) "
+            + "values (@p0, @p1, 'Gil', false, false, false, true, 0, 0, 0, 1, 1, 1, 7) returning id", nombre, apellido1);
+    }
+    static int NuevoHidrante()
+    {
+        Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
+        int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
+        Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, true, false, false)", secundario);
+        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante) values (@p0, @p1, true, false, false, 1) returning id", "H" + Run + "-08:00", secundario);
+    }
+    // A parcel of Ana's through the manager, watered from the hydrant.
+    static int NuevaParcela(int municipio, double riego, double precario)
+    {
+        int sector = Id("insert into sector (nombre) values ('S') returning id"), suelo = Id("insert into suelo (nombre) values ('S') returning id");
+        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", Ana.ToString(), sector.ToString(), suelo.ToString(), municipio.ToString(), Paraje.ToString(),
+            "12", "7", "a", riego, riego + precario, "", "", precario, "").Valor("Id"));
+        int rel = Id("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1) returning idhidranteparcela", Hidrante, p);
+        Db.Scalar("update uso set id_punto_hidrante = @p0 where id_parcela = @p1", rel, p);
+        return p;
+    }
+    static void Concesion(int uso, int dia, string desde, string hasta, int consumo, int horas)
+    {
+        int c = Id("insert into concesion (fecha, fecha_inicio_uso, hora_inicio_uso, fecha_fin_uso, hora_fin_uso, caudal_concedido, consumo_concedido, servicio_riego, riego_todo_dia, nofestivo, numero_vale) "
+            + "values (@p0, @p0, @p1::time, @p0, @p2::time, 0.015, @p3, true, false, false, 'V') returning id", new DateTime(Anyo, 6, dia), desde, hasta, consumo);
+        Db.Scalar("insert into rel_concesion_uso (id_concesion, id_uso, consumo_total, horas_uso, dias_uso) values (@p0, @p1, @p2, @p3, 0)", c, uso, consumo, horas);
+    }
+
+    // Runs a report and gives the path of the file it wrote in Ejecutable/Tmp. The reports name
+    // their files by the second, so two of a kind never start in the same second.
+    static string Fichero(string manager, string metodo, params object[] a)
+    {
+        while (DateTime.Now.ToString("ddHHmmss") == ultimo.ToString("ddHHmmss")) Thread.Sleep(100);
+        var r = Soap.Call(manager, metodo, a);
+        ultimo = DateTime.Now;
+        string nombre = r.Valor("return");
+        Assert.True(nombre != null, manager + "." + metodo + ": " + r.Valor("faultstring"));
+        string ruta = Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre.Substring(nombre.LastIndexOf('\\') + 1));
+        Assert.True(File.Exists(ruta), ruta);
+        return ruta;
+    }
+    static string Pdf(string manager, string metodo, params object[] a)
+    {
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Fichero(manager, metodo, a) + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return System.Text.RegularExpressions.Regex.Replace(texto, " +", " ");
+    }
+    // Every sheet's rows, one line each: cells joined by " | ", numbers in invariant form.
+    static string Xlsx(string manager, string metodo, params object[] a)
+    {
+        var texto = new StringBuilder();
+        using (var paquete = new ExcelPackage(new FileInfo(Fichero(manager, metodo, a))))
+            foreach (var hoja in paquete.Workbook.Worksheets)
+            {
+                texto.AppendLine("[" + hoja.Name + "]");
+                if (hoja.Dimension == null) continue;
+                for (int f = 1; f <= hoja.Dimension.End.Row; f++)
+                    texto.AppendLine(string.Join(" | ", Enumerable.Range(1, hoja.Dimension.End.Column).Select(c => Convert.ToString(hoja.Cells[f, c].Value, System.Globalization.CultureInfo.InvariantCulture))));
+            }
+        return texto.ToString();
+    }
+
+    const string IC = "InformeConsumoManager";
+    static readonly string PorUnidad = "unidad_gestion.id = " + Unidad;
+
+    // Job 90: consumption by day and volume for a unit: the PDF (with and without the hydrant
+    // column), the spreadsheet and the turnoriego.xml of the irrigation turns.
+    [Fact]
+    public void J90_ConsumoDiaVolumen()
+    {
+        string pdf = Pdf(IC, "InformeDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, false);
+        Assert.Contains("UG" + Run + " Linea" + Run + " Lopez" + Run + " Gil Ana 1.296 15 12 648", pdf);
+        Assert.Contains("Total Consumo Unidad: 648", pdf);
+        pdf = Pdf(IC, "InformeDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, true);
+        Assert.Contains("Lopez" + Run + " Gil Ana " + D(1) + " " + D(1) + " 15 12 648", pdf);
+        Assert.Contains("H" + Run + "-", pdf);
+        Assert.Contains("UG" + Run + " | Linea" + Run + " | Lopez" + Run + " Gil Ana  | 1296 | 15 | 12 | 648", Xlsx(IC, "InformeDiaVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, ""));
+        var turno = XDocument.Load(Fichero(IC, "InformeXMLDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, "")).Descendants("peticion").Single();
+        Assert.Equal("Lopez" + Run + " Gil, Ana|" + D(1) + "|15|12|648", string.Join("|", new[] { "regante", "fecha", "caudallitros", "totalhoras", "consumo" }.Select(e => turno.Element(e).Value.Trim())));
+        // A period that the concession doesn't overlap lists nothing.
+        Assert.DoesNotContain("Linea" + Run, Pdf(IC, "InformeDiaVolumen", "agua", D(2), "00:00", D(3), "00:00", PorUnidad, true, false));
+    }
+
+    // Job 91: volume per hydrant (the PDF and spreadsheet use the 15 l/s flow's 1200 m3/day: 600
+    // m3 in 12 h), the day's irrigation of one user, and the meter consumption per hydrant and
+    // user (1000 m3 on 2.5 ha: 400 m3/ha) for one user and for all users.
+    [Fact]
+    public void J91_VolumenPorHidranteYUsuario()
+    {
+        Assert.Contains("UG" + Run + " Lopez" + Run + " Gil Ana H" + Run + "-08:00 600", Pdf(IC, "InformeHidranteVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "hidrante"));
+        Assert.Contains("UG" + Run + " | Lopez" + Run + " Gil Ana  | H" + Run + "-08:00 | 600", Xlsx(IC, "InformeHidranteVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "usuario"));
+        string dia = Pdf(IC, "InformeHidranteVolumenUsuario", "usuario_agua", D(1), PorUnidad, "usuario.id = " + Ana, Ana, Unidad);
+        Assert.Contains("H" + Run + "-08:00 " + D(1) + " 8:00 " + D(1) + " 20:00 12 15 648", dia);
+        Assert.Contains("Lopez" + Run + " Gil Ana y Unidad de Gestión UG" + Run, dia);
+        string usuario = Pdf("InformeConsumoHidranteUsuarioManager", "GenerarPdf", Ana.ToString(), "agua", D(1), D(30));
+        Assert.Contains(Cultivo + " 2,5 1000 400", usuario);
+        Assert.Contains("Total usuario 2,5 1000 400", usuario);
+        Assert.Contains("LOPEZ" + Run.ToUpper() + " GIL, ANA", Pdf("ConsumoHidranteUsuarioManager", "GenerarPdf", "agua", D(1), D(30)));
+    }
+
+    // Job 92: global consumption by unit, line and hydrant in the year: 648 m3 on 2.5 ha in one
+    // irrigation (259.2 m3/ha), PDF and spreadsheet.
+    [Fact]
+    public void J92_ConsumoGlobal()
+    {
+        Assert.Contains("UG" + Run + " 2,5000 1 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalUnidadPDF", D(1, 1), D(31, 12)));
+        Assert.Contains("Linea" + Run + " 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalLineaPDF", D(1, 1), D(31, 12)));
+        Assert.Contains("H" + Run + "-08:00 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalHidrantePDF", D(1, 1), D(31, 12)));
+        Assert.Contains("UG" + Run + " | 2.5 | 1 | 259.2 | 259.2 | 648", Xlsx(IC, "InformeConsumoGlobalUnidadExcel", D(1, 1), D(31, 12)));
+        Assert.Contains("Linea" + Run + " | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalLineaExcel", D(1, 1), D(31, 12)));
+        Assert.Contains("H" + Run + "-08:00 | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalHidranteExcel", D(1, 1), D(31, 12)));
+    }
+
+    // Job 93: the irrigation Gantt chart, PDF and spreadsheet: the hydrant's name without its
+    // hour, the turn from 8:00 to 20:00 at 15 l/s.
+    [Fact]
+    public void J93_Gantt()
+    {
+        Assert.Contains("H" + Run + " Lopez" + Run + " Gil Ana 8:00 20:00 15 12h 0m " + D(1) + " 08:00 -", Pdf(IC, "InformeGanttVolumen", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, true, "ninguno"));
+        Assert.Contains("H" + Run + " | Lopez" + Run + " Gil Ana  | 8:00 | 20:00 | 15 | 12 | 0 | " + D(1) + " 08:00 - 20:00", Xlsx(IC, "InformeGanttVolumenXLS", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, "ninguno"));
+    }
+}
