@@ -901,19 +901,19 @@ CREATE TABLE secundario_ventosa (
 CREATE TABLE punto_hidrante (
     id                 serial PRIMARY KEY,
     caudal_maximo      numeric,
-    contador           boolean,
+    contador           boolean DEFAULT false,
     descripcion        text,
     hora_fin           text,
     hora_inicio        text,
     id_recorrido       integer,
     id_secundario_toma integer,
-    limitador_caudal   boolean,
+    limitador_caudal   boolean DEFAULT false,
     nombre             text,
     nombre_telecontrol text,
     orden_hidrante     integer,
     presion_maxima     numeric,
     presion_nominal    numeric,
-    regulador_presion  boolean,
+    regulador_presion  boolean DEFAULT false,
     tipo_hidrante      text,
     tipo_lectura       text
 );

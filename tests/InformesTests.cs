@@ -22,7 +22,7 @@ public class InformesTests
     static readonly int Unidad = Id("insert into unidad_gestion (nombre, cupo, caudal_max, horas_servicio, hora_comienzo, hora_fin, hora_inicio_che, tipo, niveles_contadores) values (@p0, 6000, 100, 24, '00:00', '23:59', '08:00', 'presion', 1) returning id", "UG" + Run);
     static readonly int Linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "Linea" + Run, Unidad);
     static readonly int Hidrante = NuevoHidrante();
-    static readonly string Cultivo = "Maiz" + Run;
+    static readonly string Cultivo = "Maíz";
     static readonly int Paraje, Parcela, Agricola, Precario;
     static DateTime ultimo;
 
@@ -34,8 +34,8 @@ public class InformesTests
         Parcela = NuevaParcela(municipio, 2.5, 0.5);
         Agricola = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
         Precario = Id("select u.id from uso u join uso_precario a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
-        string cultivo = Soap.Call("CultivoManager", "SaveCultivo", Cultivo, "m", "10").Valor("Id");
-        Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", Agricola.ToString(), cultivo, D(15, 4));
+        // Crop 1 of the water-needs library's crops (cultivos_ador.db), where the reports read its name.
+        Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", Agricola.ToString(), "1", D(15, 4));
         Concesion(Agricola, 1, "08:00", "20:00", 648, 12);
         // A meter on the hydrant read 100 and 1100 in June; the 1000 m3 are the agricultural use's.
         int contador = Id("insert into contador_punto_hidrante (id_punto_hidrante, activo, fecha_instalacion) values (@p0, true, @p1) returning id", Hidrante, new DateTime(Anyo, 1, 1));
@@ -60,7 +60,7 @@ public class InformesTests
         Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
         Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, true, false, false)", secundario);
-        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante) values (@p0, @p1, true, false, false, 1) returning id", "H" + Run + "-08:00", secundario);
+        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante, hora_inicio, hora_fin) values (@p0, @p1, true, false, false, 1, '08:00', '20:00') returning id", "H" + Run + "-08:00", secundario);
     }
     // A parcel of Ana's through the manager, watered from the hydrant.
     static int NuevaParcela(int municipio, double riego, double precario)
@@ -172,5 +172,50 @@ public class InformesTests
     {
         Assert.Contains("H" + Run + " Lopez" + Run + " Gil Ana 8:00 20:00 15 12h 0m " + D(1) + " 08:00 -", Pdf(IC, "InformeGanttVolumen", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, true, "ninguno"));
         Assert.Contains("H" + Run + " | Lopez" + Run + " Gil Ana  | 8:00 | 20:00 | 15 | 12 | 0 | " + D(1) + " 08:00 - 20:00", Xlsx(IC, "InformeGanttVolumenXLS", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, "ninguno"));
+    }
+
+    // Job 94: consumption per crop: per hydrant from the meter (readings 100 and 1100, 1000 m3 on
+    // 2.5 ha), and the request totals per crop for the community, per unit and per line (648 m3
+    // on 2.5 ha of the crop, 259.2 m3/ha), spreadsheet and PDF.
+    [Fact]
+    public void J94_ConsumoPorCultivo()
+    {
+        const string IP = "InformeConsumoPeticionesManager";
+        Assert.Contains("H" + Run + "-08:00 | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
+        // The community's totals also count other units' uses without requests in the period.
+        Assert.Matches(Cultivo + @"  \| [\d.]+ \| 648 \|", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", "global"));
+        Assert.Matches(Cultivo + @" [\d.,]+ 648,00 ", Pdf(IP, "InformeExcelConsumoCultivosTotalesPDF", D(1), D(30), Unidad, "hidrante", "global"));
+        foreach (var listado in new[] { "unidad", "linea" })
+        {
+            Assert.Contains(Cultivo + "  | 2.5 | 648 | 259.2", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", listado));
+            Assert.Contains(Cultivo + " 2,5000 648,0000 259,2000", Pdf(IP, "InformeExcelConsumoCultivosTotalesPDF", D(1), D(30), Unidad, "hidrante", listado));
+        }
+    }
+
+    // Job 95: quotas (6000 m3/ha: 648 m3 requested and 1000 m3 metered on 2.5 ha leave 5341 m3/ha) and the irrigation
+    // statements by parcel and by line, itemised and totalled.
+    [Fact]
+    public void J95_CuposYExtractos()
+    {
+        const string CM = "InformeConcesionManager";
+        string ana = "usuario.id = " + Ana, nombre = "Lopez" + Run + " Gil Ana";
+        Assert.Contains(nombre + " 2,5 1648 659 0 0 5341", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", ana));
+        Assert.Contains(nombre + " | 2.5 | 1648 | 659 | 0 | 0 | 5341", Xlsx(CM, "InformeCuposXLS", true, "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", ana));
+        string parcela = Pdf(CM, "ExtractoRiegoParcelaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", ana);
+        Assert.Contains("Pagador agua " + nombre, parcela);
+        Assert.Contains(D(1) + " 15,00 1.296 12 648,00", parcela);
+        Assert.Contains("2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoParcelaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, ana));
+        Assert.Contains(D(1) + " 15,00 1.296 12 648,00", Pdf(CM, "ExtractoRiegoLineaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", ana));
+        Assert.Contains(Cultivo + " 2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoLineaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, ana));
+    }
+
+    // Job 95 rule: a user whose consumption passes the quota is listed above it, one within the
+    // given percentage of it is listed as near it.
+    [Fact]
+    public void J95_UsuariosSobreYCercaDelCupo()
+    {
+        string encima = Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", "usuario.id = " + Ana);
+        Assert.Matches(@"(?s)encima del cupo.*Lopez" + Run + ".*próximos al cupo", encima);
+        Assert.Matches(@"(?s)próximos al cupo.*Lopez" + Run + ".*\nCupos", Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", "usuario.id = " + Ana));
     }
 }

@@ -73,7 +73,7 @@ namespace QUAVALIO
         private UsoCultivo[] GenerarUsosCultivosByUsoAgricola(int? id)
         {
             ListaUsoCultivo lista_usos_cultivos = new ListaUsoCultivo(false);
-            lista_usos_cultivos.SetWhere("id_uso = " + id);
+            lista_usos_cultivos.SetWhere(lista_usos_cultivos.GetWhere() + " AND id_uso_agricola = " + id);
             lista_usos_cultivos.EjecutaSelect();
             UsoCultivo[] lista_uso = lista_usos_cultivos.LoadUsoCultivo();
             return lista_uso;
