@@ -18,20 +18,20 @@ public class InformesTests
 {
     static readonly string Run = Guid.NewGuid().ToString("N").Substring(0, 6);
     static readonly int Anyo = 2100 + new Random().Next(800);
+    static readonly int Provincia = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '46') returning id", "Prov " + Run);
+    static readonly int Municipio = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "Mun " + Run, new Random().Next(10000, 99999).ToString(), Provincia);
+    static readonly int Paraje = Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + Run);
     static readonly int Ana = Usuario("Ana", "Lopez" + Run);
     static readonly int Unidad = Id("insert into unidad_gestion (nombre, cupo, caudal_max, horas_servicio, hora_comienzo, hora_fin, hora_inicio_che, tipo, niveles_contadores) values (@p0, 6000, 100, 24, '00:00', '23:59', '08:00', 'presion', 1) returning id", "UG" + Run);
     static readonly int Linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "Linea" + Run, Unidad);
     static readonly int Hidrante = NuevoHidrante();
     static readonly string Cultivo = "Maíz";
-    static readonly int Paraje, Parcela, Agricola, Precario;
+    static readonly int Parcela, Agricola, Precario;
     static DateTime ultimo;
 
     static InformesTests()
     {
-        int provincia = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '46') returning id", "Prov " + Run);
-        int municipio = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "Mun " + Run, new Random().Next(10000, 99999).ToString(), provincia);
-        Paraje = Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + Run);
-        Parcela = NuevaParcela(municipio, 2.5, 0.5);
+        Parcela = NuevaParcela(Ana, "12", 2.5, 0.5, true);
         Agricola = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
         Precario = Id("select u.id from uso u join uso_precario a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
         // Crop 1 of the water-needs library's crops (cultivos_ador.db), where the reports read its name.
@@ -52,22 +52,23 @@ public class InformesTests
     static string D(int dia, int mes = 6) { return dia.ToString("00") + "/" + mes.ToString("00") + "/" + Anyo; }
     static int Usuario(string nombre, string apellido1)
     {
-        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego, codigo_usuario) "
-            + "values (@p0, @p1, 'Gil', false, false, false, true, 0, 0, 0, 1, 1, 1, 7) returning id", nombre, apellido1);
+        return Id("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego, codigo_usuario, calle_numero, codigo_postal, id_municipio) "
+            + "values (@p0, @p1, 'Gil', false, false, false, true, 0, 0, 0, 1, 1, 1, 7, 'Mayor 1', '46001', @p2) returning id", nombre, apellido1, Municipio);
     }
     static int NuevoHidrante()
     {
         Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
-        Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, true, false, false)", secundario);
-        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante, hora_inicio, hora_fin) values (@p0, @p1, true, false, false, 1, '08:00', '20:00') returning id", "H" + Run + "-08:00", secundario);
+        Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, false, false, false)", secundario);
+        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante, hora_inicio, hora_fin) values (@p0, @p1, false, false, false, 1, '08:00', '20:00') returning id", "H" + Run + "-08:00", secundario);
     }
-    // A parcel of Ana's through the manager, watered from the hydrant.
-    static int NuevaParcela(int municipio, double riego, double precario)
+    // A parcel through the manager, with its uses watered from the hydrant or from none.
+    static int NuevaParcela(int usuario, string numero, double riego, double precario, bool regada)
     {
         int sector = Id("insert into sector (nombre) values ('S') returning id"), suelo = Id("insert into suelo (nombre) values ('S') returning id");
-        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", Ana.ToString(), sector.ToString(), suelo.ToString(), municipio.ToString(), Paraje.ToString(),
-            "12", "7", "a", riego, riego + precario, "", "", precario, "").Valor("Id"));
+        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", usuario.ToString(), sector.ToString(), suelo.ToString(), Municipio.ToString(), Paraje.ToString(),
+            numero, "7", "a", riego, riego + precario, "", "", precario, "").Valor("Id"));
+        if (!regada) return p;
         int rel = Id("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1) returning idhidranteparcela", Hidrante, p);
         Db.Scalar("update uso set id_punto_hidrante = @p0 where id_parcela = @p1", rel, p);
         return p;
@@ -182,13 +183,10 @@ public class InformesTests
     {
         const string IP = "InformeConsumoPeticionesManager";
         Assert.Contains("H" + Run + "-08:00 | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
-        // The community's totals also count other units' uses without requests in the period.
-        Assert.Matches(Cultivo + @"  \| [\d.]+ \| 648 \|", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", "global"));
-        Assert.Matches(Cultivo + @" [\d.,]+ 648,00 ", Pdf(IP, "InformeExcelConsumoCultivosTotalesPDF", D(1), D(30), Unidad, "hidrante", "global"));
-        foreach (var listado in new[] { "unidad", "linea" })
+        foreach (var listado in new[] { "global", "unidad", "linea" })
         {
             Assert.Contains(Cultivo + "  | 2.5 | 648 | 259.2", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", listado));
-            Assert.Contains(Cultivo + " 2,5000 648,0000 259,2000", Pdf(IP, "InformeExcelConsumoCultivosTotalesPDF", D(1), D(30), Unidad, "hidrante", listado));
+            Assert.Matches(Cultivo + " 2,5000 648,00(00)? 259,20", Pdf(IP, "InformeExcelConsumoCultivosTotalesPDF", D(1), D(30), Unidad, "hidrante", listado));
         }
     }
 
@@ -217,5 +215,42 @@ public class InformesTests
         string encima = Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", "usuario.id = " + Ana);
         Assert.Matches(@"(?s)encima del cupo.*Lopez" + Run + ".*próximos al cupo", encima);
         Assert.Matches(@"(?s)próximos al cupo.*Lopez" + Run + ".*\nCupos", Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", "usuario.id = " + Ana));
+    }
+
+    // Job 96: parcel, owner and area reports. Luis's parcel (1 ha, no hydrant) has its use
+    // replaced by a new one, so the old one is listed among the inactive uses.
+    [Fact]
+    public void J96_ParcelasPropietariosSuperficies()
+    {
+        const string PM = "InformeParcelasManager", EU = "ExpedienteUsuarioManager";
+        int luis = Usuario("Luis", "Perez" + Run), suya = NuevaParcela(luis, "13", 1, 0, false);
+        int retirado = Id("select id from uso where id_parcela = @p0", suya);
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", retirado).Valor("return"));
+        string ana = "Lopez" + Run + " Gil Ana", luisa = "Perez" + Run + " Gil Luis", lugar = "Mun " + Run + " Paraje " + Run;
+        string resumen = Pdf(PM, "ResumenParcelasPdf", "uso.id_usuario_agua = " + Ana);
+        Assert.Contains(" 3,0000 2,5000 0,5000 " + ana + " Paraje " + Run + " Mun " + Run + " " + ana + " Precario", resumen);
+        Assert.Contains("Número Parcelas 1 Total Catastral 3,0000 Total Riego 2,5000 Total Precario 0,5000", resumen);
+        Assert.Contains(lugar + " 2 4,0000 3,5000 0,5000", Pdf(PM, "SuperficieComunidad", "paraje", "pdf"));
+        Assert.Contains("Mun " + Run + " | Paraje " + Run + " | 2 | 4 | 3.5 | 0.5", Xlsx(PM, "SuperficieComunidad", "paraje", "xls"));
+        // Parcels and uses by place, of Ana's water uses and of every owner.
+        Assert.Contains("Mun " + Run + " Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
+        Assert.Contains("Paraje " + Run + " Nº parcela2 Superficie de usos3,5 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
+        string parajes = Pdf(PM, "GenerarParcelasParajesPdf", Ana + ";" + luis);
+        Assert.Contains(ana + " Mun " + Run + " 007 00012 0a 3,0000 2,5000 0,5000", parajes);
+        Assert.Contains(luisa + " Mun " + Run + " 007 00013 0a 1,0000 1,0000 0,0000", parajes);
+        string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", Ana + ";" + luis);
+        Assert.Contains(ana + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
+        Assert.Contains(lugar + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
+        Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | Lopez" + Run + " Gil | Ana | Agrícola | Lopez" + Run + " Gil | Ana", Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
+        Assert.Contains("Mun " + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
+        // Areas per user, and hectares per user and line (requests' lines only count hydrants without a meter).
+        Assert.Contains(ana + " Mun " + Run + " 3,0000 2,5000 0,5000 1,00", Pdf(EU, "GenerarUsuariosSuperficiesPdf", "usuario_agua", Ana.ToString(), "municipio", true, true, 0));
+        string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", Ana + ";" + luis, "paraje", true, true, true, 0);
+        Assert.Contains(Ana + " | " + ana + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
+        Assert.Contains(luis + " | " + luisa + " |  | Paraje " + Run + " | 1 | 1 | 0 |", superficies);
+        Assert.Contains("UG" + Run + " Linea" + Run + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
+        Assert.Contains("Linea" + Run + " | " + ana + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
+        Assert.Contains("Linea" + Run + " H" + Run + "-08:00 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
+        Assert.Contains("Linea" + Run + " | H" + Run + "-08:00 |  | 2.5", Xlsx(EU, "GenerarHasUsuarioLineaDemandaXLS", "usuario_agua", Ana.ToString()));
     }
 }

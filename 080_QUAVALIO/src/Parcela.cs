@@ -646,6 +646,9 @@ namespace QUAVALIO
 
 		public Usuario GetUsuarioPropietario()
 		{
+			// A parcel loaded from a list holds only the owner's id: the owner is loaded on demand.
+			if(A_Objeto_UsuarioPropietario.GetId()==null && A_Propietario > 0)
+				A_Objeto_UsuarioPropietario.LoadUsuario((int?)A_Propietario,"id");
 			if(A_Objeto_UsuarioPropietario.GetId()==null)
 			{
 				err.SetCodigo("Parcela-GetUsuarioPropietario-1"); //No tenemos propietario de la parcela

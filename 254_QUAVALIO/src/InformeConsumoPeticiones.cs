@@ -717,12 +717,12 @@ namespace QUAVALIO
             query = query + " (secundario_toma left join (secundario_linea left join ( linea_hidraulica left join unidad_gestion on linea_hidraulica.id_unidad_gestion = unidad_gestion.id ) ";
             query = query + " on secundario_linea.id_linea_hidraulica = linea_hidraulica.id ) on secundario_toma.id_secundario_linea = secundario_linea.id ) on punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea )";
             query = query + " on rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id ) on uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela left join (rel_concesion_uso left join concesion on rel_concesion_uso.id_concesion = concesion.id) on rel_concesion_uso.id_uso = uso.id";
-            query = query + " WHERE concesion.id is null OR (";
+            query = query + " WHERE (concesion.id is null OR (";
 
             // The dates are inserted as text through ToShortDateString, which follows the current
             // thread culture, so the database must read dates in that same format.
             query = query + " concesion.fecha_inicio_uso >= '" + fechaInicio.ToShortDateString() + "' AND";
-            query = query + " concesion.fecha_fin_uso <= '" + fechaFin.ToShortDateString() + "')";
+            query = query + " concesion.fecha_fin_uso <= '" + fechaFin.ToShortDateString() + "'))";
             // A value of 0 or below means all management units.
             if (idUnidadGestion > 0)
             {
@@ -737,7 +737,7 @@ namespace QUAVALIO
             query = query + " on rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id ) on uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela left join (rel_concesion_uso left join concesion on rel_concesion_uso.id_concesion = concesion.id) on rel_concesion_uso.id_uso = uso.id";
             query = query + " WHERE";
 
-            query = query + " concesion.fecha_inicio_uso < '" + fechaInicio.ToShortDateString() + "' OR concesion.fecha_fin_uso > '" + fechaFin.ToShortDateString() + "'";
+            query = query + " (concesion.fecha_inicio_uso < '" + fechaInicio.ToShortDateString() + "' OR concesion.fecha_fin_uso > '" + fechaFin.ToShortDateString() + "')";
             if (idUnidadGestion > 0)
             {
                 query = query + " AND unidad_gestion.id = " + idUnidadGestion;

@@ -255,6 +255,7 @@ namespace QUAVALIO
 				if (agrupadoPor.Equals("paraje"))
 				{
 					nameParaje = rsRegistro["paraje"].ToString();
+					nameMunicipio = rsRegistro["municipio"].ToString();
 					xls_document.AddCellData(0, Fila, nameMunicipio, false);
 					xls_document.AddCellData(1, Fila, nameParaje, false);
 				}
