@@ -253,4 +253,30 @@ public class InformesTests
         Assert.Contains("Linea" + Run + " H" + Run + "-08:00 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
         Assert.Contains("Linea" + Run + " | H" + Run + "-08:00 |  | 2.5", Xlsx(EU, "GenerarHasUsuarioLineaDemandaXLS", "usuario_agua", Ana.ToString()));
     }
+
+    // Job 97: crop reports (Ana's 2.5 ha of maize and 0.5 ha without a crop) by place, by crop,
+    // by line and per unit, the reduced list of a line, and the INE, GIS and water-needs exports.
+    [Fact]
+    public void J97_CultivosEIne()
+    {
+        const string PM = "InformeParcelasManager";
+        string ana = "Lopez" + Run + " Gil Ana", catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", Parcela);
+        string fila = "007 00012 0a H" + Run + "-08:00 Agrícola 2,5000";
+        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosPorUsuario", "usuario_agua", Ana.ToString(), "paraje", Unidad.ToString()));
+        string porCultivo = Pdf(PM, "CultivosPorUsuario", "usuario_agua", Ana.ToString(), "cultivo", Unidad.ToString());
+        Assert.Contains("Cultivo" + Cultivo + " |", porCultivo);
+        Assert.Contains(fila + "\nTotal Cultivo 2,5000", porCultivo);
+        string agrupado = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", Ana.ToString(), "linea", Unidad.ToString());
+        Assert.Contains(ana + " | Linea" + Run + " | " + Cultivo + " |  | 2.5\n" + ana + " | Linea" + Run + " | sin cultivo | 0.5", agrupado.Replace("\r", ""));
+        Assert.DoesNotContain("Luis", agrupado);
+        Assert.Matches("UG" + Run + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", Pdf(PM, "CultivosTotalizado", "unidad"));
+        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosReducido", "usuario_agua", Ana.ToString(), Linea.ToString(), "todos", D(1)));
+        Assert.Contains("Paraje " + Run + " | Mun " + Run + " | 007 | 00012 | 0a | " + ana + " | H" + Run + "-08:00 | Agrícola | 2.5 | " + Cultivo,
+            Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", Ana.ToString(), Linea.ToString(), "todos", D(1)));
+        string ine = Xlsx(PM, "GenerarXlsParcelasINE");
+        Assert.Contains("3 | 2.5 | 0.5 |  | Mun " + Run, ine);
+        Assert.Contains("3 | 2.5 | 0 |  | Mun " + Run + " | " + Cultivo + " | ", ine);
+        Assert.Contains("[Parcelas No Ador]\nRef. catastral\nX" + Run + "\nY" + Run, Xlsx(PM, "GenerarXlsParcelasSIGNoAdor", "X" + Run + ",Y" + Run).Replace("\r", ""));
+        Assert.Contains(catastro + " | 2.5 | " + Cultivo + " | 0 | 0 | 0", Xlsx(PM, "GenerarNHXLS"));
+    }
 }

@@ -154,6 +154,10 @@ namespace QUAVALIO
             xls_document.AddSheet("UsuarioCultivos");
             _logger.Debug("Recuperar Datos");
             this.tipoUsuario = tipoUsuario;
+            // As the PDF does: "-1" or empty lists every user and every unit.
+            this.idUsuario = idUsuario.Equals("-1") ? "" : idUsuario;
+            if (idUnidad.Length > 0 && !idUnidad.Equals("-1"))
+                this.idUnidadGestion = int.Parse(idUnidad);
 
             _logger.Debug("Recuperar Datos con el query");
             recuperarDatosListadoPorUsuarioAgrupado(agrupadoPor);
@@ -580,7 +584,6 @@ namespace QUAVALIO
             int anio = fecha.Year - 1;
             fechaSiembra = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anio.ToString() + "' OR uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" + anio.ToString() + "') AND ";
 
-            // In the code shown, idUnidadGestion stays at -1 and idLinea and idUsuario stay empty.
             // These filters are only added when those fields hold values.
             if (idUnidadGestion > 0)
             {
