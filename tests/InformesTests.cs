@@ -62,11 +62,14 @@ public class InformesTests
         Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, false, false, false)", secundario);
         return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante, hora_inicio, hora_fin) values (@p0, @p1, false, false, false, 1, '08:00', '20:00') returning id", "H" + Run + "-08:00", secundario);
     }
-    // A parcel through the manager, with its uses watered from the hydrant or from none.
-    static int NuevaParcela(int usuario, string numero, double riego, double precario, bool regada)
+    // A parcel through the manager, with its uses watered from the hydrant or from none; the
+    // other tests' parcels lie in a municipality and place of their own.
+    static int NuevaParcela(int usuario, string numero, double riego, double precario, bool regada, string lugar = null)
     {
+        int municipio = lugar == null ? Municipio : Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "Mun " + lugar, new Random().Next(10000, 99999).ToString(), Provincia);
+        int paraje = lugar == null ? Paraje : Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + lugar);
         int sector = Id("insert into sector (nombre) values ('S') returning id"), suelo = Id("insert into suelo (nombre) values ('S') returning id");
-        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", usuario.ToString(), sector.ToString(), suelo.ToString(), Municipio.ToString(), Paraje.ToString(),
+        int p = int.Parse(Soap.Call("ParcelaManager", "SaveParcela", usuario.ToString(), sector.ToString(), suelo.ToString(), municipio.ToString(), paraje.ToString(),
             numero, "7", "a", riego, riego + precario, "", "", precario, "").Valor("Id"));
         if (!regada) return p;
         int rel = Id("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1) returning idhidranteparcela", Hidrante, p);
@@ -223,31 +226,33 @@ public class InformesTests
     public void J96_ParcelasPropietariosSuperficies()
     {
         const string PM = "InformeParcelasManager", EU = "ExpedienteUsuarioManager";
-        int luis = Usuario("Luis", "Perez" + Run), suya = NuevaParcela(luis, "13", 1, 0, false);
+        int luis = Usuario("Luis", "Perez" + Run), suya = NuevaParcela(luis, "13", 1, 0, false, "L" + Run);
         int retirado = Id("select id from uso where id_parcela = @p0", suya);
         Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", retirado).Valor("return"));
-        string ana = "Lopez" + Run + " Gil Ana", luisa = "Perez" + Run + " Gil Luis", lugar = "Mun " + Run + " Paraje " + Run;
+        string ana = "Lopez" + Run + " Gil Ana", luisa = "Perez" + Run + " Gil Luis", lugar = "Mun " + Run + " Paraje " + Run, suyo = "Mun L" + Run + " Paraje L" + Run;
         string resumen = Pdf(PM, "ResumenParcelasPdf", "uso.id_usuario_agua = " + Ana);
         Assert.Contains(" 3,0000 2,5000 0,5000 " + ana + " Paraje " + Run + " Mun " + Run + " " + ana + " Precario", resumen);
         Assert.Contains("Número Parcelas 1 Total Catastral 3,0000 Total Riego 2,5000 Total Precario 0,5000", resumen);
-        Assert.Contains(lugar + " 2 4,0000 3,5000 0,5000", Pdf(PM, "SuperficieComunidad", "paraje", "pdf"));
-        Assert.Contains("Mun " + Run + " | Paraje " + Run + " | 2 | 4 | 3.5 | 0.5", Xlsx(PM, "SuperficieComunidad", "paraje", "xls"));
+        string superficie = Pdf(PM, "SuperficieComunidad", "paraje", "pdf");
+        Assert.Contains(lugar + " 1 3,0000 2,5000 0,5000", superficie);
+        Assert.Contains(suyo + " 1 1,0000 1,0000 0,0000", superficie);
+        Assert.Contains("Mun " + Run + " | Paraje " + Run + " | 1 | 3 | 2.5 | 0.5", Xlsx(PM, "SuperficieComunidad", "paraje", "xls"));
         // Parcels and uses by place, of Ana's water uses and of every owner.
-        Assert.Contains("Mun " + Run + " Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
-        Assert.Contains("Paraje " + Run + " Nº parcela2 Superficie de usos3,5 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
+        Assert.Contains("Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
+        Assert.Contains("Paraje L" + Run + " Nº parcela1 Superficie de usos1 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
         string parajes = Pdf(PM, "GenerarParcelasParajesPdf", Ana + ";" + luis);
         Assert.Contains(ana + " Mun " + Run + " 007 00012 0a 3,0000 2,5000 0,5000", parajes);
-        Assert.Contains(luisa + " Mun " + Run + " 007 00013 0a 1,0000 1,0000 0,0000", parajes);
+        Assert.Contains(luisa + " Mun L" + Run + " 007 00013 0a 1,0000 1,0000 0,0000", parajes);
         string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", Ana + ";" + luis);
         Assert.Contains(ana + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
-        Assert.Contains(lugar + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
+        Assert.Contains(suyo + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
         Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | Lopez" + Run + " Gil | Ana | Agrícola | Lopez" + Run + " Gil | Ana", Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
-        Assert.Contains("Mun " + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
+        Assert.Contains("Mun L" + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
         // Areas per user, and hectares per user and line (requests' lines only count hydrants without a meter).
         Assert.Contains(ana + " Mun " + Run + " 3,0000 2,5000 0,5000 1,00", Pdf(EU, "GenerarUsuariosSuperficiesPdf", "usuario_agua", Ana.ToString(), "municipio", true, true, 0));
         string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", Ana + ";" + luis, "paraje", true, true, true, 0);
         Assert.Contains(Ana + " | " + ana + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
-        Assert.Contains(luis + " | " + luisa + " |  | Paraje " + Run + " | 1 | 1 | 0 |", superficies);
+        Assert.Contains(luis + " | " + luisa + " |  | Paraje L" + Run + " | 1 | 1 | 0 |", superficies);
         Assert.Contains("UG" + Run + " Linea" + Run + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
         Assert.Contains("Linea" + Run + " | " + ana + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
         Assert.Contains("Linea" + Run + " H" + Run + "-08:00 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
@@ -278,5 +283,52 @@ public class InformesTests
         Assert.Contains("3 | 2.5 | 0 |  | Mun " + Run + " | " + Cultivo + " | ", ine);
         Assert.Contains("[Parcelas No Ador]\nRef. catastral\nX" + Run + "\nY" + Run, Xlsx(PM, "GenerarXlsParcelasSIGNoAdor", "X" + Run + ",Y" + Run).Replace("\r", ""));
         Assert.Contains(catastro + " | 2.5 | " + Cultivo + " | 0 | 0 | 0", Xlsx(PM, "GenerarNHXLS"));
+    }
+
+    // Job 98: the management indicators and the GIS query, read before and after Eva's parcel
+    // (about 1 ha of crop 1 with a 100 m3 request and 300 m3 metered) adds to them.
+    [Fact]
+    public void J98_IndicadoresYConsultaSig()
+    {
+        var antes = Indicadores();
+        // An area of its own: the crop indicator adds up distinct areas.
+        double sup = 1 + new Random().Next(1, 9999) / 10000.0;
+        int eva = Usuario("Eva", "Ruiz" + Run), p = NuevaParcela(eva, "14", sup, 0, false, "E" + Run);
+        int uso = Id("select id from uso where id_parcela = @p0", p);
+        Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", uso.ToString(), "1", D(15, 4));
+        Concesion(uso, 2, "08:00", "10:00", 100, 2);
+        Db.Scalar("insert into consumo_uso_contador (id_uso, volumen_consumo, fecha_inicio, fecha_fin) values (@p0, 300, @p1, @p1)", uso, new DateTime(Anyo, 6, 2));
+        var despues = Indicadores();
+        // Every figure but the averages moves by Eva's area, water or user.
+        string ha = sup.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        var esperado = new[] { "Cultivo.AguaAcequiasCultivoAgricola=100", "Cultivo.AguaPresionCultivoAgricola=300", "Cultivo.SuperficieCultivoAgricola=" + ha,
+            "Superficie.SuperficieComunidad=" + ha, "Superficie.SuperficieComunidadPlenoDerecho=" + ha, "Superficie.SuperficieEnRiegoCultivos=" + ha,
+            "UsoAgricola.SuperficieRegadaAcequia=" + ha, "UsoAgricola.SuperficieRegadaTuberia=" + ha, "UsoAgricola.VolumenRegadaAcequia=100", "UsoAgricola.VolumenRegadaTuberia=300",
+            "Usuario.UsuariosAguaAgricolas=1", "Usuario.UsuariosArrendatariosAgricolas=1", "Usuario.UsuariosGastosAgricolas=1", "Usuario.UsuariosTotales=1",
+            "VolumenContadores.AguaValidadaAgricolaPorTuberias=300", "VolumenContadores.AguaValidadaTotalPorTuberias=300", "VolumenContadores.SuperficieAgricolaPorTuberiasRegada=" + ha,
+            "VolumenPeticiones.AguaValidadaAgricolaPorAcequias=100", "VolumenPeticiones.AguaValidadaTotalPorAcequias=100", "VolumenPeticiones.SuperficeAgricolaPorAcequiasRegada=" + ha };
+        Assert.Equal(esperado.OrderBy(c => c, StringComparer.Ordinal), despues.Where(d => Math.Abs(d.Value - antes[d.Key]) > 1e-9 && !d.Key.Contains("Media") && !d.Key.StartsWith("UsoAgricola.AguaValidada"))
+            .Select(d => d.Key + "=" + Math.Round(d.Value - antes[d.Key], 4).ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(c => c, StringComparer.Ordinal));
+        // The GIS query gives the parcel's 400 m3 over its area.
+        string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
+        var sig = Soap.Call("ConsultaSigManager", "ConsumoHectarea").Descendants().First(e => e.Name.LocalName == "A_idCatastro" && e.Value == catastro).Parent;
+        Assert.Equal(400 / sup, double.Parse(sig.Valor("A_consumoHectarea"), System.Globalization.CultureInfo.InvariantCulture), 6);
+    }
+
+    // Every figure of the indicators, named by the method that gave it.
+    static System.Collections.Generic.Dictionary<string, double> Indicadores()
+    {
+        var r = new System.Collections.Generic.Dictionary<string, double>();
+        foreach (var l in new[] { "IndicadorCultivoManager LoadIndicadorCultivo", "IndicadorSuperficieManager LoadIndicadorSuperficie", "IndicadorUsoAgricolaManager LoadIndicadorUsoAgricola",
+            "IndicadorUsuarioManager LoadIndicadorUsuario", "IndicadorVolumenAguaManager LoadIndicadorVolumenContadores", "IndicadorVolumenAguaManager LoadIndicadorVolumenPeticiones" })
+        {
+            string[] m = l.Split(' ');
+            var cuerpo = m[1] == "LoadIndicadorCultivo" ? Soap.Call(m[0], m[1], 1) : Soap.Call(m[0], m[1]);
+            double v;
+            foreach (var e in cuerpo.Descendants().Where(e => !e.HasElements))
+                if (double.TryParse(e.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v))
+                    r[m[1].Substring(13) + "." + e.Name.LocalName] = v;
+        }
+        return r;
     }
 }

@@ -172,7 +172,7 @@ namespace QUAVALIO
                     // break. Locality ids are therefore assumed to be nonzero.
                     if (idJuntaEnCurso != 0)
                     {//Cerrar la taba anterior y saltar de página
-                        pdf_documento.CerrarTabla(tabla2, 1);
+                        pdf_documento.CerrarTabla(tabla, 1);
                         pdf_documento.NuevaPagina();
                         // Forces the column header row to be repeated at the top of each
                         // locality's page.
