@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml.Linq;
 using OfficeOpenXml;
@@ -26,14 +29,15 @@ public class InformesTests
     static readonly int Linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "Linea" + Run, Unidad);
     static readonly int Hidrante = NuevoHidrante();
     static readonly string Cultivo = "Maíz";
-    static readonly int Parcela, Agricola, Precario;
+    static readonly int Parcela, Agricola;
+    static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+    static readonly string AnaGil = "Lopez" + Run + " Gil Ana", UG = "UG" + Run, L = "Linea" + Run, H = "H" + Run + "-08:00";
     static DateTime ultimo;
 
     static InformesTests()
     {
         Parcela = NuevaParcela(Ana, "12", 2.5, 0.5, true);
         Agricola = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
-        Precario = Id("select u.id from uso u join uso_precario a on a.id_uso = u.id where u.id_parcela = @p0", Parcela);
         // Crop 1 of the water-needs library's crops (cultivos_ador.db), where the reports read its name.
         Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", Agricola.ToString(), "1", D(15, 4));
         Concesion(Agricola, 1, "08:00", "20:00", 648, 12);
@@ -101,7 +105,7 @@ public class InformesTests
         var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Fichero(manager, metodo, a) + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
         string texto = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
-        return System.Text.RegularExpressions.Regex.Replace(texto, " +", " ");
+        return Regex.Replace(texto, " +", " ");
     }
     // Every sheet's rows, one line each: cells joined by " | ", numbers in invariant form.
     static string Xlsx(string manager, string metodo, params object[] a)
@@ -110,16 +114,16 @@ public class InformesTests
         using (var paquete = new ExcelPackage(new FileInfo(Fichero(manager, metodo, a))))
             foreach (var hoja in paquete.Workbook.Worksheets)
             {
-                texto.AppendLine("[" + hoja.Name + "]");
+                texto.Append("[" + hoja.Name + "]\n");
                 if (hoja.Dimension == null) continue;
                 for (int f = 1; f <= hoja.Dimension.End.Row; f++)
-                    texto.AppendLine(string.Join(" | ", Enumerable.Range(1, hoja.Dimension.End.Column).Select(c => Convert.ToString(hoja.Cells[f, c].Value, System.Globalization.CultureInfo.InvariantCulture))));
+                    texto.Append(string.Join(" | ", Enumerable.Range(1, hoja.Dimension.End.Column).Select(c => Convert.ToString(hoja.Cells[f, c].Value, Inv))) + "\n");
             }
         return texto.ToString();
     }
 
-    const string IC = "InformeConsumoManager";
-    static readonly string PorUnidad = "unidad_gestion.id = " + Unidad;
+    const string IC = "InformeConsumoManager", IP = "InformeConsumoPeticionesManager", CM = "InformeConcesionManager", PM = "InformeParcelasManager", EU = "ExpedienteUsuarioManager";
+    static readonly string PorUnidad = "unidad_gestion.id = " + Unidad, DeAna = "usuario.id = " + Ana;
 
     // Job 90: consumption by day and volume for a unit: the PDF (with and without the hydrant
     // column), the spreadsheet and the turnoriego.xml of the irrigation turns.
@@ -127,16 +131,16 @@ public class InformesTests
     public void J90_ConsumoDiaVolumen()
     {
         string pdf = Pdf(IC, "InformeDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, false);
-        Assert.Contains("UG" + Run + " Linea" + Run + " Lopez" + Run + " Gil Ana 1.296 15 12 648", pdf);
+        Assert.Contains(UG + " " + L + " " + AnaGil + " 1.296 15 12 648", pdf);
         Assert.Contains("Total Consumo Unidad: 648", pdf);
         pdf = Pdf(IC, "InformeDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, true);
-        Assert.Contains("Lopez" + Run + " Gil Ana " + D(1) + " " + D(1) + " 15 12 648", pdf);
+        Assert.Contains(AnaGil + " " + D(1) + " " + D(1) + " 15 12 648", pdf);
         Assert.Contains("H" + Run + "-", pdf);
-        Assert.Contains("UG" + Run + " | Linea" + Run + " | Lopez" + Run + " Gil Ana  | 1296 | 15 | 12 | 648", Xlsx(IC, "InformeDiaVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, ""));
+        Assert.Contains(UG + " | " + L + " | " + AnaGil + "  | 1296 | 15 | 12 | 648", Xlsx(IC, "InformeDiaVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, ""));
         var turno = XDocument.Load(Fichero(IC, "InformeXMLDiaVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, "")).Descendants("peticion").Single();
         Assert.Equal("Lopez" + Run + " Gil, Ana|" + D(1) + "|15|12|648", string.Join("|", new[] { "regante", "fecha", "caudallitros", "totalhoras", "consumo" }.Select(e => turno.Element(e).Value.Trim())));
         // A period that the concession doesn't overlap lists nothing.
-        Assert.DoesNotContain("Linea" + Run, Pdf(IC, "InformeDiaVolumen", "agua", D(2), "00:00", D(3), "00:00", PorUnidad, true, false));
+        Assert.DoesNotContain(L, Pdf(IC, "InformeDiaVolumen", "agua", D(2), "00:00", D(3), "00:00", PorUnidad, true, false));
     }
 
     // Job 91: volume per hydrant (the PDF and spreadsheet use the 15 l/s flow's 1200 m3/day: 600
@@ -145,11 +149,11 @@ public class InformesTests
     [Fact]
     public void J91_VolumenPorHidranteYUsuario()
     {
-        Assert.Contains("UG" + Run + " Lopez" + Run + " Gil Ana H" + Run + "-08:00 600", Pdf(IC, "InformeHidranteVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "hidrante"));
-        Assert.Contains("UG" + Run + " | Lopez" + Run + " Gil Ana  | H" + Run + "-08:00 | 600", Xlsx(IC, "InformeHidranteVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "usuario"));
-        string dia = Pdf(IC, "InformeHidranteVolumenUsuario", "usuario_agua", D(1), PorUnidad, "usuario.id = " + Ana, Ana, Unidad);
-        Assert.Contains("H" + Run + "-08:00 " + D(1) + " 8:00 " + D(1) + " 20:00 12 15 648", dia);
-        Assert.Contains("Lopez" + Run + " Gil Ana y Unidad de Gestión UG" + Run, dia);
+        Assert.Contains(UG + " " + AnaGil + " " + H + " 600", Pdf(IC, "InformeHidranteVolumen", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "hidrante"));
+        Assert.Contains(UG + " | " + AnaGil + "  | " + H + " | 600", Xlsx(IC, "InformeHidranteVolumenXLS", "agua", D(1), "00:00", D(2), "00:00", PorUnidad, true, "usuario"));
+        string dia = Pdf(IC, "InformeHidranteVolumenUsuario", "usuario_agua", D(1), PorUnidad, DeAna, Ana, Unidad);
+        Assert.Contains(H + " " + D(1) + " 8:00 " + D(1) + " 20:00 12 15 648", dia);
+        Assert.Contains(AnaGil + " y Unidad de Gestión " + UG, dia);
         string usuario = Pdf("InformeConsumoHidranteUsuarioManager", "GenerarPdf", Ana.ToString(), "agua", D(1), D(30));
         Assert.Contains(Cultivo + " 2,5 1000 400", usuario);
         Assert.Contains("Total usuario 2,5 1000 400", usuario);
@@ -161,12 +165,12 @@ public class InformesTests
     [Fact]
     public void J92_ConsumoGlobal()
     {
-        Assert.Contains("UG" + Run + " 2,5000 1 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalUnidadPDF", D(1, 1), D(31, 12)));
-        Assert.Contains("Linea" + Run + " 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalLineaPDF", D(1, 1), D(31, 12)));
-        Assert.Contains("H" + Run + "-08:00 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalHidrantePDF", D(1, 1), D(31, 12)));
-        Assert.Contains("UG" + Run + " | 2.5 | 1 | 259.2 | 259.2 | 648", Xlsx(IC, "InformeConsumoGlobalUnidadExcel", D(1, 1), D(31, 12)));
-        Assert.Contains("Linea" + Run + " | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalLineaExcel", D(1, 1), D(31, 12)));
-        Assert.Contains("H" + Run + "-08:00 | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalHidranteExcel", D(1, 1), D(31, 12)));
+        Assert.Contains(UG + " 2,5000 1 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalUnidadPDF", D(1, 1), D(31, 12)));
+        Assert.Contains(L + " 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalLineaPDF", D(1, 1), D(31, 12)));
+        Assert.Contains(H + " 2,5000 1 12,00 259,20 259,20 648", Pdf(IC, "InformeConsumoGlobalHidrantePDF", D(1, 1), D(31, 12)));
+        Assert.Contains(UG + " | 2.5 | 1 | 259.2 | 259.2 | 648", Xlsx(IC, "InformeConsumoGlobalUnidadExcel", D(1, 1), D(31, 12)));
+        Assert.Contains(L + " | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalLineaExcel", D(1, 1), D(31, 12)));
+        Assert.Contains(H + " | 2.5 | 1 | 12", Xlsx(IC, "InformeConsumoGlobalHidranteExcel", D(1, 1), D(31, 12)));
     }
 
     // Job 93: the irrigation Gantt chart, PDF and spreadsheet: the hydrant's name without its
@@ -174,8 +178,9 @@ public class InformesTests
     [Fact]
     public void J93_Gantt()
     {
-        Assert.Contains("H" + Run + " Lopez" + Run + " Gil Ana 8:00 20:00 15 12h 0m " + D(1) + " 08:00 -", Pdf(IC, "InformeGanttVolumen", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, true, "ninguno"));
-        Assert.Contains("H" + Run + " | Lopez" + Run + " Gil Ana  | 8:00 | 20:00 | 15 | 12 | 0 | " + D(1) + " 08:00 - 20:00", Xlsx(IC, "InformeGanttVolumenXLS", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, "ninguno"));
+        string hidrante = "H" + Run + " " + AnaGil;
+        Assert.Contains(hidrante + " 8:00 20:00 15 12h 0m " + D(1) + " 08:00 -", Pdf(IC, "InformeGanttVolumen", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, true, "ninguno"));
+        Assert.Contains("H" + Run + " | " + AnaGil + "  | 8:00 | 20:00 | 15 | 12 | 0 | " + D(1) + " 08:00 - 20:00", Xlsx(IC, "InformeGanttVolumenXLS", "agua", D(1), "00:00", D(3), "00:00", PorUnidad, "ninguno"));
     }
 
     // Job 94: consumption per crop: per hydrant from the meter (readings 100 and 1100, 1000 m3 on
@@ -184,8 +189,7 @@ public class InformesTests
     [Fact]
     public void J94_ConsumoPorCultivo()
     {
-        const string IP = "InformeConsumoPeticionesManager";
-        Assert.Contains("H" + Run + "-08:00 | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
+        Assert.Contains(H + " | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
         foreach (var listado in new[] { "global", "unidad", "linea" })
         {
             Assert.Contains(Cultivo + "  | 2.5 | 648 | 259.2", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", listado));
@@ -193,21 +197,19 @@ public class InformesTests
         }
     }
 
-    // Job 95: quotas (6000 m3/ha: 648 m3 requested and 1000 m3 metered on 2.5 ha leave 5341 m3/ha) and the irrigation
-    // statements by parcel and by line, itemised and totalled.
+    // Job 95: quotas (6000 m3/ha: 648 m3 requested and 1000 m3 metered on 2.5 ha leave 5341
+    // m3/ha) and the irrigation statements by parcel and by line, itemised and totalled.
     [Fact]
     public void J95_CuposYExtractos()
     {
-        const string CM = "InformeConcesionManager";
-        string ana = "usuario.id = " + Ana, nombre = "Lopez" + Run + " Gil Ana";
-        Assert.Contains(nombre + " 2,5 1648 659 0 0 5341", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", ana));
-        Assert.Contains(nombre + " | 2.5 | 1648 | 659 | 0 | 0 | 5341", Xlsx(CM, "InformeCuposXLS", true, "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", ana));
-        string parcela = Pdf(CM, "ExtractoRiegoParcelaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", ana);
-        Assert.Contains("Pagador agua " + nombre, parcela);
+        Assert.Contains(AnaGil + " 2,5 1648 659 0 0 5341", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", DeAna));
+        Assert.Contains(AnaGil + " | 2.5 | 1648 | 659 | 0 | 0 | 5341", Xlsx(CM, "InformeCuposXLS", true, "agua", D(1, 1), D(31, 12), 6000, 50, "nombre", DeAna));
+        string parcela = Pdf(CM, "ExtractoRiegoParcelaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", DeAna);
+        Assert.Contains("Pagador agua " + AnaGil, parcela);
         Assert.Contains(D(1) + " 15,00 1.296 12 648,00", parcela);
-        Assert.Contains("2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoParcelaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, ana));
-        Assert.Contains(D(1) + " 15,00 1.296 12 648,00", Pdf(CM, "ExtractoRiegoLineaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", ana));
-        Assert.Contains(Cultivo + " 2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoLineaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, ana));
+        Assert.Contains("2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoParcelaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, DeAna));
+        Assert.Contains(D(1) + " 15,00 1.296 12 648,00", Pdf(CM, "ExtractoRiegoLineaConcesiones", "agua", D(1, 1), D(31, 12), "", 6000, true, "si", DeAna));
+        Assert.Contains(Cultivo + " 2,5000 1 259,20 259,20 648,00", Pdf(CM, "ExtractoRiegoLineaTotalizado", "agua", D(1, 1), D(31, 12), "", 6000, true, DeAna));
     }
 
     // Job 95 rule: a user whose consumption passes the quota is listed above it, one within the
@@ -215,9 +217,8 @@ public class InformesTests
     [Fact]
     public void J95_UsuariosSobreYCercaDelCupo()
     {
-        string encima = Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", "usuario.id = " + Ana);
-        Assert.Matches(@"(?s)encima del cupo.*Lopez" + Run + ".*próximos al cupo", encima);
-        Assert.Matches(@"(?s)próximos al cupo.*Lopez" + Run + ".*\nCupos", Pdf("InformeConcesionManager", "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", "usuario.id = " + Ana));
+        Assert.Matches(@"(?s)encima del cupo.*" + AnaGil + ".*próximos al cupo", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", DeAna));
+        Assert.Matches(@"(?s)próximos al cupo.*" + AnaGil + ".*\nCupos", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", DeAna));
     }
 
     // Job 96: parcel, owner and area reports. Luis's parcel (1 ha, no hydrant) has its use
@@ -225,13 +226,11 @@ public class InformesTests
     [Fact]
     public void J96_ParcelasPropietariosSuperficies()
     {
-        const string PM = "InformeParcelasManager", EU = "ExpedienteUsuarioManager";
         int luis = Usuario("Luis", "Perez" + Run), suya = NuevaParcela(luis, "13", 1, 0, false, "L" + Run);
-        int retirado = Id("select id from uso where id_parcela = @p0", suya);
-        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", retirado).Valor("return"));
-        string ana = "Lopez" + Run + " Gil Ana", luisa = "Perez" + Run + " Gil Luis", lugar = "Mun " + Run + " Paraje " + Run, suyo = "Mun L" + Run + " Paraje L" + Run;
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", Id("select id from uso where id_parcela = @p0", suya)).Valor("return"));
+        string luisa = "Perez" + Run + " Gil Luis", lugar = "Mun " + Run + " Paraje " + Run, suyo = "Mun L" + Run + " Paraje L" + Run, ambos = Ana + ";" + luis;
         string resumen = Pdf(PM, "ResumenParcelasPdf", "uso.id_usuario_agua = " + Ana);
-        Assert.Contains(" 3,0000 2,5000 0,5000 " + ana + " Paraje " + Run + " Mun " + Run + " " + ana + " Precario", resumen);
+        Assert.Contains(" 3,0000 2,5000 0,5000 " + AnaGil + " Paraje " + Run + " Mun " + Run + " " + AnaGil + " Precario", resumen);
         Assert.Contains("Número Parcelas 1 Total Catastral 3,0000 Total Riego 2,5000 Total Precario 0,5000", resumen);
         string superficie = Pdf(PM, "SuperficieComunidad", "paraje", "pdf");
         Assert.Contains(lugar + " 1 3,0000 2,5000 0,5000", superficie);
@@ -240,23 +239,24 @@ public class InformesTests
         // Parcels and uses by place, of Ana's water uses and of every owner.
         Assert.Contains("Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
         Assert.Contains("Paraje L" + Run + " Nº parcela1 Superficie de usos1 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
-        string parajes = Pdf(PM, "GenerarParcelasParajesPdf", Ana + ";" + luis);
-        Assert.Contains(ana + " Mun " + Run + " 007 00012 0a 3,0000 2,5000 0,5000", parajes);
+        string parajes = Pdf(PM, "GenerarParcelasParajesPdf", ambos);
+        Assert.Contains(AnaGil + " Mun " + Run + " 007 00012 0a 3,0000 2,5000 0,5000", parajes);
         Assert.Contains(luisa + " Mun L" + Run + " 007 00013 0a 1,0000 1,0000 0,0000", parajes);
-        string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", Ana + ";" + luis);
-        Assert.Contains(ana + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
+        string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", ambos);
+        Assert.Contains(AnaGil + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
         Assert.Contains(suyo + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
-        Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | Lopez" + Run + " Gil | Ana | Agrícola | Lopez" + Run + " Gil | Ana", Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
+        string gil = "Lopez" + Run + " Gil | Ana";
+        Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | " + gil + " | Agrícola | " + gil, Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
         Assert.Contains("Mun L" + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
-        // Areas per user, and hectares per user and line (requests' lines only count hydrants without a meter).
-        Assert.Contains(ana + " Mun " + Run + " 3,0000 2,5000 0,5000 1,00", Pdf(EU, "GenerarUsuariosSuperficiesPdf", "usuario_agua", Ana.ToString(), "municipio", true, true, 0));
-        string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", Ana + ";" + luis, "paraje", true, true, true, 0);
-        Assert.Contains(Ana + " | " + ana + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
+        // Areas per user, and hectares per user and line (the requests' ones count hydrants without a meter).
+        Assert.Contains(AnaGil + " Mun " + Run + " 3,0000 2,5000 0,5000 1,00", Pdf(EU, "GenerarUsuariosSuperficiesPdf", "usuario_agua", Ana.ToString(), "municipio", true, true, 0));
+        string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", ambos, "paraje", true, true, true, 0);
+        Assert.Contains(Ana + " | " + AnaGil + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
         Assert.Contains(luis + " | " + luisa + " |  | Paraje L" + Run + " | 1 | 1 | 0 |", superficies);
-        Assert.Contains("UG" + Run + " Linea" + Run + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
-        Assert.Contains("Linea" + Run + " | " + ana + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
-        Assert.Contains("Linea" + Run + " H" + Run + "-08:00 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
-        Assert.Contains("Linea" + Run + " | H" + Run + "-08:00 |  | 2.5", Xlsx(EU, "GenerarHasUsuarioLineaDemandaXLS", "usuario_agua", Ana.ToString()));
+        Assert.Contains(UG + " " + L + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
+        Assert.Contains(L + " | " + AnaGil + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
+        Assert.Contains(L + " " + H + " 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
+        Assert.Contains(L + " | " + H + " |  | 2.5", Xlsx(EU, "GenerarHasUsuarioLineaDemandaXLS", "usuario_agua", Ana.ToString()));
     }
 
     // Job 97: crop reports (Ana's 2.5 ha of maize and 0.5 ha without a crop) by place, by crop,
@@ -264,25 +264,27 @@ public class InformesTests
     [Fact]
     public void J97_CultivosEIne()
     {
-        const string PM = "InformeParcelasManager";
-        string ana = "Lopez" + Run + " Gil Ana", catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", Parcela);
-        string fila = "007 00012 0a H" + Run + "-08:00 Agrícola 2,5000";
-        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosPorUsuario", "usuario_agua", Ana.ToString(), "paraje", Unidad.ToString()));
-        string porCultivo = Pdf(PM, "CultivosPorUsuario", "usuario_agua", Ana.ToString(), "cultivo", Unidad.ToString());
+        string fila = "007 00012 0a " + H + " Agrícola 2,5000", ana = Ana.ToString();
+        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosPorUsuario", "usuario_agua", ana, "paraje", Unidad.ToString()));
+        string porCultivo = Pdf(PM, "CultivosPorUsuario", "usuario_agua", ana, "cultivo", Unidad.ToString());
         Assert.Contains("Cultivo" + Cultivo + " |", porCultivo);
         Assert.Contains(fila + "\nTotal Cultivo 2,5000", porCultivo);
-        string agrupado = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", Ana.ToString(), "linea", Unidad.ToString());
-        Assert.Contains(ana + " | Linea" + Run + " | " + Cultivo + " |  | 2.5\n" + ana + " | Linea" + Run + " | sin cultivo | 0.5", agrupado.Replace("\r", ""));
+        string agrupado = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", ana, "linea", Unidad.ToString());
+        Assert.Contains(AnaGil + " | " + L + " | " + Cultivo + " |  | 2.5\n" + AnaGil + " | " + L + " | sin cultivo | 0.5", agrupado);
         Assert.DoesNotContain("Luis", agrupado);
-        Assert.Matches("UG" + Run + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", Pdf(PM, "CultivosTotalizado", "unidad"));
-        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosReducido", "usuario_agua", Ana.ToString(), Linea.ToString(), "todos", D(1)));
-        Assert.Contains("Paraje " + Run + " | Mun " + Run + " | 007 | 00012 | 0a | " + ana + " | H" + Run + "-08:00 | Agrícola | 2.5 | " + Cultivo,
-            Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", Ana.ToString(), Linea.ToString(), "todos", D(1)));
+        Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", Pdf(PM, "CultivosTotalizado", "unidad"));
+        Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosReducido", "usuario_agua", ana, Linea.ToString(), "todos", D(1)));
+        Assert.Contains("Paraje " + Run + " | Mun " + Run + " | 007 | 00012 | 0a | " + AnaGil + " | " + H + " | Agrícola | 2.5 | " + Cultivo + "\n",
+            Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", ana, Linea.ToString(), "todos", D(1)));
+        // Rules of the reduced list: "sinCultivos" leaves the crop out; "apartirde" keeps the uses sown from that day on.
+        Assert.Contains(" | Agrícola | 2.5 | \n", Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", ana, Linea.ToString(), "sinCultivos", D(1)));
+        Assert.Contains(fila, Pdf(PM, "CultivosReducido", "usuario_agua", ana, Linea.ToString(), "apartirde", D(15, 4)));
+        Assert.DoesNotContain("00012", Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", ana, Linea.ToString(), "apartirde", D(16, 4)));
         string ine = Xlsx(PM, "GenerarXlsParcelasINE");
         Assert.Contains("3 | 2.5 | 0.5 |  | Mun " + Run, ine);
         Assert.Contains("3 | 2.5 | 0 |  | Mun " + Run + " | " + Cultivo + " | ", ine);
-        Assert.Contains("[Parcelas No Ador]\nRef. catastral\nX" + Run + "\nY" + Run, Xlsx(PM, "GenerarXlsParcelasSIGNoAdor", "X" + Run + ",Y" + Run).Replace("\r", ""));
-        Assert.Contains(catastro + " | 2.5 | " + Cultivo + " | 0 | 0 | 0", Xlsx(PM, "GenerarNHXLS"));
+        Assert.Contains("[Parcelas No Ador]\nRef. catastral\nX" + Run + "\nY" + Run, Xlsx(PM, "GenerarXlsParcelasSIGNoAdor", "X" + Run + ",Y" + Run));
+        Assert.Contains(Db.Scalar("select id_catastro from parcela where id = @p0", Parcela) + " | 2.5 | " + Cultivo + " | 0 | 0 | 0", Xlsx(PM, "GenerarNHXLS"));
     }
 
     // Job 98: the management indicators and the GIS query, read before and after Eva's parcel
@@ -299,26 +301,25 @@ public class InformesTests
         Concesion(uso, 2, "08:00", "10:00", 100, 2);
         Db.Scalar("insert into consumo_uso_contador (id_uso, volumen_consumo, fecha_inicio, fecha_fin) values (@p0, 300, @p1, @p1)", uso, new DateTime(Anyo, 6, 2));
         var despues = Indicadores();
-        // Every figure but the averages moves by Eva's area, water or user.
-        string ha = sup.ToString(System.Globalization.CultureInfo.InvariantCulture);
-        var esperado = new[] { "Cultivo.AguaAcequiasCultivoAgricola=100", "Cultivo.AguaPresionCultivoAgricola=300", "Cultivo.SuperficieCultivoAgricola=" + ha,
-            "Superficie.SuperficieComunidad=" + ha, "Superficie.SuperficieComunidadPlenoDerecho=" + ha, "Superficie.SuperficieEnRiegoCultivos=" + ha,
-            "UsoAgricola.SuperficieRegadaAcequia=" + ha, "UsoAgricola.SuperficieRegadaTuberia=" + ha, "UsoAgricola.VolumenRegadaAcequia=100", "UsoAgricola.VolumenRegadaTuberia=300",
-            "Usuario.UsuariosAguaAgricolas=1", "Usuario.UsuariosArrendatariosAgricolas=1", "Usuario.UsuariosGastosAgricolas=1", "Usuario.UsuariosTotales=1",
-            "VolumenContadores.AguaValidadaAgricolaPorTuberias=300", "VolumenContadores.AguaValidadaTotalPorTuberias=300", "VolumenContadores.SuperficieAgricolaPorTuberiasRegada=" + ha,
-            "VolumenPeticiones.AguaValidadaAgricolaPorAcequias=100", "VolumenPeticiones.AguaValidadaTotalPorAcequias=100", "VolumenPeticiones.SuperficeAgricolaPorAcequiasRegada=" + ha };
+        // Every figure but the averages moves by Eva's area (S), water or user.
+        var esperado = ("Cultivo.AguaAcequiasCultivoAgricola=100 Cultivo.AguaPresionCultivoAgricola=300 Cultivo.SuperficieCultivoAgricola=S Superficie.SuperficieComunidad=S "
+            + "Superficie.SuperficieComunidadPlenoDerecho=S Superficie.SuperficieEnRiegoCultivos=S UsoAgricola.SuperficieRegadaAcequia=S UsoAgricola.SuperficieRegadaTuberia=S "
+            + "UsoAgricola.VolumenRegadaAcequia=100 UsoAgricola.VolumenRegadaTuberia=300 Usuario.UsuariosAguaAgricolas=1 Usuario.UsuariosArrendatariosAgricolas=1 "
+            + "Usuario.UsuariosGastosAgricolas=1 Usuario.UsuariosTotales=1 VolumenContadores.AguaValidadaAgricolaPorTuberias=300 VolumenContadores.AguaValidadaTotalPorTuberias=300 "
+            + "VolumenContadores.SuperficieAgricolaPorTuberiasRegada=S VolumenPeticiones.AguaValidadaAgricolaPorAcequias=100 VolumenPeticiones.AguaValidadaTotalPorAcequias=100 "
+            + "VolumenPeticiones.SuperficeAgricolaPorAcequiasRegada=S").Replace("=S", "=" + sup.ToString(Inv)).Split(' ');
         Assert.Equal(esperado.OrderBy(c => c, StringComparer.Ordinal), despues.Where(d => Math.Abs(d.Value - antes[d.Key]) > 1e-9 && !d.Key.Contains("Media") && !d.Key.StartsWith("UsoAgricola.AguaValidada"))
-            .Select(d => d.Key + "=" + Math.Round(d.Value - antes[d.Key], 4).ToString(System.Globalization.CultureInfo.InvariantCulture)).OrderBy(c => c, StringComparer.Ordinal));
+            .Select(d => d.Key + "=" + Math.Round(d.Value - antes[d.Key], 4).ToString(Inv)).OrderBy(c => c, StringComparer.Ordinal));
         // The GIS query gives the parcel's 400 m3 over its area.
         string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
         var sig = Soap.Call("ConsultaSigManager", "ConsumoHectarea").Descendants().First(e => e.Name.LocalName == "A_idCatastro" && e.Value == catastro).Parent;
-        Assert.Equal(400 / sup, double.Parse(sig.Valor("A_consumoHectarea"), System.Globalization.CultureInfo.InvariantCulture), 6);
+        Assert.Equal(400 / sup, double.Parse(sig.Valor("A_consumoHectarea"), Inv), 6);
     }
 
     // Every figure of the indicators, named by the method that gave it.
-    static System.Collections.Generic.Dictionary<string, double> Indicadores()
+    static Dictionary<string, double> Indicadores()
     {
-        var r = new System.Collections.Generic.Dictionary<string, double>();
+        var r = new Dictionary<string, double>();
         foreach (var l in new[] { "IndicadorCultivoManager LoadIndicadorCultivo", "IndicadorSuperficieManager LoadIndicadorSuperficie", "IndicadorUsoAgricolaManager LoadIndicadorUsoAgricola",
             "IndicadorUsuarioManager LoadIndicadorUsuario", "IndicadorVolumenAguaManager LoadIndicadorVolumenContadores", "IndicadorVolumenAguaManager LoadIndicadorVolumenPeticiones" })
         {
@@ -326,7 +327,7 @@ public class InformesTests
             var cuerpo = m[1] == "LoadIndicadorCultivo" ? Soap.Call(m[0], m[1], 1) : Soap.Call(m[0], m[1]);
             double v;
             foreach (var e in cuerpo.Descendants().Where(e => !e.HasElements))
-                if (double.TryParse(e.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v))
+                if (double.TryParse(e.Value, NumberStyles.Float, Inv, out v))
                     r[m[1].Substring(13) + "." + e.Name.LocalName] = v;
         }
         return r;
