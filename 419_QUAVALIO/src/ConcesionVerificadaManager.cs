@@ -252,7 +252,7 @@ namespace QUAVALIO
 			Concesion conces2_unitario;
 			ConcesionVerificada concesion;
 			
-			foreach (Concesion item in conces){
+			foreach (Concesion item in conces ?? new Concesion[0]){
 				conces2_unitario = item;
 				concesion = new ConcesionVerificada();
 				
@@ -264,6 +264,7 @@ namespace QUAVALIO
 				Boolean salvadoUsos;
 				
 				int cont=0;
+				conces2_unitario.LoadUsosPorConcesion();
 				RelConcesionUso[] Usos = conces2_unitario.GetUsosPorConcesion();
 				
 				Boolean consumoIgual;
