@@ -182,7 +182,7 @@ CREATE TABLE historico_parcelas (
 
 CREATE TABLE usuario (
     id                         serial PRIMARY KEY,
-    administracion             boolean,
+    administracion             boolean DEFAULT false,
     agua_cupo_mas              integer DEFAULT 0,
     agua_cupo_menos            integer DEFAULT 0,
     apellido1                  text,
@@ -192,8 +192,8 @@ CREATE TABLE usuario (
     codigo_usuario             integer,
     deuda                      numeric DEFAULT 0,
     email                      text,
-    emitir_factura_electronica boolean,
-    esmoroso                   boolean,
+    emitir_factura_electronica boolean DEFAULT false,
+    esmoroso                   boolean DEFAULT false,
     fecha_moroso               date,
     horascompensacion          numeric,
     id_contable                text,

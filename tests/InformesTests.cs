@@ -21,17 +21,18 @@ public class InformesTests
 {
     static readonly string Run = Guid.NewGuid().ToString("N").Substring(0, 6);
     static readonly int Anyo = 2100 + new Random().Next(800);
+    static readonly string AnaGil = "Lopez" + Run + " Gil Ana", UG = "UG" + Run, L = "Linea" + Run, H = "H" + Run + "-08:00";
     static readonly int Provincia = Id("insert into provincia (nombre, codigo_catastral) values (@p0, '46') returning id", "Prov " + Run);
     static readonly int Municipio = Id("insert into municipio (nombre, codigo_catastral, id_provincia) values (@p0, @p1, @p2) returning id", "Mun " + Run, new Random().Next(10000, 99999).ToString(), Provincia);
     static readonly int Paraje = Id("insert into paraje (nombre) values (@p0) returning id", "Paraje " + Run);
     static readonly int Ana = Usuario("Ana", "Lopez" + Run);
     static readonly int Unidad = Id("insert into unidad_gestion (nombre, cupo, caudal_max, horas_servicio, hora_comienzo, hora_fin, hora_inicio_che, tipo, niveles_contadores) values (@p0, 6000, 100, 24, '00:00', '23:59', '08:00', 'presion', 1) returning id", "UG" + Run);
-    static readonly int Linea = Id("insert into linea_hidraulica (nombre, id_unidad_gestion) values (@p0, @p1) returning id", "Linea" + Run, Unidad);
+    static readonly int Linea = Id("insert into linea_hidraulica (nombre, tipo_linea, id_elemento_red, id_material, id_unidad_gestion, pos_x_nodo, pos_y_nodo) select @p0, 'canal', "
+        + "(select min(id) from elemento_red_hidraulica), (select min(id) from material_elemento_red), @p1, 0, 0 returning id", L, Unidad);
     static readonly int Hidrante = NuevoHidrante();
     static readonly string Cultivo = "Maíz";
     static readonly int Parcela, Agricola;
     static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
-    static readonly string AnaGil = "Lopez" + Run + " Gil Ana", UG = "UG" + Run, L = "Linea" + Run, H = "H" + Run + "-08:00";
     static DateTime ultimo;
 
     static InformesTests()
@@ -63,8 +64,9 @@ public class InformesTests
     {
         Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
-        Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion) values (@p0, false, false, false)", secundario);
-        return Id("insert into punto_hidrante (nombre, id_secundario_toma, contador, limitador_caudal, regulador_presion, orden_hidrante, hora_inicio, hora_fin) values (@p0, @p1, false, false, false, 1, '08:00', '20:00') returning id", "H" + Run + "-08:00", secundario);
+        Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion, caudal_maximo, presion_maxima, presion_nominal) values (@p0, false, false, false, 0.02, 10, 5)", secundario);
+        return Id("insert into punto_hidrante (nombre, nombre_telecontrol, descripcion, id_secundario_toma, contador, limitador_caudal, regulador_presion, caudal_maximo, presion_maxima, presion_nominal, "
+            + "orden_hidrante, tipo_hidrante, tipo_lectura, hora_inicio, hora_fin) values (@p0, @p0, 'hidrante', @p1, false, false, false, 0.02, 10, 5, 1, 'riego', 'manual', '08:00', '20:00') returning id", H, secundario);
     }
     // A parcel through the manager, with its uses watered from the hydrant or from none; the
     // other tests' parcels lie in a municipality and place of their own.

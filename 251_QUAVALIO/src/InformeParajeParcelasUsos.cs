@@ -313,6 +313,7 @@ namespace QUAVALIO
 				lista_parcelas.SetWhere("id_paraje = " + paraje.GetId());
 				lista_parcelas.EjecutaSelect();
 				Parcela[] parcelas = lista_parcelas.LoadParcelas();
+				if (parcelas == null) continue; // a place without parcels (the list gives null)
 				array_usos_agricolas = new ArrayList();
 				array_usos_industriales = new ArrayList();
 				array_usos_ganaderos = new ArrayList();
