@@ -58,7 +58,7 @@ namespace QUAVALIO
             this.pdf_documento = new Pdf();
         }
         /// <summary>
-        /// Returns the agricultural uses attached to one hydrant, through the uso table.
+        /// Returns the agricultural uses attached to one hydrant, through rel_hidrante_parcela.
         /// </summary>
         private UsoAgricola[] GenerarUsosAgricolasByPuntoHidrante(int? id)
         {
