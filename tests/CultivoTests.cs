@@ -5,11 +5,12 @@ using Xunit;
 public class CultivoTests
 {
     // Issue 7: the crop as a database record, through CultivoManager: saved, loaded by id and by
-    // name, renamed, deleted; a deleted crop no longer loads.
+    // name (any of the spellings the code matches: here all lower case), updated, deleted; a deleted
+    // crop no longer loads.
     [Fact]
     public void Crop_SavedLoadedUpdatedDeleted()
     {
-        string nombre = "Almendro " + Guid.NewGuid().ToString("N").Substring(0, 6);
+        string nombre = "Almendro " + (Environment.TickCount & 0xFFFFFF);
         string id = Soap.Call("CultivoManager", "SaveCultivo", nombre, "frutal", "AL1").Valor("Id");
         var cargado = Soap.Call("CultivoManager", "LoadCultivoById", int.Parse(id));
         Assert.Equal(new[] { nombre, "frutal", "AL1" }, new[] { cargado.Valor("Nombre"), cargado.Valor("Descripcion"), cargado.Valor("IdPac") });
