@@ -182,7 +182,7 @@ CREATE TABLE historico_parcelas (
 
 CREATE TABLE usuario (
     id                         serial PRIMARY KEY,
-    administracion             boolean,
+    administracion             boolean DEFAULT false,
     agua_cupo_mas              integer DEFAULT 0,
     agua_cupo_menos            integer DEFAULT 0,
     apellido1                  text,
@@ -192,8 +192,8 @@ CREATE TABLE usuario (
     codigo_usuario             integer,
     deuda                      numeric DEFAULT 0,
     email                      text,
-    emitir_factura_electronica boolean,
-    esmoroso                   boolean,
+    emitir_factura_electronica boolean DEFAULT false,
+    esmoroso                   boolean DEFAULT false,
     fecha_moroso               date,
     horascompensacion          numeric,
     id_contable                text,
@@ -901,19 +901,19 @@ CREATE TABLE secundario_ventosa (
 CREATE TABLE punto_hidrante (
     id                 serial PRIMARY KEY,
     caudal_maximo      numeric,
-    contador           boolean,
+    contador           boolean DEFAULT false,
     descripcion        text,
     hora_fin           text,
     hora_inicio        text,
     id_recorrido       integer,
     id_secundario_toma integer,
-    limitador_caudal   boolean,
+    limitador_caudal   boolean DEFAULT false,
     nombre             text,
     nombre_telecontrol text,
     orden_hidrante     integer,
     presion_maxima     numeric,
     presion_nominal    numeric,
-    regulador_presion  boolean,
+    regulador_presion  boolean DEFAULT false,
     tipo_hidrante      text,
     tipo_lectura       text
 );

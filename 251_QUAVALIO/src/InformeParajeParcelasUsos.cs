@@ -270,6 +270,7 @@ namespace QUAVALIO
 			string path_salida = Utilidades.GetPathTmp() + "TmpParajeParcelasUso" + random + ".pdf";
 			// The document has to be opened before any table is created on it.
 			pdf_documento.CrearPdf(path_salida);
+			pdf_documento.AbrirPdf();
 			
 			Comunidad comunidad = new Comunidad();
 			comunidad.LoadComunidad();
@@ -312,6 +313,7 @@ namespace QUAVALIO
 				lista_parcelas.SetWhere("id_paraje = " + paraje.GetId());
 				lista_parcelas.EjecutaSelect();
 				Parcela[] parcelas = lista_parcelas.LoadParcelas();
+				if (parcelas == null) continue; // a place without parcels (the list gives null)
 				array_usos_agricolas = new ArrayList();
 				array_usos_industriales = new ArrayList();
 				array_usos_ganaderos = new ArrayList();
