@@ -20,4 +20,14 @@ public class CultivoTests
         Assert.Equal("true", Soap.Call("CultivoManager", "DeleteCultivo", int.Parse(id)).Valor("return"));
         Assert.Contains("Cultivo-LoadCultivo-int?-2", Soap.Call("CultivoManager", "LoadCultivoById", int.Parse(id)).Valores("item"));
     }
+
+    // Issue 7: per-irrigated-hectare charges are listed through ListaGastoHaRiego.
+    [Fact]
+    public void HaRiegoCharges_ListedThroughTheirList()
+    {
+        string nombre = "Ha riego " + (Environment.TickCount & 0xFFFFFF);
+        string id = Soap.Call("GastoHaRiegoManager", "SaveGastoHaRiego", "601", nombre, "por ha", 3.5, "01/03/2024", "30/09/2024", "mediasuperior").Valor("Id");
+        var lista = Soap.Call("GastoHaRiegoManager", "GetLista", "id = " + id);
+        Assert.Equal(new[] { nombre, "3.5" }, new[] { lista.Valor("Nombre"), lista.Valor("Precio") });
+    }
 }
