@@ -127,9 +127,10 @@ namespace Servidor
                 catch (Exception e) { fallo = e; }
             }
             if (fallo != null)
+            {
                 Console.Error.WriteLine(metodo.DeclaringType.Name + "." + metodo.Name + ": " + fallo);
-            if (fallo != null)
                 responseStream = Escribir(metodo, new SoapFault("Server", " **** " + fallo.GetType() + " - " + fallo.Message, null, null));
+            }
             responseHeaders = new TransportHeaders();
             responseHeaders["Content-Type"] = "text/xml; charset=\"utf-8\"";
             if (fallo != null) responseHeaders["__HttpStatusCode"] = "500";
