@@ -8,6 +8,7 @@ using System.Text;
 using System.Xml.Linq;
 using OfficeOpenXml;
 using Xunit;
+using static Salidas;
 
 // Jobs 56-70: water requests, concessions, vouchers, web portal and telecontrol, CADOR. The
 // network they hang from (unit, intake line, hydrant, a user with two uses of 2 and 1 ha) is made
@@ -81,14 +82,11 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     static XElement S(string m, params object[] a) { return RedRiego.S(m, a); }
     static string R(string m, params object[] a) { return S(m, a).Valor("return"); }
     static void T(string m, params object[] a) { Assert.Equal("true", R(m, a)); }
-    static string Tmp(string f) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", f.Substring(f.LastIndexOfAny(new[] { '\\', '/' }) + 1)); }
     static string Xml(string f) { return File.ReadAllText(Tmp(f)); }
     // The PDF's text laid out, a table row a line, without blanks.
     static string Pdf(string f)
     {
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(f) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string t = p.StandardOutput.ReadToEnd(); p.WaitForExit();
-        return string.Join("\n", t.Split('\n').Select(l => string.Concat(l.Where(c => !char.IsWhiteSpace(c)))));
+        return string.Join("\n", TextoPdf(f).Split('\n').Select(l => string.Concat(l.Where(c => !char.IsWhiteSpace(c)))));
     }
     static decimal Rel(int c, int uso) { return D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1", c, uso); }
     static int[] IdT(XElement e) { return new[] { int.Parse(e.Valor("Id")), int.Parse(e.Valor("Transaccion")) }; }

@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Xml.Linq;
 using OfficeOpenXml;
 using Xunit;
+using static Salidas;
 
 // Jobs 44-55: hydrant and intake meters, readings, consumption and its reports.
 [Collection("servidor")]
@@ -22,7 +23,6 @@ public class ContadoresTests
     static string[] Errores(XElement r) { return r.Valores("item").ToArray(); }
     const string Lph = "LecturaPuntoHidrante-SaveLecturaPuntoHidrante-";
     static string Ret(string m, string metodo, params object[] a) { return Soap.Call(m, metodo, a).Valor("return"); }
-    static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", Path.GetFileName(nombre.Replace('\\', '/'))); }
     static string Upload(string nombre) { return Path.Combine(Servidor.Raiz, "upload", nombre); }
 
     // The network a hydrant hangs from: management unit, line and an intake on it (a new intake
@@ -99,14 +99,6 @@ public class ContadoresTests
     }
     static double[] Lecturas(int contador) { return Lista("lectura_contador", "lectura_punto_hidrante", "id_contador_punto_hidrante", contador); }
     static double[] Consumos(int uso) { return Lista("volumen_consumo", "consumo_uso_contador", "id_uso", uso); }
-
-    static string Pdf(string nombre)
-    {
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(nombre) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string texto = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return texto;
-    }
 
     // The rows of a generated workbook's first sheet, as text.
     static string[][] Filas(string nombre)
@@ -194,7 +186,7 @@ public class ContadoresTests
                 for (int col = 0; col < 3; col++) hoja.Cells[f + 1, col + 1].Value = filas[f, col];
             libro.Save();
         }
-        string informe = Pdf(Ret(LPH, "ImportarLecturasPuntoHidranteXLS", fichero));
+        string informe = TextoPdf(Ret(LPH, "ImportarLecturasPuntoHidranteXLS", fichero));
         Assert.Equal(new double[] { 100, 150 }, Lecturas(c1));
         Assert.Equal(new double[] { 500 }, Lecturas(c2));
         foreach (string fila in new[] { bien + " +Bien grabada", baja + " +Fallo al grabar", "No" + bien + " +No Existe", bien + " +No tiene", "Celda Sin Hidrante +No Existe" })
@@ -203,7 +195,7 @@ public class ContadoresTests
 
         File.Copy(Upload(fichero), Tmp(fichero));
         System.Threading.Thread.Sleep(1000); // the report's name has the second of its start
-        Assert.Contains("No existe el fichero XLS en el directorio de carga", Pdf(Ret(LPH, "ImportarLecturasPuntoHidranteXLS", "..\\Ejecutable\\Tmp\\" + fichero)));
+        Assert.Contains("No existe el fichero XLS en el directorio de carga", TextoPdf(Ret(LPH, "ImportarLecturasPuntoHidranteXLS", "..\\Ejecutable\\Tmp\\" + fichero)));
         Assert.Equal(2, Lecturas(c1).Length);
         File.Delete(Upload(fichero));
     }
@@ -422,8 +414,8 @@ public class ContadoresTests
         Assert.Contains(todas, f => f.Take(5).SequenceEqual(new[] { nombre, "01/02/2005", "100", "01/03/2005", "400" }));
         Assert.Contains(Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "ultima", false, true, false, false)), f => f[0] == nombre && f[1] == "400");
 
-        Assert.Matches(nombre + @"\s+\S+\s+01/02/2005.*100\s+01/03/2005.*400\s+300", Pdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", h, 1)));
-        Assert.Contains(nombre, Pdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", linea, 2)));
+        Assert.Matches(nombre + @"\s+\S+\s+01/02/2005.*100\s+01/03/2005.*400\s+300", TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", h, 1)));
+        Assert.Contains(nombre, TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", linea, 2)));
 
         var usos = Filas(Ret(ICC, "InformeExcelHidranteConsumoCultivos", "01/01/2005", "31/12/2005", unidad, "hidrante", false, "01/01/2005"));
         Assert.Equal(3, usos.Length);

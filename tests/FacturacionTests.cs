@@ -9,6 +9,7 @@ using System.Security.Cryptography.Xml;
 using System.Xml;
 using System.Xml.Linq;
 using Xunit;
+using static Salidas;
 
 // Jobs 71-89 (JOBS.md G, charges and billing) with the tests of issues 5 (Facturae) and 6 (SEPA),
 // through SOAP on the running server. Each test makes its own users, parcels and charges.
@@ -30,26 +31,9 @@ public class FacturacionTests
     static int N(string m, string metodo, params object[] a) { return IdDe(C(m, metodo, a)); }
     static void Ok(string m, string metodo, params object[] a) { Assert.Equal("true", R(m, metodo, a)); }
     static string[] Errores(XElement r) { return r.Valores("item"); }
-    static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
     static int Transaccion() { return int.Parse(R("FacturacionManager", "ComenzarTransaccion")); }
 
-    // The rows of an ArrayList of Hashtables in a reply (keys and values referenced by id).
-    static List<Dictionary<string, string>> Filas(XElement r)
-    {
-        var porId = r.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => e.Attribute("id").Value);
-        Func<XElement, XElement> d = e => e.Attribute("href") == null ? e : porId[e.Attribute("href").Value.Substring(1)];
-        return r.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h => d(h.Element("Keys")).Elements().Select(k => d(k).Value)
-            .Zip(d(h.Element("Values")).Elements().Select(v => d(v).Value), (k, v) => new { k, v }).ToDictionary(x => x.k, x => x.v)).ToList();
-    }
     static string Campo(XElement r, string clave) { return Filas(r)[0][clave]; }
-
-    static string TextoPdf(string fichero)
-    {
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(fichero) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string texto = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return texto;
-    }
 
     static string municipio, sector, suelo;
     static string Municipio()

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Xml.Linq;
 using OfficeOpenXml;
 using Xunit;
+using static Salidas;
 
 // Jobs 90-98 (JOBS.md): consumption, quota, parcel and crop reports, indicators. Each report is
 // made on the running server through SOAP as a client does and read back from Ejecutable/Tmp.
@@ -98,16 +99,13 @@ public class InformesTests
         ultimo = DateTime.Now;
         string nombre = r.Valor("return");
         Assert.True(nombre != null, manager + "." + metodo + ": " + r.Valor("faultstring"));
-        string ruta = Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre.Substring(nombre.LastIndexOf('\\') + 1));
+        string ruta = Tmp(nombre);
         Assert.True(File.Exists(ruta), ruta);
         return ruta;
     }
     static string Pdf(string manager, string metodo, params object[] a)
     {
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Fichero(manager, metodo, a) + "\" -") { RedirectStandardOutput = true, UseShellExecute = false });
-        string texto = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return Regex.Replace(texto, " +", " ");
+        return Regex.Replace(TextoPdf(Fichero(manager, metodo, a)), " +", " ");
     }
     // Every sheet's rows, one line each: cells joined by " | ", numbers in invariant form.
     static string Xlsx(string manager, string metodo, params object[] a)

@@ -12,6 +12,7 @@ using System.Runtime.Remoting.Channels.Http;
 using System.Xml.Linq;
 using QUAVALIO;
 using Xunit;
+using static Salidas;
 
 // The two weather services the jobs download from, started on 127.0.0.1 from stubs/ (the ports of
 // Ejecutable/HelloRegante_conf.xml and NecesidadesHidricas_conf.xml) unless they already listen.
@@ -68,20 +69,6 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         return Soap.Call("RelEstacionCultivoManager", "SaveRelEstacionCultivo", cultivo, estacion, 100, 120, 150, 200, 230, 260, 0.3, 1.15, 0.5, 1.0, 0.95, 1.0);
     }
 
-    // The rows of a reply that holds a list of Hashtables (column -> value), as a client reads them.
-    static Hashtable[] Filas(XElement cuerpo)
-    {
-        var porId = cuerpo.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => "#" + e.Attribute("id").Value);
-        Func<XElement, string[]> items = e => porId[e.Attribute("href").Value].Elements()
-            .Select(i => i.Attribute("href") != null ? porId[i.Attribute("href").Value].Value : i.Value).ToArray();
-        return cuerpo.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h =>
-        {
-            var fila = new Hashtable();
-            string[] claves = items(h.Element("Keys")), valores = items(h.Element("Values"));
-            for (int i = 0; i < claves.Length; i++) fila[claves[i]] = valores[i];
-            return fila;
-        }).ToArray();
-    }
 
     // The library's SQLite file, read and changed as the library keeps it.
     static string Sqlite(string sql, params object[] a)

@@ -10,6 +10,7 @@ using System.Xml.Linq;
 using OfficeOpenXml;
 using QUAVALIO;
 using Xunit;
+using static Salidas;
 
 // Jobs 35-43: management units, the network of lines and its tree, secondary elements, hydrants,
 // their parcels and uses, meter-reading routes, hydrant formulas and the network reports.
@@ -102,8 +103,6 @@ public class RedTests
             + "select 'Agrícola', id, id_usuario_propietario, id_usuario_propietario, id_usuario_propietario, current_date from parcela where id = @p0 returning id), "
             + "a as (insert into uso_activo (id_uso) select id from u) insert into uso_agricola (id_uso, superficie) select id, 2 from u returning id_uso", parcela);
     }
-
-    static string Tmp(string fichero) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", Path.GetFileName(fichero.Replace('\\', '/'))); }
 
     // Job 35: a management unit is saved, updated (its end hour follows start + hours) and listed,
     // with the canal/pipe lines it holds and the CHE zones it can belong to.
@@ -418,9 +417,7 @@ public class RedTests
         Hid("AddUsoHidrante", Uso(servida), h);
 
         string pdf = Soap.Call("InformesRedHidraulicaManager", "UnidadLineaPropietarioParcelasPdf", false, "").Valor("return");
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(pdf) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string texto = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
+        string texto = TextoPdf(pdf);
         Assert.Contains("Unidad: Unidad " + s, texto);
         Assert.Contains("Línea Hidraulica: Canal " + s, texto);
         Assert.Contains("Propietario: Gil" + s + " Sanz Ana", texto);

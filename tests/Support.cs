@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -108,5 +109,34 @@ public static class Db
             for (int i = 0; i < valores.Length; i++) cmd.Parameters.AddWithValue("p" + i, valores[i]);
             return cmd.ExecuteScalar();
         }
+    }
+}
+
+// What the reports leave and the lists answer: a generated file's place in Ejecutable/Tmp (the name
+// as the server returns it, with or without its folder), a PDF's text laid out by pdftotext, and the
+// rows of a reply that holds Hashtables (keys and values referenced by id).
+public static class Salidas
+{
+    public static string Tmp(string nombre)
+    {
+        return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", Path.GetFileName(nombre.Replace('\\', '/')));
+    }
+
+    public static string TextoPdf(string nombre)
+    {
+        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(nombre) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string texto = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return texto;
+    }
+
+    public static List<Dictionary<string, string>> Filas(XElement cuerpo)
+    {
+        var porId = cuerpo.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => e.Attribute("id").Value);
+        Func<XElement, XElement> r = e => e.Attribute("href") == null ? e : porId[e.Attribute("href").Value.Substring(1)];
+        return cuerpo.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h =>
+            r(h.Element("Keys")).Elements().Select(k => r(k).Value)
+                .Zip(r(h.Element("Values")).Elements().Select(v => r(v).Value), (k, v) => new { k, v })
+                .ToDictionary(x => x.k, x => x.v)).ToList();
     }
 }

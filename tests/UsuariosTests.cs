@@ -9,6 +9,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using OfficeOpenXml;
 using Xunit;
+using static Salidas;
 
 // Jobs 11-22 (irrigators, banks, debtors, votes) and the tests of issue 4 (ExcelUsuarios) and
 // issue 8 (Nif), called as a remoting client calls the managers. Every test makes its own users
@@ -61,26 +62,7 @@ public class UsuariosTests
     static XElement U(string metodo, params object[] args) { return Soap.Call("UsuarioManager", metodo, args); }
     static XElement E(string metodo, params object[] args) { return Soap.Call("ExpedienteUsuarioManager", metodo, args); }
     static string Errores(XElement r) { return string.Join(" ", r.Valores("item")); }
-    static string Tmp(string nombre) { return Path.Combine(Servidor.Raiz, "Ejecutable", "Tmp", nombre); }
 
-    static string TextoPdf(string nombre)
-    {
-        var p = Process.Start(new ProcessStartInfo("pdftotext", "-layout \"" + Tmp(nombre) + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string texto = p.StandardOutput.ReadToEnd();
-        p.WaitForExit();
-        return texto;
-    }
-
-    // The rows of an ArrayList of Hashtables in a SOAP reply (keys and values are referenced by id).
-    static List<Dictionary<string, string>> Filas(XElement cuerpo)
-    {
-        var porId = cuerpo.Descendants().Where(e => e.Attribute("id") != null).ToDictionary(e => e.Attribute("id").Value);
-        Func<XElement, XElement> r = e => e.Attribute("href") == null ? e : porId[e.Attribute("href").Value.Substring(1)];
-        return cuerpo.Descendants().Where(e => e.Name.LocalName == "Hashtable").Select(h =>
-            r(h.Element("Keys")).Elements().Select(k => r(k).Value)
-                .Zip(r(h.Element("Values")).Elements().Select(v => r(v).Value), (k, v) => new { k, v })
-                .ToDictionary(x => x.k, x => x.v)).ToList();
-    }
 
     // Job 11: the next code, save, load by id, code and NIF, update, delete.
     [Fact]
