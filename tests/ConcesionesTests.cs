@@ -11,7 +11,7 @@ using Xunit;
 using static Salidas;
 
 // Jobs 56-70: water requests, concessions, vouchers, web portal and telecontrol, CADOR. The
-// network they hang from (unit, intake line, hydrant, a user with two uses of 2 and 1 ha) is made
+// network they hang from (unit, intake line, hydrant, a user with two uses: 2 ha of maize, 1 ha of alfalfa) is made
 // once through the managers; each test uses its own year so that their dates never overlap.
 public sealed class RedRiego : IDisposable
 {
@@ -48,16 +48,17 @@ public sealed class RedRiego : IDisposable
         Codigo = new Random().Next(100000, 999999);
         Usuario = SId("Usuario.SaveUsuario", Codigo.ToString(), "1", "Ana", "Riego" + N, "Gil", "c", mun.ToString(), "12345678Z", "50001", "", "", 0.0, 0.0, 0.0, "", "", false, false);
         // Each parcel (SaveParcela makes its agricultural use) served by the hydrant: the use stores the hydrant-parcel link.
-        Func<string, double, int> uso = (parcela, ha) =>
+        Func<string, double, string, int> uso = (parcela, ha, cultivo) =>
         {
             int p = SId("Parcela.SaveParcela", Usuario.ToString(), sitio[0], sitio[1], mun.ToString(), sitio[2], parcela, "1", "a", ha, ha, "", "", 0.0, "");
             S("PuntoHidrante.SaveRelHidranteParcela", p, Hidrante);
             int u = Id("select id from uso where id_parcela = @p0", p), rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", p);
             S("UsoAgricola.UpdateUsoAgricola", u, 0.0, "", p.ToString(), rel.ToString(), ha, Usuario.ToString(), Usuario.ToString(), Usuario.ToString());
+            S("UsoCultivo.UpdateUsoCultivoAgricola", u.ToString(), cultivo, ""); // a crop of the water-needs library (cultivos_ador.db)
             return u;
         };
-        Uso1 = uso("1", 2.0);
-        Uso2 = uso("2", 1.0);
+        Uso1 = uso("1", 2.0, "1");
+        Uso2 = uso("2", 1.0, "2");
 
         var l = new TcpListener(IPAddress.Loopback, 0); l.Start(); int puerto = ((IPEndPoint)l.LocalEndpoint).Port; l.Stop();
         web = Process.Start(new ProcessStartInfo("python3", Path.Combine(Servidor.Raiz, "stubs", "riegosweb", "riegosweb.py") + " " + puerto) { UseShellExecute = false });
@@ -221,14 +222,21 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     [Fact]
     public void J63_ImprimirVales()
     {
+        // Two requests of 100 m3 asked on 10 March, each shared 60/40 between the maize and the alfalfa use.
         Peticion("10/03/2047", "11/03/2047");
+        Peticion("10/03/2047", "12/03/2047");
         Concesion("12/03/2047", "12/03/2047", "V63" + r.N);
-        object[] filtro = { "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "", "" };
+        object[] filtro = { "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_peticion", "10/03/2047" };
         string vale = Pdf(R("InformeVale.GenerarPdf", filtro));
         Assert.Contains("AnaRiego" + r.N + "Gil", vale);
         Assert.Contains("fin11/03/2047", vale);
-        Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", Pdf(R("InformeVale.GenerarPdfFechaPeticion", filtro)));
-        Assert.Contains("UG" + r.N + "10/03/2047", Pdf(R("InformeVale.GenerarPdfHorizontal", filtro)));
+        Assert.Contains("00001AgrícolaMaíz60\n00002AgrícolaAlfalfa40", vale);
+        string fechas = Pdf(R("InformeVale.GenerarPdfFechaPeticion", filtro));
+        Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", fechas);
+        Assert.Contains("Consumo200\nTotal(m3)", fechas);
+        string listado = Pdf(R("InformeVale.GenerarPdfHorizontal", filtro));
+        Assert.Contains("UG" + r.N + "10/03/2047", listado);
+        Assert.Contains("11/03/204720:00:00864001000100", listado);
         Assert.Contains("V63" + r.N + "300", Pdf(R("InformeValeConcesion.GenerarPdf", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "", "", "", "", "", "", "", "", 2, 2, "ninguno")));
         Assert.Contains("V63" + r.N + "Riego" + r.N + "GilAna12/03/2047300", Pdf(R("InformeValeConcesion.InformeValesAgrupadosPDF", "V63" + r.N, "V63" + r.N, "usuario_agua")));
     }
@@ -271,21 +279,21 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     [Fact]
     public void J66_CaudalYConsumoDeTelecontrol()
     {
-        // Flow = NIVEL*2 (job 42's formula); level 100 every two hours over a 4-hour concession.
+        // Flow = NIVEL*2 (job 42's formula); level 151.25 every two hours over a 4-hour concession.
         T("Formula.SaveFormulaHidrante", r.Hidrante, "{'descripcion':'caudal','definicionFormula':[{'tipo':'VARIABLE','idtipo':3,'constante':0,'variable':0,'idoperacion':0},"
             + "{'tipo':'OPERACIÓN','idtipo':1,'constante':0,'variable':0,'idoperacion':3},{'tipo':'CONSTANTE','idtipo':2,'constante':2,'variable':0,'idoperacion':0}]}");
         r.Cargar("usuario", "{'user':'tele','pass':'clave'}");
-        r.Cargar("lecturas/V" + r.N, "[" + string.Join(",", new[] { "06", "08", "10", "12" }.Select(h => "{'fecha':'2049-06-10T" + h + ":00:00','valor':100,'fiabilidad':1}")) + "]");
+        r.Cargar("lecturas/V" + r.N, "[" + string.Join(",", new[] { "06", "08", "10", "12" }.Select(h => "{'fecha':'2049-06-10T" + h + ":00:00','valor':151.25,'fiabilidad':1}")) + "]");
         int c = Concesion("10/06/2049", "10/06/2049", "", "08:00", "12:00");
         Assert.Equal(r.Hidrante.ToString(), R("WebRiegosalz.GetHidranteConcesion", c));
-        Assert.Equal("200", R("WebRiegosalz.getCaudal", r.Web + "tele/", "datos", "tele", "clave", r.Hidrante, "10/06/2049", "08:00", "10/06/2049", "12:00"));
+        Assert.Equal("302.5", R("WebRiegosalz.getCaudal", r.Web + "tele/", "datos", "tele", "clave", r.Hidrante, "10/06/2049", "08:00", "10/06/2049", "12:00"));
         // A wrong password: the telecontrol service refuses it and the concession stays as it was.
         Assert.NotNull(S("WebRiegosalz.getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "otra").Valor("faultstring"));
         Assert.Equal(300m, D("select consumo_concedido from concesion where id = @p0", c));
         T("WebRiegosalz.getConcesionCaudal", c, r.Web + "tele/", "datos", "tele", "clave");
-        // 0.2 m3/s for 4 hours: 2880 m3, shared by area (2:1) with the hours.
-        Assert.Equal(0.2m, D("select caudal_concedido from concesion where id = @p0 and consumo_concedido = 2880", c));
-        Assert.Equal(1920m, D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1 and horas_uso = 2.67", c, r.Uso1));
+        // 0.3025 m3/s for 4 hours (PeticionGeneral_conf.xml takes the flow's decimals): 4356 m3, shared by area (2:1) with the hours.
+        Assert.Equal(0.3025m, D("select caudal_concedido from concesion where id = @p0 and consumo_concedido = 4356", c));
+        Assert.Equal(2904m, D("select consumo_total from rel_concesion_uso where id_concesion = @p0 and id_uso = @p1 and horas_uso = 2.67", c, r.Uso1));
     }
 
     [Fact]
@@ -308,9 +316,15 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Contains("<codigo>" + r.Codigo + "</codigo>", Xml(R("Usuario.ExportarUsuariosWebXML", "agua")));
         var hidrante = XDocument.Parse(Xml(R("PuntoHidrante.ExportarHidrantesWebVales"))).Descendants("hidrante").Single(h => h.Element("nombre").Value == "H" + r.N);
         Assert.Equal("3", hidrante.Descendants("usuario").Single(u => u.Element("codigousuario").Value == r.Codigo.ToString()).Element("superficie").Value);
-        Assert.Equal("consumocontadoresweb.xml", R("ConcesionWeb.ExportarLecturasWebXML", mes));
+        // A meter on the hydrant read 1000 and 1450, its 450 m3 shared by area between the two uses.
+        int m = int.Parse(S("ContadorPuntoHidrante.SaveContadorPuntoHidrante", "01/01/2052", r.Hidrante, true).Valor("Id"));
+        S("LecturaPuntoHidrante.SaveLecturaPuntoHidrante", m, "01/02/2052", "1000");
+        S("LecturaPuntoHidrante.SaveLecturaPuntoHidrante", m, "20/02/2052", "1450");
+        T("PuntoHidrante.SetConsumosBySuperficie", r.Hidrante.ToString(), "20/02/2052");
+        var lectura = XDocument.Parse(Xml(R("ConcesionWeb.ExportarLecturasWebXML", mes))).Descendants("lectura").Single(l => l.Element("nombrehidrante").Value == "H" + r.N);
+        Assert.Equal(new[] { "1000", "1450", "450" }, new[] { "lecturainicial", "lecturafinal", "consumo" }.Select(e => lectura.Element(e).Value));
         var peticiones = XDocument.Parse(Xml(R("ConcesionWeb.ExportarPeticionesWebXML", mes))).Descendants("peticion").Where(p => p.Element("nombrehidrante").Value == "H" + r.N);
-        Assert.Equal(new[] { "300", "300" }, peticiones.Select(p => p.Element("consumo").Value));
+        Assert.Equal(new[] { "300" }, peticiones.Select(p => p.Element("consumo").Value));
         Assert.Contains("<IdUsuario>" + r.Usuario + "</IdUsuario>", Xml(R("ConcesionWeb.ExportarCuposWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
         Assert.Contains("<Idconcesion>" + c + "</Idconcesion>", Xml(R("Concesion.ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 0)));
         Assert.Contains("<cupo>6000</cupo>", Xml(R("Concesion.ExportarExtractoRiegoWebXML", "agua", "01/02/2052", "28/02/2052", 6000)));
@@ -334,11 +348,11 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Db.Scalar("insert into sucesos (descripcion, fecha, hora, peticion_a_cador, tipo) values (@p0, '2051-01-19', '10:00', @p1, 3)", "Enviada " + r.N, id);
         Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "3", "", "18/01/2051", "20/01/2051").Valores("Descripcion"));
 
-        // A concession's water is added to its intake's request for that day, and taken off again.
-        int c = Concesion("10/02/2051", "10/02/2051");
+        // A concession's water (300 m3 from 08:00 to 14:00) is added to its intake's request for that day, and taken off again.
+        int c = Concesion("10/02/2051", "10/02/2051", "", "08:00", "14:00");
         string pedida = "select cantidad_pedida from peticiones_a_cador where clave_pk = @p0 and fecha_se_quiere = '2051-02-10'";
         T("Cador.addPeticionTomaCador", c);
-        Assert.True(D(pedida, toma) > 0);
+        Assert.Equal(300m, D(pedida, toma));
         T("Cador.substractPeticionTomaCador", c);
         Assert.Equal(0m, D(pedida, toma));
         Assert.Equal("false", R("Cador.addPeticionTomaCador", Concesion(hoy, hoy))); // past the deadline
@@ -366,6 +380,12 @@ public class ConcesionesTests : IClassFixture<RedRiego>
             var hoja = xls.Workbook.Worksheets[1];
             Assert.Contains(Enumerable.Range(2, hoja.Dimension.End.Row - 1), f => hoja.Cells[f, 2].Text == toma && hoja.Cells[f, 5].Text == "700");
         }
-        Assert.Contains("L" + r.N + "CultivoMaíz", Pdf(R("InformePeticionByLineaCultivo.GenerarPdfHorizontal", "L" + r.N, "Maíz")));
+        string maiz = Pdf(R("InformePeticionByLineaCultivo.GenerarPdfHorizontal", "L" + r.N, "Maíz"));
+        Assert.Contains("L" + r.N + "CultivoMaíz", maiz);
+        // The concession's row: user, request date, flows, dates, hours, the unit's hours and maximum flow, then the use's area.
+        string fila = "AnaRiego" + r.N + "20/03/205286400100020/03/205220/03/20528:0020:00125";
+        Assert.Contains(fila + "2", maiz);
+        Assert.DoesNotContain(fila + "1", maiz);
+        Assert.Contains(fila + "1", Pdf(R("InformePeticionByLineaCultivo.GenerarPdfHorizontal", "L" + r.N, "Alfalfa")));
     }
 }

@@ -226,7 +226,7 @@ namespace QUAVALIO
 
 			
 
-			string sql_consulta = "SELECT " + id_usuario + " as idusuario, linea_hidraulica.nombre as nombrelinea, punto_hidrante.nombre as nombrehidrante, concesion.fecha_inicio_uso, concesion.fecha_fin_uso, concesion.caudal_concedido, concesion.consumo_concedido FROM ";
+			string sql_consulta = "SELECT DISTINCT " + id_usuario + " as idusuario, linea_hidraulica.nombre as nombrelinea, punto_hidrante.nombre as nombrehidrante, concesion.fecha_inicio_uso, concesion.fecha_fin_uso, concesion.caudal_concedido, concesion.consumo_concedido, concesion.id FROM ";
 			sql_consulta += " concesion, uso, rel_concesion_uso, rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
 			sql_consulta += " WHERE concesion.id = rel_concesion_uso.id_concesion AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_concesion_uso.id_uso = uso.id AND";
 			sql_consulta += " rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND";
@@ -275,13 +275,13 @@ namespace QUAVALIO
 			// The activo flag is sent out as the literal text 'Verdadero' or 'Falso'.
 			string sql_consulta = "SELECT " + id_usuario + " as idusuario, (CASE WHEN contador_punto_hidrante.activo THEN 'Verdadero' ELSE 'Falso' END) AS cambiocontador, linea_hidraulica.nombre AS nombrelinea, punto_hidrante.nombre AS nombrehidrante,";
 			sql_consulta += " min(lectura_punto_hidrante.fecha_lectura) as fechainicio, max(lectura_punto_hidrante.fecha_lectura) as fechafin, min(lectura_punto_hidrante.lectura_contador) as lecturainicial,";
-			sql_consulta += " max(lectura_punto_hidrante.lectura_contador) as lecturafinal, sum(consumo_uso_contador.volumen_consumo) as consumo";
+			sql_consulta += " max(lectura_punto_hidrante.lectura_contador) as lecturafinal, sum(CASE WHEN lectura_punto_hidrante.fecha_lectura = consumo_total_lecturas_contador.fecha_fin THEN consumo_uso_contador.volumen_consumo ELSE 0 END) as consumo";
 			sql_consulta += " FROM uso, rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica, contador_punto_hidrante, lectura_punto_hidrante, lecturas_punto_hidrante_consumo_total_lecturas,";
 			sql_consulta += " consumo_total_lecturas_contador,consumo_uso_contador";
 			sql_consulta += " WHERE uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND";
 			sql_consulta += " secundario_toma.id_secundario_linea = secundario_linea.id AND secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND contador_punto_hidrante.id_punto_hidrante = punto_hidrante.id AND";
 			sql_consulta += " lectura_punto_hidrante.id_contador_punto_hidrante = contador_punto_hidrante.id AND lectura_punto_hidrante.id = lecturas_punto_hidrante_consumo_total_lecturas.id_lectura AND";
-			sql_consulta += " lecturas_punto_hidrante_consumo_total_lecturas.id_consumo_total_lectura = consumo_total_lecturas_contador.id AND consumo_total_lecturas_contador.id = consumo_uso_contador.id_consumo_total_lecturas_contador AND";
+			sql_consulta += " lecturas_punto_hidrante_consumo_total_lecturas.id_consumo_total_lectura = consumo_total_lecturas_contador.id AND consumo_total_lecturas_contador.id = consumo_uso_contador.id_consumo_total_lecturas_contador AND consumo_uso_contador.id_uso = uso.id AND";
 			sql_consulta += " (uso.tipo = 'Agrícola' OR uso.tipo= 'Precario')";
 
 			sql_consulta += filtro;

@@ -324,8 +324,8 @@ namespace QUAVALIO
                                     if (horaFinUso.TimeOfDay <= unidad_hora_inicio_che.TimeOfDay)
                                     {
                                         _logger.Debug("empieza mas tarde de la hora de inicio y termina despues de las doce pero antes de la de inicio del dia siguiente");
-                                        // The two branches compute the same value; both cover the
-                                        // usage from its start up to the end hour on the next day.
+                                        // The usage runs from its start up to the end hour on the
+                                        // next day.
                                         cantidadCalculada = cantidadPorHora * calcularHorasRiego(horas_servicio,
                                             unidad_hora_inicio, unidad_hora_fin,
                                             fechaInicioUso, horaInicioUso,
@@ -338,7 +338,7 @@ namespace QUAVALIO
                                         cantidadCalculada = cantidadPorHora * calcularHorasRiego(horas_servicio,
                                             unidad_hora_inicio, unidad_hora_fin,
                                             fechaInicioUso, horaInicioUso,
-                                            fechaInicioUso.AddDays(1), horaFinUso);
+                                            fechaInicioUso, horaFinUso);
                                         _logger.Debug("if numero 2 " + cantidadCalculada.ToString());
                                     }
                                 }

@@ -89,6 +89,50 @@ namespace QUAVALIO
             pdf_documento.UltimasCeldasBordeAbajo(tablaCabeceraPeticion, cabeceraPeticion);
             pdf_documento.CerrarTabla(tablaCabeceraPeticion);
 
+            // The concessions of every line, one row per agricultural use, joined as
+            // InformePeticionLANVELIN joins them; the line and the crop come by name and are
+            // checked on each row, so only that line's uses carrying that crop are printed.
+            database.SetSelect("usuario.nombre || ' ' || usuario.apellido1 || ' ' || usuario.apellido2 as usuario, concesion.fecha, concesion.caudal_concedido, concesion.fecha_inicio_uso, concesion.fecha_fin_uso, "
+                + "concesion.hora_inicio_uso, concesion.hora_fin_uso, unidad_gestion.horas_servicio, unidad_gestion.caudal_max, uso_agricola.superficie, uso.id as id_uso, linea_hidraulica.nombre as linea");
+            database.SetFrom("uso_agricola, uso, usuario, rel_concesion_uso, rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica, unidad_gestion, concesion", "", "");
+            string where = " uso_agricola.id_uso = uso.id AND uso.id_usuario_agua = usuario.id AND";
+            where += " uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND";
+            where += " rel_concesion_uso.id_uso = uso.id AND";
+            where += " rel_concesion_uso.id_concesion = concesion.id AND";
+            where += " rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND";
+            where += " punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND";
+            where += " secundario_toma.id_secundario_linea = secundario_linea.id AND";
+            where += " secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND";
+            where += " linea_hidraulica.id_unidad_gestion = unidad_gestion.id";
+            database.SetWhere(where);
+            database.SetOrderBy("concesion.fecha_inicio_uso, concesion.hora_inicio_uso");
+            ArrayList peticiones = database.EjecutaSelect();
+
+            UsoCultivoManager ucm = new UsoCultivoManager();
+            foreach (Hashtable peticion in peticiones)
+            {
+                if (peticion["linea"].ToString() != lineaHidraulica
+                    || Array.IndexOf(ucm.GetStringCultivosUso(peticion["id_uso"].ToString(), "Agrícola").Split(new string[] { " | " }, StringSplitOptions.None), cultivo) < 0)
+                    continue;
+                // The flow cells use the same conversions as the vouchers (InformeVale).
+                double caudal = double.Parse(peticion["caudal_concedido"].ToString());
+                int tablaPeticion = pdf_documento.CrearTabla(11);
+                ArrayList fila = new ArrayList();
+                fila.Add(pdf_documento.CrearDatosCelda(peticion["usuario"].ToString()));
+                fila.Add(pdf_documento.CrearDatosCelda(DateTime.Parse(peticion["fecha"].ToString()).ToShortDateString()));
+                fila.Add(pdf_documento.CrearDatosCelda(caudal * 24 * 3600));
+                fila.Add(pdf_documento.CrearDatosCelda(caudal * 1000));
+                fila.Add(pdf_documento.CrearDatosCelda(DateTime.Parse(peticion["fecha_inicio_uso"].ToString()).ToShortDateString()));
+                fila.Add(pdf_documento.CrearDatosCelda(DateTime.Parse(peticion["fecha_fin_uso"].ToString()).ToShortDateString()));
+                fila.Add(pdf_documento.CrearDatosCelda(DateTime.Parse(peticion["hora_inicio_uso"].ToString()).ToShortTimeString()));
+                fila.Add(pdf_documento.CrearDatosCelda(DateTime.Parse(peticion["hora_fin_uso"].ToString()).ToShortTimeString()));
+                fila.Add(pdf_documento.CrearDatosCelda(peticion["horas_servicio"].ToString()));
+                fila.Add(pdf_documento.CrearDatosCelda(peticion["caudal_max"].ToString()));
+                fila.Add(pdf_documento.CrearDatosCelda(peticion["superficie"].ToString()));
+                pdf_documento.CrearCeldasSinBorde(tablaPeticion, fila);
+                pdf_documento.CerrarTabla(tablaPeticion);
+            }
+
             pdf_documento.CerrarPdf();
             return pdf;
         }

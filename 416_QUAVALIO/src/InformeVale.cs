@@ -262,8 +262,7 @@ namespace QUAVALIO
                         array5.Add(pdf_documento.CrearDatosCelda("", "     "));
                         array5.Add(pdf_documento.CrearDatosCelda(parcela.GetParcela()));
                         array5.Add(pdf_documento.CrearDatosCelda(rpua[contador].GetUso().GetTipo()));
-                        // The crop column receives the fixed text "-3" for every use.
-                        array5.Add(pdf_documento.CrearDatosCelda("-3"));
+                        array5.Add(pdf_documento.CrearDatosCelda(new UsoCultivoManager().GetStringCultivosUso(rpua[contador].GetUso().GetId().ToString(), rpua[contador].GetUso().GetTipo())));
                         array5.Add(pdf_documento.CrearDatosCelda(rpua[contador].GetConsumoTotal()));
                         array5.Add(pdf_documento.CrearDatosCelda("", "     "));
                         array5.Add(pdf_documento.CrearDatosCelda("", "     "));
@@ -301,8 +300,8 @@ namespace QUAVALIO
             CultureInfo cul = new CultureInfo("es-ES", true);
             double caudal_linea = 0.0;
             double caudal_unidad = 0.0;
-            // This is nullable so that adding a null CaudalMax makes the whole total null instead
-            // of throwing.
+            // This is nullable so that adding a null request volume makes the whole total null
+            // instead of throwing.
             double? consumo_total = 0.0;
             Random r = new Random();
             int i_random = r.Next();
@@ -441,9 +440,10 @@ namespace QUAVALIO
                     array2.Add(pdf_documento.CrearDatosCelda(ug_aux.GetHorasServicio()));
                     array2.Add(pdf_documento.CrearDatosCelda(ug_aux.GetCaudalMax()));
 
-                    // The running total adds each row's unit CaudalMax. This is the same value
-                    // shown in the last column.
-                    consumo_total = consumo_total + ug_aux.GetCaudalMax();
+                    // The running total adds each row's request volume.
+                    Peticion pet_aux = new Peticion();
+                    pet_aux.LoadPeticion(int.Parse(peticion["id"].ToString()));
+                    consumo_total = consumo_total + pet_aux.GetConsumoTotal();
 
                     pdf_documento.CrearCeldasSinBorde(Tabla2, array2);
                     pdf_documento.CerrarTabla(Tabla2);
@@ -553,9 +553,7 @@ namespace QUAVALIO
                     caudal_unidad = double.Parse(peticiones[i].GetCaudal().ToString()) * 1000;
                     array2.Add(pdf_documento.CrearDatosCelda(caudal_linea));
                     array2.Add(pdf_documento.CrearDatosCelda(caudal_unidad));
-                    // The last column shows the unit's CaudalMax under the total consumption
-                    // heading, matching the header order above.
-                    array2.Add(pdf_documento.CrearDatosCelda(peticiones[i].GetUnidadGestion().GetCaudalMax()));
+                    array2.Add(pdf_documento.CrearDatosCelda(peticiones[i].GetConsumoTotal()));
 
                     pdf_documento.CrearCeldasSinBorde(Tabla2, array2);
                     pdf_documento.CerrarTabla(Tabla2);
@@ -619,7 +617,7 @@ namespace QUAVALIO
                     caudal_unidad = double.Parse(peticiones[i].GetCaudal().ToString()) * 1000;
                     array2.Add(pdf_documento.CrearDatosCelda(caudal_linea));
                     array2.Add(pdf_documento.CrearDatosCelda(caudal_unidad));
-                    array2.Add(pdf_documento.CrearDatosCelda(peticiones[i].GetUnidadGestion().GetCaudalMax()));
+                    array2.Add(pdf_documento.CrearDatosCelda(peticiones[i].GetConsumoTotal()));
 
                     pdf_documento.CrearCeldasSinBorde(Tabla2, array2);
                     pdf_documento.CerrarTabla(Tabla2);
