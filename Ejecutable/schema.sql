@@ -959,7 +959,7 @@ CREATE TABLE operacion (
 CREATE TABLE definicion_formula (
     id           serial PRIMARY KEY,
     constante    numeric,
-    id_formula   integer,
+    id_formula   integer REFERENCES formula ON DELETE CASCADE,
     id_operacion integer,
     id_tipo      integer,
     orden        integer,
@@ -968,7 +968,7 @@ CREATE TABLE definicion_formula (
 
 CREATE TABLE rel_hidrante_formula (
     fecha_alta  date,
-    id_formula  integer,
+    id_formula  integer REFERENCES formula ON DELETE CASCADE,
     id_hidrante integer
 );
 

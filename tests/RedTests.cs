@@ -220,7 +220,8 @@ public class RedTests
     }
 
     // Job 37: a root with two children, one with a child, and a line on its own: roots, children,
-    // path to the root, unrelated lines, the network and a node; a linked line can't be deleted.
+    // path to the root, unrelated lines, the network and its nodes (their ids and lines, a node's
+    // children and parent); a linked line can't be deleted.
     [Fact]
     public void J37_ArbolDeLaRed()
     {
@@ -244,15 +245,17 @@ public class RedTests
         var red = A<RedHidraulicaManager>();
         Assert.True(red.LoadRed());
         Assert.Equal(Id("select count(*) from linea_hidraulica where id not in (select inferior from grafo_red)"), red.GetNodos().Length);
+        Assert.Equal(raiz, red.GetNodos().Single(n => n.GetId() == raiz).GetLinea().GetId());
 
         var nodo = A<NodoLineaManager>();
         Assert.True(nodo.SetLinea(raiz));
         nodo.LoadHijos();
         Assert.Equal(raiz.ToString(), nodo.GetId());
-        Assert.Equal(2, nodo.GetHijos().Length);
+        Assert.Equal(new int?[] { hijo1, hijo2 }, nodo.GetHijos().Select(n => n.GetId()).OrderBy(x => x));
         Assert.True(nodo.SetLinea(nieto));
         nodo.LoadHijos();
         Assert.Empty(nodo.GetHijos());
+        Assert.Equal(hijo2, nodo.GetPadres().Single().GetLinea().GetId());
         Assert.False(nodo.SetLinea(-1));
 
         No(Red("DeleteLinea", hijo2));
@@ -294,7 +297,8 @@ public class RedTests
     }
 
     // Job 39: a hydrant on an intake serves two parcels, is updated (its intake too), moved to
-    // another line and given another material; one parcel is detached.
+    // another line and given another material; one parcel is detached. Hydrants placed on a route
+    // take their order in it, are reordered and keep it when updated.
     [Fact]
     public void J39_HidrantesYSusParcelas()
     {
@@ -325,6 +329,16 @@ public class RedTests
 
         Assert.Equal("PuntoHidrante-SavePuntoHidrante-7", Hidrante("H2 " + s, toma).Valor("item"));
         Assert.Equal("PuntoHidrante-SetTipoLectura-2", Hidrante("H3 " + s, toma, "a ojo").Valor("item"));
+
+        string ruta = Rec("SaveRecorrido", "Ruta " + s).Valor("Id");
+        int[] ruteados = Enumerable.Range(1, 3).Select(i => int.Parse(Soap.Call("SecundarioTomaManager", "AddPuntoHidrante", toma, "", false, "d", false,
+            "R" + i + " " + s, "", "", "", ruta, false, "hidrante", "manual").Valor("Id"))).ToArray();
+        Func<string> orden = () => (string)Db.Scalar("select string_agg(split_part(nombre, ' ', 1), ',' order by orden_hidrante) from punto_hidrante where id_recorrido = @p0", int.Parse(ruta));
+        Assert.Equal("R1,R2,R3", orden());
+        Si(Hid("CambiarPosiciones", ruteados[2], 1));
+        Assert.Equal("R3,R1,R2", orden());
+        Hid("UpdatePuntoHidrante", ruteados[0], 25.0, true, "d", true, "R1 " + s, "", 10.0, 5.0, false, "riego", "manual", "07:00", "19:00");
+        Assert.Equal("R3,R1,R2", orden());
     }
 
     // Job 40: a use of a served parcel is attached to the hydrant (through the hydrant-parcel
@@ -377,7 +391,7 @@ public class RedTests
     }
 
     // Job 42: a hydrant's formula (signal * constant) from the client's JSON, read back as text;
-    // saving another replaces it.
+    // saving another replaces it (its link and terms too).
     [Fact]
     public void J42_FormulaDeUnHidrante()
     {
@@ -400,11 +414,13 @@ public class RedTests
         Si(For("SaveFormulaHidrante", h, json("Otra " + s, 3)));
         Assert.Equal("NIVEL*3", For("LoadFormulaByHidrante", h).Valor("FormulaDescripcion"));
         Assert.Equal(0L, Cuenta("formula where descripcion = @p0", "Nivel " + s));
+        Assert.Single(Objetos(For("GetHidrantesWithFormula"), "Formula"), o => Campo(o, "IdHidrante") == h.ToString());
+        Assert.Equal(0L, Cuenta("definicion_formula where id_formula not in (select id from formula)"));
         No(For("SaveFormulaHidrante", h, json("", 4)));
     }
 
-    // Job 43: the three network reports show the unit, line, hydrant, owner and parcel served, and
-    // the parcel no hydrant serves.
+    // Job 43: the three network reports show the unit, line, hydrant, owner and parcel served, the
+    // parcel no hydrant serves, and a hydrant serving a parcel with no use of it.
     [Fact]
     public void J43_InformesDeLaRed()
     {
@@ -415,6 +431,8 @@ public class RedTests
         Parcela(s + "h", "2");
         Hid("SaveRelHidranteParcela", servida, h);
         Hid("AddUsoHidrante", Uso(servida), h);
+        int sinUso = int.Parse(Hidrante("S " + s, toma).Valor("Id"));
+        Hid("SaveRelHidranteParcela", servida, sinUso);
 
         string pdf = Soap.Call("InformesRedHidraulicaManager", "UnidadLineaPropietarioParcelasPdf", false, "").Valor("return");
         string texto = TextoPdf(pdf);
@@ -433,9 +451,13 @@ public class RedTests
         string huerfanos = Soap.Call("InformesRedHidraulicaManager", "ExcelHidrantesUsosParcelasHuerfanosXls").Valor("return");
         using (var libro = new ExcelPackage(new FileInfo(Tmp(huerfanos))))
         {
-            var textos = libro.Workbook.Worksheets[1].Cells.Select(c => c.Text).ToList();
+            Func<string, string[]> hoja = nombre => libro.Workbook.Worksheets[nombre].Cells.Select(c => c.Text).ToArray();
+            var textos = hoja("Parcelas Sin Hidrante");
             Assert.Contains("Prov " + s + "h", textos);
             Assert.DoesNotContain("Prov " + s, textos);
+            Assert.Contains("S " + s, hoja("Hidrantes Sin Uso"));
+            Assert.DoesNotContain("H " + s, hoja("Hidrantes Sin Uso"));
+            Assert.DoesNotContain("S " + s, hoja("Hidrantes Sin Parcela"));
         }
     }
 }

@@ -388,6 +388,7 @@ namespace QUAVALIO
 		public PuntoHidrante()
 		{
 			A_obj_cambiarOrden = new CambiarOrden();
+			A_obj_recorrido = new Recorrido();
 			InitParameters();
 		}
 
@@ -580,6 +581,7 @@ namespace QUAVALIO
 			{
 				idRecorrido = Int32.Parse(hash_valores["id_recorrido"].ToString());
 			}
+			SetRecorrido(idRecorrido);
 			
 			// Loading the secondary line also fills in the hydraulic line's id and name and the
 			// material's id and name. These are only kept for serialisation.
@@ -956,8 +958,7 @@ namespace QUAVALIO
 		/// <returns>Recorrido A_obj_recorrido</returns>
 		public Recorrido GetRecorrido(){
 			
-			// Throws if no route object has been assigned. If a route object exists but has no id,
-			// the method returns null with code -1.
+			// Without a route id the method returns null with code -1.
 			if(A_obj_recorrido.GetId() != null) {
 				return this.A_obj_recorrido;
 			}
@@ -1057,6 +1058,7 @@ namespace QUAVALIO
 				", limitador_caudal = "+A_limitadorCaudal+
 				", regulador_presion = "+A_reguladorPresion;
 			a+=", id_secundario_toma = "+Utilidades.ComprobarClaveAjena(A_IdSecundarioToma);
+			a+=", id_recorrido = "+Utilidades.ComprobarClaveAjena(idRecorrido)+", orden_hidrante = "+Utilidades.ComprobarClaveAjena(A_OrdenHidrante);
 			
 			a+=", tipo_lectura = "+Utilidades.ComprobarNulo(A_TipoLectura);
 			a+=", nombre_telecontrol = "+Utilidades.ComprobarNulo(A_NombreTelecontrol);
@@ -1185,10 +1187,12 @@ namespace QUAVALIO
 		/// 
 		private bool Insertar()
 		{
+			// A hydrant placed on a route takes the next order in it.
+			if(A_obj_recorrido.GetId() != null) SetOrdenHidrante();
 			database.SetInsert("punto_hidrante");
 			string strCampos = "descripcion, tipo_hidrante, presion_maxima, caudal_maximo, presion_nominal";
 			strCampos += ", contador, id_secundario_toma, limitador_caudal, regulador_presion ";
-			strCampos += ", tipo_lectura, nombre_telecontrol, nombre, hora_inicio, hora_fin ";
+			strCampos += ", tipo_lectura, nombre_telecontrol, nombre, hora_inicio, hora_fin, id_recorrido, orden_hidrante ";
 			database.SetInsertCampos(strCampos);
 			
 			string strValores = Utilidades.ComprobarNulo(A_descripcion)+","+Utilidades.ComprobarNulo(A_tipoHidrante)+","+
@@ -1204,7 +1208,9 @@ namespace QUAVALIO
 			Utilidades.ComprobarNulo(A_NombreTelecontrol)+","+
 			Utilidades.ComprobarNulo(A_Nombre)+","+
 			Utilidades.ComprobarNulo(A_HoraInicio)+","+
-			Utilidades.ComprobarNulo(A_HoraFin);
+			Utilidades.ComprobarNulo(A_HoraFin)+","+
+			Utilidades.ComprobarClaveAjena(A_obj_recorrido.GetId())+","+
+			Utilidades.ComprobarClaveAjena(A_OrdenHidrante);
 			database.SetInsertValores(strValores);
 			
 			// EjecutaInsert returns the new id, or -1 on failure. On failure the id is reset to

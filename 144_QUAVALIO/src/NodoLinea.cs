@@ -113,18 +113,30 @@ namespace QUAVALIO
             }
         }
 
+        /// <summary>
+        /// Adds a node for each parent line of this node's line: a node made outside LoadHijos
+        /// has no parents otherwise.
+        /// </summary>
+        public void LoadPadres()
+        {
+            foreach (LineaHidraulica aux_lin in this.GetLinea().GetPadres())
+                AddPadre(new NodoLinea(aux_lin));
+        }
+
         //--------ISERIALIZABLE-------------
         protected NodoLinea(SerializationInfo info, StreamingContext context)
         {
+            linea = (LineaHidraulica)info.GetValue("Linea", typeof(LineaHidraulica));
         }
 
         /// <summary>
-        /// Writes no fields, so a serialized node keeps neither its line nor its parents and
-        /// children.
+        /// Writes the node's id and its line, not its parents and children.
         /// </summary>
         public virtual void GetObjectData(SerializationInfo info, 
                                           StreamingContext context)
         {
+            info.AddValue("Id", Utilidades.NuloToString(GetId()));
+            info.AddValue("Linea", linea);
         }
     }
 }

@@ -57,6 +57,7 @@ namespace QUAVALIO
 		//---------------------------------------------  
 		protected LineaHidraulica (SerializationInfo info, StreamingContext context)
 		{
+			if (info.GetString("Id").Length > 0) A_Id = int.Parse(info.GetString("Id"));
 		}
 
 		public virtual void GetObjectData (SerializationInfo info, StreamingContext context)

@@ -29,6 +29,7 @@ namespace QUAVALIO
 				// nodo is only replaced after a successful load; until SetLinea first returns true
 				// it is unset, and every Get or Load method below dereferences it.
 				nodo = new NodoLinea(linea);
+				nodo.LoadPadres();
 			}
 
 			return ret;

@@ -326,10 +326,7 @@ namespace QUAVALIO
 						+ "LEFT JOIN uso ON rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante ) "
 						+ "ON punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante";
 
-			// This filters on the link row, not on uso, so the result matches that of the
-			// plot-less hydrant query whenever idparcela and idhidranteparcela are null together.
-			// The nested LEFT JOIN to uso does not change which rows pass.
-			string where = " WHERE rel_hidrante_parcela.idhidranteparcela is null";
+			string where = " WHERE uso.id is null";
 			
 			string orderby = " ORDER BY punto_hidrante.nombre";
 
