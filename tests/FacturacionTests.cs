@@ -250,13 +250,19 @@ public class FacturacionTests
         Assert.Equal(308.65, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Contador'", ana));
         Assert.Equal(300.0, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Vales'", ana));
 
-        // 5000 m3/ha over 2 ha: 0-1000 at 10, 1000-4000 at 20, 4000-9000 at 40 per 1000 m3.
-        int tramos = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Tramos " + Suf(), "", "01/01/2024", "31/12/2024", "concesiones", ug);
-        foreach (var t in new[] { new[] { 0, 1000, 10 }, new[] { 1000, 4000, 20 }, new[] { 4000, 9000, 40 } })
-            N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", (double)t[2], t[0], t[1], tramos);
-        Ok("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesTramos", tramos, "Todos", ug, "pagadoragua", false);
-        Assert.Equal(new[] { 20.0, 120.0, 80.0 }, Enumerable.Range(0, 3).Select(i => Num("select a.total from gasto_aplicacion_consumo a join tramo_consumo_derrama t on "
-            + "t.id = a.id_tramo_consumo_derrama where t.id_gasto_especial_consumo = @p0 and a.id_usuario = @p1 order by t.limite_inferior offset @p2 limit 1", tramos, ana, i)));
+        // Over 2 ha, 5000 m3/ha of concessions and 6173 m3/ha metered: 0-1000 at 10, 1000-4000 at 20,
+        // 4000-9000 at 40 per 1000 m3, the part within each tier; a tier nobody reaches (9000-12000) is no failure.
+        Func<string, string, double[]> tramos = (tipo, metodo) =>
+        {
+            int g = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Tramos " + Suf(), "", "01/01/2024", "31/12/2024", tipo, ug);
+            foreach (var t in new[] { new[] { 0, 1000, 10 }, new[] { 1000, 4000, 20 }, new[] { 4000, 9000, 40 }, new[] { 9000, 12000, 80 } })
+                N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", (double)t[2], t[0], t[1], g);
+            Ok("GastoEspecialConsumoManager", metodo, g, "Todos", ug, "pagadoragua", false);
+            return Enumerable.Range(0, 3).Select(i => Num("select a.total from gasto_aplicacion_consumo a join tramo_consumo_derrama t on "
+                + "t.id = a.id_tramo_consumo_derrama where t.id_gasto_especial_consumo = @p0 and a.id_usuario = @p1 order by t.limite_inferior offset @p2 limit 1", g, ana, i)).ToArray();
+        };
+        Assert.Equal(new[] { 20.0, 120.0, 80.0 }, tramos("concesiones", "SetGastoAplicacionConsumoConcesionesTramos"));
+        Assert.Equal(new[] { 20.0, 120.0, 173.84 }, tramos("contadores", "SetGastoAplicacionConsumoContadoresTramos"));
     }
 
     // Job 75: per irrigated hectare: the area of concessions with irrigation service rounded up to

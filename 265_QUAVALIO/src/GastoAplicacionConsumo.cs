@@ -1315,16 +1315,16 @@ namespace QUAVALIO
                     {
                         consulta += " SELECT '" + concepto + "','" + descripcion + "'," + idTramoConsumoDerrama + ",";
                         consulta += " consumo.id_usuario_agua,";
-                        // If per-hectare use minus the bracket width (upper minus lower limit) is
-                        // zero or more, the whole bracket width times the surface is charged. For
+                        // If per-hectare use reaches the upper limit, the whole bracket width
+                        // (upper minus lower limit) times the surface is charged. For
                         // example, with limits 1000 and 4000 (width 3000), 8000 m3 on 2 ha is 4000
                         // m3/ha, so 3000 * 2 = 6000 m3 is charged.
-                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*sup";
+                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*sup";
                         // Otherwise the part above the lower limit is charged. For example, 5000
                         // m3 on 2 ha is 2500 m3/ha, giving (2500 - 1000) * 2 = 3000 m3 and an
                         // amount of 1500 * 2 / 1000 * price.
                         consulta +=" ELSE round(((((consumo+aguadisponible)/sup)-" + limiteInferior + ")*sup),0) END,";
-                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN";
+                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + ")),0)>= 0 THEN";
                         consulta += "  round((((round((" + limiteSuperior + "-" + limiteInferior + "),0)*sup)/1000)*" + stPrecio + "),2)";
                         consulta += " ELSE round((((round(((consumo+aguadisponible)/sup)-(" + limiteInferior + "),0)*sup)/1000)*" + stPrecio + "),2) END,";
                         consulta += " supreal ";
@@ -1337,9 +1337,9 @@ namespace QUAVALIO
                     {
                         consulta += " SELECT '" + concepto + "','" + descripcion + "'," + idTramoConsumoDerrama + ",";
                         consulta += " consumo.id_usuario_agua,";
-                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*sup";
+                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*sup";
                         consulta +=" ELSE round((((consumo/sup)-" + limiteInferior + ")*sup),0) END,";
-                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN";
+                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + ")),0)>= 0 THEN";
                         consulta += "  round((((round((" + limiteSuperior + "-" + limiteInferior + "),0)*sup)/1000)*" + stPrecio + "),2)";
                         consulta += " ELSE round((((round((consumo/sup)-(" + limiteInferior + "),0)*sup)/1000)*" + stPrecio + "),2) END,";
                         consulta += " supreal ";
@@ -1412,9 +1412,9 @@ namespace QUAVALIO
                         // In tenant mode the per-hectare figure comes from the tenant's surface,
                         // but the quantity and amount are scaled by the payer's share suppag, and
                         // the payer's real share is stored in hectareas.
-                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*suppag";
+                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*suppag";
                         consulta +=" ELSE round(((((consumo+aguadisponible)/sup)-" + limiteInferior + ")*suppag),0) END,";
-                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN";
+                        consulta += " CASE WHEN round((((consumo+aguadisponible)/sup)-(" + limiteSuperior + ")),0)>= 0 THEN";
                         consulta += "  round((((round((" + limiteSuperior + "-" + limiteInferior + "),0)*suppag)/1000)*" + stPrecio + "),2)";
                         consulta += " ELSE round((((round(((consumo+aguadisponible)/sup)-(" + limiteInferior + "),0)*suppag)/1000)*" + stPrecio + "),2) END,";
                         consulta += " suppagreal ";
@@ -1425,9 +1425,9 @@ namespace QUAVALIO
                     {
                         consulta += " SELECT '" + concepto + "','" + descripcion + "'," + idTramoConsumoDerrama + ",";
                         consulta += " suppagador.id_usuario_agua,";
-                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*suppag";
+                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + ")),0)>= 0 THEN (" + limiteSuperior + "-" + limiteInferior + ")*suppag";
                         consulta +=" ELSE round((((consumo/sup)-" + limiteInferior + ")*suppag),0) END,";
-                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + "-" + limiteInferior + ")),0)>= 0 THEN";
+                        consulta += " CASE WHEN round(((consumo/sup)-(" + limiteSuperior + ")),0)>= 0 THEN";
                         consulta += "  round((((round((" + limiteSuperior + "-" + limiteInferior + "),0)*suppag)/1000)*" + stPrecio + "),2)";
                         consulta += " ELSE round((((round((consumo/sup)-(" + limiteInferior + "),0)*suppag)/1000)*" + stPrecio + "),2) END,";
                         consulta += " suppagreal ";

@@ -742,8 +742,8 @@ namespace QUAVALIO
 					_logger.Info("Ejecutar Insert en la base de datos "+SQL);
 					int resInsert= AbrirEscritor();
 					int id_actual = 0;
-					// Tiene que tener id el insert
-					if (secuencia.Length>0)
+					// Tiene que tener id el insert (un INSERT ... SELECT sin filas no usa la secuencia)
+					if (secuencia.Length>0 && resInsert != 0)
 					{	
 						// Recuperamos el id actual de la secuencia
 
