@@ -278,6 +278,16 @@ public class FacturacionTests
         int fila = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana);
         Assert.Equal(new[] { 2.5, 100.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", fila)));
         Assert.Equal(fila, Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
+
+        // Compensation hours at 3 EUR/h, 100 m3 an hour: a user with 10 hours who used 500 m3 (5 hours) is credited 15.
+        int luis = Usuario("Compensa" + Suf());
+        Db.Scalar("update usuario set horascompensacion = 10 where id = @p0", luis);
+        Contador(UsoDe(Parcela(luis, 1)), 500);
+        int horas = N("GastoHaRiegoManager", "SaveGastoHaRiego", "6300", "Horas " + Suf(), "", 3.0, "01/01/2024", "31/12/2024", "horas");
+        tr = Transaccion();
+        Ok("GastoHaRiegoManager", "SetGastoAplicacionHorasCompensacion", horas, "01/01/2024", "31/12/2024", 3.0, 100, tr);
+        Ok("GastoHaRiegoManager", "EjecutaTransaccion", horas, tr);
+        Assert.Equal(-15.0, Num("select total from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", horas, luis));
     }
 
     // Job 77: a run is created, loaded and updated in a transaction (IVA, second due date); a name

@@ -541,7 +541,7 @@ namespace QUAVALIO
 			select += " HAVING SUM(consumo_uso_contador.volumen_consumo) >= (usuario.horascompensacion*" + m3horas + ")";
 			select += " UNION ";
 			// usuarios con consumo inferior: se cobra la parte proporcional al volumen consumido
-			select += " SELECT DISTINCT usuario.id as id_usuario, usuario.horascompensacion as superficie, (round(SUM(consumo_uso_contador.volumen_consumo) * (" + precioDB + "/" + m3horas + "), 4) * -1) as total, " + idGasto + " as idgasto";
+			select += " SELECT DISTINCT usuario.id as id_usuario, usuario.horascompensacion as superficie, (round(SUM(consumo_uso_contador.volumen_consumo) * (" + precioDB + "::numeric/" + m3horas + "), 4) * -1) as total, " + idGasto + " as idgasto";
 			select += " FROM usuario INNER JOIN (uso INNER JOIN consumo_uso_contador ON uso.id = consumo_uso_contador.id_uso ) ON usuario.id = uso.id_usuario_agua";
 			select += " WHERE usuario.horascompensacion > 0 ";
 			select += " GROUP BY usuario.id ";
