@@ -359,8 +359,9 @@ public class FacturacionTests
             System.Globalization.CultureInfo.InvariantCulture).ToString("0.##"));
     }
 
-    // Job 79 by parts: the user's unbilled concessions and a charge go to his invoice of the run,
-    // each row stamped with it (a second pass bills nothing again); the invoice's concession detail.
+    // Job 79 by parts: the user's unbilled concessions, a charge on him and one on his use go to his
+    // invoice of the run, each row stamped with it (a second pass bills nothing again); the invoice's
+    // concession detail and (job 82) the listing of the run's charges on uses.
     [Fact]
     public void J79_FacturarPorPartes()
     {
@@ -377,9 +378,16 @@ public class FacturacionTests
         C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 30.0, 30.0, ana, "Cuota", true);
         int aplicado = Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", gasto);
         C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialUsuario", ana, aplicado, f, 9001);
+        string acequia = "Acequia " + Suf();
+        int gastoUso = N("GastoEspecialManager", "SaveGastoEspecial", "6000", "hectarea", acequia, "", 10.0, "agua");
+        Ok("GastoEspecialManager", "SaveGastoAplicacion", false, uso, gastoUso);
+        N("GastoEspecialManager", "SetFacturacionGastoEspecial", gastoUso, f);
+        C("FacturacionGastoUsoManager", "SetFacturaGastoEspecialUsuario", ana, gastoUso, f, "agua", 9001);
         C("FacturacionConsumoManager", "SetFacturaConcesionesUsuario", ana, f, ini, fin, 9001);
-        Assert.Equal(180.0, Num("select total_factura from factura where id = @p0", factura));
+        Assert.Equal(200.0, Num("select total_factura from factura where id = @p0", factura));
         Assert.Equal(factura, Id("select id_factura from gasto_aplicacion_usuario where id = @p0", aplicado));
+        Assert.Equal(factura, Id("select id_factura from gasto_aplicacion where id_gasto_especial = @p0", gastoUso));
+        Assert.Contains(acequia, TextoPdf(R("InformeFacturacionManager", "GenerarPdfGastosEspecialesUsosConUsuarios", f)));
         Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(r => r["consumo_total"]).OrderBy(v => v));
     }
 

@@ -573,6 +573,7 @@ namespace QUAVALIO
 			where = where + " AND gasto_aplicacion.id_gasto_especial = " + idGastoEspecial;
 			where = where + " AND usuario.id = " + idUsuario;
 			
+			listaGastos.SetSelect("gasto_aplicacion.id, gasto_aplicacion.caso_especial, gasto_aplicacion.total_gasto, gasto_aplicacion.id_factura, gasto_aplicacion.id_uso, gasto_aplicacion.id_gasto_especial");
 			listaGastos.SetFrom(from, "","");
 			listaGastos.SetWhere(where);
 			
