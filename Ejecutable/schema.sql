@@ -1197,7 +1197,7 @@ CREATE TABLE factura (
     consumo_total     numeric,
     electronica       boolean DEFAULT false,
     enviada_email     boolean DEFAULT false,
-    id_facturacion    integer,
+    id_facturacion    integer REFERENCES facturacion ON DELETE CASCADE,
     id_usuario        integer,
     importe_consumo   numeric,
     importe_gasto     numeric,
@@ -1211,7 +1211,7 @@ CREATE TABLE factura (
 CREATE TABLE rel_concesion_factura (
     id          serial PRIMARY KEY,
     consumo     integer,
-    id_factura  integer,
+    id_factura  integer REFERENCES factura ON DELETE CASCADE,
     importe     numeric,
     m3_ha       numeric,
     precio_agua numeric,
@@ -1222,13 +1222,18 @@ CREATE TABLE rel_concesion_factura (
 CREATE TABLE rel_consumo_contador_factura (
     id          serial PRIMARY KEY,
     consumo     integer,
-    id_factura  integer,
+    id_factura  integer REFERENCES factura ON DELETE CASCADE,
     importe     numeric,
     m3_ha       numeric,
     precio_agua numeric,
     tipo_agua   text,
     tipo_uso    text
 );
+
+-- Billed concession and meter use rows hold the id of their invoice line (the two tables above),
+-- not of the invoice: an invoice deleted with its lines leaves them unbilled.
+ALTER TABLE rel_concesion_uso ADD FOREIGN KEY (id_factura) REFERENCES rel_concesion_factura ON DELETE SET NULL;
+ALTER TABLE consumo_uso_contador ADD FOREIGN KEY (id_factura) REFERENCES rel_consumo_contador_factura ON DELETE SET NULL;
 
 CREATE TABLE gasto_especial (
     id                  serial PRIMARY KEY,
@@ -1244,7 +1249,7 @@ CREATE TABLE gasto_especial (
 CREATE TABLE gasto_aplicacion (
     id                serial PRIMARY KEY,
     caso_especial     boolean,
-    id_factura        integer,
+    id_factura        integer REFERENCES factura ON DELETE SET NULL,
     id_gasto_especial integer,
     id_uso            integer,
     total_gasto       numeric
@@ -1262,7 +1267,7 @@ CREATE TABLE gasto_aplicacion_usuario (
     id                        serial PRIMARY KEY,
     cantidad                  numeric,
     concepto                  text,
-    id_factura                integer,
+    id_factura                integer REFERENCES factura ON DELETE SET NULL,
     id_gasto_especial_usuario integer,
     id_usuario                integer,
     precio                    numeric,
@@ -1282,7 +1287,7 @@ CREATE TABLE gasto_especial_parcela (
 
 CREATE TABLE gasto_aplicacion_parcela (
     id                        serial PRIMARY KEY,
-    id_factura                integer,
+    id_factura                integer REFERENCES factura ON DELETE SET NULL,
     id_gasto_especial_parcela integer,
     id_parcela                integer,
     total_gasto               numeric
@@ -1317,7 +1322,7 @@ CREATE TABLE gasto_aplicacion_consumo (
     descripcion              text,
     hectareas                numeric,
     hectareas_totales_m3     numeric,
-    id_factura               integer,
+    id_factura               integer REFERENCES factura ON DELETE SET NULL,
     id_tramo_consumo_derrama integer,
     id_usuario               integer,
     precio_m3                numeric,
@@ -1338,7 +1343,7 @@ CREATE TABLE gasto_especial_ha_riego (
 
 CREATE TABLE gasto_aplicacion_ha_riego (
     id         serial PRIMARY KEY,
-    id_factura integer,
+    id_factura integer REFERENCES factura ON DELETE SET NULL,
     id_gasto   integer,
     id_usuario integer,
     superficie numeric,

@@ -297,7 +297,8 @@ public class AdminTests
         int facturada = Fila("insert into concesion(numero_vale) values ('900001')");
         int pendiente = Fila("insert into concesion(numero_vale) values ('900002')");
         int uso = Fila("insert into uso(tipo) values ('A')");
-        Db.Scalar("insert into rel_concesion_uso(id_concesion, id_uso, id_factura) values (@p0, @p2, 1), (@p1, @p2, null)", facturada, pendiente, uso);
+        Db.Scalar("insert into rel_concesion_uso(id_concesion, id_uso, id_factura) values (@p0, @p2, @p3), (@p1, @p2, null)", facturada, pendiente, uso,
+            Fila("insert into rel_concesion_factura(consumo) values (1)")); // stamped with an invoice line's id
         Assert.Equal("true", Soap.Call("UtilidadesManager", "SetConsumoPeticiones").Valor("return"));
         Assert.Equal(1L, Db.Scalar("select count(*) from tmpconcesiones where id = @p0", facturada));
         Assert.Equal("true", Soap.Call("UtilidadesManager", "DeleteConsumoPeticiones").Valor("return"));

@@ -631,11 +631,12 @@ public class FacturacionTests
     }
 
     // Job 89: invoices looked up (by id, list, last number, the user's last total, accounting
-    // detail, the run's invoices, runs not exported) and deleted; a missing or null id, its Error.
+    // detail, the run's invoices, runs not exported) and deleted; a missing or null id, its Error;
+    // a run deleted with its other invoices, their charges unbilled again.
     [Fact]
     public void J89_ConsultarFacturas()
     {
-        int ana = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana), factura = FacturaDe(ana, f);
+        int ana = Usuario("Consulta" + Suf()), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
         Assert.Equal("8901", C("FacturaManager", "LoadFactura", factura).Valor("Numero"));
         Assert.Contains(factura.ToString(), C("FacturaManager", "GetLista", "id_facturacion = " + f).Valores("Id"));
         Assert.True(int.Parse(R("FacturaManager", "GetUltimoNumeroFactura")) >= 8901);
@@ -648,5 +649,7 @@ public class FacturacionTests
         Assert.Contains("Factura-LoadFactura-int?-3", Errores(C("FacturaManager", "LoadFactura", new object[] { null })));
         Ok("FacturacionManager", "DeleteFacturacion", f);
         Assert.Equal(0L, Db.Scalar("select count(*) from facturacion where id = @p0", f));
+        Assert.Equal(0L, Db.Scalar("select count(*) from factura where id_facturacion = @p0", f));
+        Assert.Equal(2L, Db.Scalar("select count(*) from gasto_aplicacion_usuario where id_usuario in (@p0, @p1) and id_factura is null", ana, luis));
     }
 }
