@@ -250,13 +250,19 @@ public class FacturacionTests
         Assert.Equal(308.65, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Contador'", ana));
         Assert.Equal(300.0, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Vales'", ana));
 
-        // 5000 m3/ha over 2 ha: 0-1000 at 10, 1000-4000 at 20, 4000-9000 at 40 per 1000 m3.
-        int tramos = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Tramos " + Suf(), "", "01/01/2024", "31/12/2024", "concesiones", ug);
-        foreach (var t in new[] { new[] { 0, 1000, 10 }, new[] { 1000, 4000, 20 }, new[] { 4000, 9000, 40 } })
-            N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", (double)t[2], t[0], t[1], tramos);
-        Ok("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesTramos", tramos, "Todos", ug, "pagadoragua", false);
-        Assert.Equal(new[] { 20.0, 120.0, 80.0 }, Enumerable.Range(0, 3).Select(i => Num("select a.total from gasto_aplicacion_consumo a join tramo_consumo_derrama t on "
-            + "t.id = a.id_tramo_consumo_derrama where t.id_gasto_especial_consumo = @p0 and a.id_usuario = @p1 order by t.limite_inferior offset @p2 limit 1", tramos, ana, i)));
+        // Over 2 ha, 5000 m3/ha of concessions and 6173 m3/ha metered: 0-1000 at 10, 1000-4000 at 20,
+        // 4000-9000 at 40 per 1000 m3, the part within each tier; a tier nobody reaches (9000-12000) is no failure.
+        Func<string, string, double[]> tramos = (tipo, metodo) =>
+        {
+            int g = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Tramos " + Suf(), "", "01/01/2024", "31/12/2024", tipo, ug);
+            foreach (var t in new[] { new[] { 0, 1000, 10 }, new[] { 1000, 4000, 20 }, new[] { 4000, 9000, 40 }, new[] { 9000, 12000, 80 } })
+                N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", (double)t[2], t[0], t[1], g);
+            Ok("GastoEspecialConsumoManager", metodo, g, "Todos", ug, "pagadoragua", false);
+            return Enumerable.Range(0, 3).Select(i => Num("select a.total from gasto_aplicacion_consumo a join tramo_consumo_derrama t on "
+                + "t.id = a.id_tramo_consumo_derrama where t.id_gasto_especial_consumo = @p0 and a.id_usuario = @p1 order by t.limite_inferior offset @p2 limit 1", g, ana, i)).ToArray();
+        };
+        Assert.Equal(new[] { 20.0, 120.0, 80.0 }, tramos("concesiones", "SetGastoAplicacionConsumoConcesionesTramos"));
+        Assert.Equal(new[] { 20.0, 120.0, 173.84 }, tramos("contadores", "SetGastoAplicacionConsumoContadoresTramos"));
     }
 
     // Job 75: per irrigated hectare: the area of concessions with irrigation service rounded up to
@@ -272,6 +278,16 @@ public class FacturacionTests
         int fila = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana);
         Assert.Equal(new[] { 2.5, 100.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", fila)));
         Assert.Equal(fila, Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
+
+        // Compensation hours at 3 EUR/h, 100 m3 an hour: a user with 10 hours who used 500 m3 (5 hours) is credited 15.
+        int luis = Usuario("Compensa" + Suf());
+        Db.Scalar("update usuario set horascompensacion = 10 where id = @p0", luis);
+        Contador(UsoDe(Parcela(luis, 1)), 500);
+        int horas = N("GastoHaRiegoManager", "SaveGastoHaRiego", "6300", "Horas " + Suf(), "", 3.0, "01/01/2024", "31/12/2024", "horas");
+        tr = Transaccion();
+        Ok("GastoHaRiegoManager", "SetGastoAplicacionHorasCompensacion", horas, "01/01/2024", "31/12/2024", 3.0, 100, tr);
+        Ok("GastoHaRiegoManager", "EjecutaTransaccion", horas, tr);
+        Assert.Equal(-15.0, Num("select total from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", horas, luis));
     }
 
     // Job 77: a run is created, loaded and updated in a transaction (IVA, second due date); a name
@@ -343,8 +359,9 @@ public class FacturacionTests
             System.Globalization.CultureInfo.InvariantCulture).ToString("0.##"));
     }
 
-    // Job 79 by parts: the user's unbilled concessions and a charge go to his invoice of the run,
-    // each row stamped with it (a second pass bills nothing again); the invoice's concession detail.
+    // Job 79 by parts: the user's unbilled concessions, a charge on him and one on his use go to his
+    // invoice of the run, each row stamped with it (a second pass bills nothing again); the invoice's
+    // concession detail and (job 82) the listing of the run's charges on uses.
     [Fact]
     public void J79_FacturarPorPartes()
     {
@@ -361,9 +378,16 @@ public class FacturacionTests
         C("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 1.0, 30.0, 30.0, ana, "Cuota", true);
         int aplicado = Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", gasto);
         C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialUsuario", ana, aplicado, f, 9001);
+        string acequia = "Acequia " + Suf();
+        int gastoUso = N("GastoEspecialManager", "SaveGastoEspecial", "6000", "hectarea", acequia, "", 10.0, "agua");
+        Ok("GastoEspecialManager", "SaveGastoAplicacion", false, uso, gastoUso);
+        N("GastoEspecialManager", "SetFacturacionGastoEspecial", gastoUso, f);
+        C("FacturacionGastoUsoManager", "SetFacturaGastoEspecialUsuario", ana, gastoUso, f, "agua", 9001);
         C("FacturacionConsumoManager", "SetFacturaConcesionesUsuario", ana, f, ini, fin, 9001);
-        Assert.Equal(180.0, Num("select total_factura from factura where id = @p0", factura));
+        Assert.Equal(200.0, Num("select total_factura from factura where id = @p0", factura));
         Assert.Equal(factura, Id("select id_factura from gasto_aplicacion_usuario where id = @p0", aplicado));
+        Assert.Equal(factura, Id("select id_factura from gasto_aplicacion where id_gasto_especial = @p0", gastoUso));
+        Assert.Contains(acequia, TextoPdf(R("InformeFacturacionManager", "GenerarPdfGastosEspecialesUsosConUsuarios", f)));
         Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(r => r["consumo_total"]).OrderBy(v => v));
     }
 
@@ -607,11 +631,12 @@ public class FacturacionTests
     }
 
     // Job 89: invoices looked up (by id, list, last number, the user's last total, accounting
-    // detail, the run's invoices, runs not exported) and deleted; a missing or null id, its Error.
+    // detail, the run's invoices, runs not exported) and deleted; a missing or null id, its Error;
+    // a run deleted with its other invoices, their charges unbilled again.
     [Fact]
     public void J89_ConsultarFacturas()
     {
-        int ana = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana), factura = FacturaDe(ana, f);
+        int ana = Usuario("Consulta" + Suf()), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
         Assert.Equal("8901", C("FacturaManager", "LoadFactura", factura).Valor("Numero"));
         Assert.Contains(factura.ToString(), C("FacturaManager", "GetLista", "id_facturacion = " + f).Valores("Id"));
         Assert.True(int.Parse(R("FacturaManager", "GetUltimoNumeroFactura")) >= 8901);
@@ -624,5 +649,7 @@ public class FacturacionTests
         Assert.Contains("Factura-LoadFactura-int?-3", Errores(C("FacturaManager", "LoadFactura", new object[] { null })));
         Ok("FacturacionManager", "DeleteFacturacion", f);
         Assert.Equal(0L, Db.Scalar("select count(*) from facturacion where id = @p0", f));
+        Assert.Equal(0L, Db.Scalar("select count(*) from factura where id_facturacion = @p0", f));
+        Assert.Equal(2L, Db.Scalar("select count(*) from gasto_aplicacion_usuario where id_usuario in (@p0, @p1) and id_factura is null", ana, luis));
     }
 }
