@@ -78,7 +78,7 @@ public class ContadoresTests
     // the hydrant itself (as the intake's virtual readings read it).
     static int Uso(int hidrante, string tabla, double superficie, string tipo = "Agrícola", bool relacion = true)
     {
-        int parcela = Id("insert into parcela (id_catastro, sup_riego) values (@p0, @p1) returning id", Nuevo("P"), superficie);
+        int parcela = Id("insert into parcela (id_catastro, sup_catastral, sup_riego) values (@p0, @p1, @p1) returning id", Nuevo("P"), superficie);
         int usuario = Id("insert into usuario (nombre, codigo_usuario) values (@p0, 1) returning id", Nuevo("U"));
         Assert.Equal("true", Ret(PH, "SaveRelHidranteParcela", parcela, hidrante));
         int rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", parcela);
@@ -87,6 +87,13 @@ public class ContadoresTests
         Db.Scalar("insert into uso_activo (id_uso) values (@p0)", uso);
         Db.Scalar("insert into " + tabla + (tabla == "uso_agricola" ? " (id_uso, superficie)" : " (id_uso, hect_equiparadas)") + " values (@p0, @p1)", uso, superficie);
         return uso;
+    }
+
+    // A crop sown on an agricultural use, with its net water needs (the nhn job 100 computes).
+    static void Cultivo(int uso, int nhn, string siembra)
+    {
+        int cultivo = Id("insert into cultivo (nombre) values (@p0) returning id", Nuevo("Cultivo"));
+        Db.Scalar("insert into uso_cultivo (id_uso_agricola, id_cultivo, nhn, fecha_siembra) values (@p0, @p1, @p2, @p3)", uso, cultivo, nhn, DateTime.Parse(siembra));
     }
 
     static XElement Lectura(int contador, string fecha, long lectura) { return Soap.Call(LPH, "SaveLecturaPuntoHidrante", contador, fecha, lectura.ToString()); }
@@ -222,8 +229,9 @@ public class ContadoresTests
     }
 
     // Job 49: a meter's consumption since its last assigned reading shared among the hydrant's
-    // uses: by area, manually per use (a new total, then another use on it), automatically to a
-    // hydrant's one use; by crop assigns nothing (it only returns true); read back per use.
+    // uses: by area, manually per use (a new total, then another use on it), by crop (the net water
+    // needs of each use's crops sown in the reading's year), automatically to a hydrant's one use;
+    // read back per use.
     [Fact]
     public void J49_ShareConsumptionAmongUses()
     {
@@ -249,16 +257,25 @@ public class ContadoresTests
         Assert.Equal(150, Id("select consumo_total from consumo_total_lecturas_contador where id = @p0", int.Parse(total2)));
         Assert.Equal(new DateTime(2003, 3, 1), Dia("select max(fecha_inicio) from consumo_uso_contador where id_uso = @p0", a));
 
+        Cultivo(a, 100, "2003-04-01"); Cultivo(b, 150, "2003-04-01"); Cultivo(b, 50, "2003-05-01"); Cultivo(b, 900, "2002-04-01");
+        Lectura(c, "01/05/2003", 610);
+        Assert.Equal("true", Ret(PH, "SetConsumosByCultivo", h.ToString(), "01/05/2003"));
+        Assert.Equal(new[] { 200.0, 100, 20 }, Consumos(a));
+        Assert.Equal(new[] { 100.0, 50, 40 }, Consumos(b));
+
         int h2 = Hidrante(toma, true);
         int c2 = Contador(h2, "01/01/2003");
         int unico = Uso(h2, "uso_agricola", 3);
         Lectura(c2, "01/02/2003", 10);
         Lectura(c2, "01/03/2003", 70);
         Assert.Equal("true", Ret(PH, "SetConsumosAutomatico", h2.ToString(), "01/03/2003"));
-        Assert.Equal("true", Ret(PH, "SetConsumosByCultivo", h2.ToString(), "01/03/2003"));
         Assert.Equal(new[] { 60.0 }, Consumos(unico));
         Assert.Contains(unico.ToString(), Soap.Call("ConsumoUsoContadorManager", "GetConsumosUsosContador", "01/04/2003").Valores("IdUso"));
-        // Without an active meter, or without readings to share, nothing is assigned.
+        // Without an active meter, or without readings to share, nothing is assigned; by crop, neither
+        // when the uses have no crops with water needs.
+        Lectura(c2, "01/04/2003", 90);
+        Assert.Equal("false", Ret(PH, "SetConsumosByCultivo", h2.ToString(), "01/04/2003"));
+        Assert.Equal(new[] { 60.0 }, Consumos(unico));
         Assert.Equal("false", Ret(PH, "SetConsumosBySuperficie", Hidrante(toma, true).ToString(), "01/03/2003"));
         Assert.Equal("false", Ret(PH, "SetConsumosAutomatico", h2.ToString(), "01/01/2003"));
     }
@@ -315,9 +332,10 @@ public class ContadoresTests
         File.Delete(Upload("cartapago.pdf"));
     }
 
-    // Job 52: the intake meter gave 600 m3 and the real hydrant meter 200; the other 400 become a
-    // virtual reading of the hydrant without a real meter (by its agricultural area), then each
-    // hydrant's consumption is generated. By crop no reading is made.
+    // Job 52: the intake meter gave 600 m3 and the real hydrant meter 200; the other 400 become
+    // virtual readings of the hydrants without a real meter (by their agricultural areas, 2 and 6 ha),
+    // then each hydrant's consumption is generated and shared among its uses by area (1 and 4 ha).
+    // The next month's 400 go by crop (net water needs 300 and 100).
     [Fact]
     public void J52_IntakeConsumptionAndVirtualReadings()
     {
@@ -325,22 +343,33 @@ public class ContadoresTests
         int ct = int.Parse(Soap.Call(CT, "SaveContadorToma", true, "", "01/12/2003", toma, false).Valor("Id"));
         Soap.Call(LT, "SaveLecturaToma", ct, "01/01/2004", "1000");
         Soap.Call(LT, "SaveLecturaToma", ct, "01/02/2004", "1600");
-        int real = Contador(Hidrante(toma, true), "01/12/2003");
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/03/2004", "2050");
+        int hr = Hidrante(toma, true);
+        int real = Contador(hr, "01/12/2003");
+        int u1 = Uso(hr, "uso_agricola", 1), u4 = Uso(hr, "uso_agricola", 4);
         Lectura(real, "01/01/2004", 100);
         Lectura(real, "01/02/2004", 300);
-        int h = Hidrante(toma, false);
-        int virtual_ = Contador(h, "01/12/2003");
+        Lectura(real, "01/03/2004", 350);
+        int h = Hidrante(toma, false), h6 = Hidrante(toma, false);
+        int virtual_ = Contador(h, "01/12/2003"), virtual6 = Contador(h6, "01/12/2003");
         Lectura(virtual_, "01/01/2004", 50);
-        Uso(h, "uso_agricola", 2, "Agrícola", false);
+        Lectura(virtual6, "01/01/2004", 10);
+        int a2 = Uso(h, "uso_agricola", 2, "Agrícola", false), a6 = Uso(h6, "uso_agricola", 6, "Agrícola", false);
         Uso(h, "uso_urbano", 1, "Urbano", false);
+        Uso(h6, "uso_urbano", 1, "Urbano", false);
+        Cultivo(a2, 300, "2004-01-15"); Cultivo(a6, 100, "2004-01-15");
 
-        Assert.Equal("false", Ret(ST, "GenerarLecturasVitualesByCultivo", toma.ToString(), "01/01/2004", "01/02/2004"));
-        Assert.Equal(new double[] { 50 }, Lecturas(virtual_));
         Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/01/2004", "01/02/2004"));
-        Assert.Equal(new double[] { 50, 450 }, Lecturas(virtual_));
+        Assert.Equal(new double[] { 50, 150 }, Lecturas(virtual_));
+        Assert.Equal(new double[] { 10, 310 }, Lecturas(virtual6));
         Assert.Equal("true", Ret(ST, "GenerarConsumos", toma.ToString(), "01/01/2004", "01/02/2004"));
         Assert.Equal(600, Id("select sum(consumo_total) from consumo_total_lecturas_contador t join lecturas_punto_hidrante_consumo_total_lecturas e on e.id_consumo_total_lectura = t.id "
-            + "join lectura_punto_hidrante l on l.id = e.id_lectura where l.id_contador_punto_hidrante in (@p0, @p1) and numero_lectura = 2", real, virtual_));
+            + "join lectura_punto_hidrante l on l.id = e.id_lectura where l.id_contador_punto_hidrante in (@p0, @p1, @p2) and numero_lectura = 2", real, virtual_, virtual6));
+        Assert.Equal(new[] { 40.0 }, Consumos(u1));
+        Assert.Equal(new[] { 160.0 }, Consumos(u4));
+        Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesByCultivo", toma.ToString(), "01/02/2004", "01/03/2004"));
+        Assert.Equal(new double[] { 50, 150, 450 }, Lecturas(virtual_));
+        Assert.Equal(new double[] { 10, 310, 410 }, Lecturas(virtual6));
         // A real meter without a reading on the first day: no virtual reading, no consumption.
         Assert.Equal("false", Ret(ST, "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/12/2003", "01/02/2004"));
         Assert.Equal("false", Ret(ST, "GenerarConsumos", toma.ToString(), "01/12/2003", "01/02/2004"));

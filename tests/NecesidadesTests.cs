@@ -207,7 +207,8 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
     // day: the station's climate is downloaded from SIAR into the SQLite file when it has none for the
     // period ('.' decimals read in the server's es-ES culture), the 12 monthly running totals and the
     // use's totals (needs per area) are written back and read through the uses; a provisional use
-    // gets its own rows, computed again from the days already in the file.
+    // gets its own rows, computed again from the days already in the file; a season that runs past
+    // the leaf fall.
     [Fact]
     public void J100_S4_WaterNeedsOfACrop()
     {
@@ -247,6 +248,14 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
+        Sqlite("delete from anyo_disponible where id_estacion = 1");
+
+        // A season to 30 September goes on past the leaf-fall day (Kc 0 from it): September's running
+        // totals take in the rain of every day of the season.
+        int temporada = UsoCultivo(true, "Maiz temporada");
+        Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "15/04/2023", "30/09/2023", temporada, "Agrícola", 2.5).Valor("return"));
+        Assert.Equal(double.Parse(Sqlite("select sum(precipitacion) from anyo_disponible where id_estacion = 1 and fecha between '2023-04-15' and '2023-09-30'"), CultureInfo.InvariantCulture),
+            Num("select precipitacion from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0 and id_mes_nh = 9", temporada), 6);
         Sqlite("delete from anyo_disponible where id_estacion = 1");
     }
 

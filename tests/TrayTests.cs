@@ -138,6 +138,26 @@ public class TrayTests : IDisposable
         }
     }
 
+    // S4 after the program's start-up clean-up in the install's bin/ (it deletes SQLite.Interop.dll there) and a server
+    // restart: the water-needs library still loads its native SQLite library and lists its stations.
+    [Fact]
+    public void S2_S4_StartCleanUp_WaterNeedsLibraryStillLoads()
+    {
+        string bin = Path.Combine(Servidor.Raiz, "bin"), interop = Path.Combine(bin, "SQLite.Interop.dll");
+        byte[] antes = File.Exists(interop) ? File.ReadAllBytes(interop) : null;
+        try
+        {
+            Environment.CurrentDirectory = bin;
+            typeof(Form1).GetMethod("removeTempFiles", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Environment.CurrentDirectory = Path.Combine(raiz, "bin");
+            Button boton = Campo<Button>(Abre(), "btnSalir");
+            if (Escucha(Servidor.Puerto)) boton.PerformClick();
+            boton.PerformClick();
+            Assert.Contains(Salidas.Filas(Soap.Call("NecesidadesHidricasManager", "GetListaEstaciones")), f => f["nombre"] == "Ejea de los Caballeros");
+        }
+        finally { if (antes != null && !File.Exists(interop)) File.WriteAllBytes(interop, antes); }
+    }
+
     public void Dispose()
     {
         cerrador.Dispose();

@@ -696,7 +696,7 @@ namespace QUAVALIO
 		}
 		
 		/****************************UTILIDAD*******************************/
-		private void GenerarListas() 
+		public void GenerarListas() 
 		{
 			ListaUsosAgricolas lista_agricolas = new ListaUsosAgricolas();
 			lista_agricolas.SetSelect("uso_agricola.id_uso, uso_agricola.coef_amortizacion, uso_agricola.id_rel_tipo_riego_parcela, uso_agricola.superficie");
@@ -1884,7 +1884,70 @@ namespace QUAVALIO
 		/// <returns></returns>
 		public bool SetConsumosByCultivo(DateTime fecha)
 		{
+			ArrayList lista_id_uso = new ArrayList();
+			ArrayList lista_nhn = new ArrayList();
+			double suma_nhn = 0;
+			
+			GenerarListas();
+			foreach (UsoAgricola obj_uso in this.GetUsosAgricolas())
+				lista_id_uso.Add(obj_uso.GetId());
+			foreach (UsoPrecario obj_uso in this.GetUsosPrecarios())
+				lista_id_uso.Add(obj_uso.GetId());
+			// La medida de cada uso: las necesidades hídricas netas (nhn) de sus cultivos, que calcula NecesidadesHidricas
+			foreach (Nullable<int> id_uso in lista_id_uso)
+			{
+				double nhn = GetNecesidadesHidricasUso(id_uso.Value, fecha);
+				lista_nhn.Add(nhn);
+				suma_nhn = suma_nhn + nhn;
+			}
+			if(suma_nhn == 0)
+			{
+				err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-3");
+				return false;
+			}
+			
+			ContadorPuntoHidrante obj_contador = GetContadorActivo();
+			if(obj_contador != null)
+			{
+				LecturaPuntoHidrante lecturaAsignada = obj_contador.GetLecturaAsignada(fecha);
+				LecturaPuntoHidrante lecturaSinAsignar = obj_contador.GetLecturaSinAsignar(fecha);
+				if(lecturaAsignada != null && lecturaSinAsignar != null)
+				{
+					Nullable<long> total_consumo = lecturaSinAsignar.GetLecturaContador() - lecturaAsignada.GetLecturaContador();
+					lecturaSinAsignar.SetConsumo(lecturaAsignada, total_consumo);
+					for(int indice = 0; indice < lista_id_uso.Count; indice++)
+					{
+						SetConsumoUso((int)lista_id_uso[indice], lecturaAsignada, lecturaSinAsignar, fecha, Math.Round(total_consumo.Value * (double)lista_nhn[indice] / suma_nhn, 2));
+					}
+				}
+				else
+				{
+					err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-1");
+					return false;
+				}
+			}
+			else
+			{
+				err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-2");
+				return false;
+			}
 			return true;
+		}
+		
+		/// <summary>
+		/// Necesidades hídricas netas (nhn) de los cultivos de un uso, agrícola o precario, sembrados en la campaña
+		/// (el año) de la fecha.
+		/// </summary>
+		public double GetNecesidadesHidricasUso(int id_uso, DateTime fecha)
+		{
+			database.SetSelect("sum(nhn)");
+			database.SetFrom("(SELECT nhn, fecha_siembra, id_uso_agricola AS id_uso FROM uso_cultivo UNION ALL SELECT nhn, fecha_siembra, id_uso_precario FROM uso_cultivo_precario) AS cultivos");
+			database.SetWhere("id_uso = " + Utilidades.ComprobarNulo(id_uso) + " AND date_part('year', fecha_siembra) = " + Utilidades.ComprobarNulo(fecha.Year));
+			Hashtable tabla = Utilidades.LeerArray(database.EjecutaSelect());
+			err.AddListaErrores(database.GetError().GetLista());
+			if(tabla["sum_nhn"].ToString().Length > 0)
+				return double.Parse(tabla["sum_nhn"].ToString());
+			return 0;
 		}
 		
 		/// <summary>

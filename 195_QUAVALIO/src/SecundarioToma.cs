@@ -279,6 +279,7 @@ namespace QUAVALIO
 			PuntoHidrante[] _PuntoHidrante = puntohidrantes.LoadPuntosHidrantes();
 			if(_PuntoHidrante!=null) {
 				for(int i=0;i<_PuntoHidrante.Length;i++) {
+					_PuntoHidrante[i].GenerarListas();
 					ListaPuntosHidrantes.Add(_PuntoHidrante[i]);
 				}
 			}
@@ -840,11 +841,15 @@ namespace QUAVALIO
 						double? sup = this.GetSuperficieUsoAgricola(ph.GetId());
 						hSuperficies.Add(ph.GetId(),sup);
 						suma_superficies += sup;
+					}else if(tipo == "Cultivo") {
+						double? nhn = this.GetNecesidadesHidricasUsos(ph,fecha_final);
+						hCultivos.Add(ph.GetId(),nhn);
+						suma_cultivos += nhn;
 					}
 				}
 
 			}
-			if(suma_superficies!=0.0 && suma_superficies!=null && dif_contadores!=0 && dif_contadores!=null) {
+			if(suma_superficies+suma_cultivos!=0.0 && suma_superficies!=null && dif_contadores!=0 && dif_contadores!=null) {
 				foreach(PuntoHidrante ph in php) {
 					double valor_por_hectarea = 1;
 					
@@ -856,8 +861,9 @@ namespace QUAVALIO
 								valor_por_hectarea * dif_contadores);
 					}else if(tipo == "Cultivo") {
 						valor_por_hectarea = 
-							int.Parse(hCultivos[ph.GetId()].ToString()) / suma_cultivos.Value;
-						suma_nececesidades_hidricas+=(valor_por_hectarea * dif_contadores);
+							double.Parse(hCultivos[ph.GetId()].ToString()) / suma_cultivos.Value;
+						hNecesidadesHidricas.Add(ph.GetId(),
+								valor_por_hectarea * dif_contadores);
 					}
 					
 					SetLecturaCalculada(ph,hNecesidadesHidricas[ph.GetId()] as double?,fecha_inicial,fecha_final);
@@ -888,6 +894,22 @@ namespace QUAVALIO
 				}
 			}
 			return superficie;
+		}
+
+		// Necesidades hídricas netas de los cultivos de los usos del hidrante, sembrados en la campaña de la fecha
+		private double? GetNecesidadesHidricasUsos(PuntoHidrante ph,DateTime fecha)
+		{
+			double? nhn = 0;
+			this.database.SetSelect("uso.id");
+			this.database.SetFrom("uso", "","");
+			this.database.SetWhere("uso.id_punto_hidrante = "+ ph.GetId());
+			IEnumerator lista_consulta = this.database.EjecutaSelect().GetEnumerator();
+			err.AddListaErrores(this.database.GetError().GetLista());
+			while (lista_consulta.MoveNext()) {
+				Hashtable restemp =	(Hashtable)lista_consulta.Current;
+				nhn += ph.GetNecesidadesHidricasUso(int.Parse(restemp["id"].ToString()),fecha);
+			}
+			return nhn;
 		}
 
 		private bool GetUsoNoAgricola(string tabla,int? ph)
@@ -1083,6 +1105,56 @@ namespace QUAVALIO
 		}
 		public bool SetConsumosByCultivos(DateTime fecha_inicial,DateTime fecha_final)
 		{
+			ArrayList hwhere = new ArrayList();
+			ArrayList haux = new ArrayList();
+			
+			foreach(PuntoHidrante ph in this.GetPuntosHidrantes()) {
+				hwhere.Clear();
+				haux.Clear();
+				double suma = 0;
+				
+				foreach(UsoAgricola uagri in ph.GetUsosAgricolas()) {
+					hwhere.Add(uagri.GetId());
+				}
+				foreach(UsoPrecario uprec in ph.GetUsosPrecarios()) {
+					hwhere.Add(uprec.GetId());
+				}
+				foreach(int? id_uso in hwhere) {
+					double nhn = ph.GetNecesidadesHidricasUso(id_uso.Value,fecha_final);
+					haux.Add(nhn);
+					suma += nhn;
+				}
+				if(hwhere.Count > 0 && suma == 0) {
+					err.SetCodigo("SecundarioToma-SetConsumos-3");
+					return false;
+				}
+				
+				ContadorPuntoHidrante contador = ph.GetContadorActivo();
+				if(contador!=null) {
+					LecturaPuntoHidrante l_ini = contador.GetLectura(fecha_inicial);
+					LecturaPuntoHidrante l_fin = contador.GetLectura(fecha_final);
+					if(l_ini!=null && l_fin!=null) {
+						long? consumo_total = l_fin.GetLecturaContador()-l_ini.GetLecturaContador();
+						l_fin.SetConsumo(l_ini,consumo_total);
+						
+						for(int i=0;i<hwhere.Count;i++) {
+							ConsumoUsoContador cuser = new ConsumoUsoContador();
+							cuser.SetUso(int.Parse(hwhere[i].ToString()));
+							cuser.SetFechaInicial(fecha_inicial);
+							cuser.SetFechaFinal(fecha_final);
+							cuser.SetVolumenConsumo(Math.Round(consumo_total.Value*(double)haux[i]/suma,2));
+							cuser.SetConsumoUso(l_fin.GetConsumo().GetId());
+							cuser.SaveConsumoUsoContador();
+						}
+					}else {
+						err.SetCodigo("SecundarioToma-SetConsumos-1");
+						return false;
+					}
+				}else {
+					err.SetCodigo("SecundarioToma-SetConsumos-2");
+					return false;
+				}
+			}
 			return true;
 		}
 		

@@ -198,7 +198,7 @@ namespace NecesidadesHidricas
                         // days give zero kc.
                         Kcc = kcc * A_kr;
                     }
-                    else if (Jul > A_fechaCaidaHoja)
+                    else if (Jul >= A_fechaCaidaHoja)
                     {
                         Kcc = 0.0;
                     }
