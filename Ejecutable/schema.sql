@@ -1407,3 +1407,9 @@ INSERT INTO zona_che (nombre, dias_entrega, dias_renuncia, hora_limite_peticion_
 INSERT INTO zona_agroclimatica (nombre, descripcion, tipo, predefinido_en_ador) VALUES
     ('Valle del Ebro', 'Depresión central del Ebro', 'Semiárida', true),
     ('Somontano', 'Piedemonte prepirenaico', 'Subhúmeda', true);
+
+-- The community's crops are the water-needs catalogue's (cultivos_ador.sql, variedad) under the
+-- same ids and names, since a sown crop's name is read there by its id (UsoCultivo.LoadUsoCultivo);
+-- crops saved later are numbered after them.
+INSERT INTO cultivo (id, nombre) VALUES (1, 'Maíz'), (2, 'Alfalfa'), (3, 'Olivo'), (4, 'Cebada');
+SELECT setval('cultivo_id_seq', 4);

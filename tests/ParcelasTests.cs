@@ -240,15 +240,18 @@ public class ParcelasTests
     [Fact]
     public void J31_Farms()
     {
-        int p = Parcela(3);
-        int uso = UsoActivo(p, "uso_agricola");
+        int p = Parcela(3, 0.5);
+        int uso = UsoActivo(p, "uso_agricola"), precario = UsoActivo(p, "uso_precario");
         string nombre = "Finca " + Run;
         Soap.Call("FincaManager", "SaveFinca", nombre);
         int finca = int.Parse(Soap.Call("FincaManager", "LoadFincaByNombre", nombre).Valor("Id"));
         Assert.Equal("true", Soap.Call("FincaManager", "AddUsoFinca", uso, finca).Valor("return"));
+        Assert.Equal("true", Soap.Call("FincaManager", "AddUsoFinca", precario, finca).Valor("return"));
         Assert.Equal(finca, Id("select id_finca from uso where id = @p0", uso));
         string codigo = "QZ" + CodMunicipio + "-007-" + (parcelas + 100).ToString("00000") + "-0a";
-        Assert.Contains(codigo, Soap.Call("FincaManager", "GetUsosWithParcelas", finca).Valores("item"));
+        var usos = Soap.Call("FincaManager", "GetUsosWithParcelas", finca);
+        Assert.Contains(codigo, usos.Valores("item"));
+        Assert.Equal("0,5", Salidas.Filas(usos).Single(f => f["id"] == precario.ToString())["superficie"]);
         Assert.DoesNotContain(uso.ToString(), Soap.Call("FincaManager", "GetUsosWithParcelasSinAsignar").Valores("item"));
 
         Soap.Call("ParcelaManager", "CambiarUsuariosUsos", p, Luis);
@@ -313,13 +316,17 @@ public class ParcelasTests
     {
         int p = Parcela(2, 1);
         string agricola = UsoActivo(p, "uso_agricola").ToString(), precario = UsoActivo(p, "uso_precario").ToString();
-        string cultivo = Soap.Call("CultivoManager", "SaveCultivo", "Maiz " + Run, "m", "10").Valor("Id");
-        Assert.Contains(cultivo, Soap.Call("CultivoManager", "GetLista", "").Valores("Id"));
+        string nuevo = Soap.Call("CultivoManager", "SaveCultivo", "Maiz " + Run, "m", "10").Valor("Id");
+        Assert.Contains(nuevo, Soap.Call("CultivoManager", "GetLista", "").Valores("Id"));
+        // A crop the community ships is the water-needs catalogue's, under its id there, where a sown crop's name is read.
+        string cultivo = Soap.Call("CultivoManager", "LoadCultivoByNombre", "Alfalfa").Valor("Id");
 
         string sembrado = Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", agricola, cultivo, "15/04/2025").Valor("Id");
         Assert.Equal(new DateTime(2025, 4, 15), Db.Scalar("select fecha_siembra from uso_cultivo where id = @p0", int.Parse(sembrado)));
         Soap.Call("UsoCultivoManager", "UpdateUsoCultivoPrecario", precario, cultivo, "01/10/2025");
-        Assert.Contains(sembrado, Soap.Call("UsoCultivoManager", "GetListaByYear", agricola, "Agrícola", 2025, 2025, new DateTime(2025, 6, 1)).Valores("Id"));
+        var lista = Soap.Call("UsoCultivoManager", "GetListaByYear", agricola, "Agrícola", 2025, 2025, new DateTime(2025, 6, 1));
+        Assert.Equal(sembrado + " Alfalfa", lista.Valor("Id") + " " + lista.Valor("Cultivo"));
+        Assert.Contains("Alfalfa", Salidas.TextoPdf(Soap.Call("InformeParcelasManager", "CultivosPorUsuario", "usuario_agua", Ana.ToString(), "cultivo", "-1").Valor("return")));
         Assert.Empty(Soap.Call("UsoCultivoManager", "GetListaByYear", agricola, "Agrícola", 2024, 2024, new DateTime(2025, 6, 1)).Valores("IdUsoAgricola"));
         Assert.Contains(agricola, Soap.Call("UsoCultivoManager", "GetListaByTipo", "Agrícola").Valores("IdUsoAgricola"));
         Assert.Contains(precario, Soap.Call("UsoCultivoManager", "GetListaByTipo", "Precario").Valores("IdUsoPrecario"));
@@ -342,7 +349,7 @@ public class ParcelasTests
         Assert.Equal("true", Soap.Call("UsoAgricolaManager", "UpdateSuperficie", uso, 4.0).Valor("return"));
         Assert.Equal("4", Soap.Call("UsoAgricolaManager", "GetSuperficieUsosPorParcela", p).Valor("return"));
         Assert.Equal("2", Soap.Call("UsoAgricolaManager", "ComprobarUsosConSupRiegoParcela", p).Valor("return"));
-        Soap.Call("UsoManager", "DeleteUso", uso);
+        Assert.Empty(Soap.Call("UsoManager", "DeleteUso", uso).Valores("faultstring"));
         Assert.Equal(0, Id("select count(*) from uso where id = @p0", uso));
     }
 }

@@ -12,6 +12,7 @@ namespace QUAVALIO
 		private static string tipo_uso_ganadero="";
 		private static string tipo_uso_industrial="";
 		private static string tipo_uso_urbano="";
+		private static string tipo_uso_precario="";
 		private static bool check_init=false;
 		private static void SetNombresTiposUsos()
 		{
@@ -19,6 +20,7 @@ namespace QUAVALIO
 			tipo_uso_ganadero=Utilidades.GetCadenaXml("UsoGanadero_conf.xml","tipo","denominacion"); 
 			tipo_uso_industrial=Utilidades.GetCadenaXml("UsoIndustrial_conf.xml","tipo","denominacion"); 
 			tipo_uso_urbano=Utilidades.GetCadenaXml("UsoUrbano_conf.xml","tipo","denominacion"); 
+			tipo_uso_precario=Utilidades.GetCadenaXml("UsoPrecario_conf.xml","tipo","denominacion"); 
 			check_init=true;
 		}
 		public FincaManager()
@@ -159,6 +161,16 @@ namespace QUAVALIO
 				Hashtable res=(Hashtable)listaRes[0];
 				return res["hect_equiparadas"].ToString();
 			}	
+			else
+				if(tipo==tipo_uso_precario)
+			{
+				acceso.SetSelect("uso_precario.superficie ");
+				acceso.SetFrom("uso_precario","","");
+				acceso.SetWhere("uso_precario.id_uso = "+ id);
+				ArrayList listaRes=acceso.EjecutaSelect();
+				Hashtable res=(Hashtable)listaRes[0];
+				return res["superficie"].ToString();
+			}
 		
 			return "";
 		}

@@ -945,7 +945,7 @@ namespace QUAVALIO
             Boolean bloqGastos = false;
             Boolean bloqAgua = false;
             UsoManager um = new UsoManager();
-            if (um.TengoDerramasUso(A_id.Value))
+            if (A_id != null && um.TengoDerramasUso(A_id.Value))
             {
                 derramas = true;
                 bloqueado = true;
@@ -974,12 +974,12 @@ namespace QUAVALIO
                     }
                 }
             }
-            if (um.TengoConcesionesUso(A_id.Value))
+            if (A_id != null && um.TengoConcesionesUso(A_id.Value))
             {
                 concesiones = true;
                 bloqueado = true;
             }
-            if (um.TengoContadoresUso(A_id.Value))
+            if (A_id != null && um.TengoContadoresUso(A_id.Value))
             {
                 contadores = true;
                 bloqueado = true;
