@@ -473,21 +473,31 @@ public class FacturacionTests
 
     // A self-signed certificate with its key in Mono's LocalMachine/My store (X509Store.Add keeps
     // only the certificate there: the key goes to the container Mono's store looks up, the hex of
-    // Mono.Security's certificate hash); returns it and the container.
+    // Mono.Security's certificate hash); returns it and the container. Mono's store gives the key to
+    // BoringSSL as PKCS#8 with its numbers padded by zero bytes to full length, and BoringSSL refuses
+    // a number whose leading zero byte precedes one below 0x80 (not minimally encoded; about 1 key in
+    // 25): the server's certificate then comes without its key ("Signing key is not loaded"), so such
+    // a key is made again.
     static X509Certificate2 Certificado(out CspParameters contenedor)
     {
         string dir = Tmp("cert" + Suf());
         Directory.CreateDirectory(dir);
-        foreach (string args in new[] { "req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -days 30 -subj /CN=Regantes-jobs15",
-            "pkcs12 -export -inkey k.pem -in c.pem -out c.pfx -passout pass:clave -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1" })
-            Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
-        var c = new X509Certificate2(Path.Combine(dir, "c.pfx"), "clave", X509KeyStorageFlags.Exportable);
+        X509Certificate2 c;
+        RSAParameters k;
+        do
+        {
+            foreach (string args in new[] { "req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -days 30 -subj /CN=Regantes-jobs15",
+                "pkcs12 -export -inkey k.pem -in c.pem -out c.pfx -passout pass:clave -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1" })
+                Process.Start(new ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true }).WaitForExit();
+            c = new X509Certificate2(Path.Combine(dir, "c.pfx"), "clave", X509KeyStorageFlags.Exportable);
+            k = ((RSA)c.PrivateKey).ExportParameters(true);
+        } while (new[] { k.D, k.P, k.Q, k.DP, k.DQ, k.InverseQ }.Any(n => n[0] == 0 && n[1] < 0x80));
         Type mono = Type.GetType("Mono.Security.X509.X509Certificate, Mono.Security, Version=4.0.0.0, Culture=neutral, PublicKeyToken=0738eb9f132ed756");
         byte[] hash = (byte[])mono.GetProperty("Hash").GetValue(Activator.CreateInstance(mono, c.RawData));
         contenedor = new CspParameters { KeyContainerName = string.Concat(hash.Select(b => b.ToString("X2"))), Flags = CspProviderFlags.UseMachineKeyStore };
         using (var clave = new RSACryptoServiceProvider(contenedor))
         {
-            clave.ImportParameters(((RSA)c.PrivateKey).ExportParameters(true));
+            clave.ImportParameters(k);
             clave.PersistKeyInCsp = true; // saves the imported key (set before, it saves a new one)
         }
         Almacen(a => a.Add(c));
