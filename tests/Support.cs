@@ -8,7 +8,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Remoting.Metadata;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using Npgsql;
 using Xunit;
@@ -21,17 +20,21 @@ public sealed class Servidor : IDisposable
     // The port of remoting.config and the database of conf.xml.
     public static readonly int Puerto = int.Parse(XDocument.Load(Path.Combine(Raiz, "Ejecutable", "remoting.config")).Descendants("channel").First().Attribute("port").Value);
     public static readonly string BaseDatos = XDocument.Load(Path.Combine(Raiz, "Ejecutable", "conf.xml")).Descendants("nombre").First().Value;
-    Process proceso;
+    bool iniciado;
 
+    // Started and stopped by the README's scripts, so that bin/Servidor.pid names it (the tray's service stand-in reads it).
     public Servidor()
     {
         if (Escucha()) return;
-        var info = new ProcessStartInfo("mono", "Servidor.exe") { WorkingDirectory = Path.Combine(Raiz, "bin"), UseShellExecute = false };
-        info.EnvironmentVariables["MONO_IOMAP"] = "all";
-        info.EnvironmentVariables["windir"] = Path.Combine(Raiz, "stubs", "windir");
-        proceso = Process.Start(info);
-        for (int i = 0; i < 120 && !Escucha(); i++) Thread.Sleep(500);
+        iniciado = Script("start-server.sh") == 0;
         Assert.True(Escucha(), "the server did not start");
+    }
+
+    static int Script(string nombre)
+    {
+        var p = Process.Start(new ProcessStartInfo("bash", Path.Combine(Raiz, "scripts", nombre)) { UseShellExecute = false });
+        p.WaitForExit();
+        return p.ExitCode;
     }
 
     static bool Escucha()
@@ -42,7 +45,7 @@ public sealed class Servidor : IDisposable
 
     public void Dispose()
     {
-        if (proceso != null && !proceso.HasExited) proceso.Kill();
+        if (iniciado) Script("stop-server.sh");
     }
 }
 
