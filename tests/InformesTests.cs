@@ -63,6 +63,9 @@ public class InformesTests
     }
     static int NuevoHidrante()
     {
+        // Relation ids kept apart from hydrant ids (as ContadoresTests does): the reports join
+        // uso.id_punto_hidrante to the relation, AddUsoHidrante stores the hydrant's id there.
+        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
         Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
         Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion, caudal_maximo, presion_maxima, presion_nominal) values (@p0, false, false, false, 0.02, 10, 5)", secundario);
@@ -272,7 +275,9 @@ public class InformesTests
         string agrupado = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", ana, "linea", Unidad.ToString());
         Assert.Contains(AnaGil + " | " + L + " | " + Cultivo + " |  | 2.5\n" + AnaGil + " | " + L + " | sin cultivo | 0.5", agrupado);
         Assert.DoesNotContain("Luis", agrupado);
-        Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", Pdf(PM, "CultivosTotalizado", "unidad"));
+        // Every unit of the community, over as many pages as they take: each later page's heading left out.
+        string totalizado = Regex.Replace(Pdf(PM, "CultivosTotalizado", "unidad"), "\fCultivos totalizados .*\n", "");
+        Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", totalizado);
         Assert.Contains(fila + " " + Cultivo, Pdf(PM, "CultivosReducido", "usuario_agua", ana, Linea.ToString(), "todos", D(1)));
         Assert.Contains("Paraje " + Run + " | Mun " + Run + " | 007 | 00012 | 0a | " + AnaGil + " | " + H + " | Agrícola | 2.5 | " + Cultivo + "\n",
             Xlsx(PM, "CultivosReducidoXLS", "usuario_agua", ana, Linea.ToString(), "todos", D(1)));
