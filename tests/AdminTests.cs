@@ -96,7 +96,8 @@ public class AdminTests
         finally { Db.Scalar("drop database if exists " + bd + " with (force)"); }
     }
 
-    // Job 2: the community's record is saved, updated, loaded, and its weather station read.
+    // Job 2: the community's record is saved, updated, loaded, and its weather station read;
+    // a community without a CADOR key (as the seeded one) is updated without one.
     [Fact]
     public void J2_FichaDeLaComunidad()
     {
@@ -106,13 +107,13 @@ public class AdminTests
         // The database keeps one community, its own: the one saved here goes again at the end.
         try
         {
-            var r = Soap.Call("ComunidadManager", "SaveComunidad", "7", "50600", "Calle Mayor 1", municipio, "G50000009", nombre, "976000000", estacion,
+            var r = Soap.Call("ComunidadManager", "SaveComunidad", "", "50600", "Calle Mayor 1", municipio, "G50000009", nombre, "976000000", estacion,
                 "cr@example.org", "127.0.0.1", "clave", "cr", 2525);
             int id = int.Parse(r.Valor("Id"));
             Assert.Equal(nombre, Db.Scalar("select nombre from comunidad where id = @p0", id));
             Assert.Equal(estacion, r.Valor("Ref_Estacion"));
 
-            r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "7", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
+            r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
                 "otra@example.org", "127.0.0.1", "clave", "cr", 587);
             Assert.Equal("Plaza 2", r.Valor("Domicilio"));
             var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);

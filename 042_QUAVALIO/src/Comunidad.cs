@@ -519,7 +519,7 @@ namespace QUAVALIO
                 (A_Nombre.Length > 0))
             {  
                 database.SetUpdate("comunidad");
-                string mods = "clave_cador=" + A_ClaveCador + ", codigo_postal=" + Utilidades.ComprobarNulo(A_Objeto_CodigoPostal.GetCodigo()) +
+                string mods = "clave_cador=" + Utilidades.ComprobarNulo(A_ClaveCador) + ", codigo_postal=" + Utilidades.ComprobarNulo(A_Objeto_CodigoPostal.GetCodigo()) +
                 ", domicilio = "       + Utilidades.ComprobarNulo(A_Domicilio)                                                             + ", id_municipio = " +
                 Utilidades.ComprobarClaveAjena(A_Objeto_Municipio.GetId()) + ", id_estacion = " + Utilidades.ComprobarClaveAjena(A_Objeto_Estacion.GetId()) +
                 ", nif = " + Utilidades.ComprobarNulo(A_Nif) + ", nombre = " + Utilidades.ComprobarNulo(A_Nombre) + ", telefono = " +
