@@ -205,9 +205,9 @@ CREATE TABLE usuario (
     segundo_telefono           text,
     servicio_riego             boolean DEFAULT false,
     telefono                   text,
-    votos                      numeric,
-    votos_equiparados          numeric,
-    votos_riego                numeric
+    votos                      numeric(10,4),
+    votos_equiparados          numeric(10,4),
+    votos_riego                numeric(10,4)
 );
 
 CREATE TABLE datos_face (
@@ -229,7 +229,7 @@ CREATE TABLE sms_numeros (
 
 CREATE TABLE estado_moroso (
     id                 serial PRIMARY KEY,
-    gastosdevolucion   text,
+    gastosdevolucion   numeric,
     nombre             text,
     recargo            text,
     texto_notificacion text

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -59,6 +60,7 @@ public class UsuariosTests
         return (int)idUso;
     }
 
+    static int Fila(string sql, params object[] valores) { return Convert.ToInt32(Db.Scalar(sql, valores)); }
     static XElement U(string metodo, params object[] args) { return Soap.Call("UsuarioManager", metodo, args); }
     static XElement E(string metodo, params object[] args) { return Soap.Call("ExpedienteUsuarioManager", metodo, args); }
     static string Errores(XElement r) { return string.Join(" ", r.Valores("item")); }
@@ -113,13 +115,13 @@ public class UsuariosTests
         Assert.Contains("Usuario-LoadUsuario-int?-2", Errores(desconocido));
     }
 
-    // Job 12: find users by name, in the drop-downs, as owners and as water payers.
+    // Job 12: find users by name, in the drop-downs, as owners and as water payers; the tenant of a
+    // use on parcel 003-00012-a by the unit and the line of its hydrant, with the parcel filter.
     [Fact]
     public void J12_BuscarUsuarios()
     {
         string apellido = "Busca" + Sufijo();
-        int id = Usuario(apellido);
-        Parcela(id);
+        int id = Usuario(apellido), inquilino = Usuario("Inquilino" + Sufijo()), uso = Parcela(id);
         Assert.Contains(id.ToString(), U("GetListaByNombre", "Ana " + apellido).Valores("Id"));
         Assert.Empty(U("GetListaByNombre", "Zoe " + apellido).Valores("Id"));
         Assert.Contains(U("GetListaDesplegable", apellido).Valores("nom_ape"), s => s.EndsWith(" - " + apellido + " Lopez Ana"));
@@ -127,6 +129,27 @@ public class UsuariosTests
         Assert.Contains(apellido + " Lopez Ana", U("GetListaUsuarioByPropietario").Valores("nom_ape"));
         Assert.Contains(apellido + " Lopez Ana", U("GetListaUsuarioByTipo", "usuario_agua").Valores("nom_ape"));
         Assert.DoesNotContain(apellido + " Lopez Ana", U("GetListaUsuarioByTipo", "usuario_gastos").Valores("nom_ape"));
+
+        int ug = Fila("insert into unidad_gestion (nombre) values (@p0) returning id", apellido);
+        int linea = Fila("insert into linea_hidraulica (nombre, id_unidad_gestion) values ('L', @p0) returning id", ug);
+        int toma = Fila("insert into secundario_linea (nombre, id_linea_hidraulica) values ('T', @p0) returning id", linea);
+        Db.Scalar("insert into secundario_toma (id_secundario_linea) values (@p0)", toma);
+        int hidrante = Fila("insert into punto_hidrante (nombre, id_secundario_toma) values ('H', @p0) returning id", toma);
+        int rel = Fila("insert into rel_hidrante_parcela (idparcela, idpuntohidrante) select id_parcela, @p0 from uso where id = @p1 returning idhidranteparcela", hidrante, uso);
+        Db.Scalar("update uso set id_punto_hidrante = @p0, id_usuario_arrendatario = @p1 where id = @p2", rel, inquilino, uso);
+        try
+        {
+            foreach (string metodo in new[] { "GetListaUsuarioByUnidadGestion", "GetListaUsuarioByLinea", "GetListaUsuarioByLinea4Gantt" })
+                Assert.Equal(new[] { inquilino.ToString() }, U(metodo, metodo.EndsWith("Gestion") ? ug : linea, "arrendatario", "003", "00012", "a").Valores("Id"));
+            Assert.Empty(U("GetListaUsuarioByLinea", linea, "arrendatario", "003", "00012", "b").Valores("Id"));
+        }
+        // These bare network rows would disturb the network's own lists and reports: they go again.
+        finally
+        {
+            Db.Scalar("delete from uso where id = @p0; delete from rel_hidrante_parcela where idhidranteparcela = @p1; delete from punto_hidrante where id = @p2; "
+                + "delete from secundario_toma where id_secundario_linea = @p3; delete from secundario_linea where id = @p3; delete from linea_hidraulica where id = @p4; delete from unidad_gestion where id = @p5",
+                uso, rel, hidrante, toma, linea, ug);
+        }
     }
 
     // Job 13: the FACe centres of a public-body user, saved again without duplicates.
@@ -229,52 +252,52 @@ public class UsuariosTests
         U("SetNoMoroso", otro.ToString());
     }
 
-    // Job 16: the debtor states: a new one, its charges, the lists; a repeated name is refused.
+    // Job 16: the debtor states: a new one, its charges (with decimals), the lists; a repeated name is refused.
     [Fact]
     public void J16_EstadosMoroso()
     {
         string nombre = "aviso " + Sufijo();
         string id = Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", nombre).Valor("Id");
         Assert.Equal(id, Soap.Call("EstadoMorosoManager", "LoadEstadoMorosoByNombre", nombre.ToUpperInvariant()).Valor("Id"));
-        Assert.Equal("true", Soap.Call("EstadoMorosoManager", "UpdateGastosEstadoMoroso", int.Parse(id), 6, 10).Valor("return"));
+        Assert.Equal("true", Soap.Call("EstadoMorosoManager", "UpdateGastosEstadoMoroso", int.Parse(id), 12.5, 10).Valor("return"));
         var estados = Soap.Call("EstadoMorosoManager", "GetEstadosMoroso");
         int i = Array.IndexOf(estados.Valores("Id"), id);
-        Assert.Equal(new[] { nombre, "6", "10" }, new[] { estados.Valores("Nombre")[i], estados.Valores("GastosDevolucion")[i], estados.Valores("Recargo")[i] });
+        Assert.Equal(new[] { nombre, "12.5", "10" }, new[] { estados.Valores("Nombre")[i], estados.Valores("GastosDevolucion")[i], estados.Valores("Recargo")[i] });
         Assert.DoesNotContain("No moroso", estados.Valores("Nombre"));
         Assert.Equal(new[] { "No moroso" }, Soap.Call("EstadoMorosoManager", "GetEstadosNoMoroso").Valores("Nombre"));
         Assert.Contains("EstadoMoroso-SaveEstadoMoroso-2", Errores(Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", nombre)));
         Assert.Contains("EstadoMoroso-SaveEstadoMoroso-1", Errores(Soap.Call("EstadoMorosoManager", "SaveEstadoMoroso", "")));
     }
 
-    // Job 17: the letters to debtors, from the template of their state in upload/.
+    // Job 17: the letters to debtors, from the shipped template of their state in upload/: two
+    // debtors (first and second notice), one letter each with name, address, town and total.
     [Fact]
     public void J17_CartasAMorosos()
     {
-        var plantillas = Db.Scalar("select string_agg(distinct texto_notificacion, ';') from estado_moroso where texto_notificacion <> ''").ToString()
-            .Split(';').Select(p => Path.Combine(Servidor.Raiz, "upload", p)).ToList();
-        foreach (string plantilla in plantillas)
-            using (var doc = WordprocessingDocument.Create(plantilla, DocumentFormat.OpenXml.WordprocessingDocumentType.Document))
-                doc.AddMainDocumentPart().Document = new Document(new Body(new Paragraph(new Run(new Text("{comunidad}: {nombre} {apellido1}, {poblacion} debe {totalconrecargo}")))));
-        string apellido = "Carta" + Sufijo();
-        int id = Usuario(apellido);
+        string a = "Carta" + Sufijo(), b = "Carta" + Sufijo();
+        int idA = Usuario(a), idB = Usuario(b);
         // The letter prints the community's address, recorded by job 2 (which needs a weather station).
         Db.Scalar("update comunidad set codigo_postal = coalesce(codigo_postal, '22520'), id_municipio = coalesce(id_municipio, @p0) where id = (select min(id) from comunidad)", int.Parse(Municipio()));
-        U("SetMoroso", id.ToString(), 100);
-        double gastos = Convert.ToDouble(Db.Scalar("select gastosdevolucion from estado_moroso where id = 2"));
-        double recargo = Convert.ToDouble(Db.Scalar("select recargo from estado_moroso where id = 2"));
-        string total = (100 * (recargo / 100.0 + 1) + gastos).ToString(new CultureInfo("es-ES"));
-
-        string fichero = Soap.Call("EstadoMorosoManager", "CreateDocMoroso").Valor("return");
-        plantillas.ForEach(File.Delete);
+        U("SetMoroso", idA + ";" + idB, 100);
+        U("SetMoroso", idB.ToString(), 100);
+        Soap.Call("EstadoMorosoManager", "UpdateGastosEstadoMoroso", 2, 3.5, 5);
+        string fichero, texto;
+        try { fichero = Soap.Call("EstadoMorosoManager", "CreateDocMoroso").Valor("return"); }
+        finally { Soap.Call("EstadoMorosoManager", "UpdateGastosEstadoMoroso", 2, 3.0, 5); }
         Assert.Equal("DocNotificaciones.docx", fichero);
-        string texto;
         using (var carta = WordprocessingDocument.Open(Tmp(fichero), false))
-            texto = carta.MainDocumentPart.Document.Body.InnerText;
-        string comunidad = Db.Scalar("select nombre from comunidad order by id limit 1").ToString();
-        string municipio = Db.Scalar("select m.nombre from municipio m join usuario u on u.id_municipio = m.id where u.id = @p0", id).ToString();
-        Assert.Contains(comunidad + ": Ana " + apellido + ", " + municipio + " debe " + total, texto);
-        Assert.Equal(true, Db.Scalar("select docgenerado from historia_moroso where id_usuario = @p0", id));
-        U("SetNoMoroso", id.ToString());
+            texto = string.Join("\n", carta.MainDocumentPart.Document.Body.Elements<Paragraph>().Select(p => p.InnerText));
+        Assert.DoesNotContain("{", texto);
+        string municipio = Db.Scalar("select nombre from municipio where id = @p0", int.Parse(Municipio())).ToString();
+        // 100 with a 5 % surcharge and 3,5 of charges (first notice); with 10 % and 6 (second notice).
+        foreach (var c in new[] { new[] { a, "PRIMER", "108,5" }, new[] { b, "SEGUNDO", "116" } })
+        {
+            Assert.Single(Regex.Matches(texto, c[0]));
+            var carta = Regex.Match(texto, "Ana " + c[0] + " Lopez\nMayor 3\n22520 " + municipio + " \\(Huesca .+\\)\n(?s).*?\n(\\w+) AVISO DE DEUDA.*?TOTAL A PAGAR (\\S+) euros");
+            Assert.Equal(c.Skip(1), new[] { carta.Groups[1].Value, carta.Groups[2].Value });
+        }
+        Assert.Equal(true, Db.Scalar("select docgenerado from historia_moroso where id_usuario = @p0", idA));
+        U("SetNoMoroso", idA + ";" + idB);
     }
 
     // Job 18: irrigation service on and off, by user and by use; water import and export.
@@ -312,7 +335,8 @@ public class UsuariosTests
         Assert.Equal(2, Soap.Call("SmsUsuarioManager", "GetListaByIdUsuario", id).Valores("NumeroTelefono").Length);
     }
 
-    // Job 20: vote rules (1 vote per irrigated ha, plus 5 fixed from 0 to 10 ha) and the user's votes.
+    // Job 20: vote rules (1 vote per irrigated ha, plus 5 fixed from 0 to 10 ha) and the user's votes;
+    // a bracket rule on irrigated ha gives nothing for equiparated (livestock) ha.
     [Fact]
     public void J20_ReglasYVotos()
     {
@@ -330,30 +354,36 @@ public class UsuariosTests
         Assert.Equal(new[] { "8", "8", "0" }, new[] { fila["votos"], fila["votos_riego"], fila["votos_equiparados"] });
         Assert.Equal("true", U("GuardarVotosUsuario", id, 8, 0, 8).Valor("return"));
         Assert.Equal(8m, Db.Scalar("select votos from usuario where id = @p0", id));
+
+        int ganadero = Usuario("Votos" + Sufijo());
+        Db.Scalar("insert into uso_ganadero (id_uso, hect_equiparadas) values (@p0, 6)", Parcela(ganadero, 0));
+        filas = Filas(U("CalcularVotos", "0,5;1", "5;2", "100;0", "Variable;", "riego;equiparada", "tramo;proporcional"));
+        fila = filas.Single(f => f["idusuario"] == ganadero.ToString());
+        Assert.Equal(new[] { "3", "0", "3" }, new[] { fila["votos"], fila["votos_riego"], fila["votos_equiparados"] });
         Assert.Equal("true", Soap.Call("VotosManager", "DeleteVotos", reglas.Valores("Id")[0]).Valor("return"));
         Assert.Single(Soap.Call("VotosManager", "GetLista").Valores("Id"));
     }
 
-    // Job 21: ballot papers and the vote census, PDF and XLSX.
+    // Job 21: ballot papers and the vote census, PDF and XLSX; votes of 5,8 print as 5,8.
     [Fact]
     public void J21_PapeletasYCensoDeVotos()
     {
         string apellido = "Censo" + Sufijo();
         int id = Usuario(apellido);
         Parcela(id);
-        U("GuardarVotosUsuario", id, 2, 1, 3);
+        U("GuardarVotosUsuario", id, 2.8, 3.0, 5.8);
 
         string papeletas = TextoPdf(E("GenerarPapeletasVotosPdf").Valor("return"));
-        Assert.Matches(apellido + @" Lopez Ana(.|\n)*Hectáreas\s+2,5\s+Votos\s+3(.|\n)*Papeleta 3", papeletas);
+        Assert.Matches(apellido + @" Lopez Ana(.|\n)*Hectáreas\s+2,5\s+Votos\s+5,8\s(.|\n)*Papeleta 3", papeletas);
         string censo = TextoPdf(E("GenerarUsuariosVotosPdf").Valor("return"));
-        Assert.Matches(apellido + @" Lopez Ana.*2,5000\s+2,0000\s+0,0000\s+2,00\s+1,00\s+3,00", censo);
+        Assert.Matches(apellido + @" Lopez Ana.*2,5000\s+2,0000\s+0,0000\s+2,80\s+3,00\s+5,80", censo);
 
         string xls = E("GenerarUsuariosVotosXls").Valor("return");
         using (var libro = new ExcelPackage(new FileInfo(Tmp(xls))))
         {
             var hoja = libro.Workbook.Worksheets[1];
             int fila = Enumerable.Range(2, hoja.Dimension.End.Row - 1).Single(r => hoja.Cells[r, 2].Text == apellido + " Lopez Ana");
-            Assert.Equal(new[] { "2,5000", "2,00", "1,00", "3,00" }, new[] { 4, 7, 8, 9 }.Select(c => hoja.Cells[fila, c].Text));
+            Assert.Equal(new[] { "2,5000", "2,80", "3,00", "5,80" }, new[] { 4, 7, 8, 9 }.Select(c => hoja.Cells[fila, c].Text));
         }
     }
 

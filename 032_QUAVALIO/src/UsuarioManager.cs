@@ -488,7 +488,7 @@ namespace QUAVALIO
 			}
 			else
 			{
-				svFrom+="usuario, uso, uso_activo, rel_hidrante_parcela, punto_hidrante, "; 
+				svFrom+="usuario, uso, uso_activo, parcela, rel_hidrante_parcela, punto_hidrante, "; 
 				svFrom+="secundario_toma, secundario_linea, linea_hidraulica";
 				if (tipoUsuario.Equals("pagadoragua"))
 					svWhere+=" usuario.id = uso.id_usuario_agua"; 
@@ -496,6 +496,7 @@ namespace QUAVALIO
 					svWhere+=" usuario.id = uso.id_usuario_gastos"; 
 				else svWhere+=" usuario.id = uso.id_usuario_arrendatario";
 				svWhere+=" AND uso.id = uso_activo.id_uso";
+				svWhere+=" AND uso.id_parcela = parcela.id";
 				svWhere+=" AND uso.id_punto_hidrante=rel_hidrante_parcela.idhidranteparcela";
 				svWhere+=" AND rel_hidrante_parcela.idpuntohidrante=punto_hidrante.id";
 				svWhere+=" AND punto_hidrante.id_secundario_toma=secundario_toma.id_secundario_linea";
@@ -546,7 +547,7 @@ namespace QUAVALIO
 			}
 			else
 			{
-				svFrom+="usuario, uso, uso_activo, rel_hidrante_parcela, punto_hidrante, "; 
+				svFrom+="usuario, uso, uso_activo, parcela, rel_hidrante_parcela, punto_hidrante, "; 
 				svFrom+="secundario_toma, secundario_linea";
 				if (tipoUsuario.Equals("pagadoragua"))
 					svWhere+=" usuario.id = uso.id_usuario_agua"; 
@@ -554,6 +555,7 @@ namespace QUAVALIO
 					svWhere+=" usuario.id = uso.id_usuario_gastos"; 
 				else svWhere+=" usuario.id = uso.id_usuario_arrendatario";
 				svWhere+=" AND uso.id = uso_activo.id_uso";
+				svWhere+=" AND uso.id_parcela = parcela.id";
 				svWhere+=" AND uso.id_punto_hidrante=rel_hidrante_parcela.idhidranteparcela";
 				svWhere+=" AND rel_hidrante_parcela.idpuntohidrante=punto_hidrante.id";
 				svWhere+=" AND punto_hidrante.id_secundario_toma=secundario_toma.id_secundario_linea";
@@ -603,7 +605,7 @@ namespace QUAVALIO
 			}
 			else
 			{
-				svFrom+="usuario, uso, uso_activo, rel_hidrante_parcela, punto_hidrante, "; 
+				svFrom+="usuario, uso, uso_activo, parcela, rel_hidrante_parcela, punto_hidrante, "; 
 				svFrom+="secundario_toma, secundario_linea";
 				if (tipoUsuario.Equals("pagadoragua"))
 					svWhere+=" usuario.id = uso.id_usuario_agua"; 
@@ -611,6 +613,7 @@ namespace QUAVALIO
 					svWhere+=" usuario.id = uso.id_usuario_gastos"; 
 				else svWhere+=" usuario.id = uso.id_usuario_arrendatario";
 				svWhere+=" AND uso.id = uso_activo.id_uso";
+				svWhere+=" AND uso.id_parcela = parcela.id";
 				svWhere+=" AND uso.id_punto_hidrante=rel_hidrante_parcela.idhidranteparcela";
 				svWhere+=" AND rel_hidrante_parcela.idpuntohidrante=punto_hidrante.id";
 				svWhere+=" AND punto_hidrante.id_secundario_toma=secundario_toma.id_secundario_linea";
@@ -1655,7 +1658,7 @@ namespace QUAVALIO
 								votosR = (float)System.Math.Round(suPagricola*float.Parse(arrayXVotos[numRegla]),2);
 							}
 						}
-						else if (suPequiparada >= valIni && suPequiparada < valFin)
+						else if (!arrayTipoSuperficie[numRegla].Equals("riego") && suPequiparada >= valIni && suPequiparada < valFin)
 						{
 							if (tipoCalculo.Equals("Fijo"))
 							{

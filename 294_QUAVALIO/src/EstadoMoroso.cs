@@ -188,8 +188,8 @@ namespace QUAVALIO
 			_logger.Debug("DOC NOTIFICACION " + datos["texto_notificacion"].ToString());
 			A_Base_Doc = (string)datos["texto_notificacion"].ToString();
 			_logger.Debug("DOC NOTIFICACION ASIGNADO " + A_Base_Doc);
-			// Double.Parse uses the current culture, so the decimal separator in the stored text
-			// must match it.
+			// The numeric column comes back as a decimal, whose text Double.Parse reads in the same
+			// culture it was written in.
 			A_GastosDevolucion = Double.Parse ((string)datos["gastosdevolucion"].ToString());
 			A_Recargo = Int32.Parse((string)datos["recargo"].ToString());
 			return true;
