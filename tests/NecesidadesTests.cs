@@ -53,7 +53,6 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
     // Nullable<T> parameters).
     static NecesidadesTests()
     {
-        System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
         if (ChannelServices.GetChannel("necesidades") == null)
             ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "necesidades" }, { "priority", "1" } }, new BinaryClientFormatterSinkProvider()), false);
     }

@@ -22,11 +22,8 @@ public class RedTests
     // A .NET remoting client for the client-activated managers (and a list of Hashtables): their
     // calls don't pass the server's SOAP argument sink, and Mono's SOAP formatter can't give their
     // Nullable<T> parameters, so they go through the binary formatter the channel also takes.
-    // Mono's binary client sink leaves each reply open, hence the connection limit.
     static RedTests()
     {
-        System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
-        System.Net.ServicePointManager.FindServicePoint(new Uri(Url)).ConnectionLimit = 1000;
         if (ChannelServices.GetChannel("red") == null)
             ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "red" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
     }

@@ -25,6 +25,10 @@ public sealed class Servidor : IDisposable
     // Started and stopped by the README's scripts, so that bin/Servidor.pid names it (the tray's service stand-in reads it).
     public Servidor()
     {
+        // Before any call makes the server's ServicePoint (2 connections by default): Mono's binary
+        // remoting client sink leaves each reply open, so the client-activated calls of a class
+        // that runs after others would wait for a connection forever.
+        System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
         if (Escucha()) return;
         iniciado = Script("start-server.sh") == 0;
         Assert.True(Escucha(), "the server did not start");
@@ -74,7 +78,7 @@ public static class Soap
         web.Headers["Content-Type"] = "text/xml; charset=utf-8";
         string respuesta;
         try { respuesta = web.UploadString("http://127.0.0.1:" + Servidor.Puerto + "/" + manager + ".soap", sobre); }
-        catch (WebException e) when (e.Response != null) { respuesta = new StreamReader(e.Response.GetResponseStream()).ReadToEnd(); }
+        catch (WebException e) when (e.Response != null) { using (e.Response) respuesta = new StreamReader(e.Response.GetResponseStream()).ReadToEnd(); }
         return XDocument.Parse(respuesta).Descendants().First(e => e.Name.LocalName == "Body");
     }
 
