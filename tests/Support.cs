@@ -25,10 +25,11 @@ public sealed class Servidor : IDisposable
     // Started and stopped by the README's scripts, so that bin/Servidor.pid names it (the tray's service stand-in reads it).
     public Servidor()
     {
-        // Before any call makes the server's ServicePoint (2 connections by default): Mono's binary
-        // remoting client sink leaves each reply open, so the client-activated calls of a class
-        // that runs after others would wait for a connection forever.
+        // Mono's binary remoting client sink leaves each reply open, so the client-activated calls
+        // would wait forever for one of the 2 connections a ServicePoint has by default: the limit
+        // is raised for the server's ServicePoint, whether or not an earlier class (TrayTests) made it.
         System.Net.ServicePointManager.DefaultConnectionLimit = 1000;
+        System.Net.ServicePointManager.FindServicePoint(new Uri("http://127.0.0.1:" + Puerto)).ConnectionLimit = 1000;
         if (Escucha()) return;
         iniciado = Script("start-server.sh") == 0;
         Assert.True(Escucha(), "the server did not start");
