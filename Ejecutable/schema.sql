@@ -2,7 +2,8 @@
 -- Loaded into an empty database: psql -v ON_ERROR_STOP=1 -d <db> -f <this file>.
 -- Tables and columns are the ones the QUAVALIO code's SQL reads and writes; types follow how the
 -- code writes and reads each value. Foreign keys only where the code deletes a parent row and leaves
--- its dependants to the database (ON DELETE CASCADE: a parcel's uses, a use's own rows).
+-- its dependants to the database (ON DELETE CASCADE: a parcel's uses, a use's own rows; ON DELETE
+-- SET NULL: what a deleted billing run or invoice had billed goes back to unbilled).
 
 SET client_encoding = 'UTF8';
 
@@ -1240,7 +1241,7 @@ CREATE TABLE gasto_especial (
     aplicacion_derrama  text,
     cuenta_contabilidad text,
     descripcion         text,
-    id_facturacion      integer,
+    id_facturacion      integer REFERENCES facturacion ON DELETE SET NULL,
     nombre              text,
     precio_hectarea     numeric,
     tipo_pagador        text
@@ -1259,7 +1260,7 @@ CREATE TABLE gasto_especial_usuario (
     id                  serial PRIMARY KEY,
     cuenta_contabilidad text,
     descripcion         text,
-    id_facturacion      integer,
+    id_facturacion      integer REFERENCES facturacion ON DELETE SET NULL,
     nombre              text
 );
 
@@ -1281,7 +1282,7 @@ CREATE TABLE gasto_especial_parcela (
     cantidad_hectarea   numeric,
     cuenta_contabilidad text,
     descripcion         text,
-    id_facturacion      integer,
+    id_facturacion      integer REFERENCES facturacion ON DELETE SET NULL,
     nombre              text
 );
 
@@ -1300,7 +1301,7 @@ CREATE TABLE gasto_especial_consumo (
     fecha_fin           date,
     fecha_inicio        date,
     filtrounidades      text,
-    id_facturacion      integer,
+    id_facturacion      integer REFERENCES facturacion ON DELETE SET NULL,
     nombre              text,
     tipo_consumo        text
 );
@@ -1335,7 +1336,7 @@ CREATE TABLE gasto_especial_ha_riego (
     descripcion         text,
     fecha_fin           date,
     fecha_inicio        date,
-    id_facturacion      integer,
+    id_facturacion      integer REFERENCES facturacion ON DELETE SET NULL,
     nombre              text,
     precio              numeric,
     tipo                text

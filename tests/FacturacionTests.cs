@@ -661,5 +661,7 @@ public class FacturacionTests
         Assert.Equal(0L, Db.Scalar("select count(*) from facturacion where id = @p0", f));
         Assert.Equal(0L, Db.Scalar("select count(*) from factura where id_facturacion = @p0", f));
         Assert.Equal(2L, Db.Scalar("select count(*) from gasto_aplicacion_usuario where id_usuario in (@p0, @p1) and id_factura is null", ana, luis));
+        Assert.Contains(Filas(C("FacturacionGastoUsuarioManager", "GetGastosEspecialesUsuarioSinFacturar")),
+            r => r["id"] == Db.Scalar("select id_gasto_especial_usuario from gasto_aplicacion_usuario where id_usuario = @p0", luis).ToString());
     }
 }
