@@ -1831,7 +1831,16 @@ namespace QUAVALIO
 			
 			_logger.Info("Despues de pasar el bucle que recupera los usos agricolas");
 			
-			
+			return RepartirConsumo(lista_id_uso, lista_superficie, suma_superficie, fecha, "SetConsumosBySuperficie");
+		}
+		
+		/// <summary>
+		/// Reparte entre los usos de lista_id_uso el consumo entre las dos últimas lecturas del contador activo, a cada uno
+		/// en proporción a su medida en lista_superficie (suma_superficie: la suma de las medidas). Los códigos de error
+		/// llevan el nombre del método que reparte.
+		/// </summary>
+		private bool RepartirConsumo(ArrayList lista_id_uso, ArrayList lista_superficie, Nullable<double> suma_superficie, DateTime fecha, string metodo)
+		{
 		   // With no active meter the method fails with code -2. With a meter that lacks one of
 		   // the two readings it fails with code -1.
 		   ContadorPuntoHidrante obj_contador = GetContadorActivo();
@@ -1868,13 +1877,13 @@ namespace QUAVALIO
 				}
 				else
 				{
-					err.SetCodigo("PuntoHidrante-SetConsumosBySuperficie-1");
+					err.SetCodigo("PuntoHidrante-" + metodo + "-1");
 					return false;
 				}
 			}
 			else
 			{
-				err.SetCodigo("PuntoHidrante-SetConsumosBySuperficie-2");
+				err.SetCodigo("PuntoHidrante-" + metodo + "-2");
 				return false;
 			}
 			
@@ -1892,52 +1901,36 @@ namespace QUAVALIO
 		{
 			ArrayList lista_id_uso = new ArrayList();
 			ArrayList lista_nhn = new ArrayList();
-			double suma_nhn = 0;
 			
 			GenerarListas();
+			double suma_nhn = GetNecesidadesHidricasUsos(fecha, lista_id_uso, lista_nhn);
+			if(suma_nhn == 0)
+			{
+				err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-3");
+				return false;
+			}
+			return RepartirConsumo(lista_id_uso, lista_nhn, suma_nhn, fecha, "SetConsumosByCultivo");
+		}
+		
+		/// <summary>
+		/// Añade a lista_id_uso los usos agrícolas y precarios del hidrante y a lista_nhn, en el mismo orden, las necesidades
+		/// hídricas netas (nhn, que calcula NecesidadesHidricas) de los cultivos de cada uno sembrados en la campaña de la
+		/// fecha; devuelve su suma.
+		/// </summary>
+		public double GetNecesidadesHidricasUsos(DateTime fecha, ArrayList lista_id_uso, ArrayList lista_nhn)
+		{
+			double suma_nhn = 0;
 			foreach (UsoAgricola obj_uso in this.GetUsosAgricolas())
 				lista_id_uso.Add(obj_uso.GetId());
 			foreach (UsoPrecario obj_uso in this.GetUsosPrecarios())
 				lista_id_uso.Add(obj_uso.GetId());
-			// La medida de cada uso: las necesidades hídricas netas (nhn) de sus cultivos, que calcula NecesidadesHidricas
 			foreach (Nullable<int> id_uso in lista_id_uso)
 			{
 				double nhn = GetNecesidadesHidricasUso(id_uso.Value, fecha);
 				lista_nhn.Add(nhn);
 				suma_nhn = suma_nhn + nhn;
 			}
-			if(suma_nhn == 0)
-			{
-				err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-3");
-				return false;
-			}
-			
-			ContadorPuntoHidrante obj_contador = GetContadorActivo();
-			if(obj_contador != null)
-			{
-				LecturaPuntoHidrante lecturaAsignada = obj_contador.GetLecturaAsignada(fecha);
-				LecturaPuntoHidrante lecturaSinAsignar = obj_contador.GetLecturaSinAsignar(fecha);
-				if(lecturaAsignada != null && lecturaSinAsignar != null)
-				{
-					Nullable<long> total_consumo = lecturaSinAsignar.GetLecturaContador() - lecturaAsignada.GetLecturaContador();
-					lecturaSinAsignar.SetConsumo(lecturaAsignada, total_consumo);
-					for(int indice = 0; indice < lista_id_uso.Count; indice++)
-					{
-						SetConsumoUso((int)lista_id_uso[indice], lecturaAsignada, lecturaSinAsignar, fecha, Math.Round(total_consumo.Value * (double)lista_nhn[indice] / suma_nhn, 2));
-					}
-				}
-				else
-				{
-					err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-1");
-					return false;
-				}
-			}
-			else
-			{
-				err.SetCodigo("PuntoHidrante-SetConsumosByCultivo-2");
-				return false;
-			}
-			return true;
+			return suma_nhn;
 		}
 		
 		/// <summary>

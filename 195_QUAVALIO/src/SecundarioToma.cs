@@ -1053,6 +1053,17 @@ namespace QUAVALIO
 					}
 				}
 				
+				if(!RepartirConsumo(ph, hwhere, haux, suma, fecha_inicial, fecha_final)) {
+					return false;
+				}
+			} // PuntoHidrante
+			return true;
+		}
+		
+		// Reparte entre los usos hwhere del hidrante el consumo de su contador activo entre las dos fechas, a cada uno
+		// en proporción a su medida en haux (suma: la suma de las medidas).
+		private bool RepartirConsumo(PuntoHidrante ph, ArrayList hwhere, ArrayList haux, double? suma, DateTime fecha_inicial, DateTime fecha_final)
+		{
 				ContadorPuntoHidrante contador = ph.GetContadorActivo();
 				if(contador!=null) {
 					LecturaPuntoHidrante l_ini = contador.GetLectura(fecha_inicial);
@@ -1081,7 +1092,6 @@ namespace QUAVALIO
 					err.SetCodigo("SecundarioToma-SetConsumos-2");
 					return false;
 				}
-			} // PuntoHidrante
 			return true;
 		}
 		
@@ -1105,53 +1115,15 @@ namespace QUAVALIO
 		}
 		public bool SetConsumosByCultivos(DateTime fecha_inicial,DateTime fecha_final)
 		{
-			ArrayList hwhere = new ArrayList();
-			ArrayList haux = new ArrayList();
-			
 			foreach(PuntoHidrante ph in this.GetPuntosHidrantes()) {
-				hwhere.Clear();
-				haux.Clear();
-				double suma = 0;
-				
-				foreach(UsoAgricola uagri in ph.GetUsosAgricolas()) {
-					hwhere.Add(uagri.GetId());
-				}
-				foreach(UsoPrecario uprec in ph.GetUsosPrecarios()) {
-					hwhere.Add(uprec.GetId());
-				}
-				foreach(int? id_uso in hwhere) {
-					double nhn = ph.GetNecesidadesHidricasUso(id_uso.Value,fecha_final);
-					haux.Add(nhn);
-					suma += nhn;
-				}
+				ArrayList hwhere = new ArrayList();
+				ArrayList haux = new ArrayList();
+				double suma = ph.GetNecesidadesHidricasUsos(fecha_final, hwhere, haux);
 				if(hwhere.Count > 0 && suma == 0) {
 					err.SetCodigo("SecundarioToma-SetConsumos-3");
 					return false;
 				}
-				
-				ContadorPuntoHidrante contador = ph.GetContadorActivo();
-				if(contador!=null) {
-					LecturaPuntoHidrante l_ini = contador.GetLectura(fecha_inicial);
-					LecturaPuntoHidrante l_fin = contador.GetLectura(fecha_final);
-					if(l_ini!=null && l_fin!=null) {
-						long? consumo_total = l_fin.GetLecturaContador()-l_ini.GetLecturaContador();
-						l_fin.SetConsumo(l_ini,consumo_total);
-						
-						for(int i=0;i<hwhere.Count;i++) {
-							ConsumoUsoContador cuser = new ConsumoUsoContador();
-							cuser.SetUso(int.Parse(hwhere[i].ToString()));
-							cuser.SetFechaInicial(fecha_inicial);
-							cuser.SetFechaFinal(fecha_final);
-							cuser.SetVolumenConsumo(Math.Round(consumo_total.Value*(double)haux[i]/suma,2));
-							cuser.SetConsumoUso(l_fin.GetConsumo().GetId());
-							cuser.SaveConsumoUsoContador();
-						}
-					}else {
-						err.SetCodigo("SecundarioToma-SetConsumos-1");
-						return false;
-					}
-				}else {
-					err.SetCodigo("SecundarioToma-SetConsumos-2");
+				if(!RepartirConsumo(ph, hwhere, haux, suma, fecha_inicial, fecha_final)) {
 					return false;
 				}
 			}
