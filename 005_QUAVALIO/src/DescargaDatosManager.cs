@@ -85,7 +85,7 @@ namespace QUAVALIO
 
             #region Obtenemos los campos y los metemos en la base de datos
             //Contamos el numero de filas (la tabla se llama registro)
-            int filas = ds.Tables["Registro"].Rows.Count;
+            int filas = ds.Tables["Registro"] == null ? 0 : ds.Tables["Registro"].Rows.Count;
 
             int fila = 0;
 
