@@ -213,13 +213,13 @@ namespace QUAVALIO
                 err.AddListaErrores(this.database.GetError().GetLista());
                 GastoAplicacionParcela[] gastoAplicacionParcela;
                 gastoAplicacionParcela = lista.LoadGastoAplicacionParcela();
+                this.listaGastosAplicacionParcela.Clear();
 
                 if (gastoAplicacionParcela != null)
                 {
                     for (int i = 0; i < gastoAplicacionParcela.Length; ++i)
                     {
-                        // Rows are appended, not replacing earlier ones, so each call adds the
-                        // stored charges to the list again.
+                        // The list is emptied first, so each call holds the stored charges once.
                         this.listaGastosAplicacionParcela.Add(gastoAplicacionParcela[i]);
                     }
                 }
@@ -304,11 +304,15 @@ namespace QUAVALIO
             if (resultado)
             {
                 if(gap.EjecutaTransaccion(A_numTransaccion))
+                {
+                   A_numTransaccion = null;
                    return true;
+                }
                 return false;
             }else
             {
                 gap.CancelaTransaccion(this.A_numTransaccion);
+                A_numTransaccion = null;
                 return false;                
             }
         }
