@@ -481,7 +481,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:UsoManager/GetUsosPeticionByNombrePuntoHidranteAndCodigoUsuario")]
         public object GetUsosPeticionByNombrePuntoHidranteAndCodigoUsuario(string NombrePuntoHidrante, string tipo_usuario, Int32 CodigoUsuario)
         {
-            string from = " parcela, uso, uso_activo, rel_hidrante_parcela, punto_hidrante, usuario";
+            string from = " parcela, uso, uso_activo, rel_hidrante_parcela, punto_hidrante";
             string from2 = "";
             string where = "uso.id_parcela = parcela.id and uso_activo.id_uso = uso.id and uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id";
             string where_usuario = "";
@@ -513,6 +513,7 @@ namespace QUAVALIO
                 if (CodigoUsuario > 0)
                 {
                     where = where + where_usuario;
+                    from = from + (where_usuario.Length > 0 ? ", usuario" : "");
                 }
             }
 
