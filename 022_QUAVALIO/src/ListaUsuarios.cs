@@ -116,7 +116,7 @@ namespace QUAVALIO
         	
         	string strselect = "distinct usuario.id, usuario.nif, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape, usuario.apellido1,usuario.apellido2,usuario.nombre, (coalesce(banco.nombre,'')) as banco";
         	
-        	string strfrom = "usuario left join (banco_usuario left join banco_usuario_activo on banco_usuario.id = banco_usuario_activo.id_banco_usuario left join banco on banco_usuario.id_banco = banco.id) on usuario.id = banco_usuario.id_usuario";        	
+        	string strfrom = "usuario left join (banco_usuario inner join banco_usuario_activo on banco_usuario.id = banco_usuario_activo.id_banco_usuario left join banco on banco_usuario.id_banco = banco.id) on usuario.id = banco_usuario.id_usuario";        	
         	
             string strorderby = Utilidades.GetOrdenLista("Usuario_conf.xml");
             
@@ -134,7 +134,7 @@ namespace QUAVALIO
         	
         	string strselect = "distinct usuario.id, usuario.nif, (usuario.apellido1 || ' ' || coalesce(usuario.apellido2,'') || ' ' || coalesce(usuario.nombre,'')) as nom_ape, usuario.apellido1,usuario.apellido2,usuario.nombre, (coalesce(banco.nombre,'')) as banco";
         	
-        	string strfrom = "usuario inner join factura on usuario.id = factura.id_usuario left join (banco_usuario left join banco_usuario_activo on banco_usuario.id = banco_usuario_activo.id_banco_usuario left join banco on banco_usuario.id_banco = banco.id) on usuario.id = banco_usuario.id_usuario";        	
+        	string strfrom = "usuario inner join factura on usuario.id = factura.id_usuario left join (banco_usuario inner join banco_usuario_activo on banco_usuario.id = banco_usuario_activo.id_banco_usuario left join banco on banco_usuario.id_banco = banco.id) on usuario.id = banco_usuario.id_usuario";        	
         	
             string strorderby = Utilidades.GetOrdenLista("Usuario_conf.xml");
             
