@@ -296,7 +296,7 @@ namespace QUAVALIO
                 query += " gasto_aplicacion.id_uso = uso.id AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id AND uso.id = uso_urbano.id_uso";
                 query += " AND facturacion.id = " + idFacturacion.ToString() + " AND usuario.id not in(SELECT usuario.id FROM banco_usuario,banco_usuario_activo,usuario WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario)";
                 query += " GROUP BY usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif, usuario.calle_numero, usuario.codigo_postal,usuario.id_contable,usuario.email,provincia.nombre, municipio.nombre, factura.total_factura,factura.numero, gasto_especial.nombre";
-                query += " ) c ON a.iduser = c.iduser";
+                query += " ) c ON coalesce(a.iduser,b.iduser) = c.iduser";
                 query += " FULL OUTER JOIN";
                 query += " (SELECT usuario.id as iduser, usuario.apellido1, usuario.apellido2, usuario.nombre as nombreuser,";
                 query += " usuario.nif,provincia.nombre as prov_nombre,municipio.nombre as muni_nombre,usuario.calle_numero,";
@@ -307,7 +307,7 @@ namespace QUAVALIO
                 query += " gasto_aplicacion.id_uso = uso.id AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id AND uso.id = uso_industrial.id_uso";
                 query += " AND facturacion.id = " + idFacturacion.ToString() + " AND usuario.id not in(SELECT usuario.id FROM banco_usuario,banco_usuario_activo,usuario WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario)";
                 query += " GROUP BY usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif, usuario.calle_numero, usuario.codigo_postal,usuario.id_contable,usuario.email,provincia.nombre, municipio.nombre, factura.total_factura,factura.numero, gasto_especial.nombre";
-                query += " ) d ON a.iduser = d.iduser";
+                query += " ) d ON coalesce(a.iduser,b.iduser,c.iduser) = d.iduser";
                 query += " FULL OUTER JOIN";
                 query += " (SELECT usuario.id as iduser, usuario.apellido1, usuario.apellido2, usuario.nombre as nombreuser,";
                 query += " usuario.nif,provincia.nombre as prov_nombre,municipio.nombre as muni_nombre,usuario.calle_numero,";
@@ -318,7 +318,7 @@ namespace QUAVALIO
                 query += " gasto_aplicacion.id_uso = uso.id AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id AND uso.id = uso_precario.id_uso";
                 query += " AND facturacion.id = " + idFacturacion.ToString() + " AND usuario.id not in(SELECT usuario.id FROM banco_usuario,banco_usuario_activo,usuario WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario)";
                 query += " GROUP BY usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif, usuario.calle_numero, usuario.codigo_postal,usuario.id_contable,usuario.email,provincia.nombre, municipio.nombre, factura.total_factura,factura.numero, gasto_especial.nombre";
-                query += " ) e ON a.iduser=e.iduser";
+                query += " ) e ON coalesce(a.iduser,b.iduser,c.iduser,d.iduser)=e.iduser";
                 query += " FULL OUTER JOIN";
                 // Subquery f lists users with per-user special charges. It has no area, so
                 // superficie is a fixed 0.
@@ -329,7 +329,7 @@ namespace QUAVALIO
                 query += " gasto_aplicacion_usuario.id_gasto_especial_usuario = gasto_especial_usuario.id AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id AND";
                 query += " facturacion.id = " + idFacturacion.ToString() + " AND usuario.id not in(SELECT usuario.id FROM banco_usuario,banco_usuario_activo,usuario";
                 query += " WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario)";
-                query += " ) f ON a.iduser=f.iduser";
+                query += " ) f ON coalesce(a.iduser,b.iduser,c.iduser,d.iduser,e.iduser)=f.iduser";
                 query += " FULL OUTER JOIN";
                 // Subquery g takes every invoice of the run for users without an active account,
                 // even without any charge line. A user with only an invoice still appears, with an
@@ -338,7 +338,7 @@ namespace QUAVALIO
                 query += " factura.total_factura,factura.numero, '' as nombre, 0 as superficie";
                 query += " FROM facturacion, factura, usuario, municipio, provincia WHERE facturacion.id = factura.id_facturacion AND factura.id_usuario = usuario.id";
                 query += " AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id AND facturacion.id = " + idFacturacion.ToString() + " AND usuario.id not in(SELECT usuario.id FROM banco_usuario,banco_usuario_activo,usuario";
-                query += " WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario) ) g ON a.iduser = g.iduser";
+                query += " WHERE banco_usuario.id_usuario = usuario.id AND banco_usuario.id = banco_usuario_activo.id_banco_usuario) ) g ON coalesce(a.iduser,b.iduser,c.iduser,d.iduser,e.iduser,f.iduser) = g.iduser";
                 // Rows are sorted by the output aliases: first surname, second surname, first
                 // name, then municipality.
                 query += " ORDER BY apellido1,apellido2,nombre,muni_nombre";
@@ -381,7 +381,7 @@ namespace QUAVALIO
                 query += " FROM";
                 query += " (SELECT usuario.id as iduser, usuario.apellido1, usuario.apellido2, usuario.nombre as nombreuser,";
                 query += " usuario.nif,provincia.nombre as prov_nombre, municipio.nombre as muni_nombre,usuario.calle_numero,";
-                query += " usuario.codigo_postal,usuario.id_contable,usuario.email,factura.total_factura,factura.numero, gasto_especial.nombre,";
+                query += " usuario.codigo_postal,usuario.id_contable,usuario.email,factura.total_factura,factura.numero,";
                 // The account text joins iban, bank, branch, check digits and account number with
                 // '-'. The left join keeps users with no active bank record.
                 query += " sum(uso_agricola.superficie) as superficie, (banco_usuario.iban || '-' || banco_usuario.id_banco || '-' || banco_usuario.sucursal || '-' || banco_usuario.digito_control || '-' || banco_usuario.cuenta_corriente) as ccc, 0 as gastousuariocantidad";
@@ -394,7 +394,7 @@ namespace QUAVALIO
                 query += " WHERE ";
                 query += " facturacion.id = " + idFacturacion.ToString();
                 query += " GROUP BY usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif, usuario.calle_numero, usuario.codigo_postal,usuario.id_contable,usuario.email,provincia.nombre, municipio.nombre, ";
-                query += " factura.total_factura,factura.numero,gasto_especial.nombre,banco_usuario.iban,banco_usuario.id_banco, banco_usuario.sucursal, banco_usuario.digito_control, banco_usuario.cuenta_corriente";
+                query += " factura.total_factura,factura.numero,banco_usuario.iban,banco_usuario.id_banco, banco_usuario.sucursal, banco_usuario.digito_control, banco_usuario.cuenta_corriente";
                 query += " )a";
                 query += " FULL OUTER JOIN";
                 query += " (";
@@ -458,7 +458,7 @@ namespace QUAVALIO
                 query += " FULL OUTER JOIN";
                 query += " (SELECT usuario.id as iduser, usuario.apellido1, usuario.apellido2, usuario.nombre as nombreuser,";
                 query += " usuario.nif,provincia.nombre as prov_nombre, municipio.nombre as muni_nombre,usuario.calle_numero,";
-                query += " usuario.codigo_postal,usuario.id_contable,usuario.email,factura.total_factura,factura.numero, gasto_especial_usuario.nombre,";
+                query += " usuario.codigo_postal,usuario.id_contable,usuario.email,factura.total_factura,factura.numero,";
                 // Here subquery g holds the per-user charges: it sums
                 // gasto_aplicacion_usuario.cantidad and has a fixed area of 0. The letters f and g
                 // are swapped relative to the other variant.
@@ -470,7 +470,7 @@ namespace QUAVALIO
                 query += " WHERE ";
                 query += " facturacion.id = " + idFacturacion.ToString();
                 query += " GROUP BY usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif, usuario.calle_numero, usuario.codigo_postal,usuario.id_contable,usuario.email,provincia.nombre, municipio.nombre, ";
-                query += " factura.total_factura,factura.numero,gasto_especial_usuario.nombre,banco_usuario.iban,banco_usuario.id_banco, banco_usuario.sucursal, banco_usuario.digito_control, banco_usuario.cuenta_corriente";
+                query += " factura.total_factura,factura.numero,banco_usuario.iban,banco_usuario.id_banco, banco_usuario.sucursal, banco_usuario.digito_control, banco_usuario.cuenta_corriente";
                 query += " )g ON a.iduser=g.iduser";
                 query += " FULL OUTER JOIN";
                 // Here subquery f takes every invoice of the run, so users with no charge line are
