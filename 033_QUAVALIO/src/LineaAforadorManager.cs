@@ -158,7 +158,7 @@ namespace QUAVALIO
 		}
 		
 
-		[ System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:LineaAforadorManager/GetUnidadGestion")] 
+		[ System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:LineaAforadorManager/SetUnidadGestion")] 
 		public bool SetUnidadGestion(System.Nullable<int> p_UnidadGestion)
 		{
 		    return( ((LineaHidraulica)linea).SetUnidadGestion(p_UnidadGestion));
