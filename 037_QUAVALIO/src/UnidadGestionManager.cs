@@ -273,7 +273,9 @@ namespace QUAVALIO
             if (listaUnidadesGestion.EjecutaSelect())
             {
                 UnidadGestion[] listaDevolver = listaUnidadesGestion.LoadUnidadesGestion();
-                return listaDevolver[0];
+                if (listaDevolver.Length > 0)
+                    return listaDevolver[0];
+                return listaUnidadesGestion.GetError();
             }
             else
             {
@@ -304,7 +306,9 @@ namespace QUAVALIO
             if (listaUnidadesGestion.EjecutaSelect())
             {
                 UnidadGestion[] listaDevolver = listaUnidadesGestion.LoadUnidadesGestion();
-                return listaDevolver[0];
+                if (listaDevolver.Length > 0)
+                    return listaDevolver[0];
+                return listaUnidadesGestion.GetError();
             }
             else
             {
