@@ -31,7 +31,7 @@ namespace QUAVALIO
 			byte[] buffer =new byte[tam];
 			
 			// Open file for reading
-			System.IO.FileStream _FileStream = new System.IO.FileStream(fileName,System.IO.FileMode.Open);
+			System.IO.FileStream _FileStream = new System.IO.FileStream(fileName,System.IO.FileMode.Open,System.IO.FileAccess.Read);
 			try
 			{    
 				_FileStream.Read(buffer1,0,Int32.Parse(linea_i));
