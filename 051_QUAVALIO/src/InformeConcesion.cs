@@ -176,8 +176,10 @@ namespace QUAVALIO
             // 6) Recuperamos los datos del fichero
             if( tipo_usuario.Equals("agua"))
                 RellenarParcelaConcesionesPDF(CabPagadorAgua, verCaudal, infoAdicional, cupoVal);
-            else
+            else if (tipo_usuario.Equals("arrendatario"))
                 RellenarParcelaConcesionesPDF(CabArrendatario, verCaudal, infoAdicional, cupoVal);
+            else
+                RellenarParcelaConcesionesPDF(CabPagadorGastos, verCaudal, infoAdicional, cupoVal);
 
             // 7) Terminamos el pdf
             pdf_documento.CerrarPdf();
@@ -223,8 +225,10 @@ namespace QUAVALIO
             // 6) Recuperamos los datos del fichero
             if (tipo_usuario.Equals("agua"))
                 RellenarParcelaTotalizadoPDF(CabPagadorAgua, infoAdicional, cupoVal);
-            else
+            else if (tipo_usuario.Equals("arrendatario"))
                 RellenarParcelaTotalizadoPDF(CabArrendatario, infoAdicional, cupoVal);
+            else
+                RellenarParcelaTotalizadoPDF(CabPagadorGastos, infoAdicional, cupoVal);
             
             // 7) Terminamos el pdf
             pdf_documento.CerrarPdf();
@@ -280,8 +284,10 @@ namespace QUAVALIO
             // 6) Recuperamos los datos del fichero
             if( tipo_usuario.Equals("agua"))
                 RellenarLineaConcesionesPDF(CabPagadorAgua, verCaudal, infoAdicional, cupoVal);
-            else
+            else if (tipo_usuario.Equals("arrendatario"))
                 RellenarLineaConcesionesPDF(CabArrendatario, verCaudal, infoAdicional, cupoVal);
+            else
+                RellenarLineaConcesionesPDF(CabPagadorGastos, verCaudal, infoAdicional, cupoVal);
 
             // 7) Terminamos el pdf
             pdf_documento.CerrarPdf();
@@ -334,8 +340,10 @@ namespace QUAVALIO
             // 6) Recuperamos los datos del fichero
             if (tipo_usuario.Equals("agua"))
                 RellenarLineaTotalizadoPDF(CabPagadorAgua, infoAdicional, cupoVal);
-            else
+            else if (tipo_usuario.Equals("arrendatario"))
                 RellenarLineaTotalizadoPDF(CabArrendatario, infoAdicional, cupoVal);
+            else
+                RellenarLineaTotalizadoPDF(CabPagadorGastos, infoAdicional, cupoVal);
 
             // 7) Terminamos el pdf
             pdf_documento.CerrarPdf();
