@@ -431,7 +431,7 @@ namespace QUAVALIO
 			
 			// The loop only closes a group when the id changes, so the last group's totals and
 			// detail table are closed here.
-			if(!isLinea)
+			if(!isLinea && selectId != -1)
 			{
 				writeTotalGrupo(idTabla, numParcelas, valorTotalSupCatastral, valorTotalSupRiego, valorTotalSupPrecario);
 				pdf_documento.CerrarTabla(idTabla2, 1);
