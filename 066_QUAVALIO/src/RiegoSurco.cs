@@ -574,11 +574,16 @@ namespace QUAVALIO
 
 		#region Serializable
 		/// <summary>
-		/// This constructor restores nothing, so a deserialized object has every surco field at its
-		/// default and does not run InitParameters.
+		/// This constructor restores the id and the surco fields; it does not run InitParameters.
 		/// </summary>
 		protected RiegoSurco(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
 		{
+			this.A_id = (int?)info.GetValue("Id", typeof(object));
+			this.A_eficiencia = (int?)info.GetValue("Eficiencia", typeof(object));
+			this.A_escorrentia = info.GetBoolean("Escorrentia");
+			this.A_longMediaSurco = (int?)info.GetValue("LongMediaSurco", typeof(object));
+			this.A_pendSurco = (double?)info.GetValue("PendSurco", typeof(object));
+			this.A_espEntreSurcos = (double?)info.GetValue("EspEntreSurcos", typeof(object));
 		}
 
 		public override void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
