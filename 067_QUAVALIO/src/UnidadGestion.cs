@@ -575,6 +575,7 @@ namespace QUAVALIO
             A_nombre = "";
             A_tipo = "";
             A_niveles_contadores = null;
+            A_idTipoAgua = null;
             A_cupo = 0;
             A_idZonaCHE = 0;
             A_hora_inicio_che = DateTime.Parse("08:00:00");
