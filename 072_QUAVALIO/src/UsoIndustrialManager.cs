@@ -114,8 +114,7 @@ namespace QUAVALIO {
 				if (oUsoIndustrial.DeleteUsoIndustrial())
 				{
 					transaccion= oUsoIndustrial.GetNumTransaccion();					
-					oUsoIndustrial.EjecutaTransaccion(transaccion);
-					return true;
+					return oUsoIndustrial.EjecutaTransaccion(transaccion);
                 }
 			}
 
