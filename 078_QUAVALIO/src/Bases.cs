@@ -9,7 +9,7 @@ namespace QUAVALIO {
 
 		#region Constructor
 		protected Bases(SerializationInfo info, StreamingContext context) {
-			A_Nombre = "test"; 
+			A_Nombre = info.GetString("Nombre"); 
 		}
 
 		public virtual void GetObjectData(SerializationInfo info, StreamingContext context) {
