@@ -905,6 +905,8 @@ namespace QUAVALIO
 
 		public string GetIdCatastro()
 		{
+			A_IdCatastro = "";
+
 			//Si el municipio esta incluido en el id de la parcela
 			if(A_Municipio_Incluido)
 			{
@@ -1273,27 +1275,33 @@ namespace QUAVALIO
 				int id = int.Parse(result["id"].ToString());
 				if (result["riego"].ToString() == c_nombreAspersion)
 				{
+					objRiegoAspersion = new RiegoAspersion();
 					objRiegoAspersion.LoadRiegoAspersion(id);
 					formaRiego = objRiegoAspersion;
 
 				}else if (result["riego"].ToString() == c_nombreGoteo){
+					objRiegoGoteo = new RiegoGoteo();
 					objRiegoGoteo.LoadRiegoGoteo(id);
 					formaRiego = objRiegoGoteo;
 
 				}
 				else if (result["riego"].ToString() == c_nombreTablar){
+					objRiegoTablar = new RiegoTablar();
 					objRiegoTablar.LoadRiegoTablar(id);
 					formaRiego = objRiegoTablar;
 
 				}else if(result["riego"].ToString() == c_nombreRanger){
+					objRiegoRanger = new RiegoRanger();
 					objRiegoRanger.LoadRiegoRanger(id);
 					formaRiego = objRiegoRanger;
 
 				} else if(result["riego"].ToString() == c_nombrePivot){
+					objRiegoPivot = new RiegoPivot();
 					objRiegoPivot.LoadRiegoPivot(id);
 					formaRiego = objRiegoPivot;
 
 				} else if(result["riego"].ToString() == c_nombreSurco){
+					objRiegoSurco = new RiegoSurco();
 					objRiegoSurco.LoadRiegoSurco(id);
 					formaRiego = objRiegoSurco;
 				}
@@ -1348,7 +1356,7 @@ namespace QUAVALIO
 		{
 			err.Clean();
 
-			A_Id = 0;
+			A_Id = null;
 			A_IdCatastro = "";
 			A_Poligono = Cadena0(A_Poligono_Tamanyo);
 			A_Parcela = Cadena0(A_Parcela_Tamanyo);
@@ -1369,6 +1377,11 @@ namespace QUAVALIO
 			ListaUsoIndustrialFallados.Clear();
 			ListaUsoUrbano.Clear();
 			ListaUsoUrbanoFallados.Clear();
+			ListaUsoAgricolaNoActivo.Clear();
+			ListaUsoPrecarioNoActivo.Clear();
+			ListaUsoGanaderoNoActivo.Clear();
+			ListaUsoIndustrialNoActivo.Clear();
+			ListaUsoUrbanoNoActivo.Clear();
 
 			A_Objeto_Paraje.CleanParaje();
 			A_Objeto_UsuarioPropietario.CleanUsuario();
@@ -1996,6 +2009,7 @@ namespace QUAVALIO
 
 		private bool SaveUsosUrbanos()
 		{
+			ListaUsoUrbanoFallados.Clear();
 			for(int i=0; i < ListaUsoUrbano.Count; i++)
 			{
 				UsoUrbano c_uso = (UsoUrbano)ListaUsoUrbano[i];
@@ -2020,6 +2034,7 @@ namespace QUAVALIO
 
 		private bool SaveUsosIndustriales()
 		{
+			ListaUsoIndustrialFallados.Clear();
 			for(int i=0; i < ListaUsoIndustrial.Count; i++)
 			{
 				UsoIndustrial c_uso = (UsoIndustrial)ListaUsoIndustrial[i];
@@ -2044,6 +2059,7 @@ namespace QUAVALIO
 
 		private bool SaveUsosGanaderos()
 		{
+			ListaUsoGanaderoFallados.Clear();
 			for(int i=0; i < ListaUsoGanadero.Count; i++)
 			{
 				UsoGanadero c_uso = (UsoGanadero)ListaUsoGanadero[i];
@@ -2068,6 +2084,7 @@ namespace QUAVALIO
 
 		private bool SaveUsosAgricolas()
 		{
+			ListaUsoAgricolaFallados.Clear();
 			for(int i=0; i < ListaUsoAgricola.Count; i++)
 			{
 				UsoAgricola c_uso = (UsoAgricola)ListaUsoAgricola[i];
