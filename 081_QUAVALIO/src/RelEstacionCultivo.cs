@@ -395,10 +395,15 @@ namespace QUAVALIO
                 // being inserted again under a new id.
                 if (ExisteRelEstacionCultivo(A_Id) == true)
                 {
+                    if (ExisteRelEstacionCultivoByWhere("id_cultivo = " + A_obj_Cultivo.GetId() + " and id_estacion = " + A_obj_Estacion.GetId() + " and id <> " + A_Id) == true)
+                    {
+                        err.SetCodigo("RelEstacionCultivo-SaveRelEstacionCultivo-3");
+                        return false;
+                    }
                     database.SetUpdate("rel_estacion_cultivo");
                     // An update rewrites every column, including the crop and station ids, so it
-                    // can move the record to another pair. Unlike insert, the uniqueness check is
-                    // not repeated here.
+                    // can move the record to another pair. As on insert, a pair already held by
+                    // another row is refused with error code 3.
                     database.SetModificaciones("id_cultivo = " + A_obj_Cultivo.GetId() +
                                                 ", id_estacion = " + A_obj_Estacion.GetId() +
                                                 ", fecha1 = " + Utilidades.ComprobarNulo(A_fecha1) +
