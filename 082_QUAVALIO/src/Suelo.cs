@@ -162,6 +162,8 @@ namespace QUAVALIO
 
             info.AddValue("Nombre", A_Nombre);
 
+            info.AddValue("VolElemGruesos", A_VolElemGruesos);
+
             info.AddValue("Error", err);
 
             info.AddValue("Id", A_Id);
