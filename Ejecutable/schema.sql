@@ -1374,7 +1374,7 @@ INSERT INTO tipo_riego (riego, descripcion) VALUES ('Aspersión', 'Riego por asp
     ('Surco', 'Riego por surcos'), ('Tablar', 'Riego por tablares');
 
 -- The single settings row that CadorPropiedades.Load/Update read and update (never inserted by
--- the code); every numeric field, debug and the last reception date must be set. The CADOR
+-- the code); every numeric field and debug must be set. The CADOR
 -- address points at this machine.
 INSERT INTO propiedades_soster (numcomunidad, ip_cador, puerto_cador, passwordcador, dias_entrega,
     n_reintentos, timer1, timer2, timer3, timer4, timer5, debug, ultima_recepcion_concesiones,

@@ -283,10 +283,10 @@ namespace QUAVALIO
 			// bool.Parse accepts only "True" or "False" in any case, so a column read back as 0/1
 			// throws here.
 			A_Debug =bool.Parse(hash_valores["debug"].ToString());
-			// Parses the date with the current culture and always yields a value; a missing or
+			// Parses the date with the current culture; an empty value yields null, and an
 			// unparsable date throws, and Load then returns false with the fields already assigned
 			// above left changed.
-			A_UltimaRecepcionConcesiones=DateTime.Parse(hash_valores["ultima_recepcion_concesiones"].ToString());
+			A_UltimaRecepcionConcesiones = hash_valores["ultima_recepcion_concesiones"].ToString() == "" ? (DateTime?)null : DateTime.Parse(hash_valores["ultima_recepcion_concesiones"].ToString());
 			A_ClaveInet =hash_valores["clave_inet"].ToString();
 			A_UsuarioInet =hash_valores["usuario_inet"].ToString();
 			A_TfnoInet =hash_valores["tfno_inet"].ToString();
