@@ -77,6 +77,7 @@ namespace QUAVALIO
                         if (lineaH.SetId(id)
                                         && lineaH.SetDescripcion(descripcion)
                                         && lineaH.SetNombre(nombre)
+                                        && lineaH.SetElementoRed(idElementoRed)
                                         && lineaH.SetTipoLinea(tipoLinea)
                                         && lineaH.SetLongitud((double?)longitud)
                                         && lineaH.SetPosXNodo(posXnodo)
@@ -1521,7 +1522,7 @@ namespace QUAVALIO
                                 where += " and uso.id_usuario_agua = usuario.id ";
                         }
 
-                        string _groupBy = "group by uso.id, uso.id_usuario_arrendatario, uso.tipo, usuario.nombre, uso_agricola.superficie";
+                        string _groupBy = "uso.id, uso.tipo, usuario.nombre, uso_agricola.superficie" + select.Substring(select.LastIndexOf(" ,"));
 
                         return EjecutarConsulta(select, from, where, _groupBy);
 
