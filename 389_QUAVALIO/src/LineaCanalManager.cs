@@ -236,7 +236,7 @@ namespace QUAVALIO
         ///  </summary>
         /// <param name="p_UnidadGestion">Id de la unidad a gestionar.</param>
         /// <returns>Devuelve si se ha asignado correctamente.</returns>
-        [SoapMethod(SoapAction = "uri:LineaCanalManager/GetUnidadGestion")]
+        [SoapMethod(SoapAction = "uri:LineaCanalManager/SetUnidadGestion")]
         public bool SetUnidadGestion(int? p_UnidadGestion)
         {
             return linea.SetUnidadGestion(p_UnidadGestion);
