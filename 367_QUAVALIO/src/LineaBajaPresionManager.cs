@@ -133,7 +133,7 @@ namespace QUAVALIO
 		/// This SoapAction must stay unique and match what clients send. Changing it alters the
 		/// wire contract for this method.
 		/// </summary>
-		[System.Runtime.Remoting.Metadata.SoapMethodAttribute(SoapAction="uri:LineaBajaPresionManager/GetUnidadGestion")]	
+		[System.Runtime.Remoting.Metadata.SoapMethodAttribute(SoapAction="uri:LineaBajaPresionManager/SetUnidadGestion")]	
 		public bool SetUnidadGestion(Nullable<int> p_UnidadGestion)
 		{
 			return linea.SetUnidadGestion(p_UnidadGestion);
