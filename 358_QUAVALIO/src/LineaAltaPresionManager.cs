@@ -163,7 +163,7 @@ namespace QUAVALIO
             // id.
             return linea.GetMaterialElementoRed();
         }
-        [SoapMethod(SoapAction = "uri:LineaAltaPresionManager/GetUnidadGestion")]
+        [SoapMethod(SoapAction = "uri:LineaAltaPresionManager/SetUnidadGestion")]
         public bool SetUnidadGestion(int? p_UnidadGestion)
         {
             return linea.SetUnidadGestion(p_UnidadGestion);
