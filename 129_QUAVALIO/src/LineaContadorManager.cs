@@ -108,7 +108,7 @@ namespace QUAVALIO
 		{			
 			return linea.GetMaterialElementoRed();		
 		}
-		[SoapMethod(SoapAction="uri:LineaContadorManager/GetUnidadGestion")]
+		[SoapMethod(SoapAction="uri:LineaContadorManager/SetUnidadGestion")]
 		public Boolean  SetUnidadGestion (int? p_UnidadGestion)
 		{			
 			return linea.SetUnidadGestion (p_UnidadGestion);		
