@@ -169,8 +169,7 @@ namespace QUAVALIO
 				if(uso.DeleteUsoUrbano())
 				{
 					transaccion = uso.GetNumTransaccion();
-					uso.EjecutaTransaccion(transaccion);
-					return true;
+					return uso.EjecutaTransaccion(transaccion);
 				}
 			return false;
 			
