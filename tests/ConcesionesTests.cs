@@ -118,6 +118,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         int id = Peticion("10/03/2041", "11/03/2041");
         Assert.Equal(100m, D("select consumo_total from peticion where id = @p0 and fecha_inicio_uso = '2041-03-10'", id));
         Assert.Equal(2L, Db.Scalar("select count(*) from rel_peticion_uso where id_peticion = @p0", id));
+        // The uses a request can take at the hydrant, by its name and with no user code: each once, whoever else is a user.
+        Db.Scalar("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego) "
+            + "values ('Otro', @p0, 'Gil', false, false, false, true, 0, 0, 0, 0, 0, 0)", "Otro" + r.N);
+        Assert.Equal(new[] { r.Uso1, r.Uso2 }, Filas(S("Uso.GetUsosPeticionByNombrePuntoHidranteAndCodigoUsuario", "H" + r.N, "usuario_agua", 0)).Select(f => int.Parse(f["id"])).OrderBy(u => u));
         // The last use takes what is left of the request's total (40), not the 45 it was given.
         int[] p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "12/03/2041", "12/03/2041", "", "12/03/2041", r.Ug));
         T("Peticion.SaveUsoPorPeticion", 0, 6.0, 60.0, r.Uso1, p[0], p[1]);
