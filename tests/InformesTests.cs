@@ -248,6 +248,8 @@ public class InformesTests
         string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", ambos);
         Assert.Contains(AnaGil + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
         Assert.Contains(suyo + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
+        // An owner without parcels gets a report with no rows, not a fault.
+        Assert.DoesNotContain(AnaGil, Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", Usuario("Sin", "Parcelas" + Run).ToString()));
         string gil = "Lopez" + Run + " Gil | Ana";
         Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | " + gil + " | Agrícola | " + gil, Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
         Assert.Contains("Mun L" + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
