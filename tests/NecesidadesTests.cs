@@ -192,6 +192,8 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
             Db.Scalar("insert into clima_diario (fecha, id_estacion) values (@p0, 1)", hoy.AddDays(-3));
         Assert.Equal("true", Soap.Call("DescargaDatosManager", "iniciarDescarga").Valor("return"));
         Assert.Equal(3, Id("select count(*) from clima_diario where fecha > @p0 and id_estacion = 1", hoy.AddDays(-3)));
+        // Run again with the data already current, it has nothing to add and still succeeds.
+        Assert.Equal("true", Soap.Call("DescargaDatosManager", "iniciarDescarga").Valor("return"));
         double[] mes = { 0.8, 1.5, 2.6, 3.5, 4.6, 5.8, 6.5, 5.7, 4.0, 2.4, 1.2, 0.7 };
         Assert.Equal(mes[hoy.Month - 1], Num("select et0 from clima_diario where fecha = @p0 and dia_juliano = @p1", hoy, hoy.DayOfYear));
 
