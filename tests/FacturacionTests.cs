@@ -441,6 +441,17 @@ public class FacturacionTests
         foreach (string m in new[] { "GenerarPdfGastosEspecialesUsosConUsuarios", "GenerarPdfGastosEspecialesConsumo" })
             Assert.EndsWith(".pdf", R("InformeFacturacionManager", m, f));
         Assert.Contains(Celdas(R("InformeFacturacionManager", "GenerarExcel", "conccc", f.ToString())), c => c.Contains(ana));
+        // Two charges on her uses (one on 2 ha, one on 2 + 3 ha): 7 ha, and her per-user charge counted once.
+        int p1 = Parcela(idAna, 2), p2 = Parcela(idAna, 3), x = N("GastoEspecialManager", "SaveGastoEspecial", "6000", "hectarea", "X " + Suf(), "", 1.0, "agua"),
+            y = N("GastoEspecialManager", "SaveGastoEspecial", "6000", "hectarea", "Y " + Suf(), "", 1.0, "agua");
+        foreach (int[] g in new[] { new[] { p1, x }, new[] { p1, y }, new[] { p2, y } }) Ok("GastoEspecialManager", "SaveGastoAplicacion", false, UsoDe(g[0]), g[1]);
+        Db.Scalar("update gasto_aplicacion set id_factura = @p0 where id_gasto_especial in (@p1, @p2)", FacturaDe(idAna, f), x, y);
+        using (var libro = new OfficeOpenXml.ExcelPackage(new FileInfo(Tmp(R("InformeFacturacionManager", "GenerarExcel", "conccc", f.ToString())))))
+        {
+            var hoja = libro.Workbook.Worksheets[1];
+            int fila = Enumerable.Range(1, hoja.Dimension.End.Row).Single(n => hoja.Cells[n, 3].Text.StartsWith(ana));
+            Assert.Equal(new[] { "7,0000", "1,0000" }, new[] { 12, 13 }.Select(c => hoja.Cells[fila, c].Text));
+        }
 
         Assert.Contains(Celdas(R("InformeFacturacionManager", "GenerarExcelAnual")), c => c.StartsWith(ana));
         Assert.Contains(ana, TextoPdf(R("InformeFacturacionManager", "GenerarPDFFacturasAnual", false, false, false, false, false, false, false, true, true, true, true, true,
