@@ -312,13 +312,27 @@ namespace QUAVALIO
         }
         
         /// <summary>
-        /// This constructor reads nothing from info, so an instance rebuilt by deserialization
-        /// starts with every value null. It also does not call InitParameters, so the format limits
+        /// This constructor restores the id and the twelve kc values from info. It does not call
+        /// InitParameters, so the format limits
         /// are loaded only if some other instance has already been built through the public
         /// constructor.
         /// </summary>
         protected KcMes(SerializationInfo info, StreamingContext context) 
         {
+            A_kc1 = (double?)info.GetValue("Kc1", typeof(object));
+            A_kc2 = (double?)info.GetValue("Kc2", typeof(object));
+            A_kc3 = (double?)info.GetValue("Kc3", typeof(object));
+            A_kc4 = (double?)info.GetValue("Kc4", typeof(object));
+            A_kc5 = (double?)info.GetValue("Kc5", typeof(object));
+            A_kc6 = (double?)info.GetValue("Kc6", typeof(object));
+            A_kc7 = (double?)info.GetValue("Kc7", typeof(object));
+            A_kc8 = (double?)info.GetValue("Kc8", typeof(object));
+            A_kc9 = (double?)info.GetValue("Kc9", typeof(object));
+            A_kc10 = (double?)info.GetValue("Kc10", typeof(object));
+            A_kc11 = (double?)info.GetValue("Kc11", typeof(object));
+            A_kc12 = (double?)info.GetValue("Kc12", typeof(object));
+
+            A_Id = (int?)info.GetValue("Id", typeof(object));
         }
         
         //Serialización
