@@ -495,8 +495,12 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 			IFormatProvider formato = new CultureInfo("es-ES", true); 
 			DateTime fechaI;
 			DateTime fechaF;
-			fechaI = DateTime.Parse (fechaInicio, formato, DateTimeStyles.NoCurrentDateDefault);
-			fechaF = DateTime.Parse (fechaFin, formato, DateTimeStyles.NoCurrentDateDefault);
+			string periodo = " ";
+			if (fechaInicio.Length>0 && fechaFin.Length>0){
+				fechaI = DateTime.Parse (fechaInicio, formato, DateTimeStyles.NoCurrentDateDefault);
+				fechaF = DateTime.Parse (fechaFin, formato, DateTimeStyles.NoCurrentDateDefault);
+				periodo = " " + fechaI.ToShortDateString() + " "+fechaF.ToShortDateString();
+			}
 			
 			//Datos del usuario del pagador
 			idtabla1 = pdf_documento.CrearTabla(3);
@@ -505,7 +509,7 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 			
 			_logger.Debug("Cabecera de los datos 1er grupo");
 			datosCelda.Add(pdf_documento.CrearDatosCelda(this.CabUsuario, " "+cabUsuario));
-			datosCelda.Add(pdf_documento.CrearDatosCelda(this.CabPeriodo, " " + fechaI.ToShortDateString() + " "+fechaF.ToShortDateString()));			
+			datosCelda.Add(pdf_documento.CrearDatosCelda(this.CabPeriodo, periodo));			
 			datosCelda.Add(pdf_documento.CrearDatosCelda(this.CabCupoM3ha, ": "+cupo));
 			
 			pdf_documento.CrearCeldasSinBorde(idxx, datosCelda);
@@ -753,7 +757,7 @@ public class InformeCuposUsuarios : CapaNegocioBase {
 			query = query + " ) as sbq";
 		    
 			if (rellenarEn.Equals("porEncima")){
-				query = query + " WHERE consumototal >= limite";
+				query = query + " WHERE consumototal > cupo";
 			}
 			else if(rellenarEn.Equals("proximoA")){
 				query = query + " WHERE consumototal >= limite AND consumototal <= cupo";
