@@ -195,6 +195,7 @@ namespace QUAVALIO
                         xls_document.AddSheet(nombreRecorrido);
                         fillCabecera(opExportar, conCultivos, conSuperficie, usarRecorridos);
                         fila = 2;
+                        nombreanterior = "";
                         nombreRecorridoAnterior = nombreRecorrido;
                     }
                 }
@@ -204,9 +205,10 @@ namespace QUAVALIO
                     // indexUso counts the rows seen for the same uso, starting at 1.
                     // recuperarCultivosUso uses it to pick the nth crop of that uso.
                     indexUso++;
-                    // iduso is only read when crops are requested, because only then does the
-                    // query select it.
-                    tipoUso = int.Parse(htDatos["iduso"].ToString());
+                    // iduso is only read when crops are requested in the "ultima" mode, because
+                    // only then does the query select it.
+                    if (opExportar.Equals("ultima"))
+                        tipoUso = int.Parse(htDatos["iduso"].ToString());
                 }
                 // A hydrant name that differs from the previous row starts a new row with the name
                 // in column 0. Without crops, further rows of the same hydrant stay on that row,
