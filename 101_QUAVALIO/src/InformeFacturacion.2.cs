@@ -500,6 +500,11 @@ namespace QUAVALIO
 
                                 if (gastosAplicados.Count > 0)
                                 {
+                                    // Se cierra la tabla anterior de este gasto antes de abrir otra
+                                    if (tablaDetalleUso > -1)
+                                    {
+                                        pdf_documento.CerrarTabla(tablaDetalleUso, 1);
+                                    }
 
                                     if (primeraVez == false)
                                     {
@@ -537,9 +542,9 @@ namespace QUAVALIO
                                     pdf_documento.SetTamanyoFuentePeque();
 
                                     _logger.Debug("Creo de nuevo la tabla detalle usuario por otro tipo de Gasto Especial ");
-                                    // A new table is created for every non-empty inner list. Only
-                                    // the last one created is stored in tablaDetalleUso and closed
-                                    // after the loop.
+                                    // A new table is created for every non-empty inner list. The
+                                    // previous one is closed before the next title, and the last
+                                    // one created is closed after the loop.
                                     tablaDetalleUso = pdf_documento.CrearTabla(7);
                                     medidasTabla = new float[] { 17f, 22f, 11f, 11f, 12f, 11f, 13f };
                                     pdf_documento.setAnchoDeColumnasTabla(tablaDetalleUso, medidasTabla);
