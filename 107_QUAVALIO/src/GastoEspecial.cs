@@ -181,7 +181,7 @@ namespace QUAVALIO{
 		}	
 
 		/// <summary>
-		/// Appends the stored applications of this expense to listaGastosAplicacion; a failed query
+		/// Replaces listaGastosAplicacion with the stored applications of this expense; a failed query
 		/// returns false and the caller gets an empty array.
 		/// </summary>
 		private bool LoadGastoAplicacionPorEspecial(){
@@ -194,6 +194,8 @@ namespace QUAVALIO{
 				this.err.AddListaErrores(this.database.GetError().GetLista());
 			
 				GastoAplicacion[] gastos_aplicacion = lst_gastos_aplicacion.LoadGastoAplicacion();
+
+				this.listaGastosAplicacion.Clear ();
 
 				if (gastos_aplicacion != null) {
 					for (int i = 0; i < gastos_aplicacion.Length; i++) {
