@@ -541,10 +541,10 @@ namespace QUAVALIO {
 			string cadena="";
 			// Loops while the start is not past the end, adding each date to A_lista and to the
 			// returned comma-separated string, each followed by a comma. If dias is zero or
-			// negative the start never passes the end and the loop does not end. Example: 01/03 to
+			// negative no date is added and an empty string is returned. Example: 01/03 to
 			// 05/03 with dias 2 gives "01/03/…,03/03/…,05/03/…,". The inner check repeats the loop
 			// condition.
-			while(A_fechaInicioUso<=A_fechaFinUso) {
+			while(dias>0 && A_fechaInicioUso<=A_fechaFinUso) {
 				if(A_fechaInicioUso<=A_fechaFinUso) {
 					A_lista.Add(A_fechaInicioUso.ToShortDateString());
 					cadena=cadena+A_fechaInicioUso.ToShortDateString() + ",";
