@@ -417,6 +417,7 @@ namespace QUAVALIO
 
 		private bool SaveIncidencias()
 		{
+			ListaIncidenciasFallados.Clear();
 			for(int i=0;i<ListaIncidencias.Count;i++)
 			{
 				IncidenciaContadorToma auxincidenciaContadorToma = (IncidenciaContadorToma) ListaIncidencias[i];
@@ -425,8 +426,8 @@ namespace QUAVALIO
 				if(!valor)
 				{
 					// The index of each failed item is recorded, not the item itself. This list is
-					// only cleared by CleanContadorToma, so a failure keeps later saves returning
-					// false until a reload or clean.
+					// cleared at the start of each save, so it only holds the failures of the
+					// latest save.
 					ListaIncidenciasFallados.Add(i);
 				}
 			}
@@ -442,6 +443,7 @@ namespace QUAVALIO
 
 		private bool SaveLecturas()
 		{
+			ListaLecturasFallados.Clear();
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
 				LecturaToma auxlecturaToma = (LecturaToma) ListaLecturas[i];
