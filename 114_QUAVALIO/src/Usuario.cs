@@ -1420,6 +1420,12 @@ namespace QUAVALIO
 			A_fecha_moroso = null;
 			A_id_estado_moroso = 1;
 			A_estado_moroso = "No moroso";
+			A_servicio_riego = false;
+			A_agua_cupo_mas = 0;
+			A_agua_cupo_menos = 0;
+			A_deuda = 0;
+			A_hidrante = "";
+			A_IdHidrante = 0;
 		}
 		#endregion
 
