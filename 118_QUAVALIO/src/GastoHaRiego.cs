@@ -19,8 +19,8 @@ namespace QUAVALIO
        private Nullable<double> A_precio = null;
        private string A_tipo = "";
        /// <summary>
-       /// Appended to by LoadGastoAplicacionHaRiego and never cleared there, so each call to
-       /// GetGastoAplicacionHaRiego adds the rows again to those already held.
+       /// Cleared and refilled by LoadGastoAplicacionHaRiego on each call to
+       /// GetGastoAplicacionHaRiego.
        /// </summary>
        private ArrayList listaGastosAplicacionHaRiego = new ArrayList();
 
@@ -226,6 +226,7 @@ namespace QUAVALIO
                 // that ran the select.
                 this.err.AddListaErrores(this.database.GetError().GetLista());
                 GastoAplicacionHaRiego[] arrayGastoAplicacionHaRiego = oListaGastoAplicacionHaRiego.LoadGastoAplicacionHaRiego();
+                this.listaGastosAplicacionHaRiego.Clear();
                 if (arrayGastoAplicacionHaRiego != null)
                 {
                     for (int i = 0; i < arrayGastoAplicacionHaRiego.Length; i++)
