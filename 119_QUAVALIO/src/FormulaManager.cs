@@ -121,10 +121,14 @@ namespace QUAVALIO
                         _logger.Debug(definicionFormula.constante.ToString());
                         long operacion = (long)long.Parse(definicionFormula.idoperacion.ToString());
                         _logger.Debug(definicionFormula.idoperacion.ToString());
-                        // The result of each insert is only logged; a failed term does not stop
-                        // the loop or change the returned value.
+                        // The result of each insert is logged; a failed term stops the loop and
+                        // false is returned.
                         bool result = formula.InsertarDefinicionFormula(tipo, idtipo, constante, variable, operacion, i);
                         _logger.Debug("Resultado de Insercion " + result);
+                        if (!result)
+                        {
+                            return false;
+                        }
                         i++;
 
                     }
