@@ -226,11 +226,12 @@ namespace QUAVALIO
         }
 
         /// <summary>
-        /// A_id and A_ComprobarLimite are not reset here. After a failed load, the object keeps the
-        /// previous id, so UpdatePeticionToma would still target that row.
+        /// A_ComprobarLimite is not reset here. After a failed load, the object has no id, so
+        /// UpdatePeticionToma refuses to run.
         /// </summary>
         public void CleanCador()
         {
+            A_id = null;
             A_CantidadCalculada = 0;
             A_CantidadPedida = 0;
             A_CantidadConcedida = 0;
