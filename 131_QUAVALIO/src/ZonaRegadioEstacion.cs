@@ -137,6 +137,8 @@ namespace QUAVALIO
                 codigoZonaRegadio = int.Parse(hash_valores["id_zona_agroclimatica"].ToString());
                 A_obj_ZonaRegadio.LoadZonaRegadio(codigoZonaRegadio);
             }
+            else
+                A_obj_ZonaRegadio = new ZonaRegadio();
             // id_estacion gets no empty check, so it must always hold a number.
             A_idEstacion = int.Parse(hash_valores["id_estacion"].ToString());
             return true;
