@@ -221,11 +221,14 @@ namespace QUAVALIO {
 			//valores a insertar
 			database.SetInsertValores(valores);
 			
-			if (database.EjecutaInsert() == -1) {
+			int id_insertado = database.EjecutaInsert();
+			if (id_insertado == -1) {
 				//acumulacion de errores de la insercion
 				err.AddListaErrores(database.GetError().GetLista());
 				return false;
 			} else {
+				//recuperamos el id asignado en la insercion
+				A_id = id_insertado;
 				return true;
 			}
 		}//Insertar
