@@ -38,10 +38,9 @@ namespace QUAVALIO
 		{
 			String config_filename = "SecundarioRegulador_conf.xml";
 
+			SetElementoSecundario( Utilidades.GetCadenaXml(config_filename,"elemento_secundario","denominacion") );
 			if ( !check_init )
 			{
-				SetElementoSecundario( Utilidades.GetCadenaXml(config_filename,"elemento_secundario","denominacion") );
-
 				A_presionNominal_tamanyo 	= Utilidades.GetVariableXml( config_filename, "presion_nominal", "tamanyo" );
 				A_presionNominal_pDecimal = Utilidades.GetVariableXml( config_filename, "presion_nominal", "parteDecimal" );
 
@@ -376,6 +375,7 @@ namespace QUAVALIO
     {
       this.CleanSecundarioGeneral();
       this.CleanSecundarioLinea();
+      this.A_presionNominal = null;
       this.err.Clean();
     }			
     #endregion
