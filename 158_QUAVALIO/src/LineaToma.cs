@@ -138,14 +138,13 @@ namespace QUAVALIO
 		/// </summary>
 		public bool SaveLineaToma ()
         {
-			// The parent hydraulic line is saved before the key and name checks, so an empty key
-			// still writes the parent row; the else branch then deletes that parent row again.
-			if (SaveLineaHidraulica()
-                    && A_ClaveTomaAgricola.Length > 0 && A_ClaveTomaIndustrial.Length > 0 && A_Denominacion.Length > 0)
+			// The key and name checks run before the parent hydraulic line is saved, so an empty key
+			// writes no parent row and the else branch has none to delete.
+			if (A_ClaveTomaAgricola.Length > 0 && A_ClaveTomaIndustrial.Length > 0 && A_Denominacion.Length > 0
+                    && SaveLineaHidraulica())
             {
-				// After the insert A_nuevo is set to false whether or not it succeeded, so a retry
-				// after a failed insert takes the update path, finds no row and deletes the parent
-				// line.
+				// A failed insert removes the parent line just saved and clears A_Id, so a retry
+				// inserts both again.
 				if (A_nuevo)
 				{
 					database.SetInsert("linea_toma");
@@ -155,7 +154,8 @@ namespace QUAVALIO
 					database.SetInsertValores(Utilidades.ComprobarNulo(A_Id) + "," + Utilidades.ComprobarNulo(A_ClaveTomaAgricola) + "," + Utilidades.ComprobarNulo(A_ClaveTomaIndustrial) + "," + Utilidades.ComprobarNulo(A_Denominacion));
 					if (database.EjecutaInsert()==-1)
 					{
-						A_nuevo=false;
+						DeleteLineaHidraulica();
+						A_Id = null;
 						err.AddListaErrores(database.GetError().GetLista());
 						return false;
 					}
@@ -191,7 +191,6 @@ namespace QUAVALIO
 					}
 				}
 			}else{ 
-                DeleteLineaHidraulica();
 				err.SetCodigo("LineaToma-SaveLineaToma-2");
 				return false;
 			}
@@ -209,17 +208,17 @@ namespace QUAVALIO
 			database.SetWhere(where);
 			_logger.Debug("Construido el select para recuperar la información lo ejecuto");
 			rs_query = database.EjecutaSelect();
-			// Database errors are copied into err on both branches, so a row found together with a
-			// logged error still returns true.
+			// Database errors are copied into err on both branches; a row found returns the result
+			// of its load.
 			if (rs_query.Count>0)
 			{
-				LoadLineaToma(Utilidades.LeerArray(rs_query));
+				bool cargada = LoadLineaToma(Utilidades.LeerArray(rs_query));
 				
 				_logger.Debug("Recupero errores de la bd si los ha habido");
 				err.AddListaErrores(database.GetError().GetLista());
 				
 				_logger.Debug("Devuelvo true la toma se ha recuperado");
-				return true;
+				return cargada;
 			}
 			else
 			{
