@@ -410,8 +410,8 @@ namespace QUAVALIO
 		/// <returns>True -> éxito, False -> fracaso</returns>
 		public bool DeleteTramoConsumoDerrama() {
 			
-			 // The row is deleted directly with EjecutaDelete even when a transaction number is
-			 // set, so the delete is not part of that transaction.
+			 // With a transaction number the delete is queued in that transaction instead of being
+			 // run at once, as in Actualizar.
 			 if (this.Existe(this.A_id)) {
 			 
 				ArrayList auxiliar = this.ConsultaBD(this.A_id);
@@ -419,7 +419,15 @@ namespace QUAVALIO
 				this.database.SetDelete ("tramo_consumo_derrama");
 				this.database.SetWhere ("id = " + this.A_id);
 				
-				if (this.database.EjecutaDelete() == -1)
+				bool fallo;
+				if (this.A_numTransaccion != null) {
+					object res = this.database.AddQueryToTransaccion (int.Parse(this.A_numTransaccion.ToString()));
+					fallo = int.Parse(res.ToString()) == -1;
+				} else {
+					fallo = this.database.EjecutaDelete() == -1;
+				}
+				
+				if (fallo)
 				{
 					this.err.AddListaErrores(this.database.GetError().GetLista());
 					this.err.SetCodigo("TramoConsumoDerrama-DeleteTramoConsumoDerrama-1");
