@@ -18,8 +18,11 @@ namespace QUAVALIO
 		#endregion
 		
 		#region Serializacion
-		protected Banco(SerializationInfo info, StreamingContext context):base()
+		protected Banco(SerializationInfo info, StreamingContext context):this()
 		{
+			A_Nombre = info.GetString("Nombre");
+			A_Entidad = info.GetString("Entidad");
+			A_Bic = info.GetString("Bic");
 		}
 		
 		public virtual void GetObjectData (SerializationInfo info, StreamingContext context)
@@ -181,7 +184,7 @@ namespace QUAVALIO
 							database.EjecutaInsert();
 						}else{
 						//Si existe otro con ese nombre no puede guardase
-						if(!ExisteBancoByNombre(A_Nombre)){
+						if(!ExisteBancoByWhere("id <> '" + EscaparSql(A_Entidad) + "' and (" + Utilidades.GenerarWhereMayMin(A_Nombre, "nombre") + ")")){
 							database.SetUpdate("banco");
 							database.SetModificaciones("nombre= '" + EscaparSql(A_Nombre) + "', bic='" + EscaparSql(A_Bic) + "'");
 							database.SetWhere("id = '" + EscaparSql(A_Entidad) + "'");
