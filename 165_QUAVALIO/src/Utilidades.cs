@@ -343,7 +343,7 @@ namespace QUAVALIO
 			if (valor.HasValue)
 				return valor.ToString();
 			else
-				return "\null";
+				return "null";
 
 		}
 
@@ -352,7 +352,7 @@ namespace QUAVALIO
 			if (valor.HasValue)
 				return valor.ToString();
 			else
-				return "\null";
+				return "null";
 
 		}
 
@@ -364,7 +364,7 @@ namespace QUAVALIO
 			if (valor.HasValue)
 				return valor.ToString();
 			else
-				return "\null";
+				return "null";
 
 		}
 
@@ -375,9 +375,9 @@ namespace QUAVALIO
 			try
 			{
 				// An empty string from ComprobarFormatoNumeric fails to parse and becomes null.
-				// Parsing uses the current culture, so with a comma decimal mark the point may be
-				// read differently.
-				return System.Double.Parse(retorno);
+				// Parsing uses the invariant culture, so the point is always read as the decimal
+				// mark.
+				return System.Double.Parse(retorno, CultureInfo.InvariantCulture);
 			}
 			catch
 			{
