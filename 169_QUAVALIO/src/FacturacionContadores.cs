@@ -222,8 +222,8 @@ namespace QUAVALIO
       /// </summary>
       public  void CleanFacturacionContadores()
       {
-         // The dates, the transaction number and the irrigated hectares are not reset here, so
-         // they carry over between loads.
+         // The dates and the transaction number are not reset here, so they carry over between
+         // loads.
          A_IdUsuarioAgua = 0;
          A_TipoUso = "";
          A_Consumo = 0;
@@ -232,6 +232,7 @@ namespace QUAVALIO
          A_Importe = 0;
          A_IdTipoPrecio = 0;
          A_m3_ha = 0;
+         A_ha_riego = 0;
          A_IdFactura = 0;
          A_IdFacturacion = 0;
          A_Id = 0;
@@ -341,8 +342,8 @@ namespace QUAVALIO
          // integer on .5, so 2.5 becomes 2.
          int  consumo_int=Convert.ToInt32(A_Consumo);
          string valores= "'"+EscaparTexto(A_PrecioNombre)+"','"+EscaparTexto(A_TipoUso)+"',"+consumo_int+","+database.DoubleToNumeric(A_Precio);
-         // m3_ha is concatenated directly, without DoubleToNumeric, unlike price and amount.
-         valores= valores+","+A_IdFactura+","+A_m3_ha+","+database.DoubleToNumeric(A_Importe);
+         // m3_ha goes through DoubleToNumeric, like price and amount.
+         valores= valores+","+A_IdFactura+","+database.DoubleToNumeric(A_m3_ha)+","+database.DoubleToNumeric(A_Importe);
          database.SetInsertValores(valores);
          object id_query;
          // With a transaction number, the insert is queued on that transaction and the returned id
