@@ -12,7 +12,6 @@ namespace QUAVALIO
 	{
 		#region constructor
 		private const int filas_seleccionadas = 1;
-		private static bool check_init = false;
 
 		public SecundarioSifon()
 		{
@@ -31,13 +30,7 @@ namespace QUAVALIO
 			/** esta clase solo inicializa las variables compartidas por las componentes
 			 * */
 			string n = "SecundarioSifon_conf.xml";
-			// The flag is static, so the configuration file is read only on the first construction
-			// in the process, and every later instance shares that denomination.
-			if (!check_init)
-			{
-				SetElementoSecundario(Utilidades.GetCadenaXml(n, "elemento_secundario", "denominacion"));
-				check_init = true;
-			}
+			SetElementoSecundario(Utilidades.GetCadenaXml(n, "elemento_secundario", "denominacion"));
 		}
 		#endregion
 		#region publicos
@@ -83,8 +76,8 @@ namespace QUAVALIO
 			// limpiar los atributos de remoción 
 			CleanSecundarioSifon();
 
-			if (EscribirAtributos(hash_valores))
-				return true;
+			try { if (EscribirAtributos(hash_valores)) return true; }
+			catch { }
 
 			err.SetCodigo("SecundarioSifon-LoadSecundarioSifon-Hashtable-1");
 			return false;
@@ -110,7 +103,7 @@ namespace QUAVALIO
 		private bool EscribirAtributos(Hashtable hash_valores)
 		{
 			// Both keys must be present and the id must parse as an integer. Otherwise this
-			// throws, and that is only caught when called through SeleccionarFila.
+			// throws, and the calling load methods catch it.
 			A_Id = Int32.Parse(hash_valores["id_secundario_linea"].ToString());
 			A_descripcion = hash_valores["descripcion"].ToString();
 			return true;
