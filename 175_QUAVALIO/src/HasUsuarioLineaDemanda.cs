@@ -147,8 +147,8 @@ namespace QUAVALIO
             this.xls_document.AddSheet("Has Por Linea");
 
             _logger.Debug("Recuperar Datos");
-            // The xls rows are ordered by line name first and then by user name.
-            string orderBy = "linea_hidraulica.nombre,usuario.apellido1,usuario.apellido2,usuario.nombre";
+            // The xls rows are ordered by user first and then by line name.
+            string orderBy = "usuario.apellido1,usuario.apellido2,usuario.nombre,usuario.id,linea_hidraulica.nombre";
             recuperarDatosListado(tipo_usuario, where, orderBy);
 
             _logger.Debug("Rellenar Xls");
