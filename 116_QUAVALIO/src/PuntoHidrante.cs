@@ -1082,13 +1082,14 @@ namespace QUAVALIO
 			return true;
 		}
 		private bool SaveContadores() {
+			ListaContadoresFallados.Clear();
 			for(int i = 0; i < ListaContadores.Count; i++) {
 				ContadorPuntoHidrante p_contador = (ContadorPuntoHidrante)ListaContadores[i];
 				p_contador.SetPuntoHidrante(A_id);
 				if(!p_contador.SaveContadorPuntoHidrante()) {
 					// The index in the list is stored, not the object, so callers read failures as
-					// positions. The failure list is never cleared here, so earlier failures stay
-					// counted.
+					// positions. The failure list is cleared at the start of each save, so it only
+					// holds the failures of the latest save.
 					ListaContadoresFallados.Add(i);
 				}
 			}
@@ -1100,6 +1101,7 @@ namespace QUAVALIO
 			}
 		}
 		private bool SaveUsosPrecarios() {
+			ListaUsoPrecarioFallados.Clear();
 			for(int i = 0; i < ListaUsoPrecario.Count; i++) {
 				UsoPrecario uso = (UsoPrecario)ListaUsoPrecario[i];
 				uso.SetPuntoHidrante(A_id);
@@ -1115,6 +1117,7 @@ namespace QUAVALIO
 			}
 		}
 		private bool SaveUsosAgricolas() {
+			ListaUsoAgricolaFallados.Clear();
 			for(int i = 0; i < ListaUsoAgricola.Count; i++) {
 				UsoAgricola uso = (UsoAgricola)ListaUsoAgricola[i];
 				uso.SetPuntoHidrante(A_id);
@@ -1130,6 +1133,7 @@ namespace QUAVALIO
 			}
 		}
 		private bool SaveUsosGanaderos() {
+			ListaUsoGanaderoFallados.Clear();
 			for(int i = 0; i < ListaUsoGanadero.Count; i++) {
 				UsoGanadero uso = (UsoGanadero)ListaUsoGanadero[i];
 				uso.SetPuntoHidrante(A_id);
@@ -1145,6 +1149,7 @@ namespace QUAVALIO
 			}
 		}
 		private bool SaveUsosIndustriales() {
+			ListaUsoIndustrialFallados.Clear();
 			for(int i = 0; i < ListaUsoIndustrial.Count; i++) {
 				UsoIndustrial uso = (UsoIndustrial)ListaUsoIndustrial[i];
 				uso.SetPuntoHidrante(A_id);
@@ -1160,6 +1165,7 @@ namespace QUAVALIO
 			}
 		}
 		private bool SaveUsosUrbanos() {
+			ListaUsoUrbanoFallados.Clear();
 			for(int i = 0; i < ListaUsoUrbano.Count; i++) {
 				UsoUrbano uso = (UsoUrbano)ListaUsoUrbano[i];
 				uso.SetPuntoHidrante(A_id);
