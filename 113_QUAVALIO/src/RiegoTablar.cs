@@ -601,7 +601,7 @@ namespace QUAVALIO
 			double? valorTemporal=null;
             try
 			{
-				valorTemporal=double.Parse(cadena);
+				valorTemporal=double.Parse(cadena, System.Globalization.CultureInfo.InvariantCulture);
 			}
 			catch
 			{
