@@ -181,7 +181,7 @@ namespace QUAVALIO
                 }
                 else
                 {
-                    // The id is not read back after inserting, so A_id stays null on this object.
+                    // The new row's id is kept, so a later save on this object updates that row.
                     if (Insertar())
                     {
                         return true;
@@ -228,9 +228,11 @@ namespace QUAVALIO
             string cadena_nombre = "'" + A_nombre.Replace("'", "''") + "'";
             database.SetInsertValores(cadena_nombre);
 
-            if (database.EjecutaInsert() == -1)
+            A_id = database.EjecutaInsert();
+            if (A_id == -1)
             {
                 err.AddListaErrores(database.GetError().GetLista());
+                A_id = null;
                 return false;
             }
 
