@@ -253,8 +253,10 @@ namespace QUAVALIO{
 			database.SetInsertValores(valores);	
 
 			// Ejecuta la sentencia
-			if (database.EjecutaInsert() == -1) {
+			A_id = database.EjecutaInsert();
+			if (A_id == -1) {
 				err.AddListaErrores(database.GetError().GetLista());
+				A_id = null;
 				return false;
 			}
 			return true; // Se ha insertado el registro en la BD
