@@ -222,6 +222,8 @@ public class InformesTests
     {
         Assert.Matches(@"(?s)encima del cupo.*" + AnaGil + ".*próximos al cupo", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", DeAna));
         Assert.Matches(@"(?s)próximos al cupo.*" + AnaGil + ".*\nCupos", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", DeAna));
+        // Near the quota but not past it: not listed above it as well.
+        Assert.DoesNotMatch(@"(?s)encima del cupo.*" + AnaGil + ".*próximos al cupo", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", DeAna));
     }
 
     // Job 96: parcel, owner and area reports. Luis's parcel (1 ha, no hydrant) has its use
