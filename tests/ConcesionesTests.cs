@@ -140,6 +140,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     public void J57_RepetirPeticionYCalcularFechas()
     {
         Assert.Equal("01/03/2041,03/03/2041,05/03/2041,", R("Peticion.CalcularFechas", "01/03/2041", "05/03/2041", 2.0));
+        // A step of zero days gives no dates (and returns).
+        Assert.Equal("", R("Peticion.CalcularFechas", "01/03/2041", "05/03/2041", 0.0));
         Assert.Equal("22/03/2041", R("Peticion.CalcularFechaFin", "20/03/2041", "25/03/2041", "10/03/2041", "12/03/2041"));
         // Mondays and Wednesdays from Friday 1 to Sunday 10 March 2041 (a string[] argument).
         var web = new WebClient { Encoding = Encoding.UTF8 };
