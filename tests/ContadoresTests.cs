@@ -442,6 +442,8 @@ public class ContadoresTests
         var todas = Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "todas", false, false, false, false));
         Assert.Contains(todas, f => f.Take(5).SequenceEqual(new[] { nombre, "01/02/2005", "100", "01/03/2005", "400" }));
         Assert.Contains(Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "ultima", false, true, false, false)), f => f[0] == nombre && f[1] == "400");
+        // Every reading with the crops option: the history has no crop columns to fill.
+        Assert.Contains(Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "todas", true, false, false, false)), f => f.Take(3).SequenceEqual(new[] { nombre, "01/02/2005", "100" }));
 
         Assert.Matches(nombre + @"\s+\S+\s+01/02/2005.*100\s+01/03/2005.*400\s+300", TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", h, 1)));
         Assert.Contains(nombre, TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", linea, 2)));
