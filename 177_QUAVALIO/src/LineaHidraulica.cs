@@ -351,9 +351,9 @@ namespace QUAVALIO
 						+ ", tipo_linea = " + Utilidades.ComprobarNulo(A_TipoLinea)
 						+ ", descripcion = " + Utilidades.ComprobarNulo(A_Descripcion));
 					database.SetWhere("id = " + A_Id);
-					database.EjecutaUpdate();
+					bool fallo_update = database.EjecutaUpdate() == -1;
 					err.AddListaErrores(database.GetError().GetLista());
-					if (A_Id == 0)
+					if (fallo_update)
 					{
 						// En caso de error
 						return false;
