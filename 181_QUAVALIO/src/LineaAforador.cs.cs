@@ -118,7 +118,9 @@ namespace QUAVALIO
 					if (database.EjecutaInsert() == -1)
 					{
 						err.AddListaErrores(database.GetError().GetLista());
-						A_nuevo = false;
+						DeleteLineaHidraulica();
+						A_Id = null;
+						A_nuevo = true;
 						return false;
 					}
 					
@@ -161,9 +163,9 @@ namespace QUAVALIO
 			database.SetSelect("id_linea, capacidad, tipo");
 			database.SetFrom("linea_aforador", "", "");
 			database.SetWhere(where);
-			LoadLineaAforador(Utilidades.LeerArray(database.EjecutaSelect()));
+			bool ok = LoadLineaAforador(Utilidades.LeerArray(database.EjecutaSelect()));
 			err.AddListaErrores(database.GetError().GetLista());
-			return true;			
+			return ok;			
 		}
 		
 		
