@@ -191,9 +191,9 @@ namespace QUAVALIO
 			public bool LoadRelUsoCultivoPrecarioMesNH(Hashtable datos)
 			{
 				A_Id_UsoCultivoPrecario = null;
-				// The cast needs a non-null integer under "id_uso_cultivo_precario"; a missing key
-				// or null value throws, and then the field stays null from the line above.
-				A_Id_UsoCultivoPrecario = (int)datos["id_uso_cultivo_precario"];
+				// The cast takes the integer under "id_uso_cultivo_precario"; a missing key or null
+				// value leaves the field null.
+				A_Id_UsoCultivoPrecario = (int?)datos["id_uso_cultivo_precario"];
 				base.LoadRelUsoCultivoMesNH(datos);
 				return true;
 			}
