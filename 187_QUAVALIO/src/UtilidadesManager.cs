@@ -105,6 +105,11 @@ namespace QUAVALIO
                 {
                     _logger.Info("Instruccion dump bases de datos " + ps.Arguments);
                     proc.WaitForExit();
+                    if (proc.ExitCode != 0)
+                    {
+                        _logger.Error("Error al hacer copias de seguridad, codigo de salida " + proc.ExitCode);
+                        return false;
+                    }
                     FastZip fz = new FastZip();
                     fz.CreateZip(PathTotalZip, PathSalida, false, NombreFicheroFinal);
                     return true;
@@ -311,7 +316,7 @@ namespace QUAVALIO
                     _logger.Debug("Tiene datos de usuarios ");
                     hashtable = Utilidades.LeerArray(arraylist);
 
-                    if (hashtable["count_id"].ToString().Length > 0)
+                    if (Convert.ToInt64(hashtable["count_id"]) > 0)
                     {
                         bcorrecta_usuario = true;
                     }
@@ -329,7 +334,7 @@ namespace QUAVALIO
                     _logger.Debug("Tiene datos de parcela ");
                     hashtable = Utilidades.LeerArray(arraylist);
 
-                    if (hashtable["count_id"].ToString().Length > 0)
+                    if (Convert.ToInt64(hashtable["count_id"]) > 0)
                     {
                         //hemos migrado algunas parcelas vemos que tiene pasta
                         bcorrecta_parcela = true;
@@ -347,7 +352,7 @@ namespace QUAVALIO
                     _logger.Debug("Tiene datos de usos ");
                     hashtable = Utilidades.LeerArray(arraylist);
 
-                    if (hashtable["count_id"].ToString().Length > 0)
+                    if (Convert.ToInt64(hashtable["count_id"]) > 0)
                     {
                         //hemos migrado algunos usos
                         bcorrecta_uso = true;
@@ -1096,7 +1101,7 @@ namespace QUAVALIO
                     _logger.Debug("Eliminar contadores NO ACTIVOS");
                     /*AQUI BORRAMOS CONTADORES NO NECESARIOS AHORA*/
                     PasoExportarHistorico = "D8";
-                    whereSQLparam = "contador_punto_hidrante.id IN (select lectura_punto_hidrante.id_contador_punto_hidrante FROM lectura_punto_hidrante) AND contador_punto_hidrante.activo = false";
+                    whereSQLparam = "contador_punto_hidrante.id NOT IN (select lectura_punto_hidrante.id_contador_punto_hidrante FROM lectura_punto_hidrante) AND contador_punto_hidrante.activo = false";
                     cnb.database.SetDelete("contador_punto_hidrante");
                     cnb.database.SetWhere(whereSQLparam);
                     int correctou = cnb.database.EjecutaDelete();
