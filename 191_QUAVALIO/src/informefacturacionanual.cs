@@ -826,6 +826,10 @@ namespace QUAVALIO
 								{				
 									_logger.Debug("Nombre desde aqui   ");
 
+									if (tablaGastosEspecialesUsuario > -1) {
+										pdf_documento.CerrarTabla(tablaGastosEspecialesUsuario,1);
+									}
+
 									pdf_documento.SetTamanyoFuenteGrande();
 									int tableElement = this.pdf_documento.CrearTabla(1);
 									ArrayList celdas = new ArrayList();
@@ -3211,6 +3215,7 @@ namespace QUAVALIO
                 FacturacionGastoUsuarioManager factGastoUsuarioM = new FacturacionGastoUsuarioManager();
                 FacturacionGastoUsoManager factGastoUsoM = new FacturacionGastoUsoManager();
                 this.listaGastosEspecialesUsosFacturacion = factGastoUsoM.GetGastosEspecialesFacturacionBySel(idFacturacion, "");
+                this.listaGastosEspecialesUsosFacturacionSel = factGastoUsoM.GetGastosEspecialesFacturacionBySel(idFacturacion, "");
 
                 FacturacionGastoParcelaManager factGastoParcelaM = new FacturacionGastoParcelaManager();
                 this.listaGastosEspecialesParcelaFacturacion = factGastoParcelaM.GetGastosEspecialesParcelaFacturacion(idFacturacion);
