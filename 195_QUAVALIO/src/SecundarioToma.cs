@@ -68,11 +68,11 @@ namespace QUAVALIO
 
 		private void InitParameters() {
 			string strFich = "SecundarioToma_conf.xml";
+			base.SetElementoSecundario(Utilidades.GetCadenaXml(strFich,"elemento_secundario","denominacion"));
 			if(!check_init) {
 				A_nombreTelecontrol_tamanyo = Utilidades.GetVariableXml(strFich,"nombre_telecontrol","tamanyo");
 				A_descripcion_tamanyo = Utilidades.GetVariableXml(strFich,"descripcion","tamanyo");
 				A_FormaCalculo_tamanyo = Utilidades.GetVariableXml(strFich,"forma_calculo","tamanyo");
-				base.SetElementoSecundario(Utilidades.GetCadenaXml(strFich,"elemento_secundario","denominacion"));
 				A_caudalMaximo_tamanyo = Utilidades.GetVariableXml(strFich,"caudal_maximo","tamanyo");
 				A_caudalMaximo_pDecimal = Utilidades.GetVariableXml(strFich,"caudal_maximo","parteDecimal");
 				A_caudalMaximo_rInferior = Utilidades.GetVariableXml(strFich,"caudal_maximo","rangoInferior");
@@ -448,6 +448,7 @@ namespace QUAVALIO
 
 		private bool InsertarPuntosHidrantes() {
 			PuntoHidrante p;
+			ListaPuntosHidrantesFallados.Clear();
 			for(int i=0;i<ListaPuntosHidrantes.Count;i++) {
 				p = (PuntoHidrante)ListaPuntosHidrantes[i];
 				p.SetSecundarioToma(A_Id);
@@ -463,6 +464,7 @@ namespace QUAVALIO
 
 		private bool InsertarContadores() {
 			ContadorToma c;
+			ListaContadoresFallados.Clear();
 			for(int i=0;i<ListaContadores.Count;i++) {
 				c = (ContadorToma)ListaContadores[i];
 				c.SetSecundarioToma(A_Id);
@@ -737,6 +739,11 @@ namespace QUAVALIO
 		public void CleanSecundarioToma() {
 			ListaContadores.Clear();
 			ListaContadoresFallados.Clear();
+			ListaPuntosHidrantes.Clear();
+			ListaPuntosHidrantesFallados.Clear();
+			A_caudalMaximo = null;
+			A_presionNominal = null;
+			A_presionMaxima = null;
 			base.CleanSecundarioLinea();
 			this.err.Clean();	
 		}
@@ -853,6 +860,9 @@ namespace QUAVALIO
 				foreach(PuntoHidrante ph in php) {
 					double valor_por_hectarea = 1;
 					
+					if(!hSuperficies.ContainsKey(ph.GetId()) && !hCultivos.ContainsKey(ph.GetId())) {
+						continue;
+					}
 					if(tipo == "Superficie") {
 						valor_por_hectarea = 
 							double.Parse(hSuperficies[ph.GetId()].ToString()) / suma_superficies.Value;
