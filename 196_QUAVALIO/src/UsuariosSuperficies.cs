@@ -852,7 +852,7 @@ namespace QUAVALIO
             select_datos += " usuario.nif, ";
             if (datosUsuario)
             {
-                select_datos += " usuario.calle_numero, usuario.codigo_postal, municipio.nombre as poblacion, provincia.nombre as provincia,";
+                select_datos += " usuario.calle_numero, usuario.codigo_postal, municipio_usuario.nombre as poblacion, provincia.nombre as provincia,";
             }
             // The owner query selects no livestock, industrial or urban totals. For that reason
             // RellenarXls reads those three columns only for non-owner types.
@@ -870,9 +870,9 @@ namespace QUAVALIO
             string groupById = "usuario.id, usuario.apellido1, usuario.apellido2, usuario.nombre, usuario.nif";
             if (datosUsuario)
             {
-                from_datos += ", municipio, provincia";
-                where_datos += " AND usuario.id_municipio = municipio.id AND municipio.id_provincia = provincia.id";
-                groupById += ",usuario.calle_numero, usuario.codigo_postal, municipio.nombre, provincia.nombre";
+                from_datos += ", municipio municipio_usuario, provincia";
+                where_datos += " AND usuario.id_municipio = municipio_usuario.id AND municipio_usuario.id_provincia = provincia.id";
+                groupById += ",usuario.calle_numero, usuario.codigo_postal, municipio_usuario.nombre, provincia.nombre";
             }
             //aplicacion de filtro de sector
             if (idSector > 0)
@@ -882,8 +882,8 @@ namespace QUAVALIO
                 where_datos += " AND parcela.id_sector = " + idSector;
             }
             string orderByCampos = "usuario.apellido1, usuario.apellido2, usuario.nombre";
-            // municipio is already in FROM when datosUsuario is true. Grouping by municipio or
-            // polígono then lists it a second time.
+            // The address municipio is joined under its own alias when datosUsuario is true, so
+            // grouping by municipio or polígono joins municipio separately for the plot.
             if ((agrupadoPor).Equals("municipio"))
             {
                 groupById += ", municipio.nombre";
@@ -1240,12 +1240,13 @@ namespace QUAVALIO
             // These names become the Hashtable keys read by RellenarXls. They must list the same
             // columns in the same order as the SELECT built in qsupr7p2. Columns appended for
             // datosUsuario and for the grouping must be added in the same order in both places.
-            string columnsOrder = "idusuario, apellido1, apellido2, nombre, nif, votos, id_contable, sum_parcela_sup_catastral, sum_parcela_sup_riego, sum_parcela_sup_precario, sum_parcela_sup_ganadero,";
-            columnsOrder += "sum_parcela_sup_industrial, sum_parcela_sup_urbano";
+            string columnsOrder = "idusuario, apellido1, apellido2, nombre, nif, votos, id_contable,";
             if (datosUsuario)
             {
-                columnsOrder += " ,calle_numero, codigo_postal, poblacion, provincia";
+                columnsOrder += " calle_numero, codigo_postal, poblacion, provincia,";
             }
+            columnsOrder += " sum_parcela_sup_catastral, sum_parcela_sup_riego, sum_parcela_sup_precario, sum_parcela_sup_ganadero,";
+            columnsOrder += "sum_parcela_sup_industrial, sum_parcela_sup_urbano";
             // When grouped, every LEFT JOIN must also match on the grouping column(s). Otherwise
             // each use total would be repeated against every group row of the same user.
             if ((agrupadoPor).Equals("municipio"))
