@@ -1193,6 +1193,16 @@ namespace QUAVALIO
 									_logger.Debug("Paso a calcular horas CaudalConcesion "+caudal.ToString());	
 									int caudal_pto = (int)(caudal*1000);
 									int consumoDia = (caudal_pto/3)*250;
+									if (consumoDia == 0)
+									{
+										consumoDia = (caudal_pto*250)/3;
+									}
+									if (consumoDia == 0)
+									{
+										vales_nograbar = vales_nograbar + v.numero+"//";
+										vales_error = vales_error + 1;
+										continue;
+									}
 									_logger.Debug("ConsumoDia "+consumoDia.ToString());
 									int horas = (tipo*24)/consumoDia;
 									_logger.Debug("Horas "+horas.ToString());
@@ -1209,11 +1219,18 @@ namespace QUAVALIO
 							bool noFestivo = false;
 								_logger.Debug("Grabar la concesion Llamada grabar");
 	
-							Concesion concesion = (Concesion)this.SaveConcesion(caudal,tipo,hini,hfin,fecini,fecfin,observaciones,fecha_peticion,numero_vale,noFestivo);
+							Concesion concesion = this.SaveConcesion(caudal,tipo,hini,hfin,fecini,fecfin,observaciones,fecha_peticion,numero_vale,noFestivo) as Concesion;
+							if (concesion == null || !concesion.GetId().HasValue)
+							{
+								vales_nograbar = vales_nograbar + v.numero+"//";
+								vales_error = vales_error + 1;
+								continue;
+							}
 							// Saca el reparto de cada uno y lo graba en todos salvo el último, que comprueba además el consumo total
 							Dictionary<int,Dictionary<String,Object>> repartoUsos = this.RepartoSuperficie(tipo,usosPeticion,unidad);
 							int valoresReparto = repartoUsos.Count;
 							int iteraciones = 0;
+							bool repartoCorrecto = valoresReparto > 0;
 							
 							_logger.Debug("Paso a repartir la concesion en usos "+valoresReparto.ToString());
 							foreach(KeyValuePair<int,Dictionary<String,Object>> idUso in repartoUsos)
@@ -1223,21 +1240,35 @@ namespace QUAVALIO
 								if (iteraciones == valoresReparto)
 								{
 									_logger.Debug("Reparto el ultimo uso "+preparto["idUso"].ToString());
-									SaveUltimoUsoPorConcesion((int)preparto["dias"],(double)preparto["horas"],(double)preparto["consumo"],(int)preparto["idUso"],concesion.GetId().Value,concesion.GetNumTransaccion().Value);
+									if (!SaveUltimoUsoPorConcesion((int)preparto["dias"],(double)preparto["horas"],(double)preparto["consumo"],(int)preparto["idUso"],concesion.GetId().Value,concesion.GetNumTransaccion().Value))
+									{
+										repartoCorrecto = false;
+									}
 								}
 								else
 								{
 									_logger.Debug("Reparto uso "+preparto["idUso"].ToString());
-									SaveUsoPorConcesion((int)preparto["dias"],(double)preparto["horas"],(double)preparto["consumo"],(int)preparto["idUso"],concesion.GetId().Value,concesion.GetNumTransaccion().Value);
+									if (!SaveUsoPorConcesion((int)preparto["dias"],(double)preparto["horas"],(double)preparto["consumo"],(int)preparto["idUso"],concesion.GetId().Value,concesion.GetNumTransaccion().Value))
+									{
+										repartoCorrecto = false;
+									}
 								}
 							}
 							// Cerrar Transacción
 							_logger.Debug("Cierro la transaccion");
-							this.EjecutaTransaccion(concesion.GetId().Value,concesion.GetNumTransaccion().Value);
-							total_grabados = total_grabados + 1;
+							if (repartoCorrecto && this.EjecutaTransaccion(concesion.GetId().Value,concesion.GetNumTransaccion().Value))
+							{
+								total_grabados = total_grabados + 1;
 							
-							CadorManager cm = new CadorManager();
-							cm.addPeticionTomaCador(concesion.GetId().Value);
+								CadorManager cm = new CadorManager();
+								cm.addPeticionTomaCador(concesion.GetId().Value);
+							}
+							else
+							{
+								this.CancelaTransaccion(concesion.GetId().Value,concesion.GetNumTransaccion().Value);
+								vales_nograbar = vales_nograbar + v.numero+"//";
+								vales_error = vales_error + 1;
+							}
 						} else {
 							vales_nograbar = vales_nograbar + v.numero+"//";
 							vales_error = vales_error + 1;
