@@ -293,7 +293,7 @@ namespace QUAVALIO
 
             this.database.SetInsert("nec_hidricas_historicas");
 
-            this.database.SetInsertCampos("etc, nh, precipitacion, dia_juliano, id_clima_historico, id_rel_estacion_cultivo, nh_brutas");
+            this.database.SetInsertCampos("etc, nh, precipitacion, dia_juliano, id_clima_historico, id_rel_estacion_cultivo, nh_brutas, id_uso_cultivo");
 
             string clausula_valores = this.database.DoubleToNumeric(this.A_Etc) + "," + this.database.DoubleToNumeric(this.A_nh) + "," + this.database.DoubleToNumeric(this.A_precipitacion) + ",";
 
@@ -303,7 +303,9 @@ namespace QUAVALIO
 
             clausula_valores += Utilidades.ComprobarClaveAjena(this.A_idRelEstacionCultivo) + ",";
 
-            clausula_valores += this.database.DoubleToNumeric(this.A_nhBrutas);
+            clausula_valores += this.database.DoubleToNumeric(this.A_nhBrutas) + ",";
+
+            clausula_valores += Utilidades.ComprobarClaveAjena(id_uso_cultivo);
            
 
             this.database.SetInsertValores(clausula_valores);
