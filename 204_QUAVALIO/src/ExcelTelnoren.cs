@@ -154,7 +154,7 @@ public class ExcelTelnoren: CapaNegocioBase
 
             string where = "";
 
-            if (!fecha.Equals(fechaFin))
+            if (!fecha.Equals(fechaFin) || fecha.Length > 0)
             {
                 if (fecha.Length > 0)
                 {
