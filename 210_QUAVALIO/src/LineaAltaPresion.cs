@@ -139,12 +139,14 @@ namespace QUAVALIO {
 					database.SetInsertCampos("id_linea, capacidad, diametro, presion_nominal");
 					database.SetInsertValores(Utilidades.ComprobarNulo(A_Id) + "," + database.DoubleToNumeric(A_Capacidad) + "," + database.DoubleToNumeric(A_Diametro) + "," + database.DoubleToNumeric(A_PresionNominal));
 
+					// A failed insert also removes the parent row just written and clears the id,
+					// so the next save inserts both again.
 					if (database.EjecutaInsert()==-1){
 						err.AddListaErrores(database.GetError().GetLista());
+						DeleteLineaHidraulica();
+						A_Id = null;
 						return false;
 					}
-					// Cleared only after a successful insert, so a failed insert is retried as an
-					// insert on the next save.
 					A_nuevo = false;
 				}
 				else{
@@ -179,13 +181,13 @@ namespace QUAVALIO {
 			database.SetFrom("linea_alta","","");
 			database.SetWhere(where);
 
-			// Errors from the select are collected after loading, and the method returns true
-			// whatever they contain.
-			LoadLineaAltaPresion(Utilidades.LeerArray(database.EjecutaSelect()));
+			// Errors from the select are collected after loading, and the method returns the
+			// result of the load whatever they contain.
+			bool bResult = LoadLineaAltaPresion(Utilidades.LeerArray(database.EjecutaSelect()));
 
 			err.AddListaErrores(database.GetError().GetLista());
 
-			return true;
+			return bResult;
 		}
 
 		// Deja la linea vacia y marcada como nueva (como LineaBombeo/LineaCanal).
