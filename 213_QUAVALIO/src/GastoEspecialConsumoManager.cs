@@ -536,7 +536,7 @@ namespace QUAVALIO
 			string[] tipoPrecioCheck = tramo.GetTipoPrecioCheck().Split(',');
 			for (int i = 0; i < tipoPrecioCheck.Length; i++)
 			{
-				if (tipo_precio == tipoPrecioCheck[i])
+				if (tipo_precio == tipoPrecioCheck[i] && i == 1)
 				{
 					precio = precio_tramos;
 				}
@@ -644,7 +644,7 @@ namespace QUAVALIO
 			}
 			else
 			{
-				join ="rel_concesion_uso.id_concesion = concesion.id AND ";
+				join ="rel_concesion_uso.id_concesion = concesion.id ";
 			}
 			
 			//las unidades se tienen que seleccionar siempre
