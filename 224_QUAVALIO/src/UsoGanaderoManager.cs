@@ -196,8 +196,7 @@ namespace QUAVALIO
 				if( uso.DeleteUsoGanadero() )
 				{
 					int? transaction = uso.GetNumTransaccion();
-					uso.EjecutaTransaccion( transaction );
-					return true;			
+					return uso.EjecutaTransaccion( transaction );
 				}
 			}
 			return false;
@@ -403,7 +402,7 @@ namespace QUAVALIO
 			{					
 				tablas = my_from + ", linea_hidraulica";
 				where = subwhere + " and secundario_linea.id_linea_hidraulica = " +
-					"linea_hidraulica.id and linea_hidraulica.id = " +
+					"linea_hidraulica.id and " +
 					"linea_hidraulica.id_unidad_gestion = " + ValorEntero( id_ug );
 			}
 				
@@ -428,7 +427,7 @@ namespace QUAVALIO
 				"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea " +
 				"and secundario_toma.id_secundario_linea = secundario_linea.id " + 
 				"and secundario_linea.id_linea_hidraulica = linea_hidraulica.id " +
-				"and linea_hidraulica.id = linea_hidraulica.id_unidad_gestion = " + idUg + " " +
+				"and linea_hidraulica.id_unidad_gestion = " + idUg + " " +
 				usuario; // Pasamos el usuario completo con el "and"
 
 			return GetUsosGanaderosByWhere(from, where );
