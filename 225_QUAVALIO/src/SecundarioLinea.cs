@@ -625,6 +625,7 @@ namespace QUAVALIO
             {
                 _logger.Debug("ERROR EJECUTAR INSERT en la tabla secundario_linea");
                 err.AddListaErrores(database.GetError().GetLista());
+                A_Id = null;
                 return false;
             }
             else
@@ -952,6 +953,10 @@ namespace QUAVALIO
             if (id != null)
             {
                 database.SetWhere("secundario_linea.id_elemento_secundario = elemento_secundario.id and id_linea_hidraulica =" + id);
+            }
+            else
+            {
+                database.SetWhere("secundario_linea.id_elemento_secundario = elemento_secundario.id");
             }
 
             ArrayList lista = database.EjecutaSelect();
