@@ -144,8 +144,10 @@ namespace QUAVALIO {
             string where = " linea_hidraulica.id_elemento_red = elemento_red_hidraulica.id "+
 			        " AND linea_hidraulica.id = "+idLinea.ToString();
             database.SetWhere(where);
-            LoadElementoRed(Utilidades.LeerArray(database.EjecutaSelect()));
+            ArrayList _datos = database.EjecutaSelect();
             err.AddListaErrores(database.GetError().GetLista());
+            if (!Utilidades.TieneElementos(_datos)) return false;
+            LoadElementoRed(Utilidades.LeerArray(_datos));
             return true;
           }
           public bool LoadElementoRed(string tipo) {
