@@ -21,6 +21,8 @@ namespace QUAVALIO
             : 
             base()
         {
+            A_telefono = info.GetString("Telefono");
+            InitParameters();
         }
 
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
@@ -31,7 +33,8 @@ namespace QUAVALIO
         #endregion
 
         #region datos Estaticos
-        static private Int32? A_telefono_tamanyo = null;
+        static private Dictionary<String, Int32?> A_tamanyos = new Dictionary<String, Int32?>();
+        private Int32? A_telefono_tamanyo = null;
 
         static bool check_init = false;
         #endregion
@@ -58,13 +61,16 @@ namespace QUAVALIO
         private void InitParameters()
         {
             String file_config = "Telefono_conf.xml";
-            // The length is static and read only once, so the first instance built chooses the XML
-            // key for every later instance, whatever key they pass.
-            if (check_init == false)
+            // The length is read once per XML key and cached, so each instance uses the key it was given.
+            lock (A_tamanyos)
             {
-                A_telefono_tamanyo = Utilidades.GetVariableXml(file_config, defXmlTamanyo, "tamanyo");
-                
-                check_init = true;
+                if (!A_tamanyos.TryGetValue(defXmlTamanyo, out A_telefono_tamanyo))
+                {
+                    A_telefono_tamanyo = Utilidades.GetVariableXml(file_config, defXmlTamanyo, "tamanyo");
+                    A_tamanyos[defXmlTamanyo] = A_telefono_tamanyo;
+                    
+                    check_init = true;
+                }
             }
             
         }
