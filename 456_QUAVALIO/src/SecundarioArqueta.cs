@@ -8,7 +8,6 @@ namespace QUAVALIO
 	public class SecundarioArqueta:SecundarioGeneral, System.Runtime.Serialization.ISerializable
 	{
 		private const int filas_seleccionadas=1;
-		private static bool check_init=false;
 
 		public SecundarioArqueta()
 		{
@@ -17,11 +16,7 @@ namespace QUAVALIO
 		private void InitParameters()
 		{
 			string fich_conf="SecundarioArqueta_conf.xml";
-			if (!check_init)
-			{
-				SetElementoSecundario(Utilidades.GetCadenaXml(fich_conf,"elemento_secundario","denominacion"));
-				check_init=true;
-			}
+			SetElementoSecundario(Utilidades.GetCadenaXml(fich_conf,"elemento_secundario","denominacion"));
 		}
 
 		//Métodos de gestión de SecundarioArqueta
