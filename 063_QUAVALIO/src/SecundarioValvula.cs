@@ -7,12 +7,6 @@ namespace QUAVALIO
 	[Serializable()]
 	public class SecundarioValvula:SecundarioGeneral,ISerializable
 	{
-		/// <summary>
-		/// Static, so the configuration file is read only once per process, by the first instance
-		/// built; later instances skip the read.
-		/// </summary>
-		private static bool check_init = false;
-
 		//constante que indica el numero de filas seleccionadas en las consultas
 		private const int filas_seleccionadas = 1;
 
@@ -24,12 +18,8 @@ namespace QUAVALIO
 		private void InitParameters()
 		{
 			string path_xml = "SecundarioValvula_conf.xml";
-			if(!check_init)
-			{
-				SetElementoSecundario(Utilidades.GetCadenaXml(path_xml,
-						"elemento_secundario","denominacion"));
-				check_init = true;
-			}
+			SetElementoSecundario(Utilidades.GetCadenaXml(path_xml,
+					"elemento_secundario","denominacion"));
 
 		}
 
