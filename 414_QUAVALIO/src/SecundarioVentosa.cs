@@ -10,7 +10,6 @@ namespace QUAVALIO
 	[Serializable()]
 	public class SecundarioVentosa:SecundarioGeneral, ISerializable
 	{
-		private static bool check_init=false;
 		/// <summary>
 		/// Number of rows a lookup by primary key must return to count as a valid load.
 		/// </summary>
@@ -31,14 +30,8 @@ namespace QUAVALIO
 		{
 			string nombre="SecundarioVentosa_conf.xml";
 
-			// The flag is static, so the name is read from the XML file only once per process, by
-			// the first instance constructed.
-			if (!check_init)
-			{
-				this.SetElementoSecundario(Utilidades.GetCadenaXml(nombre,
-					"elemento_secundario","denominacion"));
-				check_init=true;
-			}
+			this.SetElementoSecundario(Utilidades.GetCadenaXml(nombre,
+				"elemento_secundario","denominacion"));
 		}
 
 		/// <summary>
