@@ -262,6 +262,9 @@ public class AdminTests
         string destino = Unico("tmp_admin_cierre_"), marca = Unico("Paraje cierre ");
         Soap.Call("ParajeManager", "SaveParaje", marca);
         Db.Scalar("insert into facturacion(nombre) values ('Facturacion cerrada')");
+        // The copy must hold users, parcels and uses before the active database is cleaned.
+        int usuario = Fila("insert into usuario(nombre) values ('Usuario cierre')");
+        Fila("insert into uso(id_parcela) values (@p0)", Fila("insert into parcela(id_usuario_propietario) values (@p0)", usuario));
         try
         {
             Assert.Equal("E1", Soap.Call("UtilidadesManager", "ExportarBaseDatosActiva", destino).Valor("return"));
@@ -272,7 +275,13 @@ public class AdminTests
             Assert.Null(Db.Scalar("select 1 from information_schema.tables where table_name in ('tmpconcesiones', 'tmp_lecturas_punto_hidrante')"));
             Assert.True(File.Exists(Path.Combine(Servidor.Raiz, "copias_seguridad", "dumpexportarbdactiva.sql")));
         }
-        finally { Db.Scalar("drop database if exists " + destino + " with (force)"); }
+        finally
+        {
+            Db.Scalar("drop database if exists " + destino + " with (force)");
+            Db.Scalar("delete from uso where id_parcela in (select id from parcela where id_usuario_propietario = @p0)", usuario);
+            Db.Scalar("delete from parcela where id_usuario_propietario = @p0", usuario);
+            Db.Scalar("delete from usuario where id = @p0", usuario);
+        }
     }
 
     // A destination name that is not a plain database name writes no .bat and runs nothing.
