@@ -265,6 +265,8 @@ public class AdminTests
         // The copy must hold users, parcels and uses before the active database is cleaned.
         int usuario = Fila("insert into usuario(nombre) values ('Usuario cierre')");
         Fila("insert into uso(id_parcela) values (@p0)", Fila("insert into parcela(id_usuario_propietario) values (@p0)", usuario));
+        int retirado = Fila("insert into contador_punto_hidrante(activo) values (false)");
+        Db.Scalar("insert into lectura_punto_hidrante(id_contador_punto_hidrante, numero_lectura, lectura_contador) values (@p0, 1, 100)", retirado);
         try
         {
             Assert.Equal("E1", Soap.Call("UtilidadesManager", "ExportarBaseDatosActiva", destino).Valor("return"));
@@ -272,6 +274,8 @@ public class AdminTests
             Assert.NotEqual(0L, En(destino, "select count(*) from facturacion"));
             Assert.Equal(0L, Db.Scalar("select count(*) from facturacion"));
             Assert.Equal(1L, Db.Scalar("select count(*) from paraje where nombre = @p0", marca));
+            // A retired meter that still has readings stays.
+            Assert.NotNull(Db.Scalar("select id from contador_punto_hidrante where id = @p0", retirado));
             Assert.Null(Db.Scalar("select 1 from information_schema.tables where table_name in ('tmpconcesiones', 'tmp_lecturas_punto_hidrante')"));
             Assert.True(File.Exists(Path.Combine(Servidor.Raiz, "copias_seguridad", "dumpexportarbdactiva.sql")));
         }
