@@ -375,6 +375,30 @@ public class ContadoresTests
         Assert.Equal("false", Ret(ST, "GenerarConsumos", toma.ToString(), "01/12/2003", "01/02/2004"));
     }
 
+    // Job 52 with a hydrant whose uses are all agricultural beside one with an urban use too: the
+    // first keeps its reading, the other takes the intake's whole volume, by area and by crop.
+    [Fact]
+    public void J52_HidranteSoloAgricola()
+    {
+        int toma = Toma();
+        int ct = int.Parse(Soap.Call(CT, "SaveContadorToma", true, "", "01/12/2005", toma, false).Valor("Id"));
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/01/2006", "1000");
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/02/2006", "1600");
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/03/2006", "2050");
+        int h = Hidrante(toma, false), a = Hidrante(toma, false);
+        int ch = Contador(h, "01/12/2005"), ca = Contador(a, "01/12/2005");
+        Lectura(ch, "01/01/2006", 50);
+        Lectura(ca, "01/01/2006", 10);
+        Cultivo(Uso(h, "uso_agricola", 2, "Agrícola", false), 300, "2006-01-15");
+        Uso(h, "uso_urbano", 1, "Urbano", false);
+        Uso(a, "uso_agricola", 3, "Agrícola", false);
+
+        Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/01/2006", "01/02/2006"));
+        Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesByCultivo", toma.ToString(), "01/02/2006", "01/03/2006"));
+        Assert.Equal(new double[] { 50, 650, 1100 }, Lecturas(ch));
+        Assert.Equal(new double[] { 10, 10, 10 }, Lecturas(ca));
+    }
+
     // Job 53: a consumption total saved, corrected, loaded and deleted; a total needs an amount.
     [Fact]
     public void J53_EditConsumptionTotal()
