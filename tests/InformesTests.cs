@@ -260,6 +260,8 @@ public class InformesTests
         string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", ambos, "paraje", true, true, true, 0);
         Assert.Contains(Ana + " | " + AnaGil + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
         Assert.Contains(luis + " | " + luisa + " |  | Paraje L" + Run + " | 1 | 1 | 0 |", superficies);
+        Assert.Contains(Ana + " | " + AnaGil + " |  | Mun " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run,
+            Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", ambos, "municipio", true, true, true, 0));
         Assert.Contains(UG + " " + L + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
         Assert.Contains(L + " | " + AnaGil + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
         Assert.Contains(L + " " + H + " 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
