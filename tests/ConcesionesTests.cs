@@ -269,6 +269,18 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(2666.67m, Rel(c, r.Uso2));
     }
 
+    // A voucher for a hydrant with no flow is counted as an error, and the import goes on.
+    [Fact]
+    public void J64_ValeDeHidranteSinCaudal()
+    {
+        string n = r.N, f = Path.Combine(Servidor.Raiz, "upload", "vales0" + n + ".xml");
+        S("PuntoHidrante.SavePuntoHidrante", 0.0, false, "h", Id("select id from secundario_linea where nombre = @p0", "T" + n), false, "Q" + n, "Q" + n, 1.0, 1.0, false, "normal", "manual", "08:00", "20:00");
+        File.WriteAllText(f, "<vales><vale><fecha>05/05/2053</fecha><tipo>100</tipo><numero>Q" + n + "</numero><nombre>Q" + n + "</nombre><codigousuario>" + r.Codigo
+            + "</codigousuario><pagado>1</pagado></vale></vales>");
+        try { Assert.Contains("Han dado error 1 vales", R("Concesion.ImportarValesWeb", Path.GetFileName(f))); }
+        finally { File.Delete(f); }
+    }
+
     [Fact]
     public void J65_ConcesionesDeLaWebDeRiegos()
     {
