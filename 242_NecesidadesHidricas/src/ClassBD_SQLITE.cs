@@ -146,8 +146,9 @@ namespace NecesidadesHidricas
 
                 CerrarConexionBD();
             }
-            catch
+            catch (Exception ex)
             {
+                _logger.Error("Error en la consulta " + campos + fromWhere, ex);
             }
             // Any failure returns whatever rows were read so far, possibly none.
             return lista;
