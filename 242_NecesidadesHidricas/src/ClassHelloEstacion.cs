@@ -4,6 +4,7 @@ using System;
 using System.Net;// https://docs.microsoft.com/en-us/dotnet/api/system.net.webrequest?view=netframework-4.7.2
 using System.IO;
 using System.Data.SQLite;
+using System.Globalization;
 
 
 namespace NecesidadesHidricas
@@ -96,9 +97,9 @@ namespace NecesidadesHidricas
 
                 try
                 {
-// The decimal point is swapped for a comma, so Double.Parse with the current culture only reads
-// "12.5" as 12.5 when that culture uses a comma as its decimal separator.
-temperatura = bd.setTemperatura(Double.Parse(dia["temp media"].ToString().Replace('.', ',')));
+// A decimal comma is swapped for a point and Double.Parse uses the invariant culture, so
+// "12.5" reads as 12.5 whatever the current culture is.
+temperatura = bd.setTemperatura(Double.Parse(dia["temp media"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Temperatura media es " + dia["temp media"].ToString());
                 }
                 catch
@@ -109,7 +110,7 @@ _logger.Info("Temperatura media es " + dia["temp media"].ToString());
 
                 try
                 {
-precipitacion = bd.setPrecipitacion(Double.Parse(dia["precipitacion"].ToString().Replace('.', ',')));
+precipitacion = bd.setPrecipitacion(Double.Parse(dia["precipitacion"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Precipitacion " + dia["precipitacion"].ToString());
                 }
                 catch
@@ -120,7 +121,7 @@ _logger.Info("Precipitacion " + dia["precipitacion"].ToString());
 
                 try
                 {
-et = bd.setEt0(Double.Parse(dia["etpmon"].ToString().Replace('.', ',')));
+et = bd.setEt0(Double.Parse(dia["etpmon"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Et 0  " + dia["etpmon"].ToString());
                 }
                 catch
