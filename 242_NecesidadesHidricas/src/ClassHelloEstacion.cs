@@ -73,6 +73,11 @@ namespace NecesidadesHidricas
                 {
                     String fechaAux = dia["fecha"].ToString();
                     _logger.Info("entro en grabar datos en bd La fecha es " + fechaAux);
+                    // A day the file already holds for this station is not stored again.
+                    if (bd.GetDatosMeteorologicos_BD(idEstacion, fechaAux, fechaAux).Count > 0)
+                    {
+                        continue;
+                    }
                     // transformamos fecha que es texto y lo tenemos que convertir 
                     DateTime fechaDateTime = DateTime.Parse(fechaAux);
                     //  Pregutamos si dia es dia con 29 de febrero, ummm....

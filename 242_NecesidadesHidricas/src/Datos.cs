@@ -219,9 +219,9 @@ namespace NecesidadesHidricas
 
             _logger.Info("He entrado en GETDATOSMETEOROLOGICOS ");
 
-            // When any stored rows exist the web service is never called, even if they do not
-            // cover the whole period. The last-day and end-date values worked out here are only
-            // logged.
+            // When the stored rows number fewer than the days of the period, the web service is
+            // called, and only the days missing from the file are stored. The last-day and
+            // day-of-year values worked out here are only logged.
             if(arrayMeteo.Count > 0)
             {
                 _logger.Info("***************** YA EXISTEN DATOS **********************");
@@ -235,6 +235,12 @@ namespace NecesidadesHidricas
 
                 int dayJulianoFFC = CultureInfo.InvariantCulture.Calendar.GetDayOfYear(fechaFinConsultaDT);
                 _logger.Info("dia Juliano fecha fin " + dayJulianoFFC.ToString());
+
+                DateTime fechaInicioConsultaDT = System.DateTime.ParseExact(fechaInicio, "dd/MM/yyyy", CultureInfo.InvariantCulture);
+                if (arrayMeteo.Count < (fechaFinConsultaDT - fechaInicioConsultaDT).Days + 1)
+                {
+                    conexionWS = true;
+                }
                 
             }
             else
