@@ -430,7 +430,7 @@ namespace QUAVALIO
                 names2  = "unidad, consumo, hidrante, tipouso";
             }
             // The outer query regroups per uso and hydrant because the inner one is split by each
-            // distinct volumen_consumo; summing here gives the total for the range.
+            // consumption period; summing here gives the total for the range.
             query = "SELECT unidad, idhidrante, hidrante, tipouso, iduso, supagricola as supagr, supprecario as suppre, min(lecturainicial) as lecturainicial, min(fechainicial) as fechainicial, max(lecturafinal) as lecturafinal, max(fechafinal) as fechafinal, sum(consumo) as consumo, apellido1, apellido2, nombreusuario";
             query += " FROM (SELECT unidad_gestion.nombre as unidad, punto_hidrante.id as idhidrante, punto_hidrante.nombre as hidrante, uso.id as iduso, uso.tipo as tipouso, uso_agricola.superficie as supagricola,";
             // The min and max of lectura ids are taken as the first and last readings, so this
@@ -453,7 +453,7 @@ namespace QUAVALIO
             {
                 query += " AND unidad_gestion.id = " + idUnidadGestion;
             }
-            query += " GROUP BY uso.id, punto_hidrante.id, punto_hidrante.nombre, uso.tipo, uso_agricola.superficie, uso_precario.superficie, consumo_uso_contador.volumen_consumo, unidad_gestion.nombre,  usuario.apellido1, usuario.apellido2, usuario.nombre";
+            query += " GROUP BY uso.id, punto_hidrante.id, punto_hidrante.nombre, uso.tipo, uso_agricola.superficie, uso_precario.superficie, consumo_uso_contador.id_consumo_total_lecturas_contador, consumo_uso_contador.volumen_consumo, unidad_gestion.nombre,  usuario.apellido1, usuario.apellido2, usuario.nombre";
 
             query += " order by unidad_gestion.nombre, punto_hidrante.nombre, uso.tipo ) as sbt";
             query += " GROUP BY iduso, idhidrante, hidrante, tipouso, supagricola, supprecario, unidad, apellido1, apellido2, nombreusuario";
