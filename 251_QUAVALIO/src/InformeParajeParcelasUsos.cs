@@ -166,10 +166,8 @@ namespace QUAVALIO
 		private ArrayList GetFilaUsoParcela(Parcela parcela, Uso uso, string tipo_usuario, string tipo_uso)
 		{
 			double sup_uso = 0;
-			// Both counters go up once per use row, not once per parcel, so a parcel with three
-			// included uses adds 3. GenerarPdf uses NumParcelasParaje > 0 to decide whether the
-			// area is printed at all.
-			NumParcelasParaje ++;
+			// NumUsos goes up once per use row. NumParcelasParaje is counted once per parcel in
+			// GenerarPdf, which uses NumParcelasParaje > 0 to decide whether the area is printed at all.
 			NumUsos++;
 			ArrayList array_row = new ArrayList();
 			Municipio municipio = new Municipio();
@@ -263,9 +261,9 @@ namespace QUAVALIO
 		/// </summary>
 		public string GenerarPdf(string id_usuario, string tipo_usuario)
 		{
-			System.Random aleatorio = new System.Random();
-			// A random number keeps concurrent reports from sharing a file name, though two calls
-			// can still draw the same value.
+			System.Random aleatorio = new System.Random(Guid.NewGuid().GetHashCode());
+			// A random number, seeded apart for each call, keeps concurrent reports from sharing a
+			// file name.
 			int random = aleatorio.Next();
 			string path_salida = Utilidades.GetPathTmp() + "TmpParajeParcelasUso" + random + ".pdf";
 			// The document has to be opened before any table is created on it.
@@ -322,6 +320,7 @@ namespace QUAVALIO
 				{
 					// Uses must be generated before the GetUsos* lists below are read.
 					parcela.GenerarUsos();
+					int usos_antes = NumUsos;
 					// Si se ha pedido informe de propietario y este no es el de la parcela se salta la parcela
 					if(!(id_usuario.Length != 0 && tipo_usuario == "propietario" &&
 						(tipo_usuario != "propietario" ||
@@ -364,6 +363,10 @@ namespace QUAVALIO
 								array_usos_urbanos.Add(GetFilaUsoParcela(parcela, uso, tipo_usuario,"urbano"));
 							}
 						}
+					}
+					if (NumUsos > usos_antes)
+					{
+						NumParcelasParaje ++;
 					}
 				}
 				
