@@ -100,6 +100,7 @@ namespace NotifyIcon2CS
 			System.Threading.Timer TmrChkUpd = new System.Threading.Timer(new TimerCallback(checkUpdate), null, 1800000, 43200000);
 			_logger.Info("Ejecutando el formulario de visualizacion de la version y estado del servidor de Ador 2");
 			Application.Run(new Form1());
+			GC.KeepAlive(TmrChkUpd);
 		} //Main
 
 		private static void removeTempFiles()
@@ -172,7 +173,7 @@ namespace NotifyIcon2CS
 							WebClient client = new WebClient();
 							client.DownloadFile(remote, path);
 							
-							FileStream fs = new FileStream(path, FileMode.Open);
+							FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
   							MD5 md5 = new MD5CryptoServiceProvider();
 							Byte[] hash = md5.ComputeHash(fs);
 							fs.Close();
@@ -191,7 +192,7 @@ namespace NotifyIcon2CS
 			  			client.DownloadFile(remote + "?ver=" + current, "update.sql");
 			  			
 				  		MessageBox.Show("El servidor se ha actualizado. Presione Aceptar para reiniciar el servicio.", "Notificador de Ador2 Server",MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
-				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open);
+				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open, FileAccess.Read);
   							md5 = new MD5CryptoServiceProvider();
 								hash = md5.ComputeHash(fs);
 								fs.Close();
@@ -236,7 +237,7 @@ namespace NotifyIcon2CS
 					  			service.WaitForStatus(ServiceControllerStatus.Running);
 					  			service.Close();
 					  		}
-				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open);
+				  			fs = new FileStream("NotifyIcon2CS.exe", FileMode.Open, FileAccess.Read);
   							md5 = new MD5CryptoServiceProvider();
 							hash = md5.ComputeHash(fs);
 							fs.Close();
