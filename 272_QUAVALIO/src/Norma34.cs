@@ -137,8 +137,8 @@ namespace QUAVALIO
 			// The principal account is handled after the loop over the non-principal accounts. Its
 			// users come from a separate query.
 			BancoComunidad bancoPrincipal = GetBancoPrincipal();
-			Usuario[] listaUsuariosPagadorPrincipal = GetListaUsuariosFacturacionBancoPrincipalYOtros(bancoPrincipal.GetBanco().GetEntidad());
-            _logger.Debug("Numero de usuarios de banco Principal " + bancoPrincipal.GetBanco().GetEntidad() + " Y Otros -- " + listaUsuariosPagadorPrincipal.Length.ToString());
+			Usuario[] listaUsuariosPagadorPrincipal = bancoPrincipal == null ? new Usuario[0] : GetListaUsuariosFacturacionBancoPrincipalYOtros(bancoPrincipal.GetBanco().GetEntidad());
+            _logger.Debug("Numero de usuarios de banco Principal " + (bancoPrincipal == null ? "" : bancoPrincipal.GetBanco().GetEntidad()) + " Y Otros -- " + listaUsuariosPagadorPrincipal.Length.ToString());
 			if (listaUsuariosPagadorPrincipal.Length > 0)
 			{
 				imprime = true;
@@ -231,6 +231,7 @@ namespace QUAVALIO
 				{
 					if (A_Formato.Equals("xml"))
 					{
+						SetSufijo(bancoComunidad.GetSufijo());
 						CrearFicheroNorma34SEPAISO20022XML("recn34.xml", bancoComunidad, listaUsuarios);
 						nombres_ficheros = nombres_ficheros + separador + "recn34.xml";
 					    separador = ",";
@@ -842,12 +843,12 @@ namespace QUAVALIO
 			string ImporteTotalaAbonarStr = importe_TOTAL_A_ABONAR.ToString("#0.00", provider);
 			string[] ImportesTotales = ImporteTotalaAbonarStr.Split(',');
 			string ImporteTotalStr = importe_TOTAL_A_ABONAR.ToString("#,0.00", provider);
-			// This count goes in the 04 record. For example, 3 orders give 6.
-			long numRegistros = numOrdenes + 3;
+			// This count goes in the 04 record. For example, 3 orders give 5.
+			long numRegistros = numOrdenes + 2;
 			// The total amount here is 15 integer digits and 2 cent digits, wider than the 9+2
 			// used in each 03 record.
 			string fin_ficheroNorma34 = "04SCT" + ImportesTotales[0].PadLeft(15, '0') + ImportesTotales[1].PadLeft(2, '0') + numOrdenes.ToString().PadLeft(8, '0') + numRegistros.ToString().PadLeft(10, '0') + new string(' ', 560);
-			// The 99 record carries the 04 count plus 2. For example, 3 orders give 8.
+			// The 99 record carries the 04 count plus 2. For example, 3 orders give 7.
 			numRegistros = numRegistros + 2;
 			string fin_ficheroNorma34_2 = "99ORD" + ImportesTotales[0].PadLeft(15, '0') + ImportesTotales[1].PadLeft(2, '0') + numOrdenes.ToString().PadLeft(8, '0') + numRegistros.ToString().PadLeft(10, '0') + new string(' ', 560);
             _logger.Debug("Escribo las ultimas lineas del fichero");
