@@ -324,7 +324,13 @@ namespace QUAVALIO
 		/// <returns></returns>
 		public bool SetCodigoNorma19(string p_CodigoNorma19_aux)
 		{
-			string p_CodigoNorma19 = int.Parse(p_CodigoNorma19_aux).ToString();
+			int valorNorma19;
+			if (!int.TryParse(p_CodigoNorma19_aux, out valorNorma19))
+			{
+				err.SetCodigo("BancoUsuario-SetCodigoNorma19-1");
+				return false;
+			}
+			string p_CodigoNorma19 = valorNorma19.ToString();
 
 			if ((p_CodigoNorma19.Length > 9) || (Utilidades.ContieneCaracterDistinto(lista_numeros, p_CodigoNorma19)))
 			{
