@@ -142,6 +142,10 @@ namespace QUAVALIO
           if ( database.EjecutaInsert() == -1 )
           {
             err.AddListaErrores(database.GetError().GetLista());
+            // The LineaHidraulica just inserted is removed and A_Id cleared, so a later save
+            // inserts both again instead of updating a line with no linea_embalse row.
+            DeleteLineaHidraulica();
+            A_Id = null;
             return false;
           }
           else
@@ -205,11 +209,11 @@ namespace QUAVALIO
       database.SetWhere(where);
 
       // Ejecuta el select y guarda los datos en el componente
-      LoadLineaEmbalse(Utilidades.LeerArray(database.EjecutaSelect()));
+      bool r = LoadLineaEmbalse(Utilidades.LeerArray(database.EjecutaSelect()));
       err.AddListaErrores(database.GetError().GetLista());
-      // Returns true even when the select fails; any database errors are only added to the error
+      // Returns the result of loading the row; any database errors are also added to the error
       // list.
-      return true;
+      return r;
     } //LoadLineaEmbalseByWhere
 
 
