@@ -181,14 +181,14 @@ namespace QUAVALIO
 
                 //Extraer los registros
                 GastoAplicacionUsuario[] gastosAplicacionUsuario = ListGastoApliUsuarios.LoadGastoAplicacionUsuario();
+                listaGastosAplicacion.Clear();
                 if (gastosAplicacionUsuario != null)
                 {
                     // Añadimos los gastos cargados
                     for (int i = 0; i < gastosAplicacionUsuario.Length; i++)
                     {
-                        // Charges are appended to listaGastosAplicacion, which is never cleared
-                        // here, so every call adds the rows again. Two calls on the same instance
-                        // return each charge twice.
+                        // Charges are appended to listaGastosAplicacion, which is cleared before
+                        // each load, so every call holds only the rows just read.
                         listaGastosAplicacion.Add(gastosAplicacionUsuario[i]);
                     }
                 }
@@ -300,11 +300,11 @@ namespace QUAVALIO
 
             if (consulta_correcta)
             {
-                // A failed commit returns false without calling CancelaTransaccion, and
-                // A_numTransaccion keeps its value in both outcomes, so a later call reuses that
-                // number.
+                // A failed commit returns false without calling CancelaTransaccion and keeps
+                // A_numTransaccion, so a later call reuses that number.
                 if (gApliUsuario.EjecutaTransaccion(A_numTransaccion))
                 {
+                    A_numTransaccion = null;
                     return true;
                 }
                 else return false;
@@ -312,6 +312,7 @@ namespace QUAVALIO
             else
             {
                 gApliUsuario.CancelaTransaccion(A_numTransaccion);
+                A_numTransaccion = null;
                 return false;
             }
         }
