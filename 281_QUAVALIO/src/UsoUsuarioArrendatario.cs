@@ -26,8 +26,13 @@ namespace QUAVALIO
         }
 
         protected UsoUsuarioArrendatario(SerializationInfo info, StreamingContext context)
-            : base()
+            : this()
         {
+            A_Id_Uso = (int?)info.GetValue("Uso", typeof(int?));
+            A_Id_Usuario = (int?)info.GetValue("Usuario", typeof(int?));
+            A_Fecha_Alta = (DateTime?)info.GetValue("FechaAlta", typeof(DateTime?));
+            A_Fecha_Baja = (DateTime?)info.GetValue("FechaBaja", typeof(DateTime?));
+            A_Id = (int?)info.GetValue("Id", typeof(int?));
         }
 
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
