@@ -434,6 +434,8 @@ public class ConsumoUsoContador: CapaNegocioBase, ISerializable
 		A_IdFactura = null;
 		A_IdUso = null;
 		A_VolumenConsumo = null;
+		A_Parcela = "";
+		rstDatos = null;
 		err.Clean();		
 	}
 	/// <summary>
@@ -463,10 +465,10 @@ public class ConsumoUsoContador: CapaNegocioBase, ISerializable
 	{
 		if(A_Id != null)
 		{
-			database.SetDelete("consumo_total_lecturas_contador");
-			// The delete removes a row of consumo_total_lecturas_contador keyed by this record's
-			// total-consumption id, and requires A_Id to be set.
-			database.SetWhere("id = "+A_IdConsumoTotal);
+			database.SetDelete("consumo_uso_contador");
+			// The delete removes this record's row of consumo_uso_contador, keyed by A_Id, which
+			// must be set.
+			database.SetWhere("id = "+A_Id);
 			if(database.EjecutaDelete()==-1)
 			{
 				err.AddListaErrores(database.GetError().GetLista());
