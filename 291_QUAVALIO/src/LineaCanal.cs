@@ -356,15 +356,15 @@ namespace QUAVALIO
                     database.SetInsert("linea_canal");
                     database.SetInsertCampos("id_linea, base, capacidad, maxcalado, pendiente, talud");
                     database.SetInsertValores(Utilidades.ComprobarNulo(A_Id) + "," + database.DoubleToNumeric(A_Base) + "," + database.DoubleToNumeric(A_Capacidad) + "," + database.DoubleToNumeric(A_MaxCalado) + "," + database.DoubleToNumeric(A_Pendiente) + "," + database.DoubleToNumeric(A_Talud));
-                    // A return of -1 means failure. A_nuevo is set to false on both paths, so a
-                    // later save after a failed insert goes down the UPDATE path.
+                    // A return of -1 means failure. The general line data just saved is then
+                    // deleted and A_Id cleared, so a later save tries both INSERTs again.
                     if (database.EjecutaInsert() == -1)
                     {
-                        A_nuevo = false;
-
                         // Database errors are added to err rather than replacing it, so codes
                         // already set are kept.
                         err.AddListaErrores(database.GetError().GetLista());
+                        DeleteLineaHidraulica();
+                        A_Id = null;
                         return false; //error
                     }
                     else
@@ -419,12 +419,11 @@ namespace QUAVALIO
             database.SetFrom("linea_canal", "", "");
             database.SetWhere(where);
             // Only the array returned by LeerArray is used, and the boolean result of the load is
-            // not looked at.
-            LoadLineaCanal(Utilidades.LeerArray(database.EjecutaSelect()));
+            // returned.
+            bool exitoCarga = LoadLineaCanal(Utilidades.LeerArray(database.EjecutaSelect()));
             err.AddListaErrores(database.GetError().GetLista());
-            // Always returns true. Callers learn of a failure only through err, which has the
-            // database errors added to it.
-            return true;
+            // Returns the result of the load. The database errors are also added to err.
+            return exitoCarga;
         }
 
         /// <summary>
