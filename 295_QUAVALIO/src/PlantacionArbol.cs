@@ -5,9 +5,8 @@ using System.Collections;
 namespace QUAVALIO
 {
 	/// <summary>
-	/// Serialization writes Id, Copa, DistanciaArboles, DistanciaFilas and Tipo, but the
-	/// deserialization constructor reads none of them back, so a deserialized instance starts with
-	/// every field at its default.
+	/// Serialization writes Id, Copa, DistanciaArboles, DistanciaFilas and Tipo, and the
+	/// deserialization constructor reads them back.
 	/// </summary>
 	[Serializable()]
 	public class PlantacionArbol : CapaNegocioBase, ISerializable
@@ -128,12 +127,17 @@ namespace QUAVALIO
 			InitParameters();
 		}
 		/// <summary>
-		/// Leaves every field at its initializer value and does not call InitParameters, so the
-		/// format limits stay unloaded if no instance was built through the public constructor
-		/// first.
+		/// Restores every serialized field and calls InitParameters so the format limits are
+		/// loaded.
 		/// </summary>
 		protected PlantacionArbol(SerializationInfo info, StreamingContext context) : base()
 		{
+			InitParameters();
+			A_Id = (int?)info.GetValue("Id", typeof(int?));
+			A_Copa = (double?)info.GetValue("Copa", typeof(double?));
+			A_DistanciaArboles = (double?)info.GetValue("DistanciaArboles", typeof(double?));
+			A_DistanciaFilas = (double?)info.GetValue("DistanciaFilas", typeof(double?));
+			A_tipo = info.GetString("Tipo");
 		}
 
 		// serialization
