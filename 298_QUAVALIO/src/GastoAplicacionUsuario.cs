@@ -575,6 +575,9 @@ namespace QUAVALIO
             A_id = null;
             A_concepto = "";
             A_idFactura = null;
+            A_obj_usuario = new Usuario();
+            A_id_usuario = 0;
+            A_numTransaccion = null;
             err.Clean();
         }
 
