@@ -161,10 +161,12 @@ namespace QUAVALIO
                         tipoUso.Equals("Industrial", StringComparison.OrdinalIgnoreCase))
                     {
                         _logger.Debug("Busco la toma administrativa en la linea-hidraulica");
-                        // Returns null when the line or intake row is missing; GetToma would then
-                        // throw.
+                        // Returns null when the line or intake row is missing; such a use is
+                        // skipped.
                         registroTomaCalcular = AnyadeClaveUsoGeneral(idUso, consumo, tipoUso);
-                        if (listaTomasCalcular.ContainsKey(registroTomaCalcular.GetToma()))
+                        if (registroTomaCalcular == null)
+                            _logger.Info("No se encuentra toma para el uso " + idUso);
+                        else if (listaTomasCalcular.ContainsKey(registroTomaCalcular.GetToma()))
                         {
                             Cador petCador = listaTomasCalcular[registroTomaCalcular.GetToma()];
                             petCador.SetCantidadCalculada(petCador.GetCantidadCalculada() + registroTomaCalcular.GetCantidadCalculada());
@@ -488,7 +490,7 @@ namespace QUAVALIO
                         }
                         else
                         {
-                            if (hayquesumardia)
+                            if (hayquesumardia && diasConRestriccionInicio == 1)
                             {
                                 horasrep -= calcularHorasRiego(horas_servicio,
                                 unidad_hora_inicio, unidad_hora_fin,
