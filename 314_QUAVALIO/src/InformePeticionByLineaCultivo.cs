@@ -43,7 +43,7 @@ namespace QUAVALIO
         {
             // A random number in the file name lets several reports sit in the temporary folder at
             // once; a repeated number would reuse the same path.
-            System.Random rnd = new Random();
+            System.Random rnd = new Random(Guid.NewGuid().GetHashCode());
             int num = rnd.Next();
             string pdf = Utilidades.GetPathTmp() + "TmpInformePeticionByLineaCultivo" + num + ".pdf";
             pdf_documento.CrearPdfHorizontal(pdf);
