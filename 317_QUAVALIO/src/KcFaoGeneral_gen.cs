@@ -408,10 +408,8 @@ namespace QUAVALIO
             //Comprobar si existe el registro a borrar
             if (ExisteKcFaoGeneral (A_Id))
             {
-                //Borrado clase padre
-                base.DeleteRelZonaRegadioCultivo ();
                 // The delete runs only when the existence check found a row for A_Id. The parent
-                // delete is issued before this one.
+                // delete is issued after this one.
                 database.SetDelete ("kc_fao_general");                              //tabla delete
                 database.SetWhere ("id_rel_zona_regadio_cultivo = " + A_Id);    //condicion delete
                 //Comprobar errores de borrado
@@ -420,6 +418,12 @@ namespace QUAVALIO
 				    err.AddListaErrores (database.GetError().GetLista());
 				    return false;
 			    }
+                //Borrado clase padre
+                if (!base.DeleteRelZonaRegadioCultivo ())
+                {
+                    err.SetCodigo ("KcFaoGeneral-DeleteKcFaoGeneral-2");
+                    return false;
+                }
                 return true;
             }
             else
