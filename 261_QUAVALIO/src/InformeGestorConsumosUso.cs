@@ -45,7 +45,7 @@ namespace QUAVALIO
 		/// </summary>
 		public string GenerarPdf(int id, int opcion)
 		{
-			Random r = new Random();
+			Random r = new Random(Guid.NewGuid().GetHashCode());
 			// The random number keeps reports generated at the same time from sharing a file name
 			// in the temporary folder.
 			int num_aleatorio = r.Next();
