@@ -261,16 +261,16 @@ namespace QUAVALIO
             // Generar para banco Principal
             BancoComunidad cuentaPrincipal = this.GetBancoPrincipal();
             // If no single active principal account exists, GetBancoPrincipal returns null and
-            // this dereference throws.
-            Usuario[] listaUsuariosPrincipal = this.GetListaUsuariosFacturacionBancoPrincipalYOtros(cuentaPrincipal.GetBanco().GetEntidad());
+            // no user is listed for it.
+            Usuario[] listaUsuariosPrincipal = cuentaPrincipal == null ? new Usuario[0] : this.GetListaUsuariosFacturacionBancoPrincipalYOtros(cuentaPrincipal.GetBanco().GetEntidad());
             if (listaUsuariosPrincipal == null) listaUsuariosPrincipal = new Usuario[0];
 
             _logger.Debug("Numero de usuarios de banco Principal " +
-                cuentaPrincipal.GetBanco().GetEntidad() + " Y Otros -- " +
+                (cuentaPrincipal == null ? "" : cuentaPrincipal.GetBanco().GetEntidad()) + " Y Otros -- " +
                 listaUsuariosPrincipal.Length.ToString());
 
             // Asignar el nuevo sufijo para el banco
-            this.A_sufijo = cuentaPrincipal.GetSufijo();
+            if (cuentaPrincipal != null) this.A_sufijo = cuentaPrincipal.GetSufijo();
 
             // The same PDF sharing rule as in the loop applies: create on first use, otherwise
             // start a new page.
