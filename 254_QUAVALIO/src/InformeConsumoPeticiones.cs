@@ -1269,7 +1269,7 @@ namespace QUAVALIO
                 query = query + " AND unidad_gestion.id = " + idUnidadGestion;
             }
 
-            query = query + " GROUP BY unidad_gestion.nombre, punto_hidrante.id, punto_hidrante.nombre, uso.id, uso.tipo, uso_agricola.superficie, uso_precario.superficie, consumo_uso_contador.volumen_consumo";
+            query = query + " GROUP BY unidad_gestion.nombre, punto_hidrante.id, punto_hidrante.nombre, uso.id, uso.tipo, uso_agricola.superficie, uso_precario.superficie, consumo_uso_contador.id_consumo_total_lecturas_contador, consumo_uso_contador.volumen_consumo";
             query = query + " order by unidad_gestion.nombre, punto_hidrante.nombre, uso.tipo ) as sbt"; 
 
             query = query + " GROUP BY unidad, idhidrante, hidrante, iduso, tipouso";
