@@ -708,15 +708,19 @@ namespace QUAVALIO
 			bool result=ExisteKcMesGeneral(A_Id);
 			if(result)
 			{
-				// The base relation is deleted before the kc_mes_general row, and its outcome is
-				// not checked; a failure in the second delete still leaves the relation removed.
-				DeleteRelZonaRegadioCultivo();
+				// The kc_mes_general row is deleted before the base relation, and the outcome of
+				// both is checked.
 				database.SetDelete("kc_mes_general");
 				database.SetWhere("id_rel_zona_regadio_cultivo = "+A_Id);
 				result=(database.EjecutaDelete()!=-1);
 				if(!result)
 				{
 				err.AddListaErrores(database.GetError().GetLista());
+					return false;
+				}
+				if(!DeleteRelZonaRegadioCultivo())
+				{
+					err.SetCodigo("KcMesGeneral-DeleteKcMesGeneral-2");
 					return false;
 				}
 				return true;
