@@ -249,6 +249,10 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
+        // A file holding only part of the period (June gone) gets the missing days from SIAR, each day once.
+        Sqlite("delete from anyo_disponible where id_estacion = 1 and fecha >= '2023-06-01'");
+        Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
+        Assert.Equal("91", Sqlite("select count(*) from anyo_disponible where id_estacion = 1"));
         Sqlite("delete from anyo_disponible where id_estacion = 1");
 
         // A season to 30 September goes on past the leaf-fall day (Kc 0 from it): September's running
