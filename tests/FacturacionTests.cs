@@ -498,6 +498,10 @@ public class FacturacionTests
         Assert.Equal(new[] { "000000005000" + "21000418" + Cuenta(ana)[0], "000000010000" + "21000418" + Cuenta(luis)[0] },
             File.ReadAllLines(Tmp("recn34.dat")).Where(l => l.StartsWith("0656") && l.Substring(26, 3) == "010").Select(l => l.Substring(29, 30)).OrderBy(v => v));
         Assert.Contains("N34", TextoPdf("listado_norma_34.pdf"));
+        // SEPA fixed width: the 04 record counts its block's records (02, the 03s, 04), the 99 record the file's lines.
+        Assert.Contains("recn34.dat", remesa("SEPA", "txt"));
+        var sepa = File.ReadAllLines(Tmp("recn34.dat"));
+        Assert.Equal(new[] { "0000000004", "0000000006" }, new[] { "04", "99" }.Select(r => sepa.Single(l => l.StartsWith(r)).Substring(30, 10)));
         Assert.Contains("recn34.xml", remesa("SEPA", "xml"));
         XNamespace ns = "urn:iso:std:iso:20022:tech:xsd:pain.001.001.03";
         var xml = XDocument.Load(Tmp("recn34.xml"));
