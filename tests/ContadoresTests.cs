@@ -278,6 +278,12 @@ public class ContadoresTests
         Assert.Equal(new[] { 60.0 }, Consumos(unico));
         Assert.Equal("false", Ret(PH, "SetConsumosBySuperficie", Hidrante(toma, true).ToString(), "01/03/2003"));
         Assert.Equal("false", Ret(PH, "SetConsumosAutomatico", h2.ToString(), "01/01/2003"));
+        // A use's share deleted: its own row goes, the meter's total stays.
+        int suyo = Id("select id from consumo_uso_contador where id_uso = @p0", unico);
+        int totalUnico = Id("select id_consumo_total_lecturas_contador from consumo_uso_contador where id = @p0", suyo);
+        Assert.Equal("true", Ret("ConsumoUsoContadorManager", "DeleteConsumoUsoContador", suyo));
+        Assert.Empty(Consumos(unico));
+        Assert.Equal(1, Id("select count(*) from consumo_total_lecturas_contador where id = @p0", totalUnico));
     }
 
     // Job 50: incidents of a hydrant meter and of an intake meter: saved (name, description and
