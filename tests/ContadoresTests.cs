@@ -484,5 +484,10 @@ public class ContadoresTests
         Assert.Equal(new[] { nombre, "Agrícola", "", "1", "100", "01/02/2005", "400", "01/03/2005", "100", "100" }, usos[2]);
         var cultivos = Filas(Ret(ICC, "InformeExcelConsumoCultivosTotales", "01/01/2005", "31/12/2005", unidad, "hidrante", "01/01/2005"));
         Assert.Equal(new[] { "no cultivo", "3", "300", "100" }, cultivos[1]);
+        // A second period sharing the same volumes adds to each use's consumption.
+        Lectura(c, "01/04/2005", 700);
+        Ret(PH, "SetConsumosBySuperficie", h.ToString(), "01/04/2005");
+        var dos = Filas(Ret(ICC, "InformeExcelHidranteConsumoCultivos", "01/01/2005", "31/12/2005", unidad, "hidrante", false, "01/01/2005"));
+        Assert.Equal(new[] { "1 200", "2 400" }, dos.Skip(1).Select(f => f[3] + " " + f[8]).OrderBy(v => v));
     }
 }
