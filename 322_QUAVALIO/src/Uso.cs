@@ -457,7 +457,12 @@ namespace QUAVALIO
 			modificaciones+=", id_usuario_arrendatario = "+Utilidades.ComprobarClaveAjena(pa2);					
 			database.SetModificaciones(modificaciones);
 			database.SetWhere(campo+" = "+A_id);
-			if(database.EjecutaUpdate()==-1)
+			int resultado;
+			if(A_numTransaccion!=null)
+				resultado=int.Parse(database.AddQueryToTransaccion(int.Parse(A_numTransaccion.ToString())).ToString());
+			else
+				resultado=database.EjecutaUpdate();
+			if(resultado==-1)
 			{
 				err.AddListaErrores(database.GetError().GetLista());
 				return false;
@@ -873,6 +878,11 @@ namespace QUAVALIO
 			A_id_usuarioAgua=null;
 			A_id_usuarioArrendatario=null;
 			A_id_usuarioGastos=null;
+			A_FechaAlta=null;
+			A_FechaBaja=null;
+			A_NameUserAgua="";
+			A_NameUserArrendatario="";
+			A_NameUserGastos="";
 			if(A_obj_puntoHidrante!=null)
 				A_obj_puntoHidrante.CleanPuntoHidrante();
 			err.Clean();
