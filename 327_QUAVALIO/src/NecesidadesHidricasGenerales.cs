@@ -309,7 +309,7 @@ namespace QUAVALIO
 			// argument or an unread configuration throws instead of returning false.
 			Nh = System.Math.Round(Nh.Value, A_nh_pDecimal.Value);
 			if(Utilidades.ComprobarFormatoNumerico(Nh, A_nh_tamanyo, A_nh_pDecimal)){
-				A_nhBrutas = Nh;
+				A_nh = Nh;
 				return true;
 			}else{
 				err.SetCodigo("NecesidadesHidricasGenerales-SetNh-1");
@@ -336,7 +336,7 @@ namespace QUAVALIO
 			// same range.
 			Nh_brutas = System.Math.Round(Nh_brutas.Value, A_nh_pDecimal.Value);
 			if(Utilidades.ComprobarFormatoNumerico(Nh_brutas, A_nh_tamanyo, A_nh_pDecimal)){
-				A_nh = Nh_brutas;
+				A_nhBrutas = Nh_brutas;
 				return true;
 			}else{
 				err.SetCodigo("NecesidadesHidricasGenerales-SetNhBrutas-1");
