@@ -23,6 +23,9 @@ public class SmsUsuario : CapaNegocioBase, System.Runtime.Serialization.ISeriali
 
     protected SmsUsuario (SerializationInfo info, StreamingContext context) 
     { 
+        A_IdUsuario=info.GetInt32("IdUsuario");
+        A_Id=info.GetInt32("Id");
+        A_NumTfno=info.GetString("NumeroTelefono");
     }
 
     public virtual void GetObjectData(SerializationInfo info, StreamingContext context){
