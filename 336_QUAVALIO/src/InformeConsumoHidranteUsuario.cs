@@ -58,14 +58,15 @@ namespace QUAVALIO
             this.pdf_documento = new Pdf();
         }
         /// <summary>
-        /// Returns the agricultural uses attached to one hydrant, through rel_hidrante_parcela.
+        /// Returns the agricultural uses of one water user attached to one hydrant, through rel_hidrante_parcela.
         /// </summary>
-        private UsoAgricola[] GenerarUsosAgricolasByPuntoHidrante(int? id)
+        private UsoAgricola[] GenerarUsosAgricolasByPuntoHidrante(int? id, int? id_usuario)
         {
             ListaUsosAgricolas lista_usos_agricolas = new ListaUsosAgricolas();
             lista_usos_agricolas.SetFrom("uso, uso_agricola, rel_hidrante_parcela", "", "");
             lista_usos_agricolas.SetWhere("uso_agricola.id_uso = uso.id "
-            + "AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = " + id);
+            + "AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = " + id
+            + " AND uso.id_usuario_agua = " + id_usuario);
             lista_usos_agricolas.EjecutaSelect();
             UsoAgricola[] lista_uso = lista_usos_agricolas.LoadUsoAgricola();
             return lista_uso;
@@ -109,7 +110,7 @@ namespace QUAVALIO
         {
             // A random suffix gives each run its own temporary file name. The path is returned so
             // the caller can open the file.
-            Random num = new Random();
+            Random num = new Random(Guid.NewGuid().GetHashCode());
             int i = num.Next();
             String nombreArchivo = Utilidades.GetPathTmp(
             ) + "TmpConsumoHidranteUsuario" + i + ".pdf";
@@ -254,7 +255,7 @@ namespace QUAVALIO
                     pdf_documento.CrearCeldasSinBorde(id_tabla_cab, fila_columnas);
                     pdf_documento.SetColorCelda("blanco");
                     UsoAgricola[] usos_agricolas=GenerarUsosAgricolasByPuntoHidrante(
-                    puntos_hidrantes[i].GetId());
+                    puntos_hidrantes[i].GetId(), id_usuario);
                     if (usos_agricolas != null)
                     {
                         for (int j = 0; j < usos_agricolas.Length; ++j)
