@@ -54,8 +54,8 @@ namespace QUAVALIO
 ***************************************************************************/
         public bool LoadEjercicio(int? id)
         {
-            // CleanEjercicio empties the name and errors but keeps the id, so after a failed load
-            // GetId may still return the id from an earlier load.
+            // CleanEjercicio empties the id, the name and the errors, so after a failed load
+            // GetId returns null.
             CleanEjercicio();
 
             if(id!=null)
@@ -351,8 +351,9 @@ namespace QUAVALIO
 ***************************************************************************/
         public void CleanEjercicio()
         {
-            // A_id is left as it was, so a cleaned object that had an id still updates that row on
-            // the next SaveEjercicio.
+            // A_id is reset to null, so a cleaned object inserts a new row on the next
+            // SaveEjercicio.
+            A_id = null;
             A_nombre = "";
             err.Clean();
         }
