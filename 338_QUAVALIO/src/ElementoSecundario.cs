@@ -154,7 +154,9 @@ namespace QUAVALIO
 					database.SetInsert("elemento_secundario");
 					database.SetInsertCampos("tipo, descripcion");
 					database.SetInsertValores(Utilidades.ComprobarNulo(Escapar(A_tipo))+",'"+Escapar(A_descripcion)+"'");
-					if(database.EjecutaInsert() == -1){
+					A_id = database.EjecutaInsert();
+					if(A_id == -1){
+						A_id = null;
 						err.AddListaErrores(database.GetError().GetLista());
 						return false;
 					}
