@@ -180,11 +180,12 @@ namespace QUAVALIO
 					database.SetInsertValores("" + Utilidades.ComprobarClaveAjena(A_ConsumoTotal) + "," +
 						Utilidades.DateTimeToDB(A_Fecha_Inicio)+ "," +
 						Utilidades.DateTimeToDB(A_Fecha_Fin)+ "");
-					// EjecutaInsert's return becomes the new id, so on failure A_Id stays at -1
-					// and a later save takes the update branch instead of inserting.
+					// EjecutaInsert's return becomes the new id; on failure A_Id goes back to null
+					// so a later save inserts again.
 					A_Id = database.EjecutaInsert();
 					if (A_Id == -1)
 					{
+						A_Id = null;
 						err.AddListaErrores(database.GetError().GetLista());
 						return false;
 					}
