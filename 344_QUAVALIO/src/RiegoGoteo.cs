@@ -555,10 +555,11 @@ namespace QUAVALIO
 		/// </summary>
 		public void	CleanRiegoGoteo()
 		{
-			// The nominal flow is not reset here, so a value from an earlier load can remain when
+			// The nominal flow is reset here too, so no value from an earlier load remains when
 			// the new source leaves that field empty.
 			A_descripcion="";
 			A_goterosHectarea=null;
+			A_caudalNominal=null;
 			base.CleanRiegoAspersionGoteo();
 			this.err.Clean();
 		}
