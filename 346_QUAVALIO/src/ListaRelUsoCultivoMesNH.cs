@@ -19,7 +19,7 @@ namespace QUAVALIO
                 const_lista.SetMetodo("LoadRelUsoCultivoPrecarioMesNH");
                 // The class name passed here is used as written; changing it could change what is
                 // loaded.
-                const_lista.SetClase("RelUsoCultivoPrecarioMesMH");
+                const_lista.SetClase("RelUsoCultivoPrecarioMesNH");
                 const_lista.SetLibreria("RelUsoCultivoPrecarioMesNH.dll");
 
             }
