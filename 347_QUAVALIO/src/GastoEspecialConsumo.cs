@@ -223,6 +223,7 @@ namespace QUAVALIO
     	//metodo para obtener tramos de consumo por derrama del gasto especial gasto.
     	public TramoConsumoDerrama[] GetTramosConsumoDerrama()
     	{
+    		listaTramosConsumoDerrama.Clear();
     		LoadTramoConsumoDerrama();
     		//creacion y carga de un array de objetos para devolver.
 			TramoConsumoDerrama[] array=new TramoConsumoDerrama[listaTramosConsumoDerrama.Count];
@@ -526,7 +527,9 @@ namespace QUAVALIO
     		if(lista_query.Count>0){
     			//Solo obtendremos una fila con el sum
     			Hashtable hash_valores = Utilidades.LeerArray(lista_query);
-    			valor = double.Parse(hash_valores["sum_rel_peticion_uso_consumo_total"].ToString());
+    			if(hash_valores["sum_rel_peticion_uso_consumo_total"].ToString().Length>0){
+    				valor = double.Parse(hash_valores["sum_rel_peticion_uso_consumo_total"].ToString());
+    			}
     		}
     		return valor;
     	}
@@ -544,23 +547,25 @@ namespace QUAVALIO
     		return false;
     	}
 		/*OBTENER SUPERFICIE EN USOS DADO UN CULTIVO Y/O LOS USUARIOS DEL GASTO ESPECIAL (CRITERIO)*/
-		// select sum(distinct uso_agricola.superficie) from uso_agricola, uso_cultivo, rel_zona_regadio_cultivo, cultivo
+		// select sum(superficie) from (select distinct uso_agricola.id_uso, uso_agricola.superficie from uso_agricola, uso_cultivo, rel_zona_regadio_cultivo, cultivo
 		//where uso_agricola.id_uso = uso_cultivo.id_uso and uso_cultivo.id_rel_zona_regadio_cultivo = rel_zona_regadio_cultivo.id 
-		//and rel_zona_regadio_cultivo.id_cultivo = cultivo.id and cultivo.id = ${idCultivo} and ${filtros_usuarios}
+		//and rel_zona_regadio_cultivo.id_cultivo = cultivo.id and cultivo.id = ${idCultivo} and ${filtros_usuarios}) as suma_total
 		public double? GetSuperficieUsoPorCultivo(int? idCultivo, string whereUsuario){
 			double? superficie = null;
-			this.database.SetSelect("sum(distinct uso_agricola.superficie)");
-			this.database.SetFrom("uso_agricola, uso_cultivo, rel_zona_regadio_cultivo, cultivo, uso","","");
+			this.database.SetSelect("sum(superficie)");
+			this.database.SetFrom("(select distinct uso_agricola.id_uso, uso_agricola.superficie from uso_agricola, uso_cultivo, rel_zona_regadio_cultivo, cultivo, uso","","");
 			string whereStr = "uso_agricola.id_uso = uso_cultivo.id_uso and uso_cultivo.id_rel_zona_regadio_cultivo = rel_zona_regadio_cultivo.id and ";
 			whereStr = whereStr + "rel_zona_regadio_cultivo.id_cultivo = cultivo.id and cultivo.id = "+idCultivo;
 			if(whereUsuario.Length>0){
 				whereStr = whereStr + " and uso." + whereUsuario;
 			}
-			this.database.SetWhere(whereStr);
+			this.database.SetWhere(whereStr + ") as suma_total");
 			ArrayList lista_query = this.database.EjecutaSelect();
 			if(lista_query.Count>0){
 				Hashtable hash_valores = Utilidades.LeerArray(lista_query);
-    			superficie = double.Parse(hash_valores["sum_distinct_uso_agricola_superficie"].ToString());
+    			if(hash_valores["sum_superficie"].ToString().Length>0){
+    				superficie = double.Parse(hash_valores["sum_superficie"].ToString());
+    			}
 			}
 			return superficie;
 		}
