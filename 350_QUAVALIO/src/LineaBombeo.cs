@@ -245,11 +245,11 @@ namespace QUAVALIO {
 			database.SetSelect("id_linea, caudal, presion, numero_grupos, potencia, electrificado");
 			database.SetFrom("linea_bombeo", "", "");
 			database.SetWhere(where);
-			// The boolean this returns is always true, even when the select yields nothing;
-			// database errors are only added to err.
-			LoadLineaBombeo(Utilidades.LeerArray(database.EjecutaSelect()));
+			// The boolean this returns is the result of the load; database errors are also added
+			// to err.
+			bool cargado = LoadLineaBombeo(Utilidades.LeerArray(database.EjecutaSelect()));
 			err.AddListaErrores(database.GetError().GetLista());
-			return true;
+			return cargado;
 		}
 
 		private bool LoadLineaBombeo(Hashtable datos) {
