@@ -22,12 +22,13 @@ namespace QUAVALIO
         }
 
         /// <summary>
-        /// Nothing is read back from info, so a deserialized object starts with a null Id, an empty
-        /// Tipo and its base-class state.
+        /// Id and Tipo are read back from info; the rest of the object starts with its base-class state.
         /// </summary>
         protected TipoDatoFormula(SerializationInfo info, StreamingContext context)
             : base()
         {
+            A_Id = (long?)info.GetValue("Id", typeof(object));
+            A_Tipo = info.GetString("Tipo");
         }
 
         /// <summary>
