@@ -235,13 +235,13 @@ namespace QUAVALIO
 			int? aux_id_UsoCultivo = A_obj_usoCultivo.GetId(); 
 			
 			database.SetInsert("nec_hidricas_actuales");
-			// The insert writes the climate, crop-station and gross-need columns, while the update
-			// writes id_uso_cultivo instead, so the two paths fill different columns.
-			database.SetInsertCampos("etc, nh, precipitacion, dia_juliano, id_clima_diario, id_rel_estacion_cultivo, nh_brutas");
+			// The insert writes the climate, crop-station and gross-need columns as well as
+			// id_uso_cultivo, which the update also writes.
+			database.SetInsertCampos("etc, nh, precipitacion, dia_juliano, id_clima_diario, id_rel_estacion_cultivo, nh_brutas, id_uso_cultivo");
 			
 			String valores = database.DoubleToNumeric(A_Etc) + "," + database.DoubleToNumeric(A_nh) 			+ "," + database.DoubleToNumeric(A_precipitacion) 			+ "," + database.DoubleToNumeric(A_dia_juliano) 			+ "," + Utilidades.ComprobarClaveAjena(A_idClimaHistorico) 			+ "," + Utilidades.ComprobarClaveAjena(A_idRelEstacionCultivo) 			+ "," + database.DoubleToNumeric(A_nhBrutas);
 
-			database.SetInsertValores(valores);
+			database.SetInsertValores(valores + "," + Utilidades.ComprobarClaveAjena(aux_id_UsoCultivo));
 			
 			// EjecutaInsert returns the new id, or -1 on failure; -1 is cleared back to null so a
 			// later save inserts again instead of trying to update id -1.
@@ -364,9 +364,9 @@ namespace QUAVALIO
 		
 		private void Seleccionar()
 		{
-			// Only these columns are read back; the day of year, gross needs and other foreign
-			// keys are not loaded by id.
-			database.SetSelect("id, etc, nh, precipitacion, id_uso_cultivo");
+			// Only these columns are read back; the gross needs and other foreign keys are not
+			// loaded by id.
+			database.SetSelect("id, etc, nh, precipitacion, id_uso_cultivo, dia_juliano");
 			database.SetFrom("nec_hidricas_actuales", "","");
 		}
 		
@@ -382,6 +382,7 @@ namespace QUAVALIO
 		///Constructor de deserializacion
 		protected NecesidadesHidricasActuales(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
+			A_obj_usoCultivo = new UsoCultivo();
 		}
 
 		///Serializar
