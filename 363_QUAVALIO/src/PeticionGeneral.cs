@@ -157,23 +157,23 @@ namespace QUAVALIO
         
         
         /// <summary>
-        /// Every field starts at its default here; nothing is read from info.
+        /// The stored attributes are read from info; the remaining fields start at their defaults.
         /// </summary>
         protected PeticionGeneral(SerializationInfo info, StreamingContext context)
         {
-            A_id = null;
-			A_consumoTotal = null;
-			A_caudal = null;
-			A_horaInicioUso = null;
-			A_horaFinUso = null;
-			A_fechaFinUso = null;
-			A_fechaInicioUso = null;
-			A_observaciones = "";
+            A_id = (int?) info.GetValue ("Id", typeof(object));
+			A_consumoTotal = (int?) info.GetValue ("ConsumoTotal", typeof(object));
+			A_caudal = (double?) info.GetValue ("Caudal", typeof(object));
+			A_horaInicioUso = (DateTime?) info.GetValue ("HoraInicioUso", typeof(object));
+			A_horaFinUso = (DateTime?) info.GetValue ("HoraFinUso", typeof(object));
+			A_fechaFinUso = (DateTime?) info.GetValue ("FechaFinUso", typeof(object));
+			A_fechaInicioUso = (DateTime?) info.GetValue ("FechaInicioUso", typeof(object));
+			A_observaciones = info.GetString ("Observaciones");
 			listaUsos = new ArrayList ();
 			todosConsumos = (double) 0;
 			indice = null;
-			A_servicioRiego=false;
-			A_id_gasto_ha_riego=null;
+			A_servicioRiego = info.GetBoolean ("ServicioRiego");
+			A_id_gasto_ha_riego = (int?) info.GetValue ("GastoHaRiego", typeof(object));
         }
 
 	//Especifica que valores guardar en el serializador
