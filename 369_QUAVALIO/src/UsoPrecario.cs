@@ -192,8 +192,8 @@ namespace QUAVALIO{
 		private const string campo = "id";
 		private void GetCultivosUso(int? idUso)
 		{
-		    // The crops are loaded only when the list is empty. CleanUsoPrecario does not empty
-		    // it, so reloading the same instance keeps the crops of the first use.
+		    // The crops are loaded only when the list is empty. CleanUsoPrecario empties it,
+		    // so reloading the same instance reads the crops of the new use.
 		    if (this.A_ListaCultivos.Count==0)
 		    {
 			_logger.Info("Intento Cargar la Lista de Cultivos del Uso Precario");
@@ -725,6 +725,7 @@ namespace QUAVALIO{
 			// The area becomes null here, although the field starts at 0.0, so SaveUsoPrecario
 			// fails on a cleaned instance until an area is set.
 			this.A_superficie=null;
+			this.A_ListaCultivos.Clear();
 			this.CleanUso();
 			this.err.Clean();
 		}
