@@ -1652,8 +1652,8 @@ namespace QUAVALIO
 		
 		/// <summary>
 		/// This writes one sheet per management unit, named after the unit. On each sheet, every
-		/// use starts again at column 1 with its own label column, and each pipeline takes a
-		/// further column to the right.
+		/// use gets its own label column to the right of the previous use's columns, and each
+		/// pipeline takes a further column to the right.
 		/// </summary>
 		private void RellenarConsumoGlobalLineaXls(){
 			int x =0;
@@ -1691,13 +1691,13 @@ namespace QUAVALIO
 							// on a separate sheet.
 							xls_document.AddSheet(nombreUnidad);
 							pintado = true;
+							x = 0;
 						}
 			
-						// Resetting x to 1 at the start of each use makes its label column
-						// overwrite the same column position used by the previous use on that
-						// sheet.
+						// Each use places its label column after the columns already written by
+						// the previous use on that sheet.
 						if(i == 0){
-							x =1;
+							x++;
 							y = 0;
 							xls_document.AddCellData(y++, x, CabLinea, true);
 							xls_document.AddCellData(y++, x, CabSuperficie, true);
@@ -2257,10 +2257,11 @@ private void RellenarConsumoGlobalHidranteXls(){
 					nombreUnidad = registroLista["nombre"].ToString();
 					xls_document.AddSheet(nombreUnidad);
 					pintado = true;
+					x = 0;
 				}
 	
 				if(i == 0){
-					x =1;
+					x++;
 					y = 0;
 					xls_document.AddCellData(y++, x, CabHidrante, true);
 					xls_document.AddCellData(y++, x, CabSuperficie, true);
