@@ -52,13 +52,12 @@ namespace QUAVALIO
 			public bool SetSuperficieRegadaAcequia()
 			{
 
-				// The inner select keeps distinct rows of area, use id and consumption, so a use
-				// joined to several concession rows counts once unless those rows differ in
-				// consumption.
+				// The inner select keeps distinct rows of area and use id, so a use
+				// joined to several concession rows counts once.
 				database.SetSelect("sum(superficie_uso_agricola)");
 
-				string from = "(select distinct uso_agricola.superficie as superficie_uso_agricola, uso_agricola.id_uso,";
-				from += " rel_concesion_uso.consumo_total as volumen_consumo_acequia from uso_agricola, uso, rel_concesion_uso";
+				string from = "(select distinct uso_agricola.superficie as superficie_uso_agricola, uso_agricola.id_uso";
+				from += " from uso_agricola, uso, rel_concesion_uso";
 			
 				database.SetFrom(from, "", "");
 
