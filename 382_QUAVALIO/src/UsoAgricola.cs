@@ -562,7 +562,17 @@ namespace QUAVALIO
 			database.SetModificaciones(modificaciones);
 			database.SetWhere("id_uso = "+A_id);
 
-			if(database.EjecutaUpdate()!=-1)
+			int resultado;
+			if (A_numTransaccion!=null)
+			{
+				resultado=int.Parse(database.AddQueryToTransaccion(int.Parse(A_numTransaccion.ToString())).ToString());
+			}
+			else
+			{
+				resultado=database.EjecutaUpdate();
+			}
+
+			if(resultado!=-1)
 			{
 				return true;
 			}
@@ -1211,6 +1221,8 @@ namespace QUAVALIO
 			this.A_coef_amortizacion=null;
 
 			this.A_superficie=null;
+
+			A_ListaCultivos.Clear();
 
 			// Clean objeto si existe
 			A_obj_relTipoRiegoParcela.CleanRelTipoRiegoParcela();
