@@ -73,13 +73,13 @@ namespace QUAVALIO
             ArrayList lista;
             Hashtable fila;
 
-            // With sum(distinct ...), equal surface values from different uses count only once.
-            // For example, two active uses of 2.5 and 3.0 plus another of 2.5 give 5.5, not 8.0.
-            // Joining uso_activo keeps only active uses.
-            database.SetSelect("sum(distinct uso_agricola.superficie)");
-            database.SetFrom("uso_cultivo, uso_agricola, uso_activo", "", "");
+            // Each linked use is counted once, so equal surface values from different uses all
+            // count. For example, two active uses of 2.5 and 3.0 plus another of 2.5 give 8.0.
+            // The uso_activo filter keeps only active uses.
+            database.SetSelect("sum(uso_agricola.superficie)");
+            database.SetFrom("uso_agricola", "", "");
 
-            sSQL = "uso_cultivo.id_uso_agricola = uso_agricola.id_uso AND uso_agricola.id_uso = uso_activo.id_uso AND uso_cultivo.id_cultivo = " + A_id;
+            sSQL = "uso_agricola.id_uso IN (SELECT uso_cultivo.id_uso_agricola FROM uso_cultivo WHERE uso_cultivo.id_cultivo = " + A_id + ") AND uso_agricola.id_uso IN (SELECT uso_activo.id_uso FROM uso_activo)";
 
             database.SetWhere(sSQL);
             lista = database.EjecutaSelect();
@@ -97,9 +97,9 @@ namespace QUAVALIO
                 // A sum over no rows comes back as empty text. In that case the field keeps the 0
                 // set by CleanIndicadorCultivo. Double.Parse reads the text with the current
                 // culture's decimal separator.
-                if (fila["sum_distinct_uso_agricola_superficie"].ToString().Length > 0)
+                if (fila["sum_uso_agricola_superficie"].ToString().Length > 0)
                 {
-                    A_superficieCultivoAgricola =Double.Parse(fila["sum_distinct_uso_agricola_superficie"].ToString());
+                    A_superficieCultivoAgricola =Double.Parse(fila["sum_uso_agricola_superficie"].ToString());
                 }
                 return true;
             }
@@ -120,12 +120,12 @@ namespace QUAVALIO
             ArrayList lista;
             Hashtable fila;
 
-            // Same rule as SetSuperficieCultivoAgricola, applied to the provisional tables. Equal
-            // surfaces are counted once, and only active uses are included.
-            database.SetSelect("sum(distinct uso_precario.superficie)");
-            database.SetFrom("uso_cultivo_precario, uso_precario, uso_activo", "", "");
+            // Same rule as SetSuperficieCultivoAgricola, applied to the provisional tables. Each
+            // linked use is counted once, and only active uses are included.
+            database.SetSelect("sum(uso_precario.superficie)");
+            database.SetFrom("uso_precario", "", "");
 
-            sSQL = "uso_cultivo_precario.id_uso_precario = uso_precario.id_uso AND uso_precario.id_uso = uso_activo.id_uso AND uso_cultivo_precario.id_cultivo = " + A_id;
+            sSQL = "uso_precario.id_uso IN (SELECT uso_cultivo_precario.id_uso_precario FROM uso_cultivo_precario WHERE uso_cultivo_precario.id_cultivo = " + A_id + ") AND uso_precario.id_uso IN (SELECT uso_activo.id_uso FROM uso_activo)";
 
             database.SetWhere(sSQL);
             lista = database.EjecutaSelect();
@@ -135,9 +135,9 @@ namespace QUAVALIO
             if (lista.Count > 0)
             {
                 fila = Utilidades.LeerArray(lista);
-                if (fila["sum_distinct_uso_precario_superficie"].ToString().Length > 0)
+                if (fila["sum_uso_precario_superficie"].ToString().Length > 0)
                 {
-                    A_superficieCultivoPrecario =Double.Parse(fila["sum_distinct_uso_precario_superficie"].ToString());
+                    A_superficieCultivoPrecario =Double.Parse(fila["sum_uso_precario_superficie"].ToString());
                 }
                 return true;
             }
