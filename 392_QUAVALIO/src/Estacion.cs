@@ -221,7 +221,7 @@ namespace QUAVALIO
         public bool SaveEstacion()
         {
             // All three coordinates must be set before saving. Nombre and codigo are not checked,
-            // and a null codigo adds nothing to the SQL text.
+            // and a null codigo is written as NULL.
             if (A_elevacion != null && A_latitud != null && A_longitud != null)
             {
                 if (A_id != null)
@@ -265,7 +265,7 @@ namespace QUAVALIO
         {
             database.SetUpdate("estacion");
             string modificaciones = "nombre = '" + EscaparTexto(A_nombre) + "'," +
-                               "codigo = " + A_codigo + "," +
+                               "codigo = " + Utilidades.ComprobarNulo(A_codigo) + "," +
                                "latitud = " + database.DoubleToNumeric(A_latitud) +
                                ", longitud = " + database.DoubleToNumeric(A_longitud) +
                                ", elevacion = " + database.DoubleToNumeric(A_elevacion) +
@@ -292,7 +292,7 @@ namespace QUAVALIO
         {
             database.SetInsert("estacion");
             database.SetInsertCampos("nombre, codigo, latitud, longitud, elevacion, predefinido_en_ador");
-            string valores = "'" + EscaparTexto(A_nombre) + "', " + A_codigo + ", " + database.DoubleToNumeric(A_latitud)
+            string valores = "'" + EscaparTexto(A_nombre) + "', " + Utilidades.ComprobarNulo(A_codigo) + ", " + database.DoubleToNumeric(A_latitud)
                 + ", " + database.DoubleToNumeric(A_longitud) + ", " + database.DoubleToNumeric(A_elevacion);
             // Matches the predefinido_en_ador column, which is listed last in SetInsertCampos.
             valores += ", false";
