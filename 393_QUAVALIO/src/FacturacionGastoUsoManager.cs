@@ -444,14 +444,17 @@ namespace QUAVALIO
 			select += " gasto_especial.precio_hectarea as gasto_especial_precio_hectarea, uso.tipo as uso_tipo, ";
 			select += " sum(gasto_aplicacion.total_gasto)";
 			string selectAgricola = ",sum(uso_agricola.superficie)";
+			string selectPrecario = ",sum(uso_precario.superficie)";
 			string selectGanadero = ",sum(uso_ganadero.hect_equiparadas)";
 			string selectIndustrial = ",sum(uso_industrial.hect_equiparadas)";
 			string selectUrbano = ",sum(uso_urbano.hect_equiparadas)";
 			string fromAgricola = ",uso_agricola";
+			string fromPrecario = ",uso_precario";
 			string fromGanadero = ",uso_ganadero";
 			string fromIndustrial = ",uso_industrial";
 			string fromUrbano = ",uso_urbano";
 			string whereAgricola = " AND uso.id = uso_agricola.id_uso";
+			string wherePrecario = " AND uso.id = uso_precario.id_uso";
 			string whereGanadero = " AND uso.id = uso_ganadero.id_uso";
 			string whereIndustrial = " AND uso.id = uso_industrial.id_uso";
 			string whereUrbano = " AND uso.id = uso_urbano.id_uso";
@@ -469,6 +472,12 @@ namespace QUAVALIO
 			cnb.database.SetWhere(where + whereAgricola);
 			cnb.database.SetGroupBy(groupBy);
 			ArrayList listaGastosEspAplicados = cnb.database.EjecutaSelect();
+			
+			cnb.database.SetSelect(select + selectPrecario);
+			cnb.database.SetFrom(from + fromPrecario, "", "");
+			cnb.database.SetWhere(where + wherePrecario);
+			cnb.database.SetGroupBy(groupBy);
+			ArrayList listaGastosEspAplicadosPrecario = cnb.database.EjecutaSelect();
 			
 			cnb.database.SetSelect(select + selectGanadero);
 			cnb.database.SetFrom(from + fromGanadero, "", "");
@@ -492,6 +501,7 @@ namespace QUAVALIO
 			ArrayList resultado = new ArrayList();
 			
 			resultado.Add(listaGastosEspAplicados);
+			resultado.Add(listaGastosEspAplicadosPrecario);
 			resultado.Add(listaGastosEspAplicados2);
 			resultado.Add(listaGastosEspAplicados3);
 			resultado.Add(listaGastosEspAplicados4);
