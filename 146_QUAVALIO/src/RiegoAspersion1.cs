@@ -904,7 +904,8 @@ namespace QUAVALIO
             A_mEntreLineas = null;
             A_programador = false;
             A_triangular = false;
-            // bombeo, caudal, eficiencia and presion are cleared by the base class. err.Clean runs
+            A_caudalNominal = null;
+            // bombeo, eficiencia and presion are cleared by the base class. err.Clean runs
             // last, so it also discards errors from earlier calls.
             base.CleanRiegoAspersionGoteo();
             err.Clean();
