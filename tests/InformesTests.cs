@@ -299,13 +299,13 @@ public class InformesTests
     }
 
     // Job 98: the management indicators and the GIS query, read before and after Eva's parcel
-    // (about 1 ha of crop 1 with a 100 m3 request and 300 m3 metered) adds to them.
+    // (2.5 ha of crop 1, as Ana's, with a 100 m3 request and 300 m3 metered) adds to them.
     [Fact]
     public void J98_IndicadoresYConsultaSig()
     {
         var antes = Indicadores();
-        // An area of its own: the crop indicator adds up distinct areas.
-        double sup = 1 + new Random().Next(1, 9999) / 10000.0;
+        // The same area as Ana's use of the same crop: each use's area counts.
+        double sup = 2.5;
         int eva = Usuario("Eva", "Ruiz" + Run), p = NuevaParcela(eva, "14", sup, 0, false, "E" + Run);
         int uso = Id("select id from uso where id_parcela = @p0", p);
         Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", uso.ToString(), "1", D(15, 4));
