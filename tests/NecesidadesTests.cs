@@ -152,14 +152,15 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(1.1, Num("select kc6 from kc_mes where id_uso_cultivo = @p0", sembrado));
     }
 
-    // Job 99 rules: a station needs its coordinates and a name that fits; one Kc table per crop and
-    // station, and the station must exist; a type's name is new; a Kc fits its size and the FAO Kc
-    // need their sown crop.
+    // Job 99 rules: a station needs its coordinates and a name that fits, not a code; one Kc table
+    // per crop and station, and the station must exist; a type's name is new; a Kc fits its size
+    // and the FAO Kc need their sown crop.
     [Fact]
     public void J99_Rules()
     {
         Assert.Equal("false", Estacion("Sin latitud " + Run, null).Valor("return"));
         Assert.Equal("false", Estacion(new string('x', 101), 41.5).Valor("return"));
+        Assert.Equal("true", Soap.Call("EstacionManager", "SaveEstacion", "Sin codigo " + Run, null, 41.5, -1.25, 318.5).Valor("return"));
         Assert.Equal(0, Id("select count(*) from estacion where nombre like @p0", "Sin latitud " + Run));
 
         Estacion("Repetida " + Run, 41.5);
