@@ -209,8 +209,8 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
     // day: the station's climate is downloaded from SIAR into the SQLite file when it has none for the
     // period ('.' decimals read in the server's es-ES culture), the 12 monthly running totals and the
     // use's totals (needs per area) are written back and read through the uses; a provisional use
-    // gets its own rows, computed again from the days already in the file; a season that runs past
-    // the leaf fall.
+    // gets its own rows, read back too, computed again from the days already in the file; a season
+    // that runs past the leaf fall.
     [Fact]
     public void J100_S4_WaterNeedsOfACrop()
     {
@@ -248,6 +248,7 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         for (int vez = 0; vez < 2; vez++)
             Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
+        Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), Soap.Call("UsoCultivoManager", "GetListaMesNH", precario, "Precario").Valores("IdMesNH"));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
         // A file holding only part of the period (June gone) gets the missing days from SIAR, each day once.
