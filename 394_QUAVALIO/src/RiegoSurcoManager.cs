@@ -91,7 +91,10 @@ namespace QUAVALIO
 			
 			// The record is loaded first so that fields left empty keep their stored values when
 			// it is saved.
-			riego.LoadRiegoSurco(id);
+			if (!riego.LoadRiegoSurco(id))
+			{
+				return riego.GetError();
+			}
 			
 			riego=InsertarSet(riego,Eficiencia,Escorrentia,EspEntreSurcos,LongMediaSurcos,Parcela,PendienteSurco);
 			
