@@ -387,13 +387,18 @@ namespace QUAVALIO
             if (filtrounidades.Length > 0)
             {
                 string[] listaunidades = filtrounidades.Split('-');
-                string d = " AND ";
+                string d = " AND linea_hidraulica.id_unidad_gestion IN (";
                 foreach (string ud in listaunidades)
                 {
                     int idUnidad;
                     if (Int32.TryParse(ud, out idUnidad))
-                        unidades = unidades + d + "linea_hidraulica.id_unidad_gestion = " + idUnidad;
+                    {
+                        unidades = unidades + d + idUnidad;
+                        d = ", ";
+                    }
                 }
+                if (unidades.Length > 0)
+                    unidades = unidades + ")";
 
             }
 
@@ -492,13 +497,18 @@ namespace QUAVALIO
             if (filtrounidades.Length > 0)
             {
                 string[] listaunidades = filtrounidades.Split('-');
-                string d = " AND ";
+                string d = " AND linea_hidraulica.id_unidad_gestion IN (";
                 foreach (string ud in listaunidades)
                 {
                     int idUnidad;
                     if (Int32.TryParse(ud, out idUnidad))
-                        unidades = unidades + d + "linea_hidraulica.id_unidad_gestion = " + idUnidad;
+                    {
+                        unidades = unidades + d + idUnidad;
+                        d = ", ";
+                    }
                 }
+                if (unidades.Length > 0)
+                    unidades = unidades + ")";
 
             }
 
@@ -835,7 +845,7 @@ namespace QUAVALIO
 
             string query2 = " ( select distinct uso_agricola.id_uso, uso_agricola.superficie as suma_superficie ";
             query2 += "from consumo_uso_contador, uso, punto_hidrante, secundario_toma, ";
-            query2 += "secundario_linea, linea_hidraulica, unidad_gestion, tipo_agua, precio_agua ";
+            query2 += "secundario_linea, linea_hidraulica, unidad_gestion, tipo_agua, precio_agua, uso_agricola ";
 
             string query3 = "consumo_uso_contador.id_factura is null and ";
             query3 += "consumo_uso_contador.fecha_fin <= '" + dFechaFin + "' ";
