@@ -217,10 +217,10 @@ namespace QUAVALIO
                     // Primera hoja car el construtor empieza en 1 no en 0
                     ExcelWorksheet currentWorksheet = workBook.Worksheets[1];
                     // Antes de bucle for
-                    _logger.Debug("Numero de Columnas de la hoja Excel de importación " + currentWorksheet.Dimension.End.Column);
+                    _logger.Debug("Numero de Columnas de la hoja Excel de importación " + (currentWorksheet.Dimension != null ? currentWorksheet.Dimension.End.Column : 0));
                     // With fewer than two used columns no rows are read and the status table is
                     // closed with only its header row.
-                    if (currentWorksheet.Dimension.End.Column >= 2)
+                    if (currentWorksheet.Dimension != null && currentWorksheet.Dimension.End.Column >= 2)
                     {
                         _logger.Debug("Fila Inicial " + currentWorksheet.Dimension.Start.Row + " Fila Final " + currentWorksheet.Dimension.End.Row);
                         // The first used row is skipped as a header. Column 1 holds the hydrant
@@ -253,11 +253,20 @@ namespace QUAVALIO
                                             
                                             _logger.Debug("Identificador Contador "+ idContadorActivo);
                                             LecturaPuntoHidrante objLecturaHidrante = new LecturaPuntoHidrante();
-                                            // A numeric cell comes back as a double and goes to
-                                            // Int64.Parse as text, so a value with decimals or a
-                                            // culture-specific separator throws and stops the
-                                            // whole import.
+                                            // A numeric cell comes back as a double and is checked
+                                            // as text, so a value with decimals or a
+                                            // culture-specific separator is reported as not
+                                            // imported.
                                             string strLectura = Convert.ToString(lecturaHidrante);
+                                            long lecturaEntera;
+                                            if (!Int64.TryParse(strLectura, out lecturaEntera))
+                                            {
+                                                _logger.Debug("Lectura " + Convert.ToString(nombreHidrante) + " no grabada ");
+                                                contNoImportados += 1;
+                                                hidrantesNoImportados = hidrantesNoImportados + Convert.ToString(nombreHidrante) + ";";
+                                                RellenarEstadoHidrante(idTablaPdf, Convert.ToString(nombreHidrante), true, false);
+                                                continue;
+                                            }
                                             // Every imported reading is dated at the moment of
                                             // import, not from the spreadsheet. The date goes
                                             // through ToShortDateString and is parsed back in
