@@ -101,7 +101,7 @@ namespace QUAVALIO
         public string GenerarPdf( string tipo_usuario, string id_usuario, string id_ug, string id_linea, string id_municipio, string id_parcela, string id_uso, string tipo_fecha, string fecha )
         {
             // Abrimos un pdf con un nuevo filename.
-            Random r = new Random();
+            Random r = new Random(Guid.NewGuid().GetHashCode());
             // The random number is what keeps temporary file names apart between calls. The same
             // name pattern is used by all three report methods.
             int i_random = r.Next();
@@ -303,7 +303,7 @@ namespace QUAVALIO
             // This is nullable so that adding a null request volume makes the whole total null
             // instead of throwing.
             double? consumo_total = 0.0;
-            Random r = new Random();
+            Random r = new Random(Guid.NewGuid().GetHashCode());
             int i_random = r.Next();
             string temp = Utilidades.GetPathTmp() + "TmpInformeVale" + i_random + ".pdf";
             pdf_documento.CrearPdf(temp);
@@ -479,15 +479,15 @@ namespace QUAVALIO
         /// <summary>
         /// Landscape listing with one row per request. With a user id, every row repeats that
         /// user's name. Without one, each row shows the first user linked to its request, or a
-        /// blank cell if there is none. This method reads no community data, and the user lookup is
-        /// not checked for an error result.
+        /// blank cell if there is none. This method reads no community data, and a failed user
+        /// lookup sets error code InformeVale-GenerarPdf-1.
         /// </summary>
         public string GenerarPdfHorizontal(string tipo_usuario, string id_usuario, string id_ug, string id_linea, string id_municipio, string id_parcela, string id_uso, string tipo_fecha, string fecha)
         {
             CultureInfo cul = new CultureInfo("es-ES", true);
             double caudal_linea = 0.0;
             double caudal_unidad = 0.0;
-            Random r = new Random();
+            Random r = new Random(Guid.NewGuid().GetHashCode());
             int i_random = r.Next();
             string temp = Utilidades.GetPathTmp() + "TmpInformeVale" + i_random + ".pdf";
             pdf_documento.CrearPdfHorizontal(temp);
@@ -502,8 +502,15 @@ namespace QUAVALIO
             {
                 UsuarioManager usrM = new UsuarioManager();
                 object usr_obj = usrM.LoadUsuarioById(int.Parse(id_usuario));
-                // If LoadUsuarioById returns its error object, this cast throws. In that case no
-                // error code is set.
+                // If LoadUsuarioById returns its error object, the error code is set and the
+                // document is closed with only the title.
+                if (usr_obj.GetType().ToString() == "QUAVALIO.Error")
+                {
+                    err.SetCodigo("InformeVale-GenerarPdf-1");
+                    pdf_documento.CerrarTabla(Tabala1);
+                    pdf_documento.CerrarPdf();
+                    return temp;
+                }
                 string nombre = "" + ((Usuario)usr_obj).GetNombre() + ' ' + ((Usuario)usr_obj).GetApellido1() + ' ' + ((Usuario)usr_obj).GetApellido2();
 
                 // The title table is closed before the requests are fetched, so both null-result
@@ -563,6 +570,8 @@ namespace QUAVALIO
             }
             else
             {
+                pdf_documento.CerrarTabla(Tabala1);
+
                 //obtengo las peticiones
                 PeticionManager petM = new PeticionManager();
                 Peticion[] peticiones = petM.GetListaByParameters(tipo_usuario, id_usuario, id_ug, id_linea, id_municipio, id_parcela, id_uso, tipo_fecha, fecha);
