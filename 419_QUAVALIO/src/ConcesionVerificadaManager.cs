@@ -329,8 +329,11 @@ namespace QUAVALIO
 					tablafrom2=", uso, rel_concesion_verificada_uso";
 					where_linea=" rel_concesion_verificada_uso.id_concesion_verificada = concesion_verificada.id AND rel_concesion_verificada_uso.id_uso = uso.id AND";
 				}
-				tablafrom2 +=", punto_hidrante, secundario_toma, linea_hidraulica";
-				where_linea +=" concesion_verificada.id_concesion = concesion.id AND concesion.id_peticion = peticion.id AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
+				if(id_ug.Length == 0){
+					tablafrom2 +=", peticion, concesion";
+				}
+				tablafrom2 +=", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
+				where_linea +=" concesion_verificada.id_concesion = concesion.id AND concesion.id_peticion = peticion.id AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
 			}
 			
 			if(tipo_fecha.Length > 0){
@@ -352,16 +355,20 @@ namespace QUAVALIO
 						where_tipo_fecha +=" AND concesion_verificada.fecha_inicio_uso >= "+Utilidades.DateTimeToDB(fecha2);
 					}
 				}else{
-					where_tipo_fecha +=" AND concesion_verificada.fecha_inicio_uso >= "+Utilidades.DateTimeToDB(fecha2);
+					where_tipo_fecha +=" concesion_verificada.fecha_inicio_uso >= "+Utilidades.DateTimeToDB(fecha2);
 				}
 			}
 
 			if(id_punto_hidrante.Length >0){
 				if(id_linea.Length >0){
-					where_punto_hidrante +=" AND punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
+					where_punto_hidrante +=" punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
 				}else{
 					tablafrom5=", punto_hidrante";
-					where_punto_hidrante +=" AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
+					if(where.Length == 0){
+						tablafrom5 +=", uso, rel_concesion_verificada_uso";
+						where_punto_hidrante +=" rel_concesion_verificada_uso.id_concesion_verificada = concesion_verificada.id AND rel_concesion_verificada_uso.id_uso = uso.id AND";
+					}
+					where_punto_hidrante +=" uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
 				}
 			}
 			string where_total = where;
@@ -369,15 +376,15 @@ namespace QUAVALIO
 				where_total += " AND ";
 			}
 			where_total += where_ug;
-			if(where_total.Length > 0 && where_ug.Length > 0){
+			if(where_total.Length > 0 && where_linea.Length > 0){
 				where_total += " AND ";
 			}
 			where_total += where_linea;
-			if(where_total.Length > 0 && where_ug.Length > 0){
+			if(where_total.Length > 0 && where_tipo_fecha.Length > 0){
 				where_total += " AND ";
 			}
 			where_total += where_tipo_fecha;
-			if(where_total.Length > 0 && where_ug.Length > 0){
+			if(where_total.Length > 0 && where_punto_hidrante.Length > 0){
 				where_total += " AND ";
 			}
 			where_total += where_punto_hidrante;
