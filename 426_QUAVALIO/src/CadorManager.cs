@@ -345,11 +345,11 @@ namespace QUAVALIO
 			string where = "";
 			if (tipo.Length > 0)
 			{
-				where += "tipo = "+tipo + " AND ";
+				where += "tipo = '" + tipo.Replace("'", "''") + "' AND ";
 			}
 			if (peticion.Length > 0)
 			{
-				where += "peticion = " + peticion + " AND ";
+				where += "peticion_a_cador = '" + peticion.Replace("'", "''") + "' AND ";
 			}
 			if (fecha.Length > 0)
 			{
