@@ -546,7 +546,7 @@ namespace QUAVALIO
 							"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea "+
 							"and secundario_toma.id_secundario_linea = secundario_linea.id "+
 							"and secundario_linea.id_linea_hidraulica = linea_hidraulica.id "+
-							"and linea_hidraulica.id = linea_hidraulica.id_unidad_gestion = "+idUg+" "+
+							"and linea_hidraulica.id_unidad_gestion = "+idUg+" "+
 							usuario;
 							
 			return GetUsosAgricolasByWhere(from, where);
@@ -597,7 +597,7 @@ namespace QUAVALIO
 		
 		private object GetUsosAgricolasByLineaHidraulicaWithUsuarioAndCultivo(int idLinea, string usuario, int idCultivo)
 		{
-			string from = "cultivo, secundario_toma, secundario_linea, punto_hidrante, uso_cultivo, rel_zona_regadio_cultivo";
+			string from = "cultivo, secundario_toma, secundario_linea, punto_hidrante, uso_cultivo, rel_estacion_cultivo";
 			string where ="uso.id_punto_hidrante = punto_hidrante.id "+
 							"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea "+
 							"and secundario_toma.id_secundario_linea = secundario_linea.id "+
