@@ -262,6 +262,7 @@ namespace QUAVALIO
 				if (agrupadoPor.Equals("poligono"))
 				{
 					namePoligono = rsRegistro["poligono"].ToString();
+					nameMunicipio = rsRegistro["municipio"].ToString();
 					xls_document.AddCellData(0, Fila, nameMunicipio, false);
 					xls_document.AddCellData(1, Fila, namePoligono, false);
 				}
@@ -554,15 +555,16 @@ namespace QUAVALIO
 				database.SetGroupBy (campos_group); //que lo guarde en el atributo para que lo pueda usar el ejecuta select
 			} 
 			if (agrupadoPor.Equals ("poligono")) {
-				campos_select = campos_select + ", parcela.poligono";
+				campos_select = campos_select + ", parcela.poligono, municipio.nombre as municipio";
 				campos_order = campos_order + ",parcela.poligono";
 				campos_group = campos_group + ",parcela.poligono";
 				database.SetOrderBy (campos_order); //que lo guarde en el atributo para que lo pueda usar el ejecuta select
 				database.SetGroupBy (campos_group); //que lo guarde en el atributo para que lo pueda usar el ejecuta select
 			} 
-			// The comunidad grouping selects no extra column, yet it still groups by
+			// The comunidad grouping selects only the aliased municipality name and groups by
 			// municipio.nombre, so it returns one row per municipality.
 			if (agrupadoPor.Equals ("comunidad")) {
+				campos_select = campos_select + ", municipio.nombre as municipio";
 				database.SetOrderBy (campos_order); //que lo guarde en el atributo para que lo pueda usar el ejecuta select
 				database.SetGroupBy (campos_group); //que lo guarde en el atributo para que lo pueda usar el ejecuta select
 			}
