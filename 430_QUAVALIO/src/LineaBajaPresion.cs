@@ -235,8 +235,10 @@ namespace QUAVALIO
 					//lanzamos la query
 					if(database.EjecutaInsert()==-1)
 					{
-						//no ok
-						A_nuevo = false;
+						//no ok: the general line just saved is removed and A_Id cleared, so a
+						// later save inserts both again
+						DeleteLineaHidraulica();
+						A_Id = null;
 						err.AddListaErrores(database.GetError().GetLista());
 						return false;
 					}else{
@@ -299,12 +301,12 @@ namespace QUAVALIO
 			database.SetWhere(where);
 
 			//cargar los elementos
-			LoadLineaBajaPresion(Utilidades.LeerArray(database.EjecutaSelect()));
+			bool Ok = LoadLineaBajaPresion(Utilidades.LeerArray(database.EjecutaSelect()));
 
 			//capturar los posibles errores lanzados
 			err.AddListaErrores(database.GetError().GetLista());
 			
-			return true;
+			return Ok;
 		}
 		
 		// Deja la linea vacia y marcada como nueva (como LineaBombeo/LineaCanal).
