@@ -137,7 +137,11 @@ public class EstadoMorosoManager : MarshalByRefObject{
                   DocX docDeSalida = DocX.Create(routeDocPuntero, DocumentTypes.Document);
                   foreach(Usuario usuarioMoroso in usuariosMorosos){
                       //Primero cargar el estado de la morosidad del usuario
-                      EstadoMoroso estadoMorosoUsuario = (EstadoMoroso)this.LoadEstadoMorosoById(usuarioMoroso.GetIdEstadoMoroso());
+                      EstadoMoroso estadoMorosoUsuario = this.LoadEstadoMorosoById(usuarioMoroso.GetIdEstadoMoroso()) as EstadoMoroso;
+                      if (estadoMorosoUsuario == null){
+                          _logger.Debug("No se ha podido cargar el estado moroso del usuario, se omite");
+                          continue;
+                      }
                       string routeBaseDoc = Utilidades.GetPathUPLOAD()+ estadoMorosoUsuario.GetBaseDoc();
                       double gastosDevolucionDCorrespondiente = estadoMorosoUsuario.GetGastosDevolucion();
                       int recargoDCorrespondiente = estadoMorosoUsuario.GetRecargo();
