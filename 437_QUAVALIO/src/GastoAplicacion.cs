@@ -809,10 +809,11 @@ namespace QUAVALIO {
         // metodo que deja la clase a nulo, se podria dejar en los constructores
         public void CleanGastoAplicacion() {
  
-            // The invoice id and the transaction number are not reset here, so they carry over to
-            // the next load on the same instance.
+            // The transaction number is not reset here, so it carries over to the next load on
+            // the same instance.
             A_id = null;
             A_idGastoEspecial = null;
+            A_idFactura = null;
             A_totalGasto = null;
             A_casoEspecial = false;
             A_obj_uso.CleanUso();
