@@ -872,6 +872,15 @@ namespace QUAVALIO
 		public void CleanConcesion()
 		{
 			this.A_numeroVale ="";
+			this.A_fechaPeticion = null;
+			this.A_isFacturada = false;
+			this.A_idUsuarioSelect = 0;
+			this.A_usuarioSelect = "";
+			this.A_lineaSelect = "";
+			this.A_hidranteSelect = "";
+			this.A_IdHidrante = 0;
+			this.A_NoFestivo = false;
+			this.A_RiegoDiaCompleto = false;
 			this.CleanPeticionGeneral();
             this.err.Clean();
         }
@@ -1087,8 +1096,9 @@ namespace QUAVALIO
             // start; nothing here rejects that.
             sumaHorasUsos = tiempoUso.TotalHours;
 
-            // Uses are appended to listaUsos, not replacing it, so uses already held by this
-            // object are counted again in the surface total and the split.
+            // listaUsos is emptied first so that only the uses stored for this concession take
+            // part in the surface total and the split.
+            this.listaUsos.Clear();
             this.LoadUsosPorConcesion();
             RelConcesionUso[] lstUsosConcesion = this.GetUsosPorConcesion();
 
@@ -1148,7 +1158,8 @@ namespace QUAVALIO
                 //graba uso en la transaccion
                 _logger.Debug("Meto el consumo de usos en la transaccion " + valorA_PIValcRealUsoIndividual.ToString() + "  " + valorA_PIValcUsoIndividual.ToString());
                 relConcesionUso.SetNumTransaccion(numTransaccion);
-                relConcesionUso.SaveRelConcesionUso();
+                if (!relConcesionUso.SaveRelConcesionUso())
+                    return false;
             }
 
             // Rounding each share can leave the sum off by a few hundredths. Example: 100 split
@@ -1165,7 +1176,8 @@ namespace QUAVALIO
                 double valorUsoAjuste = Math.Round((lstUsosConcesion[0].GetConsumoTotal().Value + sumaDif),2);
                 lstUsosConcesion[0].SetConsumoTotal(valorUsoAjuste);
                 lstUsosConcesion[0].SetNumTransaccion(numTransaccion);
-                lstUsosConcesion[0].SaveRelConcesionUso();
+                if (!lstUsosConcesion[0].SaveRelConcesionUso())
+                    return false;
                 _logger.Debug("Ajuste en consumo Repartido");
             }
 
@@ -1178,7 +1190,8 @@ namespace QUAVALIO
                 double valorUsoAjuste = Math.Round((lstUsosConcesion[0].GetHorasUso().Value + sumaDif), 2);
                 lstUsosConcesion[0].SetHorasUso(valorUsoAjuste);
                 lstUsosConcesion[0].SetNumTransaccion(numTransaccion);
-                lstUsosConcesion[0].SaveRelConcesionUso();
+                if (!lstUsosConcesion[0].SaveRelConcesionUso())
+                    return false;
                 _logger.Debug("Ajuste en horas Repartidas");                   
             }
 
@@ -1205,7 +1218,8 @@ namespace QUAVALIO
                         horasAux = Math.Round(relConcesionUso.GetHorasUso().Value % 24, 2);
                         relConcesionUso.SetHorasUso(horasAux);
                         relConcesionUso.SetNumTransaccion(numTransaccion);
-                        relConcesionUso.SaveRelConcesionUso();                        
+                        if (!relConcesionUso.SaveRelConcesionUso())
+                            return false;
                     }                    
                 }
                
