@@ -109,7 +109,7 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:ContadorTomaManager/GetListaByRecorrido")]
         public object GetListaByRecorrido(int id) {
                 string from = "contador_toma, secundario_toma, recorrido, punto_hidrante";
-                string where = "contador_toma.activo = true AND recorrido.id = punto_hidrante.id_recorrido AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND recorrido.id = "+id;
+                string where = "contador_toma.activo = true AND recorrido.id = punto_hidrante.id_recorrido AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND contador_toma.id_toma = secundario_toma.id_secundario_linea AND recorrido.id = "+id;
                 return GetListaByWhere(from, where, "");
         }
 
@@ -174,7 +174,7 @@ namespace QUAVALIO
 		int inicio=int.Parse(linea_i);
 		int fin=int.Parse(linea_f);
 		byte[] myFile;
-		FileStream fileStream = new FileStream(archivo, FileMode.Open);
+		FileStream fileStream = new FileStream(archivo, FileMode.Open, FileAccess.Read);
 		try {
 			long longitud=fileStream.Length;
 			if (inicio < 0 || fin < inicio || inicio > longitud) {
