@@ -98,9 +98,9 @@ namespace QUAVALIO
             database.SetSelect("id_linea");
             database.SetFrom("linea_contador", "", "");
             database.SetWhere(where);
-            LoadLineaContador(Utilidades.LeerArray(database.EjecutaSelect()));
+            bool Correcto = LoadLineaContador(Utilidades.LeerArray(database.EjecutaSelect()));
             err.AddListaErrores(database.GetError().GetLista());
-            return true;        
+            return Correcto;        
         }
 
         /// <summary>
