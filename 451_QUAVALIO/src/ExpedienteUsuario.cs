@@ -398,6 +398,7 @@ namespace QUAVALIO
 			int idPropietario=0;
 			double supParcelaCatastral=0, supParcelaRiego=0, supParcelaPrecario=0;
 			int numParcelas=0;
+			string cuentaUsuario="";
 			float[] widths;
 			string notaPrecario="Nota: La Superficie de Riego es la que nos consta en la comunidad de regantes como superficie en propiedad";
 			
@@ -408,6 +409,7 @@ namespace QUAVALIO
 				Hashtable row_rsQuery = (Hashtable)rsQuery[posicion];
 				idUsuario = System.Convert.ToInt32(row_rsQuery["idusuario"].ToString());
 				idParcelaActual = System.Convert.ToInt32(row_rsQuery["idparcela"].ToString());
+				string cuentaFila = row_rsQuery["iban"].ToString()+" "+row_rsQuery["id_banco"].ToString()+" "+row_rsQuery["sucursal"].ToString()+" "+row_rsQuery["digito_control"].ToString()+" "+row_rsQuery["cuenta_corriente"].ToString();
 				if (incpropietario) 
 					{
 					idPropietario = System.Convert.ToInt32(row_rsQuery["idpropietario"].ToString());
@@ -441,6 +443,7 @@ namespace QUAVALIO
 					// Resetting primerRegistroRello makes the next row open a new header table for
 					// the new member.
 					idTablaUsuario=0;
+					idParcelaProcesada=0;
 					primerRegistroRello=false;
 					idUsuarioProcesado=idUsuario;
 					numParcelas=0;
@@ -508,6 +511,7 @@ namespace QUAVALIO
 
 				
 					primerRegistroRello=true;
+					cuentaUsuario = cuentaFila;
 
 					// The account is read from the first row of the member only. With several
 					// active accounts the join produces one row per account, and only the first
@@ -558,6 +562,10 @@ namespace QUAVALIO
 					
 					pdf_documento.CrearCeldasBordesAbajo(idTablaIncorporarPropietario, rowCabParcelas);
 					}	
+
+				// Rows repeated for another account of the same member are not added again.
+				if (cuentaFila != cuentaUsuario)
+					continue;
 
 				// The catastral area and the plot count are added only on the first row of each
 				// plot. Otherwise a plot with three uses would be counted three times.
@@ -735,6 +743,8 @@ namespace QUAVALIO
 				}
 			
 			_logger.Debug("llamo a escribir usuario");	
+			if (rsQuery.Count == 0)
+				return;
 			// Closes the last member, which the change-of-member check inside the loop never
 			// reaches.
 			writeTotalUsuario(idTablaUsuario, idTablaBanco, banco, numParcelas, supParcelaCatastral, supParcelaRiego, supParcelaPrecario);
