@@ -135,11 +135,15 @@ namespace QUAVALIO {
 			if(where.Length > 0) 
 				aux += " AND " + where;
 			database.SetWhere(aux);
-			// Database errors are collected after the load, but the method still returns true
-			// whatever the select produced.
-			LoadUsoCultivoPrecario(Utilidades.LeerArray(database.EjecutaSelect()));
+			// Database errors are collected after the select, and the method returns whether a row
+			// was loaded.
+			ArrayList filas = database.EjecutaSelect();
 			err.AddListaErrores(database.GetError().GetLista());
-			return true;
+			if (!Utilidades.TieneElementos(filas)) {
+				err.SetCodigo("UsoCultivoPrecario-LoadUsoCultivoPrecario-2");
+				return false;
+			}
+			return LoadUsoCultivoPrecario(Utilidades.LeerArray(filas));
 
 		}
 		public bool LoadUsoCultivoPrecario(int? id){
