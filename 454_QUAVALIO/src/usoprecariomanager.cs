@@ -138,10 +138,12 @@ namespace QUAVALIO
 
             if (up.LoadUsoPrecario(id))
             {
-                up.DeleteUsoPrecario();
-                int? id_transaccion = up.GetNumTransaccion();
-                up.EjecutaTransaccion(id_transaccion);
-                return up;
+                if (up.DeleteUsoPrecario())
+                {
+                    int? id_transaccion = up.GetNumTransaccion();
+                    if (up.EjecutaTransaccion(id_transaccion))
+                        return up;
+                }
             }
             return up.GetError();
         }
@@ -361,8 +363,7 @@ namespace QUAVALIO
             {
                 uso.AddNumTransaccion();
                 uso.UpdateSuperficie(superficie);                
-                uso.EjecutaTransaccion(uso.GetNumTransaccion());
-                return true;
+                return uso.EjecutaTransaccion(uso.GetNumTransaccion());
             }
             
                 return false;
@@ -691,7 +692,7 @@ namespace QUAVALIO
 
         private object GetUsosPrecariosByLineaHidraulicaWithUsuarioAndCultivo(int idLinea, string usuario, int idCultivo)
         {
-            string from = "cultivo, secundario_toma, secundario_linea, punto_hidrante, rel_hidrante_parcela, uso_cultivo, rel_zona_regadio_cultivo";
+            string from = "cultivo, secundario_toma, secundario_linea, punto_hidrante, rel_hidrante_parcela, uso_cultivo, rel_estacion_cultivo";
             string where;
 
             where = "uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela "
