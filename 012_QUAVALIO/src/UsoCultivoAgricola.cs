@@ -103,12 +103,17 @@ namespace QUAVALIO
 			}
 			database.SetWhere(wheretmp);
 
-			// The load result is not checked here; database errors are copied into err and the
-			// method still returns true, so callers must inspect err.
-			LoadUsoCultivoAgricola(Utilidades.LeerArray(database.EjecutaSelect()));
+			// Database errors are copied into err, and the method returns whether a row was
+			// loaded.
+			ArrayList filas = database.EjecutaSelect();
 			err.AddListaErrores(database.GetError().GetLista());
+			if (!Utilidades.TieneElementos(filas))
+			{
+				err.SetCodigo("UsoCultivoAgricola-LoadUsoCultivoAgricola-2");
+				return false;
+			}
 
-			return true;
+			return LoadUsoCultivoAgricola(Utilidades.LeerArray(filas));
 		}
 			
 		/// <summary>
