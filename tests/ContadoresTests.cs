@@ -188,7 +188,7 @@ public class ContadoresTests
         using (var libro = new ExcelPackage(new FileInfo(Upload(fichero))))
         {
             var hoja = libro.Workbook.Worksheets.Add("Lecturas");
-            object[,] filas = { { "Hidrante", "", "Lectura" }, { bien, "", 150 }, { baja, "", 400 }, { "No" + bien, "", 10 }, { sinContador, "", 20 }, { bien, "", null }, { null, "", 30 } };
+            object[,] filas = { { "Hidrante", "", "Lectura" }, { bien, "", 120.5 }, { bien, "", 150 }, { baja, "", 400 }, { "No" + bien, "", 10 }, { sinContador, "", 20 }, { bien, "", null }, { null, "", 30 } };
             for (int f = 0; f < filas.GetLength(0); f++)
                 for (int col = 0; col < 3; col++) hoja.Cells[f + 1, col + 1].Value = filas[f, col];
             libro.Save();
@@ -199,6 +199,7 @@ public class ContadoresTests
         foreach (string fila in new[] { bien + " +Bien grabada", baja + " +Fallo al grabar", "No" + bien + " +No Existe", bien + " +No tiene", "Celda Sin Hidrante +No Existe" })
             Assert.Matches(fila, informe);
         Assert.DoesNotContain(sinContador, informe);
+        Assert.Matches(bien + " +Fallo al grabar", informe); // the reading with decimals, the rows after it still read
 
         File.Copy(Upload(fichero), Tmp(fichero));
         System.Threading.Thread.Sleep(1000); // the report's name has the second of its start
