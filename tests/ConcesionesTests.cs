@@ -223,6 +223,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
             T("ConcesionVerificada.VerificarBloqueConcesiones", "usuario_agua", r.Usuario.ToString(), "fecha_inicio_uso", "01/06/2046", "30/06/2046");
         Assert.Equal(new[] { 1L, 1L, 0L }, c.Select(x => (long)Db.Scalar("select count(*) from concesion_verificada where id_concesion = @p0", x)));
         Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_verificada_uso u join concesion_verificada v on v.id = u.id_concesion_verificada where v.id_concesion = @p0", c[0]));
+        // Listed by user and start date.
+        Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
     }
 
     [Fact]
