@@ -364,9 +364,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal("true", S("Cador.UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
         Assert.Contains(toma, S("Cador.GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
         Assert.Contains("650", S("Cador.GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
-        // The events the CADOR client records in sucesos, listed by type and date.
+        // The events the CADOR client records in sucesos, listed by type and date, and by request.
         Db.Scalar("insert into sucesos (descripcion, fecha, hora, peticion_a_cador, tipo) values (@p0, '2051-01-19', '10:00', @p1, 3)", "Enviada " + r.N, id);
         Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "3", "", "18/01/2051", "20/01/2051").Valores("Descripcion"));
+        Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "", id.ToString(), "", "").Valores("Descripcion"));
 
         // A concession's water (300 m3 from 08:00 to 14:00) is added to its intake's request for that day, and taken off again.
         int c = Concesion("10/02/2051", "10/02/2051", "", "08:00", "14:00");
