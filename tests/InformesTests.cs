@@ -241,6 +241,7 @@ public class InformesTests
         Assert.Contains(lugar + " 1 3,0000 2,5000 0,5000", superficie);
         Assert.Contains(suyo + " 1 1,0000 1,0000 0,0000", superficie);
         Assert.Contains("Mun " + Run + " | Paraje " + Run + " | 1 | 3 | 2.5 | 0.5", Xlsx(PM, "SuperficieComunidad", "paraje", "xls"));
+        Assert.Contains("Mun " + Run + " 007 ", Pdf(PM, "SuperficieComunidad", "poligono", "pdf"));
         // Parcels and uses by place, of Ana's water uses and of every owner.
         Assert.Contains("Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
         Assert.Contains("Paraje L" + Run + " Nº parcela1 Superficie de usos1 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
