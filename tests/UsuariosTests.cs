@@ -398,6 +398,8 @@ public class UsuariosTests
         Assert.Matches(apellido + @" Lopez\s+Ana\s+1\s+2,5000\s+2,0000", expediente);
         Assert.Contains(nif, expediente);
         Assert.Contains("119-003-00012-a", expediente);
+        // A member without plots gets a file with only its heading.
+        Assert.Contains("Expediente de Usuario Propietario", TextoPdf(E("GenerarPdf", "propietario", false, true, false, Usuario("Sin" + Sufijo()).ToString(), 0).Valor("return")));
 
         string etiquetas = TextoPdf(E("GenerarEtiquetasPdf", "propietario", "70", false, "todos", 0, id.ToString()).Valor("return"));
         Assert.Matches(apellido + @" Lopez Ana\s+Mayor 3\s+22520 Fraga", etiquetas);
