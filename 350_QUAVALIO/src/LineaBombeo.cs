@@ -202,6 +202,8 @@ namespace QUAVALIO {
 					
 					if (database.EjecutaInsert() == -1) {
 					    err.AddListaErrores(database.GetError().GetLista());
+					    DeleteLineaHidraulica();
+					    A_Id = null;
 					    return false; 
 					}
 					else {
