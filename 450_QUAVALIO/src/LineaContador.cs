@@ -71,6 +71,8 @@ namespace QUAVALIO
                     Correcto = (database.EjecutaInsert()!=-1);
                     if (!Correcto){
                         err.AddListaErrores(database.GetError().GetLista());
+                        DeleteLineaHidraulica();
+                        A_Id = null;
                         return false;
                     }
                     else{
