@@ -615,6 +615,7 @@ namespace QUAVALIO
 
 			private bool SaveIncidencias()
 		{
+			ListaIncidenciasFallados.Clear();
 			for(int i=0;i<ListaIncidencias.Count;i++)
 			{
 				IncidenciaContadorPuntoHidrante incidencia_contador_punto_hidrante=(IncidenciaContadorPuntoHidrante) ListaIncidencias[i];
@@ -627,8 +628,8 @@ namespace QUAVALIO
 				//Mantener los indices de las incidencias falladas
 				if(!result)
 				{
-					// Stores list indices, not ids. The failure lists are never cleared here, so a
-					// failure from an earlier save keeps later calls returning false.
+					// Stores list indices, not ids. The failure lists are cleared at the start of
+					// each save, so they only hold the failures of the latest save.
 					ListaIncidenciasFallados.Add(i);
 				}
 			}
@@ -643,6 +644,7 @@ namespace QUAVALIO
 
 		private bool SaveLecturas()
 		{
+			ListaLecturasFallados.Clear();
 			for(int i=0;i<ListaLecturas.Count;i++)
 			{
 				LecturaPuntoHidrante l=(LecturaPuntoHidrante) ListaLecturas[i];
