@@ -195,7 +195,11 @@ namespace QUAVALIO
            
             _logger.Debug("Antes de llamar a repartir consumo en usos de concesion");
             
-            concesion.repartirConsumoEnUsos(numtransaccion);
+            if (!concesion.repartirConsumoEnUsos(numtransaccion))
+            {
+                concesion.CancelaTransaccion(numtransaccion);
+                return false;
+            }
 
             concesion.EjecutaTransaccion(numtransaccion);
 
