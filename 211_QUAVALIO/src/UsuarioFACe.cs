@@ -229,7 +229,15 @@ namespace QUAVALIO
         #region GETOBJECTDATA
         protected UsuarioFACe(SerializationInfo info, StreamingContext context)
             : base()
-        {}
+        {
+            A_tipo = info.GetString("Tipo");
+            A_codigo = info.GetString("Codigo");
+            A_direccion = info.GetString("Direccion");
+            A_cp = info.GetString("CP");
+            A_poblacion = info.GetString("Poblacion");
+            A_provincia = info.GetString("Provincia");
+            A_codigopais = info.GetString("CodigoPais");
+        }
 
         /// <summary>
         /// Sobreescribimos el método de la interfaz ISerializable para indicar los atributos que deseamos serializar
