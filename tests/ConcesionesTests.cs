@@ -118,6 +118,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         int id = Peticion("10/03/2041", "11/03/2041");
         Assert.Equal(100m, D("select consumo_total from peticion where id = @p0 and fecha_inicio_uso = '2041-03-10'", id));
         Assert.Equal(2L, Db.Scalar("select count(*) from rel_peticion_uso where id_peticion = @p0", id));
+        // The uses a request can take at the hydrant, by its name and with no user code: each once, whoever else is a user.
+        Db.Scalar("insert into usuario (nombre, apellido1, apellido2, administracion, emitir_factura_electronica, esmoroso, servicio_riego, agua_cupo_mas, agua_cupo_menos, deuda, votos, votos_equiparados, votos_riego) "
+            + "values ('Otro', @p0, 'Gil', false, false, false, true, 0, 0, 0, 0, 0, 0)", "Otro" + r.N);
+        Assert.Equal(new[] { r.Uso1, r.Uso2 }, Filas(S("Uso.GetUsosPeticionByNombrePuntoHidranteAndCodigoUsuario", "H" + r.N, "usuario_agua", 0)).Select(f => int.Parse(f["id"])).OrderBy(u => u));
         // The last use takes what is left of the request's total (40), not the 45 it was given.
         int[] p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "12/03/2041", "12/03/2041", "", "12/03/2041", r.Ug));
         T("Peticion.SaveUsoPorPeticion", 0, 6.0, 60.0, r.Uso1, p[0], p[1]);
@@ -136,6 +140,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
     public void J57_RepetirPeticionYCalcularFechas()
     {
         Assert.Equal("01/03/2041,03/03/2041,05/03/2041,", R("Peticion.CalcularFechas", "01/03/2041", "05/03/2041", 2.0));
+        // A step of zero days gives no dates (and returns).
+        Assert.Equal("", R("Peticion.CalcularFechas", "01/03/2041", "05/03/2041", 0.0));
         Assert.Equal("22/03/2041", R("Peticion.CalcularFechaFin", "20/03/2041", "25/03/2041", "10/03/2041", "12/03/2041"));
         // Mondays and Wednesdays from Friday 1 to Sunday 10 March 2041 (a string[] argument).
         var web = new WebClient { Encoding = Encoding.UTF8 };
@@ -217,6 +223,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
             T("ConcesionVerificada.VerificarBloqueConcesiones", "usuario_agua", r.Usuario.ToString(), "fecha_inicio_uso", "01/06/2046", "30/06/2046");
         Assert.Equal(new[] { 1L, 1L, 0L }, c.Select(x => (long)Db.Scalar("select count(*) from concesion_verificada where id_concesion = @p0", x)));
         Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_verificada_uso u join concesion_verificada v on v.id = u.id_concesion_verificada where v.id_concesion = @p0", c[0]));
+        // Listed by user and start date.
+        Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
     }
 
     [Fact]
@@ -261,6 +269,18 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         int c = Id("select id from concesion where numero_vale = @p0 and consumo_concedido = 8000 and hora_inicio_uso = '08:00' and hora_fin_uso = '20:00'", "W1" + n);
         Assert.Equal(5333.33m, Rel(c, r.Uso1));
         Assert.Equal(2666.67m, Rel(c, r.Uso2));
+    }
+
+    // A voucher for a hydrant with no flow is counted as an error, and the import goes on.
+    [Fact]
+    public void J64_ValeDeHidranteSinCaudal()
+    {
+        string n = r.N, f = Path.Combine(Servidor.Raiz, "upload", "vales0" + n + ".xml");
+        S("PuntoHidrante.SavePuntoHidrante", 0.0, false, "h", Id("select id from secundario_linea where nombre = @p0", "T" + n), false, "Q" + n, "Q" + n, 1.0, 1.0, false, "normal", "manual", "08:00", "20:00");
+        File.WriteAllText(f, "<vales><vale><fecha>05/05/2053</fecha><tipo>100</tipo><numero>Q" + n + "</numero><nombre>Q" + n + "</nombre><codigousuario>" + r.Codigo
+            + "</codigousuario><pagado>1</pagado></vale></vales>");
+        try { Assert.Contains("Han dado error 1 vales", R("Concesion.ImportarValesWeb", Path.GetFileName(f))); }
+        finally { File.Delete(f); }
     }
 
     [Fact]
@@ -344,9 +364,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal("true", S("Cador.UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
         Assert.Contains(toma, S("Cador.GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
         Assert.Contains("650", S("Cador.GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
-        // The events the CADOR client records in sucesos, listed by type and date.
+        // The events the CADOR client records in sucesos, listed by type and date, and by request.
         Db.Scalar("insert into sucesos (descripcion, fecha, hora, peticion_a_cador, tipo) values (@p0, '2051-01-19', '10:00', @p1, 3)", "Enviada " + r.N, id);
         Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "3", "", "18/01/2051", "20/01/2051").Valores("Descripcion"));
+        Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "", id.ToString(), "", "").Valores("Descripcion"));
 
         // A concession's water (300 m3 from 08:00 to 14:00) is added to its intake's request for that day, and taken off again.
         int c = Concesion("10/02/2051", "10/02/2051", "", "08:00", "14:00");

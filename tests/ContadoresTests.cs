@@ -188,7 +188,7 @@ public class ContadoresTests
         using (var libro = new ExcelPackage(new FileInfo(Upload(fichero))))
         {
             var hoja = libro.Workbook.Worksheets.Add("Lecturas");
-            object[,] filas = { { "Hidrante", "", "Lectura" }, { bien, "", 150 }, { baja, "", 400 }, { "No" + bien, "", 10 }, { sinContador, "", 20 }, { bien, "", null }, { null, "", 30 } };
+            object[,] filas = { { "Hidrante", "", "Lectura" }, { bien, "", 120.5 }, { bien, "", 150 }, { baja, "", 400 }, { "No" + bien, "", 10 }, { sinContador, "", 20 }, { bien, "", null }, { null, "", 30 } };
             for (int f = 0; f < filas.GetLength(0); f++)
                 for (int col = 0; col < 3; col++) hoja.Cells[f + 1, col + 1].Value = filas[f, col];
             libro.Save();
@@ -199,6 +199,7 @@ public class ContadoresTests
         foreach (string fila in new[] { bien + " +Bien grabada", baja + " +Fallo al grabar", "No" + bien + " +No Existe", bien + " +No tiene", "Celda Sin Hidrante +No Existe" })
             Assert.Matches(fila, informe);
         Assert.DoesNotContain(sinContador, informe);
+        Assert.Matches(bien + " +Fallo al grabar", informe); // the reading with decimals, the rows after it still read
 
         File.Copy(Upload(fichero), Tmp(fichero));
         System.Threading.Thread.Sleep(1000); // the report's name has the second of its start
@@ -278,6 +279,12 @@ public class ContadoresTests
         Assert.Equal(new[] { 60.0 }, Consumos(unico));
         Assert.Equal("false", Ret(PH, "SetConsumosBySuperficie", Hidrante(toma, true).ToString(), "01/03/2003"));
         Assert.Equal("false", Ret(PH, "SetConsumosAutomatico", h2.ToString(), "01/01/2003"));
+        // A use's share deleted: its own row goes, the meter's total stays.
+        int suyo = Id("select id from consumo_uso_contador where id_uso = @p0", unico);
+        int totalUnico = Id("select id_consumo_total_lecturas_contador from consumo_uso_contador where id = @p0", suyo);
+        Assert.Equal("true", Ret("ConsumoUsoContadorManager", "DeleteConsumoUsoContador", suyo));
+        Assert.Empty(Consumos(unico));
+        Assert.Equal(1, Id("select count(*) from consumo_total_lecturas_contador where id = @p0", totalUnico));
     }
 
     // Job 50: incidents of a hydrant meter and of an intake meter: saved (name, description and
@@ -375,6 +382,30 @@ public class ContadoresTests
         Assert.Equal("false", Ret(ST, "GenerarConsumos", toma.ToString(), "01/12/2003", "01/02/2004"));
     }
 
+    // Job 52 with a hydrant whose uses are all agricultural beside one with an urban use too: the
+    // first keeps its reading, the other takes the intake's whole volume, by area and by crop.
+    [Fact]
+    public void J52_HidranteSoloAgricola()
+    {
+        int toma = Toma();
+        int ct = int.Parse(Soap.Call(CT, "SaveContadorToma", true, "", "01/12/2005", toma, false).Valor("Id"));
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/01/2006", "1000");
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/02/2006", "1600");
+        Soap.Call(LT, "SaveLecturaToma", ct, "01/03/2006", "2050");
+        int h = Hidrante(toma, false), a = Hidrante(toma, false);
+        int ch = Contador(h, "01/12/2005"), ca = Contador(a, "01/12/2005");
+        Lectura(ch, "01/01/2006", 50);
+        Lectura(ca, "01/01/2006", 10);
+        Cultivo(Uso(h, "uso_agricola", 2, "Agrícola", false), 300, "2006-01-15");
+        Uso(h, "uso_urbano", 1, "Urbano", false);
+        Uso(a, "uso_agricola", 3, "Agrícola", false);
+
+        Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesBySuperficie", toma.ToString(), "01/01/2006", "01/02/2006"));
+        Assert.Equal("true", Ret(ST, "GenerarLecturasVitualesByCultivo", toma.ToString(), "01/02/2006", "01/03/2006"));
+        Assert.Equal(new double[] { 50, 650, 1100 }, Lecturas(ch));
+        Assert.Equal(new double[] { 10, 10, 10 }, Lecturas(ca));
+    }
+
     // Job 53: a consumption total saved, corrected, loaded and deleted; a total needs an amount.
     [Fact]
     public void J53_EditConsumptionTotal()
@@ -442,6 +473,8 @@ public class ContadoresTests
         var todas = Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "todas", false, false, false, false));
         Assert.Contains(todas, f => f.Take(5).SequenceEqual(new[] { nombre, "01/02/2005", "100", "01/03/2005", "400" }));
         Assert.Contains(Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "ultima", false, true, false, false)), f => f[0] == nombre && f[1] == "400");
+        // Every reading with the crops option: the history has no crop columns to fill.
+        Assert.Contains(Filas(Ret("InformeLecturasManager", "ExportarLecturasXLS", "todas", true, false, false, false)), f => f.Take(3).SequenceEqual(new[] { nombre, "01/02/2005", "100" }));
 
         Assert.Matches(nombre + @"\s+\S+\s+01/02/2005.*100\s+01/03/2005.*400\s+300", TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", h, 1)));
         Assert.Contains(nombre, TextoPdf(Ret("InformeGestorConsumoUsoManager", "GenerarPdf", linea, 2)));
@@ -452,5 +485,10 @@ public class ContadoresTests
         Assert.Equal(new[] { nombre, "Agrícola", "", "1", "100", "01/02/2005", "400", "01/03/2005", "100", "100" }, usos[2]);
         var cultivos = Filas(Ret(ICC, "InformeExcelConsumoCultivosTotales", "01/01/2005", "31/12/2005", unidad, "hidrante", "01/01/2005"));
         Assert.Equal(new[] { "no cultivo", "3", "300", "100" }, cultivos[1]);
+        // A second period sharing the same volumes adds to each use's consumption.
+        Lectura(c, "01/04/2005", 700);
+        Ret(PH, "SetConsumosBySuperficie", h.ToString(), "01/04/2005");
+        var dos = Filas(Ret(ICC, "InformeExcelHidranteConsumoCultivos", "01/01/2005", "31/12/2005", unidad, "hidrante", false, "01/01/2005"));
+        Assert.Equal(new[] { "1 200", "2 400" }, dos.Skip(1).Select(f => f[3] + " " + f[8]).OrderBy(v => v));
     }
 }

@@ -222,6 +222,8 @@ public class InformesTests
     {
         Assert.Matches(@"(?s)encima del cupo.*" + AnaGil + ".*próximos al cupo", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 200, 50, "nombre", DeAna));
         Assert.Matches(@"(?s)próximos al cupo.*" + AnaGil + ".*\nCupos", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", DeAna));
+        // Near the quota but not past it: not listed above it as well.
+        Assert.DoesNotMatch(@"(?s)encima del cupo.*" + AnaGil + ".*próximos al cupo", Pdf(CM, "InformeCupos", "agua", D(1, 1), D(31, 12), 1000, 50, "nombre", DeAna));
     }
 
     // Job 96: parcel, owner and area reports. Luis's parcel (1 ha, no hydrant) has its use
@@ -239,6 +241,7 @@ public class InformesTests
         Assert.Contains(lugar + " 1 3,0000 2,5000 0,5000", superficie);
         Assert.Contains(suyo + " 1 1,0000 1,0000 0,0000", superficie);
         Assert.Contains("Mun " + Run + " | Paraje " + Run + " | 1 | 3 | 2.5 | 0.5", Xlsx(PM, "SuperficieComunidad", "paraje", "xls"));
+        Assert.Contains("Mun " + Run + " 007 ", Pdf(PM, "SuperficieComunidad", "poligono", "pdf"));
         // Parcels and uses by place, of Ana's water uses and of every owner.
         Assert.Contains("Lopez" + Run + " Gil, 007 00012 0a 3 2,5", Pdf(PM, "GenerarPdf", Ana.ToString(), "agua"));
         Assert.Contains("Paraje L" + Run + " Nº parcela1 Superficie de usos1 Ha", Pdf("InformeParajeParcelasUsosManager", "GenerarPdf", "", "propietario"));
@@ -248,6 +251,8 @@ public class InformesTests
         string propietarios = Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", ambos);
         Assert.Contains(AnaGil + " Nº de Sup. catastral 3,0000 Sup. riego 2,5000 Sup. precario 0,5000", propietarios);
         Assert.Contains(suyo + " 007 00013 0a 1,0000 1,0000 0,0000", propietarios);
+        // An owner without parcels gets a report with no rows, not a fault.
+        Assert.DoesNotContain(AnaGil, Pdf(PM, "GenerarPropietariosParcelasPdf", "paraje", Usuario("Sin", "Parcelas" + Run).ToString()));
         string gil = "Lopez" + Run + " Gil | Ana";
         Assert.Contains(" | Paraje " + Run + " |  | " + Ana + " | " + gil + " | Agrícola | " + gil, Xlsx(PM, "GenerarXlsParcelas", "usuario_agua", true, "parcela.id = " + Parcela));
         Assert.Contains("Mun L" + Run + " | 007 | 00013 | 0a | 1 | Agrícola | " + DateTime.Today.ToString("dd/MM/yyyy") + " | 1 | " + luisa, Xlsx(PM, "GenerarXlsUsosInactivos"));
@@ -256,6 +261,8 @@ public class InformesTests
         string superficies = Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", ambos, "paraje", true, true, true, 0);
         Assert.Contains(Ana + " | " + AnaGil + " |  | Paraje " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run, superficies);
         Assert.Contains(luis + " | " + luisa + " |  | Paraje L" + Run + " | 1 | 1 | 0 |", superficies);
+        Assert.Contains(Ana + " | " + AnaGil + " |  | Mun " + Run + " | 3 | 2.5 | 0.5 |  | 1 | Mayor 1 | 46001 | Mun " + Run + " | Prov " + Run,
+            Xlsx(EU, "GenerarUsuariosSuperficiesXls", "propietario", ambos, "municipio", true, true, true, 0));
         Assert.Contains(UG + " " + L + " 2,5000 0,5000", Pdf(EU, "GenerarHasUsuarioLineaPdf", "usuario_agua", Ana.ToString(), true, true));
         Assert.Contains(L + " | " + AnaGil + " | 2.5 | 0.5", Xlsx(EU, "GenerarHasUsuarioLineaXLS", "usuario_agua", Ana.ToString()));
         Assert.Contains(L + " " + H + " 2,5000", Pdf(EU, "GenerarHasUsuarioLineaDemandaPdf", "usuario_agua", Ana.ToString()));
@@ -293,13 +300,13 @@ public class InformesTests
     }
 
     // Job 98: the management indicators and the GIS query, read before and after Eva's parcel
-    // (about 1 ha of crop 1 with a 100 m3 request and 300 m3 metered) adds to them.
+    // (2.5 ha of crop 1, as Ana's, with a 100 m3 request and 300 m3 metered) adds to them.
     [Fact]
     public void J98_IndicadoresYConsultaSig()
     {
         var antes = Indicadores();
-        // An area of its own: the crop indicator adds up distinct areas.
-        double sup = 1 + new Random().Next(1, 9999) / 10000.0;
+        // The same area as Ana's use of the same crop: each use's area counts.
+        double sup = 2.5;
         int eva = Usuario("Eva", "Ruiz" + Run), p = NuevaParcela(eva, "14", sup, 0, false, "E" + Run);
         int uso = Id("select id from uso where id_parcela = @p0", p);
         Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", uso.ToString(), "1", D(15, 4));

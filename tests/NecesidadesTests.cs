@@ -152,14 +152,15 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(1.1, Num("select kc6 from kc_mes where id_uso_cultivo = @p0", sembrado));
     }
 
-    // Job 99 rules: a station needs its coordinates and a name that fits; one Kc table per crop and
-    // station, and the station must exist; a type's name is new; a Kc fits its size and the FAO Kc
-    // need their sown crop.
+    // Job 99 rules: a station needs its coordinates and a name that fits, not a code; one Kc table
+    // per crop and station, and the station must exist; a type's name is new; a Kc fits its size
+    // and the FAO Kc need their sown crop.
     [Fact]
     public void J99_Rules()
     {
         Assert.Equal("false", Estacion("Sin latitud " + Run, null).Valor("return"));
         Assert.Equal("false", Estacion(new string('x', 101), 41.5).Valor("return"));
+        Assert.Equal("true", Soap.Call("EstacionManager", "SaveEstacion", "Sin codigo " + Run, null, 41.5, -1.25, 318.5).Valor("return"));
         Assert.Equal(0, Id("select count(*) from estacion where nombre like @p0", "Sin latitud " + Run));
 
         Estacion("Repetida " + Run, 41.5);
@@ -192,6 +193,8 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
             Db.Scalar("insert into clima_diario (fecha, id_estacion) values (@p0, 1)", hoy.AddDays(-3));
         Assert.Equal("true", Soap.Call("DescargaDatosManager", "iniciarDescarga").Valor("return"));
         Assert.Equal(3, Id("select count(*) from clima_diario where fecha > @p0 and id_estacion = 1", hoy.AddDays(-3)));
+        // Run again with the data already current, it has nothing to add and still succeeds.
+        Assert.Equal("true", Soap.Call("DescargaDatosManager", "iniciarDescarga").Valor("return"));
         double[] mes = { 0.8, 1.5, 2.6, 3.5, 4.6, 5.8, 6.5, 5.7, 4.0, 2.4, 1.2, 0.7 };
         Assert.Equal(mes[hoy.Month - 1], Num("select et0 from clima_diario where fecha = @p0 and dia_juliano = @p1", hoy, hoy.DayOfYear));
 
@@ -206,8 +209,8 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
     // day: the station's climate is downloaded from SIAR into the SQLite file when it has none for the
     // period ('.' decimals read in the server's es-ES culture), the 12 monthly running totals and the
     // use's totals (needs per area) are written back and read through the uses; a provisional use
-    // gets its own rows, computed again from the days already in the file; a season that runs past
-    // the leaf fall.
+    // gets its own rows, read back too, computed again from the days already in the file; a season
+    // that runs past the leaf fall.
     [Fact]
     public void J100_S4_WaterNeedsOfACrop()
     {
@@ -245,8 +248,13 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         for (int vez = 0; vez < 2; vez++)
             Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
+        Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), Soap.Call("UsoCultivoManager", "GetListaMesNH", precario, "Precario").Valores("IdMesNH"));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
+        // A file holding only part of the period (June gone) gets the missing days from SIAR, each day once.
+        Sqlite("delete from anyo_disponible where id_estacion = 1 and fecha >= '2023-06-01'");
+        Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
+        Assert.Equal("91", Sqlite("select count(*) from anyo_disponible where id_estacion = 1"));
         Sqlite("delete from anyo_disponible where id_estacion = 1");
 
         // A season to 30 September goes on past the leaf-fall day (Kc 0 from it): September's running

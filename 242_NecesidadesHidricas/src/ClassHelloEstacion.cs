@@ -4,6 +4,7 @@ using System;
 using System.Net;// https://docs.microsoft.com/en-us/dotnet/api/system.net.webrequest?view=netframework-4.7.2
 using System.IO;
 using System.Data.SQLite;
+using System.Globalization;
 
 
 namespace NecesidadesHidricas
@@ -72,6 +73,11 @@ namespace NecesidadesHidricas
                 {
                     String fechaAux = dia["fecha"].ToString();
                     _logger.Info("entro en grabar datos en bd La fecha es " + fechaAux);
+                    // A day the file already holds for this station is not stored again.
+                    if (bd.GetDatosMeteorologicos_BD(idEstacion, fechaAux, fechaAux).Count > 0)
+                    {
+                        continue;
+                    }
                     // transformamos fecha que es texto y lo tenemos que convertir 
                     DateTime fechaDateTime = DateTime.Parse(fechaAux);
                     //  Pregutamos si dia es dia con 29 de febrero, ummm....
@@ -96,9 +102,9 @@ namespace NecesidadesHidricas
 
                 try
                 {
-// The decimal point is swapped for a comma, so Double.Parse with the current culture only reads
-// "12.5" as 12.5 when that culture uses a comma as its decimal separator.
-temperatura = bd.setTemperatura(Double.Parse(dia["temp media"].ToString().Replace('.', ',')));
+// A decimal comma is swapped for a point and Double.Parse uses the invariant culture, so
+// "12.5" reads as 12.5 whatever the current culture is.
+temperatura = bd.setTemperatura(Double.Parse(dia["temp media"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Temperatura media es " + dia["temp media"].ToString());
                 }
                 catch
@@ -109,7 +115,7 @@ _logger.Info("Temperatura media es " + dia["temp media"].ToString());
 
                 try
                 {
-precipitacion = bd.setPrecipitacion(Double.Parse(dia["precipitacion"].ToString().Replace('.', ',')));
+precipitacion = bd.setPrecipitacion(Double.Parse(dia["precipitacion"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Precipitacion " + dia["precipitacion"].ToString());
                 }
                 catch
@@ -120,7 +126,7 @@ _logger.Info("Precipitacion " + dia["precipitacion"].ToString());
 
                 try
                 {
-et = bd.setEt0(Double.Parse(dia["etpmon"].ToString().Replace('.', ',')));
+et = bd.setEt0(Double.Parse(dia["etpmon"].ToString().Replace(',', '.'), CultureInfo.InvariantCulture));
 _logger.Info("Et 0  " + dia["etpmon"].ToString());
                 }
                 catch

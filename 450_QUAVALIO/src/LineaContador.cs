@@ -71,6 +71,8 @@ namespace QUAVALIO
                     Correcto = (database.EjecutaInsert()!=-1);
                     if (!Correcto){
                         err.AddListaErrores(database.GetError().GetLista());
+                        DeleteLineaHidraulica();
+                        A_Id = null;
                         return false;
                     }
                     else{
@@ -98,9 +100,9 @@ namespace QUAVALIO
             database.SetSelect("id_linea");
             database.SetFrom("linea_contador", "", "");
             database.SetWhere(where);
-            LoadLineaContador(Utilidades.LeerArray(database.EjecutaSelect()));
+            bool Correcto = LoadLineaContador(Utilidades.LeerArray(database.EjecutaSelect()));
             err.AddListaErrores(database.GetError().GetLista());
-            return true;        
+            return Correcto;        
         }
 
         /// <summary>
