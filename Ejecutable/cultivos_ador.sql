@@ -1,4 +1,4 @@
--- SQLite file of the NecesidadesHidricas library (242_NecesidadesHidricas, ClassBD_SQLITE):
+-- SQLite file of the NecesidadesHidricas library (NecesidadesHidricas, ClassBD_SQLITE):
 -- built into Ejecutable/cultivos_ador.db by the build (NecesidadesHidricas.csproj).
 -- estacion: the SIAR stations, id_provincia/id_estacion as SIAR numbers them, id_ador the
 -- station's id in ADOR; variedad: the crops (those of id_tipo_calculo 4 are listed);

@@ -13,7 +13,7 @@ using ICSharpCode.SharpZipLib.Zip;
 using NotifyIcon2CS;
 using Xunit;
 
-// Job S2: the tray program (256_NotifyIcon2CS). Each test gives it its own install folder: bin/ as working folder,
+// Job S2: the tray program (NotifyIcon2CS). Each test gives it its own install folder: bin/ as working folder,
 // Ejecutable/conf_default.xml at version 2.0.0 pointing at the update stand-in (a static HTTP server over www/, started
 // here on a free port). The server it starts and stops is the real one (bin/Servidor.exe, through the service stand-in).
 public class TrayTests : IDisposable

@@ -1,5 +1,5 @@
 // Stand-in for the FirmaXadesNet library (XAdES signing of XML files; its NuGet package is not
-// served here). Only what 396_QUAVALIO/src/Factura.cs (FirmarFacturaElectronica) calls: an
+// served here). Only what QUAVALIO/Factura.cs (FirmarFacturaElectronica) calls: an
 // enveloped XML signature made with System.Security.Cryptography.Xml and the signer's private key
 // (RSA-SHA256, reference URI "" with the enveloped transform, KeyInfo with the X509 certificate),
 // carrying a XAdES QualifyingProperties object with the signing time, the signing certificate's

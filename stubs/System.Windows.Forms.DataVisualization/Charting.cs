@@ -1,6 +1,6 @@
 // Stand-in for .NET Framework's System.Windows.Forms.DataVisualization.Charting (the WinForms
 // chart control). Mono ships that assembly, but its Chart is a WinForms control that needs an X
-// display, and its ChartArea leaves AxisX/AxisY null, so GraficoFactura (030_QUAVALIO) can't draw
+// display, and its ChartArea leaves AxisX/AxisY null, so GraficoFactura (QUAVALIO/GraficoFactura.cs) can't draw
 // there. This keeps only the members GraficoFactura uses and draws a column chart with
 // System.Drawing (libgdiplus, no display needed): one bar per point, in the point's colour, its
 // value over it when asked, the category under it, and the axes' titles.

@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Stand-in for the weather-station SOAP service "HelloRegante" that DescargaDatosManager downloads
-# daily weather from (client proxy 005_QUAVALIO/src/HelloRegante.cs, address in
+# daily weather from (client proxy QUAVALIO/HelloRegante.cs, address in
 # Ejecutable/HelloRegante_conf.xml). SOAP 1.1 document/literal: POST, SOAPAction
 # "http://tempuri.org/hello", body <hello xmlns="http://tempuri.org/"> with <idEstacion>,
 # <fechaIni>, <fechaFin> (yyyy-MM-dd, both included); the answer

@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Stand-in for the Hidroconta telemetry REST service that HidrocontaManager.getDatosHidrantes
-# (354_QUAVALIO/src/HidrocontaManager.cs) reads: GET <url>hydrants/<name>/status?username=U&password=P
+# (QUAVALIO/HidrocontaManager.cs) reads: GET <url>hydrants/<name>/status?username=U&password=P
 # answers {"globalCounter": "<m3>", "flow": "<l/s>"} (strings, '.' decimals) for each hydrant it holds.
 # What it holds: the hydrants of a JSON data file {"user": U, "password": P, "hydrants": {name: {...}}}
 # (optional 3rd argument), plus what a client posts: POST /hydrants/<name> with {"globalCounter": n,

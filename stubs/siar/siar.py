@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
 # Stand-in for the SIAR climate exporter (exportador2.cgi) that the NecesidadesHidricas library
-# (242_NecesidadesHidricas/src/Datos.cs, ClassHelloEstacion.leerPaginaWeb) downloads a station's
+# (NecesidadesHidricas/Datos.cs, ClassHelloEstacion.leerPaginaWeb) downloads a station's
 # daily climate from when its SQLite file has none: GET <url>&P=<province>&E=<station>&I=<from>&F=<to>&json=true
 # (dates dd/MM/yyyy, both included) answers a JSON array with one object per day:
 # {"fecha": "dd/MM/yyyy", "temp media": "12.5", "precipitacion": "1.2", "etpmon": "3.45"} (texts, '.' decimals).
