@@ -223,9 +223,9 @@ namespace NotifyIcon2CS
 									fz.ExtractZip(path, @"..", null);									
 									System.IO.File.Delete(path);
 							  }
-							  catch (Exception vai)
+							  catch (Exception ex)
 							  {
-									MessageBox.Show("Error unzipping the update " + vai.Message);
+									MessageBox.Show("Error unzipping the update " + ex.Message);
 							  }
 							  			_logger.Info("Fetching Db update file");
 							  			remote = servidor + "update-sql.pl";				  			
@@ -267,11 +267,11 @@ namespace NotifyIcon2CS
 					} // if nota
 				} // if rversions
 			}
-			catch (Exception vai)
+			catch (Exception ex)
 			{
-				_logger.Info("Error: " + vai.Message.ToString());
+				_logger.Info("Error: " + ex.Message.ToString());
 				if (state != null){
-					MessageBox.Show("Error: " + vai.Message.ToString(), "Notificador de Ador2 Server", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
+					MessageBox.Show("Error: " + ex.Message.ToString(), "Notificador de Ador2 Server", MessageBoxButtons.OK, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1, MessageBoxOptions.ServiceNotification);
 				}
 			}
 		}

@@ -82,11 +82,11 @@ namespace QUAVALIO
 
             int position2 = ruta.LastIndexOf(System.IO.Path.DirectorySeparatorChar, posicion - 1);
 
-            string pino = ruta.Substring(0, position2);
+            string rutaRaiz = ruta.Substring(0, position2);
 
             System.String nombreProcedencia;
 
-            nombreProcedencia = pino + @"\Librerias\" ;
+            nombreProcedencia = rutaRaiz + @"\Librerias\" ;
 
             
             _logger.Info("Constructor Lista Antes Cargar Assembly");

@@ -597,10 +597,10 @@ namespace QUAVALIO
 						// so no use is counted twice.
 						if (!usos)
 							{
-							string yeah = row_rsQuery["tipouso"].ToString();
+							string tipoUso = row_rsQuery["tipouso"].ToString();
 							double superficieUso=0;
 							
-							switch(yeah)
+							switch(tipoUso)
 								{
 								case "Agrícola":
 									superficieUso = System.Double.Parse(row_rsQuery["sum_uso_agricola_superficie"].ToString());
@@ -653,10 +653,10 @@ namespace QUAVALIO
 
 					if (!usos)
 						{
-						string yeah = row_rsQuery["tipouso"].ToString();
+						string tipoUso = row_rsQuery["tipouso"].ToString();
 						double superficieUso=0;
 								
-						switch(yeah)
+						switch(tipoUso)
 							{
 							case "Agrícola":
 								superficieUso = System.Double.Parse(row_rsQuery["sum_uso_agricola_superficie"].ToString());
@@ -685,10 +685,10 @@ namespace QUAVALIO
 				// precarious totals.
 				if (usos && (idParcelaProcesada == idParcelaActual))
 					{
-						string yeah = row_rsQuery["tipouso"].ToString();
+						string tipoUso = row_rsQuery["tipouso"].ToString();
 						double superficieUso=0;
 								
-						switch(yeah)
+						switch(tipoUso)
 							{
 							case "Agrícola":
 								superficieUso = System.Double.Parse(row_rsQuery["sum_uso_agricola_superficie"].ToString());
@@ -728,7 +728,7 @@ namespace QUAVALIO
 					string Arrendatario_PagadorAguaGastos = nombreUserArrendatario+"\n"+nombreUserAgua+"\n"+nombreUserGastos;
 
 					ArrayList rowTablaIncorporarPropietario = new ArrayList();
-					rowTablaIncorporarPropietario.Add(pdf_documento.CrearDatosCelda(yeah+" ",superficieUso.ToString("#,0.0000",cultura),1,true));
+					rowTablaIncorporarPropietario.Add(pdf_documento.CrearDatosCelda(tipoUso+" ",superficieUso.ToString("#,0.0000",cultura),1,true));
 					rowTablaIncorporarPropietario.Add(pdf_documento.CrearDatosCelda(cabeceraArrendatarioPagador, "",1,true));
 					rowTablaIncorporarPropietario.Add(pdf_documento.CrearDatosCelda("", Arrendatario_PagadorAguaGastos,4,false));
 					

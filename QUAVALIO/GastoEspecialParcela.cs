@@ -237,12 +237,12 @@ namespace QUAVALIO
             {
                 return new GastoAplicacionParcela[0];
             }
-            GastoAplicacionParcela[] varsacion = new GastoAplicacionParcela[this.listaGastosAplicacionParcela.Count];
+            GastoAplicacionParcela[] gastosAplicacionParcela = new GastoAplicacionParcela[this.listaGastosAplicacionParcela.Count];
             for(int i=0;i<listaGastosAplicacionParcela.Count;++i)
             {
-                varsacion[i] = (GastoAplicacionParcela) this.listaGastosAplicacionParcela[i];
+                gastosAplicacionParcela[i] = (GastoAplicacionParcela) this.listaGastosAplicacionParcela[i];
             }
-            return varsacion;
+            return gastosAplicacionParcela;
                 
         }
 

@@ -29,19 +29,19 @@ namespace QUAVALIO
         public Banco[] LoadBancos()
         {
             // Starts empty so that no rows returns a zero-length array.
-            Banco[] armad = new Banco[0];
+            Banco[] bancos = new Banco[0];
 
             try
             {
                 object[] obj_result = const_lista.GetLista();
                 if (obj_result.Length > 0)
                 {
-                    armad = new Banco[obj_result.Length];
+                    bancos = new Banco[obj_result.Length];
                     for (int i = 0; i < obj_result.Length; i++)
                     {
                         // Each row must be a Banco, or the cast throws and the method returns
                         // null.
-                        armad[i] = (Banco)obj_result[i];                      
+                        bancos[i] = (Banco)obj_result[i];                      
                     }
                     
                 }
@@ -54,7 +54,7 @@ namespace QUAVALIO
                 return (null);
             }
 
-            return (armad);
+            return (bancos);
         }
     }
 }

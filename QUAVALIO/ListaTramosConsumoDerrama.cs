@@ -18,7 +18,7 @@ namespace QUAVALIO
 	   	/// </summary>
 	   	public TramoConsumoDerrama[] LoadTramoConsumoDerrama()
       		{
-	    		TramoConsumoDerrama[] mixta= new TramoConsumoDerrama[0];;
+	    		TramoConsumoDerrama[] tramos= new TramoConsumoDerrama[0];;
       		    object[]    res= new object[0];
       			int         i;
       		    try
@@ -32,10 +32,10 @@ namespace QUAVALIO
 		    }
 		    if (res.Length>0)
 		    {
-		        mixta= new TramoConsumoDerrama[res.Length];
+		        tramos= new TramoConsumoDerrama[res.Length];
 		        for(i=0;i<res.Length;i++)
-				    mixta[i]= (TramoConsumoDerrama) res[i];
-				return mixta;
+				    tramos[i]= (TramoConsumoDerrama) res[i];
+				return tramos;
 		    }
 		    else 
 		    {

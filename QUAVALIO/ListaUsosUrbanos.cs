@@ -25,7 +25,7 @@ namespace QUAVALIO
 		
 		public   UsoUrbano[]  LoadUsoUrbano()
 		{
-			UsoUrbano[] livbcv = new UsoUrbano[0];
+			UsoUrbano[] usosUrbanos = new UsoUrbano[0];
 			Object[] ol;      
 			try
 			{
@@ -41,11 +41,11 @@ namespace QUAVALIO
 			// GetLista throws, after setting the error code.
 			if (ol.Length>0)
 			{
-				livbcv = new UsoUrbano[ol.Length];
+				usosUrbanos = new UsoUrbano[ol.Length];
 				for ( int veces = 0; veces < ol.Length; veces++ )
-					livbcv[veces] = (UsoUrbano) ol[veces];
+					usosUrbanos[veces] = (UsoUrbano) ol[veces];
 			}
-			return livbcv;
+			return usosUrbanos;
 		}
 		
 	}

@@ -608,12 +608,12 @@ namespace QUAVALIO
 						
 					}
 					
-					MaterialElementoRed mator = st.GetMaterialElementoRed();
+					MaterialElementoRed material = st.GetMaterialElementoRed();
 					
-					if (mator != null)
+					if (material != null)
 					{
-						A_IdMaterialSecundarioLinea = mator.GetId();
-						A_MaterialSecundarioLinea = mator.GetNombre();
+						A_IdMaterialSecundarioLinea = material.GetId();
+						A_MaterialSecundarioLinea = material.GetNombre();
 					}
 										
 				}
