@@ -24,7 +24,7 @@ namespace QUAVALIO
     public Object GetComunidadesDesplegables()
     {
       QUAVALIO.ListaBaseComunidades lbc = new QUAVALIO.ListaBaseComunidades();
-      ((QUAVALIO.ListaPadre)lbc).SetWhere("");
+      lbc.SetWhere("");
       // The list is returned as Object, so remoting clients must cast it back to ArrayList.
       System.Collections.ArrayList col_Comunidades = lbc.LoadBaseComunidadesDesplegable("");
       return col_Comunidades;

@@ -126,7 +126,7 @@ namespace QUAVALIO {
 			}
 			// Reached on load or save failure, so callers must check whether the result is a KcFao
 			// or an error.
-			return ((CapaNegocioBase)kcFao).GetError();
+			return kcFao.GetError();
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace QUAVALIO
 				// Any exception from the list builder is swallowed here, so callers only see null
 				// plus error code -1; a failed cast of the builder's result to object[] ends up
 				// here too.
-				list = (object[])const_lista.GetLista();
+				list = const_lista.GetLista();
 			}
 			catch
 			{

@@ -35,7 +35,7 @@ namespace QUAVALIO
 			{
 				// The cast fails if GetLista returns anything but an object array, and that
 				// failure is caught below like a query error.
-				Lretobj=(object[])const_lista.GetLista();
+				Lretobj=const_lista.GetLista();
 			}
 			catch
 			{

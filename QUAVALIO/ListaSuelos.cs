@@ -19,7 +19,7 @@ namespace QUAVALIO{
             {
             	// The cast needs GetLista to hand back an object array; any other result or a
             	// thrown error lands in the catch.
-            	lista = (object[])const_lista.GetLista();
+            	lista = const_lista.GetLista();
             }
             catch{
                 // On failure the error code is recorded and null is returned, unlike the empty

@@ -43,7 +43,7 @@ namespace QUAVALIO
 			try
 			{
                 _logger.Info("Get Lista de usos Agricolas");
-				lista=(object[])const_lista.GetLista();
+				lista=const_lista.GetLista();
                 _logger.Info("He vuelto de Get Lista Bien");
 			}
 			catch
@@ -87,7 +87,7 @@ namespace QUAVALIO
             try
             {
                 _logger.Info("Get Lista de usos Agricolas");
-                lista = (object[])const_lista.GetLista();
+                lista = const_lista.GetLista();
                 _logger.Info("He vuelto de Get Lista Bien");
             }
             catch
