@@ -2705,14 +2705,12 @@ namespace QUAVALIO
                 else 
                 {
                     _logger.Debug("SE ASIGNA A NULL EL VECTOR USUARIOS");
-                    Usuario[] datos = null;
-                    return datos;
+                    return null;
                 }
             }
             else
             {
-                Usuario[] datos = null;
-                return datos;
+                return null;
             }
         }
 

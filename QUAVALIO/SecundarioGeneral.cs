@@ -29,8 +29,7 @@ namespace QUAVALIO
 
 		public string GetDescripcion()
 		{
-			string mirror_descripcion = A_descripcion;
-			return mirror_descripcion;
+			return A_descripcion;
 		}
 
 		public bool SetDescripcion(string descripcion)
