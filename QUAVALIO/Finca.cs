@@ -110,7 +110,7 @@ namespace QUAVALIO {
 
 		private bool SeleccionarFila(ArrayList lista_query) {
 			try {
-				if (lista_query.Count == 1) { //si nos traemos mas de 1 fila da error
+				if (lista_query.Count == filas_seleccionadas) { //si nos traemos mas de 1 fila da error
 					Hashtable tabla_hash;
 					//cojemos la fila en un hash cuyas keys son nombres de columnas
 					tabla_hash = Utilidades.LeerArray(lista_query);

@@ -123,7 +123,7 @@ namespace QUAVALIO{
 		/// </summary>
 		private bool SeleccionarFila(ArrayList lista_query){
 			try{
-				if (lista_query.Count == 1) {
+				if (lista_query.Count == filas_seleccionadas) {
 					Hashtable hash_valores = new Hashtable ();
 					hash_valores = Utilidades.LeerArray (lista_query);
 					if (EscribirAtributos (hash_valores)) {					

@@ -115,7 +115,7 @@ namespace QUAVALIO
                 Hashtable hash_valores;
 
                 //ERROR EN LA CONSULTA
-                if (lista_query.Count != 1)
+                if (lista_query.Count != filas_seleccionadas)
                 {
                     return false;
                 }

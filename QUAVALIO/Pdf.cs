@@ -291,13 +291,13 @@ namespace QUAVALIO
 
         public iTextSharp.text.Font GetFontNormal()
         {
-            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, 0, new iTextSharp.text.BaseColor(0, 0, 0));
+            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, iTextSharp.text.Font.NORMAL, new iTextSharp.text.BaseColor(0, 0, 0));
 
             return fuente;
         }
         public iTextSharp.text.Font GetFontNormalBold()
         {
-            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, 1, new iTextSharp.text.BaseColor(0, 0, 0));
+            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, iTextSharp.text.Font.BOLD, new iTextSharp.text.BaseColor(0, 0, 0));
             return fuente;
         }
 
@@ -844,8 +844,8 @@ namespace QUAVALIO
             esTabla = false;
             //Creo Fuentes para el pdf
             _logger.Debug("Bucle que recorre la lista de Celdas");
-            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, 0, new iTextSharp.text.BaseColor(0, 0, 0));
-            iTextSharp.text.Font fuente_negrita = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, 1, new iTextSharp.text.BaseColor(0, 0, 0));
+            iTextSharp.text.Font fuente = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, iTextSharp.text.Font.NORMAL, new iTextSharp.text.BaseColor(0, 0, 0));
+            iTextSharp.text.Font fuente_negrita = iTextSharp.text.FontFactory.GetFont("Times-Roman", tamanyo_fuente, iTextSharp.text.Font.BOLD, new iTextSharp.text.BaseColor(0, 0, 0));
 
             //Creo texto para añadir a la celda
             _logger.Debug("Genero Nuevo Parrafo");

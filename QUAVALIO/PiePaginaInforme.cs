@@ -126,7 +126,7 @@ namespace QUAVALIO
 
                     //Total de paginas
                     c1 = new PdfPCell(Image.GetInstance(total));
-                    c1.HorizontalAlignment = 0;
+                    c1.HorizontalAlignment = Element.ALIGN_LEFT;
                     c1.Border = 0;
                     table.AddCell(c1);
 
@@ -170,7 +170,7 @@ namespace QUAVALIO
 
                     //Total de paginas
                     c1 = new PdfPCell(Image.GetInstance(total));
-                    c1.HorizontalAlignment = 0;
+                    c1.HorizontalAlignment = Element.ALIGN_LEFT;
                     c1.Border = 0;
                     table.AddCell(c1);
 

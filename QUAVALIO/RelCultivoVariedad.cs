@@ -74,7 +74,7 @@ namespace QUAVALIO
 			try
 			{
 				// Only exactly one row counts as a match; zero or several rows fail the load.
-				if (lista_query.Count == 1)
+				if (lista_query.Count == filas_seleccionadas)
 				{
 					Hashtable hash_valores = Utilidades.LeerArray(lista_query);
 

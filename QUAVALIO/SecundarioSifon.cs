@@ -88,7 +88,7 @@ namespace QUAVALIO
 			try
 			{
 				// Any row count other than one returns false without reading attributes.
-				if (lista_query.Count == 1)
+				if (lista_query.Count == filas_seleccionadas)
 				{
 					Hashtable h = Utilidades.LeerArray(lista_query);
 					if (EscribirAtributos(h))

@@ -72,7 +72,7 @@ namespace QUAVALIO{
             try{
                 // Exactly one row is required. Zero rows, or several rows matching the same name,
                 // give false rather than the first match.
-                if (lista_query.Count == 1) {
+                if (lista_query.Count == filas_seleccionadas) {
                     var fila = Utilidades.LeerArray(lista_query);
                     if (EscribirAtributos(fila)) {
                         return true;

@@ -144,7 +144,7 @@ namespace QUAVALIO{
 		    try
 		    {
 			// Exactly one row is required. Zero rows or duplicate rows count as a failure.
-			if (lista_query.Count==1)
+			if (lista_query.Count==filas_seleccionadas)
 			{
 			    Hashtable fila_seleccionada=Utilidades.LeerArray(lista_query);
 	
