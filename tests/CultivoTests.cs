@@ -4,7 +4,7 @@ using Xunit;
 [Collection("servidor")]
 public class CultivoTests
 {
-    // Issue 7: the crop as a database record, through CultivoManager: saved, loaded by id and by
+    // The crop as a database record, through CultivoManager: saved, loaded by id and by
     // name (any of the spellings the code matches: here all lower case), updated, deleted; a deleted
     // crop no longer loads.
     [Fact]
@@ -21,7 +21,7 @@ public class CultivoTests
         Assert.Contains("Cultivo-LoadCultivo-int?-2", Soap.Call("CultivoManager", "LoadCultivoById", int.Parse(id)).Valores("item"));
     }
 
-    // Issue 7: per-irrigated-hectare charges are listed through ListaGastoHaRiego.
+    // Per-irrigated-hectare charges are listed through ListaGastoHaRiego.
     [Fact]
     public void HaRiegoCharges_ListedThroughTheirList()
     {

@@ -11,7 +11,7 @@ using System.Xml.Linq;
 using Xunit;
 using static Salidas;
 
-// Jobs 71-89 (JOBS.md G, charges and billing) with the tests of issues 5 (Facturae) and 6 (SEPA),
+// Jobs 71-89 (JOBS.md G, charges and billing) with the Facturae and SEPA files,
 // through SOAP on the running server. Each test makes its own users, parcels and charges.
 [Collection("servidor")]
 public class FacturacionTests
@@ -458,7 +458,7 @@ public class FacturacionTests
             "normal", false, 0, idAna.ToString(), "", false)));
     }
 
-    // Job 84 (issue 6): a run's direct debits: Norma 19 fixed width (a record per debtor with his
+    // Job 84: a run's direct debits: Norma 19 fixed width (a record per debtor with his
     // account and amount, and the control total), SEPA fixed width and SEPA pain.008 XML (NbOfTxs,
     // CtrlSum, each debtor's IBAN and amount); a user without account goes to listado_sin_banco.pdf.
     [Fact]
@@ -486,7 +486,7 @@ public class FacturacionTests
             .Select(t => t.Element(ns + "DbtrAcct").Descendants(ns + "IBAN").Single().Value + " " + t.Element(ns + "InstdAmt").Value).OrderBy(v => v));
     }
 
-    // Job 85 (issue 6): transfers of a run's credit notes (negative invoices): fixed width (a 010
+    // Job 85: transfers of a run's credit notes (negative invoices): fixed width (a 010
     // record per beneficiary: amount, bank, branch, account) and pain.001 XML, with the listing.
     [Fact]
     public void J85_RemesaNorma34()
@@ -550,7 +550,7 @@ public class FacturacionTests
         almacen.Close();
     }
 
-    // Job 86 (issue 5): a public-body user with FACe centres: his invoice (over Electronica's lower
+    // Job 86: a public-body user with FACe centres: his invoice (over Electronica's lower
     // bound) is marked electronic, another user's isn't; the Facturae XML carries the number, the
     // buyer's NIF and the total; signed with a certificate of the store, the signature checks.
     [Fact]

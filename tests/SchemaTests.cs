@@ -8,7 +8,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Xunit;
 
-// Issue 3: the schema has every table and column the managers' lists read. Each list call of a
+// The schema has every table and column the managers' lists read. Each list call of a
 // manager that needs no argument (public Get* without parameters) is made as a client makes it;
 // neither its reply nor what the server logged for it may say a relation or column does not
 // exist (most lists log a failed select and answer an empty list).

@@ -12,8 +12,8 @@ using OfficeOpenXml;
 using Xunit;
 using static Salidas;
 
-// Jobs 11-22 (irrigators, banks, debtors, votes) and the tests of issue 4 (ExcelUsuarios) and
-// issue 8 (Nif), called as a remoting client calls the managers. Every test makes its own users
+// Jobs 11-22 (irrigators, banks, debtors, votes) and the tests of ExcelUsuarios and
+// Nif, called as a remoting client calls the managers. Every test makes its own users
 // (unique surnames and NIFs), so the tests don't depend on each other or on earlier runs.
 [Collection("servidor")]
 public class UsuariosTests
@@ -90,7 +90,7 @@ public class UsuariosTests
         Assert.Equal("false", U("DeleteUsuario", id).Valor("return"));
     }
 
-    // Issue 8 (Nif): a valid NIF or NIE is stored; a wrong check letter gives its Error and no NIF.
+    // Nif: a valid NIF or NIE is stored; a wrong check letter gives its Error and no NIF.
     [Fact]
     public void Nif_ValidoSeGuardaYLetraErroneaDaError()
     {
@@ -405,7 +405,7 @@ public class UsuariosTests
         Assert.Matches(apellido + @" Lopez Ana\s+Mayor 3\s+22520 Fraga", etiquetas);
     }
 
-    // Job 22 and issue 4: the user list as XLSX, read back with EPPlus.
+    // Job 22: the user list as XLSX, read back with EPPlus.
     [Fact]
     public void J22_ListaDeUsuariosXls()
     {
