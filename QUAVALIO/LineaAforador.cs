@@ -120,7 +120,6 @@ namespace QUAVALIO
 						err.AddListaErrores(database.GetError().GetLista());
 						DeleteLineaHidraulica();
 						A_Id = null;
-						A_nuevo = true;
 						return false;
 					}
 					
