@@ -38,7 +38,7 @@ namespace QUAVALIO
    _logger.Info ("Entro en grabar precio de agua nuevo "+tipoAgua+" - "+precio+" - "+tipoUso);
    {			
     PrecioAgua p=new PrecioAgua();
-    if(p.LoadPrecioAgua(tipoAgua,tipoUso))
+    if(p.SetTipoUso(tipoUso) && p.LoadPrecioAgua(tipoAgua,p.GetTipoUso()))
     {
      ok=p.SetPrecio(precio);
      if (ok)

@@ -224,6 +224,11 @@ public class AdminTests
         Remoto("admin", "PrecioAguaManager", "UpdatePrecioAgua", idPrecio, 0.2, idTipo);
         Assert.Equal(new[] { "Riego", "Urbano" }, Soap.Call("TipoAguaManager", "GetPreciosAgua", idTipo).Valores("tipoUso"));
         Assert.Contains(0.2, Soap.Call("PrecioAguaManager", "GetLista", "id_tipo_agua = " + idTipo).Valores("precio").Select(p => double.Parse(p, System.Globalization.CultureInfo.InvariantCulture)));
+        // A use given by its letter code is stored by name; saved again it stays one row.
+        Remoto("admin", "PrecioAguaManager", "SavePrecioAgua", idTipo, 0.1, "A");
+        Remoto("admin", "PrecioAguaManager", "SavePrecioAgua", idTipo, 0.11, "A");
+        Assert.Equal(1L, Db.Scalar("select count(*) from precio_agua where id_tipo_agua = @p0 and tipo_uso = 'Agrícola'", idTipo));
+        Assert.Equal(0.11m, Db.Scalar("select precio from precio_agua where id_tipo_agua = @p0 and tipo_uso = 'Agrícola'", idTipo));
         Assert.Contains("PrecioAgua-SetTipoAgua-1", Codigos(Soap.Call("PrecioAguaManager", "SavePrecioAgua", -1, 1, "Riego")));
     }
 
