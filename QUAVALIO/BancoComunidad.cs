@@ -673,7 +673,7 @@ namespace QUAVALIO
 				{
 					database.SetSelect("id");
 
-					database.SetFrom("banco_comunidad, banco_comunidad_activo", "INNER", "id = id_banco_comunidad");
+					database.SetFrom("banco_comunidad, banco_comunidad_activo", "INNER JOIN", "ON id = id_banco_comunidad");
 
 					al = database.EjecutaSelect();
 					err.AddListaErrores(database.GetError().GetLista());

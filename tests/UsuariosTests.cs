@@ -224,6 +224,22 @@ public class UsuariosTests
         Assert.Equal(id, Soap.Call("BancoComunidadManager", "LoadBancoComunidadBy4Parameters", "2100", "0418", "45", "0200051332").Valor("Id"));
     }
 
+    // Job 15: deleting the principal account, the only one of its bank, makes another active account principal.
+    [Fact]
+    public void J15_BorrarLaCuentaPrincipal()
+    {
+        Soap.Call("BancoManager", "SaveBanco", "2100", "CaixaBank", "CAIXESBBXXX");
+        Soap.Call("BancoManager", "SaveBanco", "0049", "Santander", "BSCHESMMXXX");
+        string comunidad = Db.Scalar("select min(id) from comunidad").ToString();
+        Soap.Call("BancoComunidadManager", "SaveBancoComunidad", "2100", comunidad, "572000002", "0000000002", "41", false, "0418", true, "ES0021000418410000000002", "001");
+        string id = Soap.Call("BancoComunidadManager", "SaveBancoComunidad", "0049", comunidad, "572000003", "0000000001", "05", true, "1500", true, "ES0000491500050000000001", "001").Valor("Id");
+        Assert.Equal(id, Soap.Call("BancoComunidadManager", "GetBancoPrincipal").Valor("Id"));
+        Assert.Equal("true", Soap.Call("BancoComunidadManager", "DeleteBancoComunidad", int.Parse(id)).Valor("return"));
+        string nueva = Soap.Call("BancoComunidadManager", "GetBancoPrincipal").Valor("Id");
+        Assert.NotNull(nueva);
+        Assert.NotEqual(id, nueva);
+    }
+
     // Job 16: flag a debtor (state, debt, history), raise the state, reduce the debt, pay.
     [Fact]
     public void J16_MorososReducirYPagar()
