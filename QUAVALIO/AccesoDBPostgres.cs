@@ -299,7 +299,7 @@ namespace QUAVALIO
 			{
 				// La sacamos de la lista de transacciones
 				IDbCommand transaccion_temp = (IDbCommand) ListaTransacciones[numero_transaccion];
-				ListaTransacciones.RemoveAt(numero_transaccion);
+				ListaTransacciones[numero_transaccion] = null;
 			
 				// Nos quedamos con la transacción
 				// y para llevarla a cabo
@@ -308,7 +308,7 @@ namespace QUAVALIO
 
 				// Recuperamos la conexión y le ponemos close
 				IDbConnection conexion_temp = (IDbConnection) ListaConexiones[numero_transaccion];
-				ListaConexiones.RemoveAt(numero_transaccion);
+				ListaConexiones[numero_transaccion] = null;
 							
 				// Le hacemos close a la conexion
 				conexion_temp.Close();

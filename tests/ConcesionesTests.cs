@@ -184,6 +184,12 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(0L, Db.Scalar("select count(*) from concesion where id = @p0", c[0]));
         // A voucher number longer than Concesion_conf.xml allows (20).
         Assert.Contains("Concesion-SetNumeroVale-1", S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", new string('9', 21), false).Valores("item"));
+        // Two concessions open at once: committing the first leaves the second's number good.
+        int[] a = IdT(S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "05/04/2043", "05/04/2043", "", "25/03/2043", "", false));
+        int[] b = IdT(S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "06/04/2043", "06/04/2043", "", "25/03/2043", "", false));
+        T("Concesion.EjecutaTransaccion", a[0], a[1]);
+        T("Concesion.EjecutaTransaccion", b[0], b[1]);
+        Assert.Equal(2L, Db.Scalar("select count(*) from concesion where id in (@p0, @p1)", a[0], b[0]));
     }
 
     [Fact]
