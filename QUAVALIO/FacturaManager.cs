@@ -70,7 +70,7 @@ namespace QUAVALIO
 			int numero, int idUsuario, int idFacturacion)
 		{
 			Factura factura = new Factura();
-			bool resultado = factura.SetId(id) &&
+			bool resultado = factura.LoadFactura(id) &&
 				factura.SetImporteConsumo(importeConsumo) &&
 				factura.SetConsumoTotal(consumoTotal) &&
 				factura.SetImporteGasto(importeGasto) &&

@@ -661,7 +661,7 @@ public class FacturacionTests
     [Fact]
     public void J89_ConsultarFacturas()
     {
-        int ana = Usuario("Consulta" + Suf()), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
+        int ana = Usuario("Consulta" + Suf(), email: "ana@example.org"), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
         Assert.Equal("8901", C("FacturaManager", "LoadFactura", factura).Valor("Numero"));
         Assert.Contains(factura.ToString(), C("FacturaManager", "GetLista", "id_facturacion = " + f).Valores("Id"));
         Assert.True(int.Parse(R("FacturaManager", "GetUltimoNumeroFactura")) >= 8901);
@@ -669,6 +669,9 @@ public class FacturacionTests
         Assert.Equal("7050", Campo(C("FacturaManager", "GetDetalleGastosFacturaContabilidad", factura, ana), "cuenta_contabilidad"));
         Assert.Equal(ana.ToString(), Campo(C("FacturacionManager", "GetFacturasByFacturacion", f, "factura.numero"), "id_usuario"));
         Assert.Contains(Filas(C("FacturacionManager", "GetListaNoExportadas", "id = " + f)), r => r["id"] == f.ToString());
+        // An update keeps the invoice marked for e-mail (its user has one).
+        N("FacturaManager", "UpdateFactura", factura, 0.0, 0.0, 160.0, 160.0, 8901, ana, f);
+        Assert.True((bool)Db.Scalar("select usuario_con_email from factura where id = @p0 and total_factura = 160", factura));
         Ok("FacturaManager", "DeleteFactura", factura);
         Assert.Contains("Factura-LoadFactura-int?-2", Errores(C("FacturaManager", "LoadFactura", factura)));
         Assert.Contains("Factura-LoadFactura-int?-3", Errores(C("FacturaManager", "LoadFactura", new object[] { null })));
