@@ -330,7 +330,7 @@ namespace QUAVALIO
             gApliUsuario.SetUsuario(idUsuario);
             gApliUsuario.SetIdGastoEspecialUsuario(idGastoEspecialUsuario);
             gApliUsuario.SetCargo(cargo);
-            gApliUsuario.SetIdFactura(idFactura);
+            if (idFactura > 0) gApliUsuario.SetIdFactura(idFactura);
             gApliUsuario.SetNumTransaccion(A_numTransaccion);
 
             if (gApliUsuario.SaveGastoAplicacionUsuario() == true)

@@ -200,6 +200,10 @@ public class FacturacionTests
         int ana = Usuario("Cuota" + Suf());
         int gasto = N("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7000", "cuota anual", "Cuota " + Suf());
         Ok("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 2.0, 15.0, 30.0, ana, "Cuota", true);
+        // Updated while not yet invoiced (invoice 0), without transaction.
+        Ok("GastoEspecialUsuarioManager", "UpdateGastoAplicacionUsuarioPorEspecial", Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", gasto),
+            gasto, 2.0, 15.0, 30.0, ana, "Cuota anual", true, 0, null);
+        Assert.Equal("Cuota anual", Db.Scalar("select concepto from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0 and id_factura is null", gasto));
         int todos = N("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7000", "", "Todos " + Suf());
         Ok("GastoEspecialUsuarioManager", "SaveAllUsuarios", todos, 1.0, 5.0, 5.0, "Socio", true, -1);
         Assert.Equal(Id("select count(*) from usuario where apellido1 <> '<no asignado>'"), Id("select count(*) from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", todos));
