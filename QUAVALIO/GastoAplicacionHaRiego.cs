@@ -588,7 +588,7 @@ namespace QUAVALIO
 			DateTime fFin = DateTime.Parse(fechaFin, culture, DateTimeStyles.NoCurrentDateDefault);
 			
 			string precioDB = Utilidades.ConvertirFloatDB(precio);
-			string select ="SELECT a.id_usuario,";
+			string select ="SELECT coalesce(a.id_usuario, b.id_usuario) as id_usuario,";
             // superficie and total are computed with the same rounded expression, so total always
             // equals the stored superficie times the price, rounded to 4 decimals.
             select += " round(0.5*ceil((coalesce(a.superficieregada,a.superficieregada,0)+ coalesce(b.superficieregada,b.superficieregada,0))/0.5),4) as superficie,";

@@ -88,13 +88,14 @@ public class FacturacionTests
         return new[] { numero, control, "ES" + (98 - (int)(System.Numerics.BigInteger.Parse(ccc + "142800") % 97)).ToString("00") + ccc };
     }
 
-    // A parcel of the user whose irrigated hectares SaveParcela makes an active agricultural use.
-    static int Parcela(int usuario, double riego)
+    // A parcel of the user whose irrigated hectares SaveParcela makes an active agricultural use
+    // (and its provisional hectares an active provisional use).
+    static int Parcela(int usuario, double riego, double precario = 0.0)
     {
         sector = sector ?? N("SectorManager", "SaveSector", "Sector " + Suf()).ToString();
         suelo = suelo ?? Db.Scalar("insert into suelo (nombre) values (@p0) returning id", "Franco " + Suf()).ToString();
         return N("ParcelaManager", "SaveParcela", usuario.ToString(), sector, suelo, Municipio(), N("ParajeManager", "SaveParaje", "Paraje " + Suf()).ToString(),
-            Azar.Next(1, 99999).ToString(), Azar.Next(1, 999).ToString(), "a", riego, riego + 1, "", "", 0.0, "");
+            Azar.Next(1, 99999).ToString(), Azar.Next(1, 999).ToString(), "a", riego, riego + precario + 1, "", "", precario, "");
     }
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
 
@@ -274,14 +275,18 @@ public class FacturacionTests
     [Fact]
     public void J75_GastoPorHectareaRegada()
     {
-        int ana = Usuario("HaRiego" + Suf());
-        int concesion = Concesion(UsoEnHidrante(ana, Parcela(ana, 2.3), Red(0.1)[1], true), 500);
+        int ana = Usuario("HaRiego" + Suf()), eva = Usuario("Precario" + Suf());
+        int concesion = Concesion(UsoEnHidrante(ana, Parcela(ana, 2.3), Red(0.1)[1], true), 500), precaria = Concesion(UsoDe(Parcela(eva, 0, 1.2)), 500);
         int gasto = N("GastoHaRiegoManager", "SaveGastoHaRiego", "6300", "Riego " + Suf(), "", 40.0, "01/01/2024", "31/12/2024", "media"), tr = Transaccion();
         Ok("GastoHaRiegoManager", "SetGastoAplicacionHaRiegoMediaHectareaSuperior", gasto, "01/01/2024", "31/12/2024", 40.0, tr);
         Ok("GastoHaRiegoManager", "EjecutaTransaccion", gasto, tr);
         int fila = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana);
         Assert.Equal(new[] { 2.5, 100.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", fila)));
         Assert.Equal(fila, Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
+        // A user with only a provisional use (1.2 ha) is charged and stamped too.
+        int filaEva = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, eva);
+        Assert.Equal(new[] { 1.5, 60.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", filaEva)));
+        Assert.Equal(filaEva, Id("select id_gasto_ha_riego from concesion where id = @p0", precaria));
 
         // Compensation hours at 3 EUR/h, 100 m3 an hour: a user with 10 hours who used 500 m3 (5 hours) is credited 15.
         int luis = Usuario("Compensa" + Suf());
