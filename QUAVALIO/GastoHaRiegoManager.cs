@@ -129,7 +129,7 @@ namespace QUAVALIO
                                             double? precio, String fecha_inicio,String fecha_fin, string tipoRedondeo, string tipo)
         {
             GastoHaRiego gasto = new GastoHaRiego();
-            bool error = !(gasto.SetId(id) &&
+            bool error = !(gasto.LoadGastoHaRiego(id) &&
                             gasto.SetCuentaContabilidad(cuentaContabilidad) &&
                             gasto.SetDescripcion(descripcion) &&
                             gasto.SetNombre(nombre) &&

@@ -287,6 +287,11 @@ public class FacturacionTests
         int filaEva = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, eva);
         Assert.Equal(new[] { 1.5, 60.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", filaEva)));
         Assert.Equal(filaEva, Id("select id_gasto_ha_riego from concesion where id = @p0", precaria));
+        // An edit of the charge keeps its billing run.
+        int f = Facturacion("HaRiego " + Suf());
+        N("GastoHaRiegoManager", "SetFacturacionGastoHaRiego", gasto, f);
+        N("GastoHaRiegoManager", "UpdateGastoHaRiego", gasto, "6300", "Riego " + Suf(), "", 45.0, "01/01/2024", "31/12/2024", "", "media");
+        Assert.Equal(f, Id("select id_facturacion from gasto_especial_ha_riego where id = @p0 and precio = 45", gasto));
 
         // Compensation hours at 3 EUR/h, 100 m3 an hour: a user with 10 hours who used 500 m3 (5 hours) is credited 15.
         int luis = Usuario("Compensa" + Suf());
