@@ -88,13 +88,14 @@ public class FacturacionTests
         return new[] { numero, control, "ES" + (98 - (int)(System.Numerics.BigInteger.Parse(ccc + "142800") % 97)).ToString("00") + ccc };
     }
 
-    // A parcel of the user whose irrigated hectares SaveParcela makes an active agricultural use.
-    static int Parcela(int usuario, double riego)
+    // A parcel of the user whose irrigated hectares SaveParcela makes an active agricultural use
+    // (and its provisional hectares an active provisional use).
+    static int Parcela(int usuario, double riego, double precario = 0.0)
     {
         sector = sector ?? N("SectorManager", "SaveSector", "Sector " + Suf()).ToString();
         suelo = suelo ?? Db.Scalar("insert into suelo (nombre) values (@p0) returning id", "Franco " + Suf()).ToString();
         return N("ParcelaManager", "SaveParcela", usuario.ToString(), sector, suelo, Municipio(), N("ParajeManager", "SaveParaje", "Paraje " + Suf()).ToString(),
-            Azar.Next(1, 99999).ToString(), Azar.Next(1, 999).ToString(), "a", riego, riego + 1, "", "", 0.0, "");
+            Azar.Next(1, 99999).ToString(), Azar.Next(1, 999).ToString(), "a", riego, riego + precario + 1, "", "", precario, "");
     }
     static int UsoDe(int parcela) { return Id("select u.id from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", parcela); }
 
@@ -200,6 +201,10 @@ public class FacturacionTests
         int ana = Usuario("Cuota" + Suf());
         int gasto = N("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7000", "cuota anual", "Cuota " + Suf());
         Ok("GastoEspecialUsuarioManager", "SaveGastoAplicacion", gasto, 2.0, 15.0, 30.0, ana, "Cuota", true);
+        // Updated while not yet invoiced (invoice 0), without transaction.
+        Ok("GastoEspecialUsuarioManager", "UpdateGastoAplicacionUsuarioPorEspecial", Id("select id from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", gasto),
+            gasto, 2.0, 15.0, 30.0, ana, "Cuota anual", true, 0, null);
+        Assert.Equal("Cuota anual", Db.Scalar("select concepto from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0 and id_factura is null", gasto));
         int todos = N("GastoEspecialUsuarioManager", "SaveGastoEspecialUsuario", "7000", "", "Todos " + Suf());
         Ok("GastoEspecialUsuarioManager", "SaveAllUsuarios", todos, 1.0, 5.0, 5.0, "Socio", true, -1);
         Assert.Equal(Id("select count(*) from usuario where apellido1 <> '<no asignado>'"), Id("select count(*) from gasto_aplicacion_usuario where id_gasto_especial_usuario = @p0", todos));
@@ -270,14 +275,23 @@ public class FacturacionTests
     [Fact]
     public void J75_GastoPorHectareaRegada()
     {
-        int ana = Usuario("HaRiego" + Suf());
-        int concesion = Concesion(UsoEnHidrante(ana, Parcela(ana, 2.3), Red(0.1)[1], true), 500);
+        int ana = Usuario("HaRiego" + Suf()), eva = Usuario("Precario" + Suf());
+        int concesion = Concesion(UsoEnHidrante(ana, Parcela(ana, 2.3), Red(0.1)[1], true), 500), precaria = Concesion(UsoDe(Parcela(eva, 0, 1.2)), 500);
         int gasto = N("GastoHaRiegoManager", "SaveGastoHaRiego", "6300", "Riego " + Suf(), "", 40.0, "01/01/2024", "31/12/2024", "media"), tr = Transaccion();
         Ok("GastoHaRiegoManager", "SetGastoAplicacionHaRiegoMediaHectareaSuperior", gasto, "01/01/2024", "31/12/2024", 40.0, tr);
         Ok("GastoHaRiegoManager", "EjecutaTransaccion", gasto, tr);
         int fila = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, ana);
         Assert.Equal(new[] { 2.5, 100.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", fila)));
         Assert.Equal(fila, Id("select id_gasto_ha_riego from concesion where id = @p0", concesion));
+        // A user with only a provisional use (1.2 ha) is charged and stamped too.
+        int filaEva = Id("select id from gasto_aplicacion_ha_riego where id_gasto = @p0 and id_usuario = @p1", gasto, eva);
+        Assert.Equal(new[] { 1.5, 60.0 }, new[] { "superficie", "total" }.Select(c => Num("select " + c + " from gasto_aplicacion_ha_riego where id = @p0", filaEva)));
+        Assert.Equal(filaEva, Id("select id_gasto_ha_riego from concesion where id = @p0", precaria));
+        // An edit of the charge keeps its billing run.
+        int f = Facturacion("HaRiego " + Suf());
+        N("GastoHaRiegoManager", "SetFacturacionGastoHaRiego", gasto, f);
+        N("GastoHaRiegoManager", "UpdateGastoHaRiego", gasto, "6300", "Riego " + Suf(), "", 45.0, "01/01/2024", "31/12/2024", "", "media");
+        Assert.Equal(f, Id("select id_facturacion from gasto_especial_ha_riego where id = @p0 and precio = 45", gasto));
 
         // Compensation hours at 3 EUR/h, 100 m3 an hour: a user with 10 hours who used 500 m3 (5 hours) is credited 15.
         int luis = Usuario("Compensa" + Suf());
@@ -661,7 +675,7 @@ public class FacturacionTests
     [Fact]
     public void J89_ConsultarFacturas()
     {
-        int ana = Usuario("Consulta" + Suf()), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
+        int ana = Usuario("Consulta" + Suf(), email: "ana@example.org"), luis = Usuario("Consulta" + Suf()), f = Facturacion(150, 8901, ana, luis), factura = FacturaDe(ana, f);
         Assert.Equal("8901", C("FacturaManager", "LoadFactura", factura).Valor("Numero"));
         Assert.Contains(factura.ToString(), C("FacturaManager", "GetLista", "id_facturacion = " + f).Valores("Id"));
         Assert.True(int.Parse(R("FacturaManager", "GetUltimoNumeroFactura")) >= 8901);
@@ -669,6 +683,9 @@ public class FacturacionTests
         Assert.Equal("7050", Campo(C("FacturaManager", "GetDetalleGastosFacturaContabilidad", factura, ana), "cuenta_contabilidad"));
         Assert.Equal(ana.ToString(), Campo(C("FacturacionManager", "GetFacturasByFacturacion", f, "factura.numero"), "id_usuario"));
         Assert.Contains(Filas(C("FacturacionManager", "GetListaNoExportadas", "id = " + f)), r => r["id"] == f.ToString());
+        // An update keeps the invoice marked for e-mail (its user has one).
+        N("FacturaManager", "UpdateFactura", factura, 0.0, 0.0, 160.0, 160.0, 8901, ana, f);
+        Assert.True((bool)Db.Scalar("select usuario_con_email from factura where id = @p0 and total_factura = 160", factura));
         Ok("FacturaManager", "DeleteFactura", factura);
         Assert.Contains("Factura-LoadFactura-int?-2", Errores(C("FacturaManager", "LoadFactura", factura)));
         Assert.Contains("Factura-LoadFactura-int?-3", Errores(C("FacturaManager", "LoadFactura", new object[] { null })));
