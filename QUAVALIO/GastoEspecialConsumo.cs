@@ -187,6 +187,9 @@ namespace QUAVALIO
     		if(hash_valores["fecha_fin"].ToString().Length>0){
     			A_Fecha_Fin=DateTime.Parse(hash_valores["fecha_fin"].ToString());
     		}
+    		if(hash_valores["tipo_consumo"].ToString().Length>0){
+    			A_Tipo_Consumo=hash_valores["tipo_consumo"].ToString();
+    		}
     		if(hash_valores["filtrounidades"].ToString().Length>0){
     			A_Filtro_unidades=hash_valores["filtrounidades"].ToString();
     		}

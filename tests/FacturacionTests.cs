@@ -265,6 +265,20 @@ public class FacturacionTests
         Assert.Equal(new[] { 20.0, 120.0, 173.84 }, tramos("contadores", "SetGastoAplicacionConsumoContadoresTramos"));
     }
 
+    // Job 74: a consumption charge put in a run keeps its period, type and units, which the
+    // invoices read.
+    [Fact]
+    public void J74_GastoConsumoEnFacturacion()
+    {
+        int f = Facturacion("Derrama " + Suf());
+        Func<string, int> gasto = n => N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", n, "", "01/01/2024", "31/12/2024", "contadores", "12");
+        Func<int, string> fila = g => Db.Scalar("select concat_ws(' ', to_char(fecha_inicio, 'DD/MM/YYYY'), to_char(fecha_fin, 'DD/MM/YYYY'), tipo_consumo, filtrounidades, id_facturacion) "
+            + "from gasto_especial_consumo where id = @p0", g).ToString();
+        int directo = gasto("Directo " + Suf());
+        N("GastoEspecialConsumoManager", "SetFacturacionGastoEspecial", directo, f);
+        Assert.Equal("01/01/2024 31/12/2024 contadores 12 " + f, fila(directo));
+    }
+
     // Job 75: per irrigated hectare: the area of concessions with irrigation service rounded up to
     // the half hectare (2.3 -> 2.5) at the price; the concessions are stamped with the row.
     [Fact]
