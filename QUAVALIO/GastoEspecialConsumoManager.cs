@@ -82,7 +82,7 @@ namespace QUAVALIO
 			GastoEspecialConsumo gastoEspecialConsumo = new GastoEspecialConsumo();
 			gastoEspecialConsumo.SetNumTransaccion(numTransaccion);
 
-			bool exito = gastoEspecialConsumo.SetId(idGastoEspecialConsumo);
+			bool exito = gastoEspecialConsumo.LoadGastoEspecialConsumo(idGastoEspecialConsumo);
 			exito = exito && gastoEspecialConsumo.SetCuentaContabilidad(cuentaContabilidad);
 			exito = exito && gastoEspecialConsumo.SetDescripcion(descripcion);
 			exito = exito && gastoEspecialConsumo.SetNombre(nombre);

@@ -265,18 +265,22 @@ public class FacturacionTests
         Assert.Equal(new[] { 20.0, 120.0, 173.84 }, tramos("contadores", "SetGastoAplicacionConsumoContadoresTramos"));
     }
 
-    // Job 74: a consumption charge put in a run keeps its period, type and units, which the
-    // invoices read.
+    // Job 74: a consumption charge put in a run, directly or within a transaction, keeps its
+    // period, type and units, which the invoices read.
     [Fact]
     public void J74_GastoConsumoEnFacturacion()
     {
-        int f = Facturacion("Derrama " + Suf());
+        int f = Facturacion("Derrama " + Suf()), tr = int.Parse(R("GastoEspecialConsumoManager", "AddTransaccion"));
         Func<string, int> gasto = n => N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", n, "", "01/01/2024", "31/12/2024", "contadores", "12");
         Func<int, string> fila = g => Db.Scalar("select concat_ws(' ', to_char(fecha_inicio, 'DD/MM/YYYY'), to_char(fecha_fin, 'DD/MM/YYYY'), tipo_consumo, filtrounidades, id_facturacion) "
             + "from gasto_especial_consumo where id = @p0", g).ToString();
-        int directo = gasto("Directo " + Suf());
+        string nombre = "Derrama " + Suf();
+        int directo = gasto("Directo " + Suf()), enTransaccion = gasto(nombre);
         N("GastoEspecialConsumoManager", "SetFacturacionGastoEspecial", directo, f);
-        Assert.Equal("01/01/2024 31/12/2024 contadores 12 " + f, fila(directo));
+        N("GastoEspecialConsumoManager", "UpdateGastoEspecialConsumoTransaccion", enTransaccion, "6200", nombre, "", f, tr);
+        Ok("GastoEspecialConsumoManager", "EjecutaTransaccion", enTransaccion, tr);
+        string esperado = "01/01/2024 31/12/2024 contadores 12 " + f;
+        Assert.Equal(new[] { esperado, esperado }, new[] { fila(directo), fila(enTransaccion) });
     }
 
     // Job 75: per irrigated hectare: the area of concessions with irrigation service rounded up to
