@@ -55,7 +55,7 @@ namespace QUAVALIO
 			GastoEspecialConsumo gastoEspecialConsumo = new GastoEspecialConsumo();
 			
 
-			bool exito = gastoEspecialConsumo.SetId(idGastoEspecialConsumo);
+			bool exito = gastoEspecialConsumo.LoadGastoEspecialConsumo(idGastoEspecialConsumo);
 			exito = exito && gastoEspecialConsumo.SetCuentaContabilidad(cuentaContabilidad);
 			exito = exito && gastoEspecialConsumo.SetDescripcion(descripcion);
 			exito = exito && gastoEspecialConsumo.SetNombre(nombre);		

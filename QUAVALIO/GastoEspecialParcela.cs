@@ -320,6 +320,7 @@ namespace QUAVALIO
         public bool UpdateGastoAplicacionParcela(int? idGastoAplicacionParcela, int? idParcela, int? idGastoEspecialParcela)
         {
             GastoAplicacionParcela gap = new GastoAplicacionParcela();
+            gap.LoadGastoAplicacionParcela(idGastoAplicacionParcela);
             gap.SetId(idGastoAplicacionParcela);          
             if (this.A_aplicacionDerrama.Equals("hectarea"))
             {

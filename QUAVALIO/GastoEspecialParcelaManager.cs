@@ -205,7 +205,7 @@ namespace QUAVALIO
                                                 string nombre, string descripcion, double precioHectarea, double cantidadFija)
         {
             GastoEspecialParcela gastoEspecialParcela = new GastoEspecialParcela();
-            if (gastoEspecialParcela.SetId(id) && gastoEspecialParcela.SetCuentaContabilidad(cuentaContabilidad) && gastoEspecialParcela.SetDescripcion(descripcion) &&
+            if (gastoEspecialParcela.LoadGastoEspecialParcela(id) && gastoEspecialParcela.SetCuentaContabilidad(cuentaContabilidad) && gastoEspecialParcela.SetDescripcion(descripcion) &&
                 gastoEspecialParcela.SetNombre(nombre) && gastoEspecialParcela.SetAplicacionDerrama(aplicacionDerrama) &&
                 gastoEspecialParcela.SetPrecioHectarea(precioHectarea) && gastoEspecialParcela.SetCantidadFija(cantidadFija))
             {

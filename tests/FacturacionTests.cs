@@ -229,6 +229,30 @@ public class FacturacionTests
         Assert.Equal(Id("select count(*) from parcela"), Id("select count(*) from gasto_aplicacion_parcela where id_gasto_especial_parcela = @p0", fijo));
     }
 
+    // Job 73: updating a billed parcel charge, and one of its billed rows, keeps the run and the
+    // invoice, so the charge is not listed as unbilled again.
+    [Fact]
+    public void J73_ActualizarGastoParcelaFacturado()
+    {
+        int ana = Usuario("ParcFact" + Suf()), p = Parcela(ana, 4), f = Facturacion("Parcelas " + Suf()), tr = Transaccion();
+        string nombre = "Camino " + Suf();
+        int gasto = N("GastoEspecialParcelaManager", "SaveGastoEspecialParcela", "6100", "hectarea", nombre, "", 2.5, 0.0);
+        Ok("GastoEspecialParcelaManager", "SaveGastoAplicacionParcela", p, gasto);
+        N("GastoEspecialParcelaManager", "UpdateGastoEspecialParcelaTransaccion", gasto, "6100", "hectarea", nombre, "", 2.5, 0.0, f, tr);
+        Ok("GastoEspecialParcelaManager", "EjecutaTransaccion", gasto, tr);
+        C("FacturacionGastoParcelaManager", "SetFacturaGastoEspecialParcelaUsuario", ana, gasto, f, 9001);
+        int fila = Id("select id from gasto_aplicacion_parcela where id_gasto_especial_parcela = @p0", gasto);
+
+        N("GastoEspecialParcelaManager", "UpdateGastoEspecialParcela", gasto, "6100", "hectarea", nombre, "Revisado", 3.0, 0.0);
+        tr = Transaccion();
+        Ok("GastoEspecialParcelaManager", "UpdateGastoAplicacionParcela", fila, p, gasto, tr);
+        Ok("GastoEspecialParcelaManager", "EjecutaTransaccion", gasto, tr);
+        Assert.Equal(12.0, Num("select total_gasto from gasto_aplicacion_parcela where id = @p0", fila));
+        Assert.Equal(new[] { f, FacturaDe(ana, f) }, new[] { Id("select coalesce(id_facturacion, 0) from gasto_especial_parcela where id = @p0", gasto),
+            Id("select coalesce(id_factura, 0) from gasto_aplicacion_parcela where id = @p0", fila) });
+        Assert.DoesNotContain(Filas(C("FacturacionGastoParcelaManager", "GetGastosEspecialesParcelasSinFacturar")), r => r["id"] == gasto.ToString());
+    }
+
     // Job 74: charges on consumption (metered total, concessions total, tiers of m3 per hectare),
     // queued in a transaction until EjecutaTransaccion.
     [Fact]
@@ -281,6 +305,20 @@ public class FacturacionTests
         Ok("GastoEspecialConsumoManager", "EjecutaTransaccion", enTransaccion, tr);
         string esperado = "01/01/2024 31/12/2024 contadores 12 " + f;
         Assert.Equal(new[] { esperado, esperado }, new[] { fila(directo), fila(enTransaccion) });
+    }
+
+    // Job 74: updating a consumption charge already in a run keeps the run, so the charge is not
+    // listed as unbilled again.
+    [Fact]
+    public void J74_ActualizarGastoConsumoFacturado()
+    {
+        int f = Facturacion("Derrama " + Suf());
+        string nombre = "Derrama " + Suf();
+        int gasto = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", nombre, "", "01/01/2024", "31/12/2024", "contadores", "");
+        N("GastoEspecialConsumoManager", "SetFacturacionGastoEspecial", gasto, f);
+        N("GastoEspecialConsumoManager", "UpdateGastoEspecialConsumo", gasto, "6200", nombre, "Revisada", "01/01/2024", "31/12/2024", "contadores", "");
+        Assert.Equal(f, Id("select coalesce(id_facturacion, 0) from gasto_especial_consumo where id = @p0", gasto));
+        Assert.DoesNotContain(Filas(C("FacturacionGastoDerramaManager", "GetGastosDerramasSinFacturar")), r => r["id"] == gasto.ToString());
     }
 
     // Job 75: per irrigated hectare: the area of concessions with irrigation service rounded up to
