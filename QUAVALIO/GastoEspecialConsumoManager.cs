@@ -163,7 +163,7 @@ namespace QUAVALIO
 			GastoEspecialConsumo gc = new GastoEspecialConsumo();
 			gc.LoadGastoEspecialConsumo(idGastoEspecialConsumo);
 			TramoConsumoDerrama[] listaTramos = gc.GetTramosConsumoDerrama();
-			bool exito = false;
+			bool exito = listaTramos.Length > 0;
 			for(int i=0; i< listaTramos.Length;i++)
 			{
 				exito = gc.SaveGastoAplicacionConsumoConcesionesTramo(
@@ -180,7 +180,7 @@ namespace QUAVALIO
 					lstIdUnidades,
 					 calculoConsumo,
 					 incTraspasos
-					);
+					) && exito;
 			}
 			return exito;
 		}
@@ -192,7 +192,7 @@ namespace QUAVALIO
 			GastoEspecialConsumo gc = new GastoEspecialConsumo();
 			gc.LoadGastoEspecialConsumo(idGastoEspecialConsumo);
 			TramoConsumoDerrama[] listaTramos = gc.GetTramosConsumoDerrama();
-			bool exito = false;
+			bool exito = listaTramos.Length > 0;
 			for(int i=0; i< listaTramos.Length;i++)
 			{
 				exito = gc.SaveGastoAplicacionConsumoContadoresTramo(
@@ -209,7 +209,7 @@ namespace QUAVALIO
 					lstIdUnidades,
 					 calculoConsumo,
 					 incTraspasos
-					);
+					) && exito;
 			}
 			return exito;
 		}

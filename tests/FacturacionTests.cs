@@ -287,6 +287,15 @@ public class FacturacionTests
         };
         Assert.Equal(new[] { 20.0, 120.0, 80.0 }, tramos("concesiones", "SetGastoAplicacionConsumoConcesionesTramos"));
         Assert.Equal(new[] { 20.0, 120.0, 173.84 }, tramos("contadores", "SetGastoAplicacionConsumoContadoresTramos"));
+
+        // A tier in euros/m3, for which no rows are built, fails, and the call says so though a later tier is billed.
+        foreach (string metodo in new[] { "SetGastoAplicacionConsumoConcesionesTramos", "SetGastoAplicacionConsumoContadoresTramos" })
+        {
+            int g = N("GastoEspecialConsumoManager", "SaveGastoEspecialConsumo", "6200", "Mixto " + Suf(), "", "01/01/2024", "31/12/2024", "concesiones", ug);
+            N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/m3", "tramos", 0.01, 0, 1000, g);
+            N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", 20.0, 1000, 4000, g);
+            Assert.Equal("false", R("GastoEspecialConsumoManager", metodo, g, "Todos", ug, "pagadoragua", false));
+        }
     }
 
     // Job 74: a consumption charge put in a run, directly or within a transaction, keeps its
