@@ -424,6 +424,7 @@ namespace QUAVALIO
 		{
 
 			Concesion concesion = new Concesion();
+			concesion.LoadConcesion(id); // keeps the stored nofestivo and riego_todo_dia, which this method does not take
 			IFormatProvider culture = new CultureInfo("es-ES", true);
 			DateTime horaInicio = DateTime.Parse(horaInicioUso, culture, DateTimeStyles.NoCurrentDateDefault);
 			DateTime horaFin = DateTime.Parse(horaFinUso, culture, DateTimeStyles.NoCurrentDateDefault);

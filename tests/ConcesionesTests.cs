@@ -177,6 +177,9 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         T("Concesion.EjecutaTransaccion", c[0], c[1]);
         Assert.Equal(true, Db.Scalar("select nofestivo and servicio_riego from concesion where id = @p0 and caudal_concedido = 2", c[0]));
         Assert.Equal(300m, D("select sum(consumo_total) from rel_concesion_uso where id_concesion = @p0", c[0]));
+        // Edited (UpdateConcesion has no flags), it keeps the no-holiday flag it was made with.
+        T("Concesion.EjecutaTransaccion", c[0], IdT(S("Concesion.UpdateConcesion", c[0], 2.0, 300, "08:00", "14:00", "01/04/2043", "02/04/2043", "y", "25/03/2043", "V59" + r.N, true))[1]);
+        Assert.Equal(true, Db.Scalar("select nofestivo from concesion where id = @p0 and observaciones = 'y'", c[0]));
         // Uses that do not add up to the concession (within 1 m3): false, and the client cancels.
         c = IdT(S("Concesion.SaveConcesion", 1.0, 300, "08:00", "14:00", "03/04/2043", "03/04/2043", "", "25/03/2043", "", false));
         Assert.Equal("false", R("Concesion.SaveUltimoUsoPorConcesion", 0, 2.0, 250.0, r.Uso1, c[0], c[1]));
