@@ -264,10 +264,10 @@ namespace QUAVALIO
                     sql_where_linea = " AND rel_peticion_uso.id_peticion = peticion.id AND rel_peticion_uso.id_uso = uso.id";
                 }
 
-                sql_from2 += ", punto_hidrante, secundario_toma, linea_hidraulica";
-                sql_where_linea += " AND uso.id_punto_hidrante = punto_hidrante.id AND "
-                   + " punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND "
-                   + " secundario_linea.id_linea_hidraulica = " + ValidarId(id_linea);
+                sql_from2 += ", rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
+                sql_where_linea += " AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND "
+                   + " punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_linea.id = secundario_toma.id_secundario_linea AND "
+                   + " secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND linea_hidraulica.id = " + ValidarId(id_linea);
             }
             if (tipo_fecha.Length > 0)
             {
@@ -352,10 +352,10 @@ namespace QUAVALIO
                     sql_where_linea = " AND rel_peticion_uso.id_peticion = peticion.id AND rel_peticion_uso.id_uso = uso.id";
                 }
 
-                sql_from2 += ", punto_hidrante, secundario_toma, linea_hidraulica";
-                sql_where_linea += " AND uso.id_punto_hidrante = punto_hidrante.id AND "
-                   + " punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND "
-                   + " secundario_linea.id_linea_hidraulica = " + ValidarId(id_linea);
+                sql_from2 += ", rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
+                sql_where_linea += " AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND "
+                   + " punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_linea.id = secundario_toma.id_secundario_linea AND "
+                   + " secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND linea_hidraulica.id = " + ValidarId(id_linea);
             }
             else
             {

@@ -245,6 +245,12 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         string fechas = Pdf(R("InformeVale.GenerarPdfFechaPeticion", filtro));
         Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", fechas);
         Assert.Contains("Consumo200\nTotal(m3)", fechas);
+        // By the hydrant's line.
+        object[] linea = { "usuario_agua", r.Usuario.ToString(), "", r.Linea.ToString(), "", "", "", "fecha_peticion", "10/03/2047" };
+        Assert.Contains("00001AgrícolaMaíz60\n00002AgrícolaAlfalfa40", Pdf(R("InformeVale.GenerarPdf", linea)));
+        fechas = Pdf(R("InformeVale.GenerarPdfFechaPeticion", linea));
+        Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", fechas);
+        Assert.Contains("Consumo200\nTotal(m3)", fechas);
         string listado = Pdf(R("InformeVale.GenerarPdfHorizontal", filtro));
         Assert.Contains("UG" + r.N + "10/03/2047", listado);
         Assert.Contains("11/03/204720:00:00864001000100", listado);
