@@ -325,6 +325,8 @@ namespace QUAVALIO
             }
             else
             {
+                sql_from2 = ", uso, rel_peticion_uso";
+                sql_where = " AND rel_peticion_uso.id_peticion = peticion.id AND rel_peticion_uso.id_uso = uso.id";
                 if (tipo_usuario == "usuario_agua")
                 {
                     sql_select = " ,uso.id_usuario_agua ";

@@ -251,6 +251,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         fechas = Pdf(R("InformeVale.GenerarPdfFechaPeticion", linea));
         Assert.Contains("L" + r.N + "H" + r.N + "dom10/03/2047lun11/03/2047", fechas);
         Assert.Contains("Consumo200\nTotal(m3)", fechas);
+        // With no user, the date list gives each request's user.
+        Assert.Equal(2, Filas(S("Peticion.GetListaByParameters2", "usuario_agua", "", "", "", "", "", "", "fecha_peticion", "10/03/2047")).Count(f => f["id_usuario_agua"] == r.Usuario.ToString()));
         string listado = Pdf(R("InformeVale.GenerarPdfHorizontal", filtro));
         Assert.Contains("UG" + r.N + "10/03/2047", listado);
         Assert.Contains("11/03/204720:00:00864001000100", listado);
