@@ -149,7 +149,7 @@ namespace QUAVALIO
 		public bool DeleteContadorPuntoHidrante(int id)
 		{
 			ContadorPuntoHidrante contadorPuntoHidrante=new  ContadorPuntoHidrante();
-			if(contadorPuntoHidrante.LoadContadorPuntoHidranteActivo(id))
+			if(contadorPuntoHidrante.LoadContadorPuntoHidrante(id))
 			{
 				
 				return contadorPuntoHidrante.DeleteContadorPuntoHidrante();
@@ -164,7 +164,7 @@ namespace QUAVALIO
 		public bool DeleteContadorByPuntoHidrante(int idPuntoHidrante)
 		{
 			ContadorPuntoHidrante contadorPuntoHidrante=new  ContadorPuntoHidrante();
-			if(contadorPuntoHidrante.LoadContadorPuntoHidrante(idPuntoHidrante))
+			if(contadorPuntoHidrante.LoadContadorPuntoHidranteActivo(idPuntoHidrante))
 			{
 				
 				return contadorPuntoHidrante.DeleteContadorPuntoHidrante();

@@ -133,6 +133,23 @@ public class ContadoresTests
         Assert.Equal(new DateTime(2025, 3, 1), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo", int.Parse(r.Valor("Id"))));
     }
 
+    // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
+    // the other hydrant's meter stays.
+    [Fact]
+    public void J44_DeleteMeter()
+    {
+        int toma = Toma();
+        int h1 = Hidrante(toma, true), h2 = Hidrante(toma, true);
+        int c1 = Contador(h1, "01/01/2025"), c2 = Contador(h2, "01/01/2025");
+        Lectura(c1, "01/02/2025", 100);
+        Assert.Equal("true", Ret(CPH, "DeleteContadorPuntoHidrante", c1));
+        Assert.Equal(0, Id("select count(*) from contador_punto_hidrante where id_punto_hidrante = @p0", h1));
+        Assert.Empty(Lecturas(c1));
+        Assert.Equal(1, Id("select count(*) from contador_punto_hidrante where id = @p0", c2));
+        Assert.Equal("true", Ret(CPH, "DeleteContadorByPuntoHidrante", h2));
+        Assert.Equal(0, Id("select count(*) from contador_punto_hidrante where id_punto_hidrante = @p0", h2));
+    }
+
     // Job 45: replacing a meter closes the old one (its readings kept) and installs the new one on
     // that date with its first reading; hydrants with an active meter are listed for the change.
     [Fact]
