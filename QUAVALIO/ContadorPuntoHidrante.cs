@@ -737,7 +737,7 @@ namespace QUAVALIO
 				if(A_Activo==true)
 				{
 					database.SetUpdate("contador_punto_hidrante");
-					database.SetModificaciones("activo = false");
+					database.SetModificaciones("activo = false, fecha_baja = coalesce(fecha_baja, "+Utilidades.DateTimeToDB(A_FechaInstalacion)+")");
 					database.SetWhere("id_punto_hidrante = "+A_IdPuntoHidrante);
 					if(database.EjecutaUpdate()==-1)
 					{

@@ -169,6 +169,18 @@ public class ContadoresTests
         Assert.Equal("false", Ret(CPH, "CambiarContadorPuntoHidrante", -1, h, Manana(2), 7));
     }
 
+    // Job 45 by installing a new active meter on a date: the old one is retired that day, and both
+    // are listed for the hydrant.
+    [Fact]
+    public void J45_NewActiveMeterRetiresOld()
+    {
+        int h = Hidrante(Toma(), true);
+        int viejo = Contador(h, "01/01/2025"), nuevo = Contador(h, "01/06/2025");
+        Assert.Equal(new DateTime(2025, 6, 1), Dia("select fecha_baja from contador_punto_hidrante where id = @p0 and not activo", viejo));
+        Assert.Equal(new[] { nuevo.ToString(), viejo.ToString() }, Soap.Call(CPH, "GetContadoresByPuntoHidrante", h).Valores("Id"));
+        Assert.Equal("01/01/2025 - 01/06/2025", Soap.Call(CPH, "LoadContadorPuntoHidrante", viejo).Valor("Desplegable"));
+    }
+
     // Job 46: readings entered by date, today's by the meter's AddLectura, the last one read back;
     // a reading must go up in value and date, not be negative, and belong to an active meter.
     [Fact]
