@@ -62,13 +62,13 @@ namespace QUAVALIO
 		{
 			ContadorPuntoHidrante contadorPuntoHidrante=new  ContadorPuntoHidrante();
 			IFormatProvider culture = new CultureInfo("es-ES", true);
-			DateTime fechaBajaT=DateTime.Parse(fechaBaja, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault);
+			DateTime? fechaBajaT=fechaBaja.Length>0?DateTime.Parse(fechaBaja, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault):(DateTime?)null;
 			DateTime fechaInstalacionT=DateTime.Parse(fechaInstalacion, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			bool operacionOK =
 					contadorPuntoHidrante.SetId(id) &&
 					contadorPuntoHidrante.SetPuntoHidrante (idPuntoHidrante) &&
 					contadorPuntoHidrante.SetFechaInstalacion(fechaInstalacionT) &&
-					contadorPuntoHidrante.SetFechaBaja (fechaBajaT) &&
+					(fechaBajaT==null || contadorPuntoHidrante.SetFechaBaja (fechaBajaT)) &&
 					contadorPuntoHidrante.SetActivo(activo);
 
 			if(operacionOK)

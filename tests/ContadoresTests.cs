@@ -131,6 +131,9 @@ public class ContadoresTests
         var r = Soap.Call(CPH, "SaveContadorPuntoHidrante", "01/03/2025", h, true);
         Assert.Equal("true", r.Valor("Activo"));
         Assert.Equal(new DateTime(2025, 3, 1), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo", int.Parse(r.Valor("Id"))));
+        // An active meter corrected: it has no removal date to send.
+        Assert.Equal("true", Soap.Call(CPH, "UpdateContadorPuntoHidrante", int.Parse(r.Valor("Id")), "", "15/02/2025", h, true).Valor("Activo"));
+        Assert.Equal(new DateTime(2025, 2, 15), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo and fecha_baja is null", int.Parse(r.Valor("Id"))));
     }
 
     // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
