@@ -131,6 +131,26 @@ public class ContadoresTests
         var r = Soap.Call(CPH, "SaveContadorPuntoHidrante", "01/03/2025", h, true);
         Assert.Equal("true", r.Valor("Activo"));
         Assert.Equal(new DateTime(2025, 3, 1), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo", int.Parse(r.Valor("Id"))));
+        // An active meter corrected: it has no removal date to send.
+        Assert.Equal("true", Soap.Call(CPH, "UpdateContadorPuntoHidrante", int.Parse(r.Valor("Id")), "", "15/02/2025", h, true).Valor("Activo"));
+        Assert.Equal(new DateTime(2025, 2, 15), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo and fecha_baja is null", int.Parse(r.Valor("Id"))));
+    }
+
+    // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
+    // the other hydrant's meter stays.
+    [Fact]
+    public void J44_DeleteMeter()
+    {
+        int toma = Toma();
+        int h1 = Hidrante(toma, true), h2 = Hidrante(toma, true);
+        int c1 = Contador(h1, "01/01/2025"), c2 = Contador(h2, "01/01/2025");
+        Lectura(c1, "01/02/2025", 100);
+        Assert.Equal("true", Ret(CPH, "DeleteContadorPuntoHidrante", c1));
+        Assert.Equal(0, Id("select count(*) from contador_punto_hidrante where id_punto_hidrante = @p0", h1));
+        Assert.Empty(Lecturas(c1));
+        Assert.Equal(1, Id("select count(*) from contador_punto_hidrante where id = @p0", c2));
+        Assert.Equal("true", Ret(CPH, "DeleteContadorByPuntoHidrante", h2));
+        Assert.Equal(0, Id("select count(*) from contador_punto_hidrante where id_punto_hidrante = @p0", h2));
     }
 
     // Job 45: replacing a meter closes the old one (its readings kept) and installs the new one on
@@ -150,6 +170,18 @@ public class ContadoresTests
         Assert.Equal(new double[] { 100, 400 }, Lecturas(viejo));
         Assert.Equal(new double[] { 7 }, Lecturas(nuevo));
         Assert.Equal("false", Ret(CPH, "CambiarContadorPuntoHidrante", -1, h, Manana(2), 7));
+    }
+
+    // Job 45 by installing a new active meter on a date: the old one is retired that day, and both
+    // are listed for the hydrant.
+    [Fact]
+    public void J45_NewActiveMeterRetiresOld()
+    {
+        int h = Hidrante(Toma(), true);
+        int viejo = Contador(h, "01/01/2025"), nuevo = Contador(h, "01/06/2025");
+        Assert.Equal(new DateTime(2025, 6, 1), Dia("select fecha_baja from contador_punto_hidrante where id = @p0 and not activo", viejo));
+        Assert.Equal(new[] { nuevo.ToString(), viejo.ToString() }, Soap.Call(CPH, "GetContadoresByPuntoHidrante", h).Valores("Id"));
+        Assert.Equal("01/01/2025 - 01/06/2025", Soap.Call(CPH, "LoadContadorPuntoHidrante", viejo).Valor("Desplegable"));
     }
 
     // Job 46: readings entered by date, today's by the meter's AddLectura, the last one read back;
