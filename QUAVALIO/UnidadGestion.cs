@@ -315,9 +315,11 @@ namespace QUAVALIO
                               ", " + Utilidades.ComprobarClaveAjena(A_idZonaCHE);
 
             database.SetInsertValores(valores);
-            if (database.EjecutaInsert() == -1)
+            A_id = database.EjecutaInsert();
+            if (A_id == -1)
             {
                 err.AddListaErrores(database.GetError().GetLista());
+                A_id = null;
                 return false;
             }
             return true;

@@ -60,7 +60,7 @@ public class RedTests
         int agua = IdDe("tipo_agua", "Agua " + nombre);
         var r = Soap.Call("UnidadGestionManager", "SaveUnidadGestion", nombre, "riego", 120.0, "08:00", 12, 1, agua, Id("select min(id) from zona_che"), "09:00");
         Assert.Equal(nombre, r.Valor("Nombre"));
-        return IdDe("unidad_gestion", nombre);
+        return int.Parse(r.Valor("Id"));
     }
 
     static int Canal(string nombre, int unidad)
