@@ -26,7 +26,7 @@ namespace QUAVALIO
 			_logger.Info("Constructor ListaSecundariosToma");
 			// Column order and names here must match what LoadSecundarioToma in SecundarioToma
 			// reads from each row.
-			SetSelect("id_secundario_linea, nombre_telecontrol,descripcion, presion_maxima, caudal_maximo, presion_nominal, contador, limitador_caudal, regulador_presion");
+			SetSelect("id_secundario_linea, nombre_telecontrol,descripcion, forma_calculo, presion_maxima, caudal_maximo, presion_nominal, contador, limitador_caudal, regulador_presion");
   	        SetFrom("secundario_toma","","");
 			const_lista.SetMetodo("LoadSecundarioToma");
 			const_lista.SetClase("SecundarioToma");

@@ -276,7 +276,7 @@ public class RedTests
         var tipos = new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" };
         Func<string, int, string, XElement> guardar = (t, l, nombre) => Soap.Call("SecundarioLineaManager", "SaveSecundario" + t, Secundario(t.ToLower()), l, 1, nombre, "d");
         foreach (var t in tipos) guardar(t, linea, t + " " + s);
-        Toma("Toma " + s, linea);
+        int toma = Toma("Toma " + s, linea);
         Func<string> orden = () => (string)Db.Scalar("select string_agg(split_part(nombre, ' ', 1), ',' order by orden_linea) from secundario_linea where id_linea_hidraulica = @p0", linea);
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa,Toma", orden());
 
@@ -292,6 +292,9 @@ public class RedTests
             Assert.Equal(1L, Cuenta("secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
             Assert.Equal("Secundario" + t, Objetos(Soap.Call("SecundarioLineaManager", "LoadElemento", id), "Secundario").Single().Name.LocalName);
         }
+        var tomas = Soap.Call("SecundarioTomaManager", "GetLista", "id_secundario_linea = " + toma);
+        Assert.Equal(new[] { toma.ToString() }, tomas.Valores("IdSecundarioToma"));
+        Assert.Equal("TToma " + s, tomas.Valor("NombreTelecontrol"));
         Assert.Empty(new[] { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" }.Except(Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo")));
 
         Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", guardar("Arqueta", linea, "Arqueta " + s).Valores("item"));
