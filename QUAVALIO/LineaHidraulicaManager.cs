@@ -1544,7 +1544,7 @@ namespace QUAVALIO
                         string from = "secundario_toma, secundario_linea, punto_hidrante, uso, unidad_gestion, linea_hidraulica, usuario";
 						_CapaNegocioBase.database.SetFrom(from, "", "");
                         string where = "uso.id_punto_hidrante = punto_hidrante.id and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea" +
-                        " and secundario_toma.id_secundario_linea = secundario_linea.id and linea_hidraulica.id_unidad_gestion = unidad_gestion.id ";
+                        " and secundario_toma.id_secundario_linea = secundario_linea.id and secundario_linea.id_linea_hidraulica = linea_hidraulica.id and linea_hidraulica.id_unidad_gestion = unidad_gestion.id ";
 
                         if (idUnidadGestion != 0)
                         {

@@ -372,6 +372,30 @@ public class RedTests
         No(Hid("AddUsoHidrante", uso, -1));
     }
 
+    // Job 40: a use attached straight to its hydrant (its parcel not linked to it): the users of a
+    // unit's uses are those on that unit's lines only.
+    [Fact]
+    public void J40_UsuariosYLineasDeLosUsos()
+    {
+        // Hydrant-parcel link ids kept apart from hydrant ids (as ContadoresTests does): these uses hold
+        // a hydrant id, and a link of another test with the same id would count them as its uses.
+        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s), otra = Unidad("Otra " + s);
+        int linea = Canal("Canal " + s, ug);
+        int h = int.Parse(Hidrante("H " + s, Toma("H " + s, linea)).Valor("Id"));
+        int h2 = int.Parse(Hidrante("H2 " + s, Toma("H2 " + s, Canal("Canal2 " + s, otra))).Valor("Id"));
+        int p = Parcela(s, "1"), p2 = Parcela(s + "b", "2");
+        Si(Hid("AddUsoHidrante", Uso(p), h));
+        Si(Hid("AddUsoHidrante", Uso(p2), h2));
+        Func<int, string[]> usuarios = unidad => Filas(Red("GetUsuariosByUGestionLineaHTipoUsuario", unidad, 0, "usuario_agua")).Select(f => f["id"]).ToArray();
+        string propietario = Id("select id_usuario_propietario from parcela where id = @p0", p).ToString();
+        string propietario2 = Id("select id_usuario_propietario from parcela where id = @p0", p2).ToString();
+        Assert.Contains(propietario, usuarios(ug));
+        Assert.DoesNotContain(propietario2, usuarios(ug));
+        Assert.Contains(propietario2, usuarios(otra));
+    }
+
     // Job 41: a route orders its meters (hydrants); inserting at a position shifts the later ones,
     // removing closes the gap.
     [Fact]
