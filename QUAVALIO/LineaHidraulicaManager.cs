@@ -1158,8 +1158,8 @@ namespace QUAVALIO
                 {
 
                         ListaLineaHidraulica _ListaLineasHidraulicas = new ListaLineaHidraulica();
-                        _ListaLineasHidraulicas.SetFrom("punto_hidrante, secundario_linea, uso", "", "");
-                        _ListaLineasHidraulicas.SetWhere("punto_hidrante.id_secundario_toma = secundario_linea.id " +
+                        _ListaLineasHidraulicas.SetFrom("linea_hidraulica, punto_hidrante, secundario_linea, uso", "", "");
+                        _ListaLineasHidraulicas.SetWhere("secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND punto_hidrante.id_secundario_toma = secundario_linea.id " +
                             "AND punto_hidrante.id = uso.id_punto_hidrante " +
                             "and uso.id_finca = " + idFinca);
                         _ListaLineasHidraulicas.EjecutaSelect();

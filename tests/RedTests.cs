@@ -373,7 +373,7 @@ public class RedTests
     }
 
     // Job 40: a use attached straight to its hydrant (its parcel not linked to it): the users of a
-    // unit's uses are those on that unit's lines only.
+    // unit's uses are those on that unit's lines only, and an estate's uses give their lines.
     [Fact]
     public void J40_UsuariosYLineasDeLosUsos()
     {
@@ -386,7 +386,8 @@ public class RedTests
         int h = int.Parse(Hidrante("H " + s, Toma("H " + s, linea)).Valor("Id"));
         int h2 = int.Parse(Hidrante("H2 " + s, Toma("H2 " + s, Canal("Canal2 " + s, otra))).Valor("Id"));
         int p = Parcela(s, "1"), p2 = Parcela(s + "b", "2");
-        Si(Hid("AddUsoHidrante", Uso(p), h));
+        int uso = Uso(p);
+        Si(Hid("AddUsoHidrante", uso, h));
         Si(Hid("AddUsoHidrante", Uso(p2), h2));
         Func<int, string[]> usuarios = unidad => Filas(Red("GetUsuariosByUGestionLineaHTipoUsuario", unidad, 0, "usuario_agua")).Select(f => f["id"]).ToArray();
         string propietario = Id("select id_usuario_propietario from parcela where id = @p0", p).ToString();
@@ -394,6 +395,10 @@ public class RedTests
         Assert.Contains(propietario, usuarios(ug));
         Assert.DoesNotContain(propietario2, usuarios(ug));
         Assert.Contains(propietario2, usuarios(otra));
+
+        int finca = int.Parse(Soap.Call("FincaManager", "SaveFinca", "Finca " + s).Valor("Id"));
+        Si(Soap.Call("FincaManager", "AddUsoFinca", uso, finca));
+        Assert.Equal(new[] { linea.ToString() }, IdsLineas(Red("GetListaByFinca", finca)));
     }
 
     // Job 41: a route orders its meters (hydrants); inserting at a position shifts the later ones,
