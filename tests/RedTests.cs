@@ -60,7 +60,7 @@ public class RedTests
         int agua = IdDe("tipo_agua", "Agua " + nombre);
         var r = Soap.Call("UnidadGestionManager", "SaveUnidadGestion", nombre, "riego", 120.0, "08:00", 12, 1, agua, Id("select min(id) from zona_che"), "09:00");
         Assert.Equal(nombre, r.Valor("Nombre"));
-        return IdDe("unidad_gestion", nombre);
+        return int.Parse(r.Valor("Id"));
     }
 
     static int Canal(string nombre, int unidad)
@@ -276,7 +276,7 @@ public class RedTests
         var tipos = new[] { "Arqueta", "Sifon", "Regulador", "Valvula", "Ventosa" };
         Func<string, int, string, XElement> guardar = (t, l, nombre) => Soap.Call("SecundarioLineaManager", "SaveSecundario" + t, Secundario(t.ToLower()), l, 1, nombre, "d");
         foreach (var t in tipos) guardar(t, linea, t + " " + s);
-        Toma("Toma " + s, linea);
+        int toma = Toma("Toma " + s, linea);
         Func<string> orden = () => (string)Db.Scalar("select string_agg(split_part(nombre, ' ', 1), ',' order by orden_linea) from secundario_linea where id_linea_hidraulica = @p0", linea);
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa,Toma", orden());
 
@@ -292,6 +292,9 @@ public class RedTests
             Assert.Equal(1L, Cuenta("secundario_" + t.ToLower() + " where id_secundario_linea = @p0", id));
             Assert.Equal("Secundario" + t, Objetos(Soap.Call("SecundarioLineaManager", "LoadElemento", id), "Secundario").Single().Name.LocalName);
         }
+        var tomas = Soap.Call("SecundarioTomaManager", "GetLista", "id_secundario_linea = " + toma);
+        Assert.Equal(new[] { toma.ToString() }, tomas.Valores("IdSecundarioToma"));
+        Assert.Equal("TToma " + s, tomas.Valor("NombreTelecontrol"));
         Assert.Empty(new[] { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" }.Except(Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo")));
 
         Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", guardar("Arqueta", linea, "Arqueta " + s).Valores("item"));
@@ -367,6 +370,35 @@ public class RedTests
         Assert.Equal(DBNull.Value, Db.Scalar("select id_punto_hidrante from uso where id = @p0", uso));
         Assert.True(sinAsignar());
         No(Hid("AddUsoHidrante", uso, -1));
+    }
+
+    // Job 40: a use attached straight to its hydrant (its parcel not linked to it): the users of a
+    // unit's uses are those on that unit's lines only, and an estate's uses give their lines.
+    [Fact]
+    public void J40_UsuariosYLineasDeLosUsos()
+    {
+        // Hydrant-parcel link ids kept apart from hydrant ids (as ContadoresTests does): these uses hold
+        // a hydrant id, and a link of another test with the same id would count them as its uses.
+        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        string s = Sufijo();
+        int ug = Unidad("Unidad " + s), otra = Unidad("Otra " + s);
+        int linea = Canal("Canal " + s, ug);
+        int h = int.Parse(Hidrante("H " + s, Toma("H " + s, linea)).Valor("Id"));
+        int h2 = int.Parse(Hidrante("H2 " + s, Toma("H2 " + s, Canal("Canal2 " + s, otra))).Valor("Id"));
+        int p = Parcela(s, "1"), p2 = Parcela(s + "b", "2");
+        int uso = Uso(p);
+        Si(Hid("AddUsoHidrante", uso, h));
+        Si(Hid("AddUsoHidrante", Uso(p2), h2));
+        Func<int, string[]> usuarios = unidad => Filas(Red("GetUsuariosByUGestionLineaHTipoUsuario", unidad, 0, "usuario_agua")).Select(f => f["id"]).ToArray();
+        string propietario = Id("select id_usuario_propietario from parcela where id = @p0", p).ToString();
+        string propietario2 = Id("select id_usuario_propietario from parcela where id = @p0", p2).ToString();
+        Assert.Contains(propietario, usuarios(ug));
+        Assert.DoesNotContain(propietario2, usuarios(ug));
+        Assert.Contains(propietario2, usuarios(otra));
+
+        int finca = int.Parse(Soap.Call("FincaManager", "SaveFinca", "Finca " + s).Valor("Id"));
+        Si(Soap.Call("FincaManager", "AddUsoFinca", uso, finca));
+        Assert.Equal(new[] { linea.ToString() }, IdsLineas(Red("GetListaByFinca", finca)));
     }
 
     // Job 41: a route orders its meters (hydrants); inserting at a position shifts the later ones,
