@@ -3,7 +3,7 @@ namespace QUAVALIO {
 
 	public ListaUsos () {	//CONSTRUCTOR ListaUsos
             //campos que se cargaran en la lista
-            const string select = "id, id_parcela, id_punto_hidrante, id_usuario_agua, id_usuario_arrendatario, id_usuario_gastos, tipo";
+            const string select = "id, id_parcela, id_punto_hidrante, id_usuario_agua, id_usuario_arrendatario, id_usuario_gastos, tipo, fecha_alta, fecha_baja";
             const string from = "uso";
             //set lista
             SetSelect (select);

@@ -144,7 +144,7 @@ namespace QUAVALIO
         private object GetListaByWhere(string from, string where)
         {
             ListaUsos listaUsosAux = new ListaUsos();
-            listaUsosAux.SetSelect("uso.id, uso.id_parcela, uso.id_punto_hidrante, uso.id_usuario_agua, uso.id_usuario_arrendatario, uso.id_usuario_gastos, uso.tipo");
+            listaUsosAux.SetSelect("uso.id, uso.id_parcela, uso.id_punto_hidrante, uso.id_usuario_agua, uso.id_usuario_arrendatario, uso.id_usuario_gastos, uso.tipo, uso.fecha_alta, uso.fecha_baja");
             if (from.Length > 0)
             {
                 listaUsosAux.SetFrom(from, "", "");

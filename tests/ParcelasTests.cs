@@ -210,6 +210,8 @@ public class ParcelasTests
         Assert.Contains(ids[0], Soap.Call("UsoGanaderoManager", "GetUsosGanaderosByMultiple", where).Valores("Id"));
         Assert.Contains(ids[1], Soap.Call("UsoIndustrialManager", "GetUsosIndustrialesByMultiple", where).Valores("Id"));
         Assert.Contains(ids[2], Soap.Call("UsoUrbanoManager", "GetUsosUrbanosByMultiple", where).Valores("Id"));
+        Assert.Contains(ids[0], Soap.Call("UsoManager", "GetLista", where).Valores("Id"));
+        Assert.Contains(ids[1], Soap.Call("UsoManager", "GetListaByMultiple", where).Valores("Id"));
 
         foreach (var m in new[] { "UsoGanaderoManager", "UsoIndustrialManager", "UsoUrbanoManager" }.Zip(ids, (m, id) => new { m, id }))
             Assert.Equal("true", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
