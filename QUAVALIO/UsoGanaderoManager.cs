@@ -347,7 +347,7 @@ namespace QUAVALIO
 		{
 			return	GetUsosGanaderosByWhere("parcela",
 				"parcela.id = uso.id_parcela "+
-				"AND parcela.id_catastro = " + ValorEntero( id ) );
+				"AND parcela.id_catastro = '" + ( id ?? "" ).Replace( "'", "''" ) + "'" );
 		}
 
 		[SoapMethod(SoapAction="uri:UsoGanaderoManager/GetUsosGanaderosByLinea")]

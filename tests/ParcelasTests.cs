@@ -212,6 +212,8 @@ public class ParcelasTests
         Assert.Contains(ids[2], Soap.Call("UsoUrbanoManager", "GetUsosUrbanosByMultiple", where).Valores("Id"));
         Assert.Contains(ids[0], Soap.Call("UsoManager", "GetLista", where).Valores("Id"));
         Assert.Contains(ids[1], Soap.Call("UsoManager", "GetListaByMultiple", where).Valores("Id"));
+        string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
+        Assert.Contains(ids[0], Soap.Call("UsoGanaderoManager", "GetUsosGanaderosByIdCatastro", catastro).Valores("Id"));
 
         foreach (var m in new[] { "UsoGanaderoManager", "UsoIndustrialManager", "UsoUrbanoManager" }.Zip(ids, (m, id) => new { m, id }))
             Assert.Equal("true", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
