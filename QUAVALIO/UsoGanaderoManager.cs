@@ -390,6 +390,7 @@ namespace QUAVALIO
 			{
 				my_where = " and uso.id_usuario_agua = " + ValorEntero( id_usuario );
 			}
+			where = "1=1" + my_where;
 					
 			subwhere = "uso.id_punto_hidrante = punto_hidrante.id " + 
 				"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea " +

@@ -214,6 +214,11 @@ public class ParcelasTests
         Assert.Contains(ids[1], Soap.Call("UsoManager", "GetListaByMultiple", where).Valores("Id"));
         string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
         Assert.Contains(ids[0], Soap.Call("UsoGanaderoManager", "GetUsosGanaderosByIdCatastro", catastro).Valores("Id"));
+        // With no management unit or line, the user still filters the livestock uses.
+        string deLuis = Soap.Call("UsoGanaderoManager", "SaveUsoGanadero", "Corral", "", 0.5, 5, Parcela(0).ToString(), "", Luis.ToString(), Luis.ToString(), Luis.ToString()).Valor("Id");
+        var deAna = Soap.Call("UsoGanaderoManager", "GetUsosGanaderosByParameters", u, "Agua", "", "").Valores("Id");
+        Assert.Contains(ids[0], deAna);
+        Assert.DoesNotContain(deLuis, deAna);
 
         foreach (var m in new[] { "UsoGanaderoManager", "UsoIndustrialManager", "UsoUrbanoManager" }.Zip(ids, (m, id) => new { m, id }))
             Assert.Equal("true", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
