@@ -258,6 +258,7 @@ namespace QUAVALIO
 						}
 					}
 				}
+				usoNuevo.database.CancelaTransaccion( numTransaccion.Value );
 			}
 			_logger.Info("Devuelve Error");
 			return false;

@@ -178,6 +178,7 @@ namespace QUAVALIO {
 								}
 							}
 						}
+						oNuevoUsoIndustrial.database.CancelaTransaccion(idTransaccion.Value);
 						
 				}
 			

@@ -236,6 +236,7 @@ namespace QUAVALIO
 						}
 					}
 				}
+				nuevoUso.database.CancelaTransaccion(transaccion.Value);
 			}
 			_logger.Info("Devuelve Error");
 			return false;

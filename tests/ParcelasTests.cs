@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Xunit;
 
@@ -224,6 +225,15 @@ public class ParcelasTests
             Assert.Equal("true", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
         Assert.Equal(0, Id("select count(*) from uso where id_parcela = @p0 and fecha_baja is null and id <= @p1", p, int.Parse(ids[2])));
         Assert.Equal(3, Id("select count(*) from uso u join uso_activo a on a.id_uso = u.id where u.id_parcela = @p0", p));
+
+        // A second click on a retired use answers false and leaves no transaction open: the use can still be updated.
+        foreach (var m in new[] { "UsoGanaderoManager", "UsoIndustrialManager", "UsoUrbanoManager" }.Zip(ids, (m, id) => new { m, id }))
+            Assert.Equal("false", Soap.Call(m.m, "NuevoUsoActivo", int.Parse(m.id)).Valor("return"));
+        var updates = Task.Run(() => {
+            Soap.Call("UsoGanaderoManager", "UpdateUsoGanadero", int.Parse(ids[0]), "Granja 3", "", 2.0, 40, sp, "", u, u, u);
+            Soap.Call("UsoIndustrialManager", "UpdateUsoIndustrial", int.Parse(ids[1]), "Nave 3", "", 2.0, 40, sp, "", u, u, u);
+            Soap.Call("UsoUrbanoManager", "UpdateUsoUrbano", int.Parse(ids[2]), "T3", "Casa 3", "", 2.0, 40, "Toma", sp, "", u, u, u); });
+        Assert.True(updates.Wait(TimeSpan.FromSeconds(20)), "an update of a retired use waits on a transaction left open");
     }
 
     // Job 30: before deleting, the client asks whether a use or parcel has charges applied, concessions
