@@ -258,6 +258,7 @@ namespace QUAVALIO
 						}
 					}
 				}
+				usoNuevo.database.CancelaTransaccion( numTransaccion.Value );
 			}
 			_logger.Info("Devuelve Error");
 			return false;
@@ -347,7 +348,7 @@ namespace QUAVALIO
 		{
 			return	GetUsosGanaderosByWhere("parcela",
 				"parcela.id = uso.id_parcela "+
-				"AND parcela.id_catastro = " + ValorEntero( id ) );
+				"AND parcela.id_catastro = '" + ( id ?? "" ).Replace( "'", "''" ) + "'" );
 		}
 
 		[SoapMethod(SoapAction="uri:UsoGanaderoManager/GetUsosGanaderosByLinea")]
@@ -390,6 +391,7 @@ namespace QUAVALIO
 			{
 				my_where = " and uso.id_usuario_agua = " + ValorEntero( id_usuario );
 			}
+			where = "1=1" + my_where;
 					
 			subwhere = "uso.id_punto_hidrante = punto_hidrante.id " + 
 				"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea " +
