@@ -119,7 +119,7 @@ namespace QUAVALIO
         public bool DeleteMaterialElementoRed(int? id)
         {
             var obj = new MaterialElementoRed();
-            return obj.LoadMaterialElementoRed(id) && obj.DeleteMaterialElementoRed();
+            return obj.SetId(id) && obj.DeleteMaterialElementoRed();
         }
 
         //

@@ -142,6 +142,11 @@ public class RedTests
         string s = Sufijo();
         int ug = Unidad("Unidad " + s);
         int pvc = Material("PVC " + s);
+        // A material deleted twice: the second time is refused and the unassigned material stays.
+        int borrado = Material("Borrado " + s);
+        Si(Soap.Call("MaterialElementoRedManager", "DeleteMaterialElementoRed", borrado));
+        No(Soap.Call("MaterialElementoRedManager", "DeleteMaterialElementoRed", borrado));
+        Assert.Equal(1L, Cuenta("material_elemento_red where nombre = '<Sin asignar>'"));
         int canal = Canal("Canal " + s, ug);
         Func<XElement, int> id = r => int.Parse(IdsLineas(r).Single());
         int alta = id(Red("SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
