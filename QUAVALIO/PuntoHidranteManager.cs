@@ -1096,7 +1096,7 @@ namespace QUAVALIO {
 						hidrantevales hidrante = new QUAVALIO.hidrantevales();
 						hidrante.nombre = hidrantes_parcela[i].GetNombre();
 						hidrante.idpuntohidrante = hidrantes_parcela[i].GetId().Value;
-						hidrante.caudal_max = hidrantes_parcela[i].GetCaudalMaximo().Value;
+						hidrante.caudal_max = hidrantes_parcela[i].GetCaudalMaximo().GetValueOrDefault();
 						
 						string select = "SELECT distinct usuario.codigo_usuario, COALESCE(Sum(uso_agricola.superficie), 0) + COALESCE(Sum(uso_precario.superficie), 0) AS superficie";
 						string from = " FROM (rel_hidrante_parcela INNER JOIN (usuario INNER JOIN uso ON usuario.id = uso.id_usuario_agua) ON rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante) LEFT JOIN uso_agricola ON uso.id = uso_agricola.id_uso LEFT JOIN uso_precario ON uso.id = uso_precario.id_uso";

@@ -353,6 +353,10 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Contains("<codigo>" + r.Codigo + "</codigo>", Xml(R("Usuario.ExportarUsuariosWebXML", "agua")));
         var hidrante = XDocument.Parse(Xml(R("PuntoHidrante.ExportarHidrantesWebVales"))).Descendants("hidrante").Single(h => h.Element("nombre").Value == "H" + r.N);
         Assert.Equal("3", hidrante.Descendants("usuario").Single(u => u.Element("codigousuario").Value == r.Codigo.ToString()).Element("superficie").Value);
+        // A hydrant placed on the intake without a maximum flow, serving a use, goes out too (flow 0).
+        int sinCaudal = int.Parse(S("SecundarioToma.AddPuntoHidrante", Id("select id from secundario_linea where nombre = @p0", "T" + r.N), "", false, "h", false, "HS" + r.N, "", "", "", "", false, "normal", "manual").Valor("Id"));
+        Db.Scalar("with r as (insert into rel_hidrante_parcela (idpuntohidrante) values (@p0) returning idhidranteparcela) insert into uso (tipo, id_punto_hidrante) select 'Agrícola', idhidranteparcela from r", sinCaudal);
+        Assert.Equal("0", XDocument.Parse(Xml(R("PuntoHidrante.ExportarHidrantesWebVales"))).Descendants("hidrante").Single(h => h.Element("nombre").Value == "HS" + r.N).Element("caudal_max").Value);
         // A meter on the hydrant read 1000 and 1450, its 450 m3 shared by area between the two uses.
         int m = int.Parse(S("ContadorPuntoHidrante.SaveContadorPuntoHidrante", "01/01/2052", r.Hidrante, true).Valor("Id"));
         S("LecturaPuntoHidrante.SaveLecturaPuntoHidrante", m, "01/02/2052", "1000");
