@@ -520,6 +520,7 @@ namespace QUAVALIO {
 		public UsoAgricola[] GetUsosAgricolas(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosAgricolas();
 		}
 		
@@ -527,6 +528,7 @@ namespace QUAVALIO {
 		public UsoGanadero[] GetUsosGanaderos(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosGanaderos();
 		}
 		
@@ -534,6 +536,7 @@ namespace QUAVALIO {
 		public UsoIndustrial[] GetUsosIndustriales(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosIndustriales();
 		}
 		
@@ -541,6 +544,7 @@ namespace QUAVALIO {
 		public UsoUrbano[] GetUsosUrbanos(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosUrbanos();
 		}
 

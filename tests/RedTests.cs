@@ -369,6 +369,7 @@ public class RedTests
 
         Si(Hid("AddUsoHidrante", uso, h));
         Assert.Equal(Id("select idhidranteparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h), Id("select id_punto_hidrante from uso where id = @p0", uso));
+        Assert.Contains(uso.ToString(), Hid("GetUsosAgricolas", h).Valores("Id"));
         Assert.False(sinAsignar());
 
         Si(Hid("DeleteUsoHidrante", uso));
