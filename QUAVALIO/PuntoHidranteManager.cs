@@ -460,6 +460,8 @@ namespace QUAVALIO {
 		public ContadorPuntoHidrante[] GetContadores(int idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			// numeroContadores reads the hydrant's meters into its list
+			hidrante.numeroContadores();
 			return hidrante.GetContadores();
 		}
 		

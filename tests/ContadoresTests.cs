@@ -133,6 +133,7 @@ public class ContadoresTests
         Assert.Equal(new DateTime(2025, 3, 1), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo", int.Parse(r.Valor("Id"))));
         // An active meter corrected: it has no removal date to send.
         Assert.Equal("true", Soap.Call(CPH, "UpdateContadorPuntoHidrante", int.Parse(r.Valor("Id")), "", "15/02/2025", h, true).Valor("Activo"));
+        Assert.Contains(r.Valor("Id"), Soap.Call(PH, "GetContadores", h).Valores("Id"));
         Assert.Equal(new DateTime(2025, 2, 15), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo and fecha_baja is null", int.Parse(r.Valor("Id"))));
     }
 
