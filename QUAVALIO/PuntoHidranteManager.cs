@@ -460,6 +460,8 @@ namespace QUAVALIO {
 		public ContadorPuntoHidrante[] GetContadores(int idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			// numeroContadores reads the hydrant's meters into its list
+			hidrante.numeroContadores();
 			return hidrante.GetContadores();
 		}
 		
@@ -520,6 +522,7 @@ namespace QUAVALIO {
 		public UsoAgricola[] GetUsosAgricolas(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosAgricolas();
 		}
 		
@@ -527,6 +530,7 @@ namespace QUAVALIO {
 		public UsoGanadero[] GetUsosGanaderos(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosGanaderos();
 		}
 		
@@ -534,6 +538,7 @@ namespace QUAVALIO {
 		public UsoIndustrial[] GetUsosIndustriales(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosIndustriales();
 		}
 		
@@ -541,6 +546,7 @@ namespace QUAVALIO {
 		public UsoUrbano[] GetUsosUrbanos(int? idPuntoHidrante) {
 			PuntoHidrante hidrante = new PuntoHidrante();
 			hidrante.LoadPuntoHidrante(idPuntoHidrante);
+			hidrante.GenerarListas();
 			return hidrante.GetUsosUrbanos();
 		}
 
@@ -1096,7 +1102,7 @@ namespace QUAVALIO {
 						hidrantevales hidrante = new QUAVALIO.hidrantevales();
 						hidrante.nombre = hidrantes_parcela[i].GetNombre();
 						hidrante.idpuntohidrante = hidrantes_parcela[i].GetId().Value;
-						hidrante.caudal_max = hidrantes_parcela[i].GetCaudalMaximo().Value;
+						hidrante.caudal_max = hidrantes_parcela[i].GetCaudalMaximo().GetValueOrDefault();
 						
 						string select = "SELECT distinct usuario.codigo_usuario, COALESCE(Sum(uso_agricola.superficie), 0) + COALESCE(Sum(uso_precario.superficie), 0) AS superficie";
 						string from = " FROM (rel_hidrante_parcela INNER JOIN (usuario INNER JOIN uso ON usuario.id = uso.id_usuario_agua) ON rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante) LEFT JOIN uso_agricola ON uso.id = uso_agricola.id_uso LEFT JOIN uso_precario ON uso.id = uso_precario.id_uso";

@@ -142,6 +142,11 @@ public class RedTests
         string s = Sufijo();
         int ug = Unidad("Unidad " + s);
         int pvc = Material("PVC " + s);
+        // A material deleted twice: the second time is refused and the unassigned material stays.
+        int borrado = Material("Borrado " + s);
+        Si(Soap.Call("MaterialElementoRedManager", "DeleteMaterialElementoRed", borrado));
+        No(Soap.Call("MaterialElementoRedManager", "DeleteMaterialElementoRed", borrado));
+        Assert.Equal(1L, Cuenta("material_elemento_red where nombre = '<Sin asignar>'"));
         int canal = Canal("Canal " + s, ug);
         Func<XElement, int> id = r => int.Parse(IdsLineas(r).Single());
         int alta = id(Red("SaveLineaAltaPresion", "a", Elemento("tuberiaalta"), pvc, ug, 50.0, "Alta " + s, 2, 2, "tuberia", 100.0, 400.0, 10.0));
@@ -364,6 +369,7 @@ public class RedTests
 
         Si(Hid("AddUsoHidrante", uso, h));
         Assert.Equal(Id("select idhidranteparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h), Id("select id_punto_hidrante from uso where id = @p0", uso));
+        Assert.Contains(uso.ToString(), Hid("GetUsosAgricolas", h).Valores("Id"));
         Assert.False(sinAsignar());
 
         Si(Hid("DeleteUsoHidrante", uso));
