@@ -1502,6 +1502,7 @@ namespace QUAVALIO
 			if(datos["sup_catastral"].GetType().ToString()!="System.DBNull")
 			{
 				A_SupCatastral = double.Parse(datos["sup_catastral"].ToString());
+				A_SupCatastral_Valida = true;
 			}
 
 			//SUP. Riego
