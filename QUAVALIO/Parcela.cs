@@ -1176,7 +1176,7 @@ namespace QUAVALIO
 			{
 				A_SupPrecario_Valida = false;
 
-				if(A_SupPrecario_Valida)
+				if(A_SupCatastral_Valida)
 				{
 					if(p_SupPrecario > A_SupCatastral)
 					{

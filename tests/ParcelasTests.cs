@@ -77,10 +77,11 @@ public class ParcelasTests
             "16", "7", "a", 0.0, 3.0, "", "", 0.0, "");
         Assert.Contains("Parcela-SaveParcela-4", Codigos(sinParaje));
         Assert.Equal("3", NuevaParcela("17", 5, 3, 0).Valor("SupRiego"));
-        // The same cut when an update raises the irrigable area.
+        // The same cut when an update raises the irrigable area, and for the provisional area.
         int q = int.Parse(NuevaParcela("18", 2, 3, 0).Valor("Id"));
         Assert.Equal("3", Soap.Call("ParcelaManager", "UpdateParcela", q, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
             Paraje.ToString(), "18", "7", "a", 5.0, 3.0, "", "", 0.0, "").Valor("SupRiego"));
+        Assert.Equal("3", NuevaParcela("19", 0, 3, 5).Valor("SupPrecario"));
     }
 
     // Job 24: searches by several conditions, owner's names, municipality, cadastral id, hydrant and
