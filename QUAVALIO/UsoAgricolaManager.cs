@@ -511,7 +511,7 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction="uri:UsoAgricolaManager/GetUsosAgricolasByIdCatastro")]
 		public Object GetUsosAgricolasByIdCatastro(string id)
 		{
-			return GetUsosAgricolasByWhere("parcela", "parcela.id = uso.id_parcela AND parcela.id_catastro = "+ValorNumerico(id));
+			return GetUsosAgricolasByWhere("parcela", "parcela.id = uso.id_parcela AND parcela.id_catastro = '"+EscaparTexto(id)+"'");
 		}
 		
 		/// <summary>

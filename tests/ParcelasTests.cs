@@ -143,6 +143,8 @@ public class ParcelasTests
         Assert.Equal(0.25, Sup("select coef_amortizacion from uso_agricola where id_uso = @p0", uso));
         Assert.Equal(Luis.ToString(), Soap.Call("UsoAgricolaManager", "LoadUsoAgricola", uso).Valor("UsuarioAgua"));
         Assert.Contains(uso.ToString(), Soap.Call("ParcelaManager", "GetUsosAgricolas", p).Valores("Id"));
+        string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
+        Assert.Contains(uso.ToString(), Soap.Call("UsoAgricolaManager", "GetUsosAgricolasByIdCatastro", catastro).Valores("Id"));
 
         var demasiado = Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", p.ToString(), "", 3.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
         Assert.Equal(0.0, Sup("select superficie from uso_agricola where id_uso = @p0", int.Parse(demasiado.Valor("Id"))));
