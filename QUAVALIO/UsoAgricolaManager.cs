@@ -164,6 +164,7 @@ namespace QUAVALIO
 							return en.EjecutaTransaccion(((Uso)en).GetNumTransaccion());
 						}else return false;
 					}	
+					else return en.EjecutaTransaccion(((Uso)en).GetNumTransaccion());
 				}
 			}
 			return false;

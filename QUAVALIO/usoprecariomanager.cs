@@ -172,6 +172,8 @@ namespace QUAVALIO
                         else
                             return false;     
                        }
+                    else
+                        return uso.EjecutaTransaccion(uso.GetNumTransaccion());
                 }
                 
             }

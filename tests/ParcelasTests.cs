@@ -166,6 +166,10 @@ public class ParcelasTests
         Assert.Equal("true", Soap.Call("UsoAgricolaManager", "DeleteUpdateUsoAgricola", hijo, padre).Valor("return"));
         Assert.Equal(6.0, Sup("select superficie from uso_agricola where id_uso = @p0", padre));
         Assert.Equal(0, Id("select count(*) from uso where id = @p0", hijo));
+        // A use left with no area (the parcel is full) merges away as well.
+        int cero = int.Parse(Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", p.ToString(), "", 1.0, Ana.ToString(), Ana.ToString(), Ana.ToString()).Valor("Id"));
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "DeleteUpdateUsoAgricola", cero, padre).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", cero));
 
         Db.Scalar("insert into gasto_aplicacion (id_uso, total_gasto) values (@p0, 1)", padre);
         Assert.StartsWith("0", Soap.Call("UsoAgricolaManager", "ComprobarUnirUsosAgricolas", padre, padre).Valor("return"));
@@ -183,6 +187,9 @@ public class ParcelasTests
         Assert.Equal("1111", Soap.Call("UsoPrecarioManager", "ComprobarUnirUsosPrecarios", hijo, padre).Valor("return"));
         Assert.Equal("true", Soap.Call("UsoPrecarioManager", "DeleteUpdateUsoPrecario", hijo, padre).Valor("return"));
         Assert.Equal(4.0, Sup("select superficie from uso_precario where id_uso = @p0", padre));
+        int cero = int.Parse(Soap.Call("UsoPrecarioManager", "SaveUsoPrecario", 0.0, "", p.ToString(), "", 1.0, Ana.ToString(), Ana.ToString(), Ana.ToString()).Valor("Id"));
+        Assert.Equal("true", Soap.Call("UsoPrecarioManager", "DeleteUpdateUsoPrecario", cero, padre).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", cero));
 
         Db.Scalar("update parcela set sup_precario = 6 where id = @p0", p);
         var r = Soap.Call("UsoPrecarioManager", "SaveUsoPrecario", 0.0, "", p.ToString(), "", 2.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
