@@ -523,8 +523,8 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction="uri:UsoAgricolaManager/GetUsosAgricolasByLinea")]
 		public Object GetUsosAgricolasByLinea(string nombre_linea)
 		{
-			string where = "linea_hidraulica.nombre LIKE '%"+EscaparTexto(nombre_linea)+"%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = uso.id_punto_hidrante";
-			return GetUsosAgricolasByWhere("linea_hidraulica, secundario_linea, punto_hidrante", where );
+			string where = "linea_hidraulica.nombre LIKE '%"+EscaparTexto(nombre_linea)+"%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante";
+			return GetUsosAgricolasByWhere("linea_hidraulica, secundario_linea, punto_hidrante, rel_hidrante_parcela", where );
 		}
 		
 		/// <summary>
@@ -535,15 +535,16 @@ namespace QUAVALIO
 		[SoapMethod(SoapAction="uri:UsoAgricolaManager/GetUsosAgricolasByHidrante")]
 		public Object GetUsosAgricolasByHidrante(string nombre_hidrante)
 		{
-			string where = "punto_hidrante.nombre LIKE '%"+EscaparTexto(nombre_hidrante)+"%' AND punto_hidrante.id = uso.id_punto_hidrante ";
-			return GetUsosAgricolasByWhere("punto_hidrante", where );
+			string where = "punto_hidrante.nombre LIKE '%"+EscaparTexto(nombre_hidrante)+"%' AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante ";
+			return GetUsosAgricolasByWhere("punto_hidrante, rel_hidrante_parcela", where );
 		}
 		
 		
 		private object GetUsosAgricolasByUnidadGestionWithUsuario(int idUg, string usuario)
 		{
-			string from = "secundario_toma, secundario_linea, punto_hidrante, linea_hidraulica";
-			string where ="uso.id_punto_hidrante = punto_hidrante.id "+
+			string from = "secundario_toma, secundario_linea, punto_hidrante, linea_hidraulica, rel_hidrante_parcela";
+			string where ="uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela "+
+							"and rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id "+
 							"and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea "+
 							"and secundario_toma.id_secundario_linea = secundario_linea.id "+
 							"and secundario_linea.id_linea_hidraulica = linea_hidraulica.id "+

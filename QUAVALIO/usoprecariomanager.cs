@@ -585,23 +585,24 @@ namespace QUAVALIO
         [SoapMethod(SoapAction = "uri:UsoPrecarioManager/GetUsosPrecariosByLinea")]
         public System.Object GetUsosPrecariosByLinea(string nombre_linea)
         {
-            string where = "linea_hidraulica.nombre LIKE '%" + (nombre_linea ?? "").Replace("'", "''") + "%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = uso.id_punto_hidrante";
-            return GetUsosPrecariosByWhere("linea_hidraulica, secundario_linea, punto_hidrante", where);
+            string where = "linea_hidraulica.nombre LIKE '%" + (nombre_linea ?? "").Replace("'", "''") + "%' AND linea_hidraulica.id = secundario_linea.id_linea_hidraulica AND secundario_linea.id = punto_hidrante.id_secundario_toma AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante";
+            return GetUsosPrecariosByWhere("linea_hidraulica, secundario_linea, punto_hidrante, rel_hidrante_parcela", where);
         }
 
         [SoapMethod(SoapAction = "uri:UsoPrecarioManager/GetUsosPrecariosByHidrante")]
         public System.Object GetUsosPrecariosByHidrante(string nombre_hidrante)
         {
-            string where = "punto_hidrante.nombre LIKE '%" + (nombre_hidrante ?? "").Replace("'", "''") + "%' AND punto_hidrante.id = uso.id_punto_hidrante ";
-            return GetUsosPrecariosByWhere("punto_hidrante", where);
+            string where = "punto_hidrante.nombre LIKE '%" + (nombre_hidrante ?? "").Replace("'", "''") + "%' AND punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante AND rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante ";
+            return GetUsosPrecariosByWhere("punto_hidrante, rel_hidrante_parcela", where);
         }
 
         private object GetUsosPrecariosByUnidadGestionWithUsuario(int idUg, string usuario)
         {
-            string from = "secundario_toma, secundario_linea, punto_hidrante, linea_hidraulica";
+            string from = "secundario_toma, secundario_linea, punto_hidrante, linea_hidraulica, rel_hidrante_parcela";
             string where;
 
-            where = "uso.id_punto_hidrante = punto_hidrante.id "
+            where = "uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela "
+                 + "and rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id "
                  + "and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea "
                  + "and secundario_toma.id_secundario_linea = secundario_linea.id "
                  + "and secundario_linea.id_linea_hidraulica = linea_hidraulica.id "
