@@ -365,6 +365,7 @@ namespace QUAVALIO
 							}
 						} 
 					}
+					hijo.database.CancelaTransaccion(idTransaccion.Value);
 			}
 			_logger.Info("Devuelve Error");
 			return false; 

@@ -447,6 +447,7 @@ namespace QUAVALIO
 
 
                 }
+                newUso.database.CancelaTransaccion(idTransaccionBD.Value);
 
             }
 

@@ -158,6 +158,12 @@ public class ParcelasTests
 
         var demasiado = Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", p.ToString(), "", 3.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
         Assert.Equal(0.0, Sup("select superficie from uso_agricola where id_uso = @p0", int.Parse(demasiado.Valor("Id"))));
+
+        // A second new active use of a retired use answers false and leaves no transaction open: the use can still be updated.
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", uso).Valor("return"));
+        Assert.Equal("false", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", uso).Valor("return"));
+        var update = Task.Run(() => Soap.Call("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.5, "", p.ToString(), "", 4.0, Ana.ToString(), Ana.ToString(), Ana.ToString()));
+        Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "an update of a retired use waits on a transaction left open");
     }
 
     // Job 27: split an agricultural use, check and merge the two back; a use with charges applied
@@ -204,6 +210,11 @@ public class ParcelasTests
         Db.Scalar("update parcela set sup_precario = 6 where id = @p0", p);
         var r = Soap.Call("UsoPrecarioManager", "SaveUsoPrecario", 0.0, "", p.ToString(), "", 2.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
         Assert.Equal("Precario", Db.Scalar("select tipo from uso u join uso_precario t on t.id_uso = u.id where u.id = @p0 and t.superficie = 2", int.Parse(r.Valor("Id"))));
+
+        Assert.Equal("true", Soap.Call("UsoPrecarioManager", "NuevoUsoActivo", padre).Valor("return"));
+        Assert.Equal("false", Soap.Call("UsoPrecarioManager", "NuevoUsoActivo", padre).Valor("return"));
+        var update = Task.Run(() => Soap.Call("UsoPrecarioManager", "UpdateUsoPrecario", padre, 0.0, "", p.ToString(), "", 4.0, Ana.ToString(), Ana.ToString(), Ana.ToString()));
+        Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "an update of a retired use waits on a transaction left open");
     }
 
     // Job 29: livestock, industrial and urban uses: save, update, search, and a new active use that
