@@ -101,11 +101,21 @@ public class ParcelasTests
             + "(select min(id) from elemento_red_hidraulica), (select min(id) from material_elemento_red), (select min(id) from unidad_gestion), 0, 0 returning id", "Linea " + Run);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
         int hidrante = Id("insert into punto_hidrante (nombre, id_secundario_toma, caudal_maximo) values (@p0, @p1, 10) returning id", "H" + Run, secundario);
+        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
         Db.Scalar("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1)", hidrante, p);
         Soap.Call("ParcelaManager", "UpdateParcela", p, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
             Paraje.ToString(), (parcelas + 100).ToString(), "7", "a", 2.0, 10.0, "", "", 0.0, "");
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByHidrante", "H" + Run).Valores("Id"));
         Assert.Contains(idp, Soap.Call("ParcelaManager", "GetListaByLinea", "Linea " + Run).Valores("Id"));
+        // The parcel's agricultural and provisional uses, found by the hydrant and line they reach through the parcel's hydrant link.
+        Soap.Call("ParcelaManager", "UpdateParcela", p, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
+            Paraje.ToString(), (parcelas + 100).ToString(), "7", "a", 2.0, 10.0, "", "", 0.5, "");
+        string agricola = UsoActivo(p, "uso_agricola").ToString(), precario = UsoActivo(p, "uso_precario").ToString();
+        Assert.Equal("True True True True", string.Join(" ", new[] {
+            Soap.Call("UsoAgricolaManager", "GetUsosAgricolasByHidrante", "H" + Run).Valores("Id").Contains(agricola),
+            Soap.Call("UsoAgricolaManager", "GetUsosAgricolasByLinea", "Linea " + Run).Valores("Id").Contains(agricola),
+            Soap.Call("UsoPrecarioManager", "GetUsosPrecariosByHidrante", "H" + Run).Valores("Id").Contains(precario),
+            Soap.Call("UsoPrecarioManager", "GetUsosPrecariosByLinea", "Linea " + Run).Valores("Id").Contains(precario) }));
     }
 
     // Job 25: the parcel's uses pass to the new owner and the change is kept in the history; a use
@@ -148,9 +158,17 @@ public class ParcelasTests
         Assert.Equal(0.25, Sup("select coef_amortizacion from uso_agricola where id_uso = @p0", uso));
         Assert.Equal(Luis.ToString(), Soap.Call("UsoAgricolaManager", "LoadUsoAgricola", uso).Valor("UsuarioAgua"));
         Assert.Contains(uso.ToString(), Soap.Call("ParcelaManager", "GetUsosAgricolas", p).Valores("Id"));
+        string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
+        Assert.Contains(uso.ToString(), Soap.Call("UsoAgricolaManager", "GetUsosAgricolasByIdCatastro", catastro).Valores("Id"));
 
         var demasiado = Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", p.ToString(), "", 3.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
         Assert.Equal(0.0, Sup("select superficie from uso_agricola where id_uso = @p0", int.Parse(demasiado.Valor("Id"))));
+
+        // A second new active use of a retired use answers false and leaves no transaction open: the use can still be updated.
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", uso).Valor("return"));
+        Assert.Equal("false", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", uso).Valor("return"));
+        var update = Task.Run(() => Soap.Call("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.5, "", p.ToString(), "", 4.0, Ana.ToString(), Ana.ToString(), Ana.ToString()));
+        Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "an update of a retired use waits on a transaction left open");
     }
 
     // Job 27: split an agricultural use, check and merge the two back; a use with charges applied
@@ -169,6 +187,10 @@ public class ParcelasTests
         Assert.Equal("true", Soap.Call("UsoAgricolaManager", "DeleteUpdateUsoAgricola", hijo, padre).Valor("return"));
         Assert.Equal(6.0, Sup("select superficie from uso_agricola where id_uso = @p0", padre));
         Assert.Equal(0, Id("select count(*) from uso where id = @p0", hijo));
+        // A use left with no area (the parcel is full) merges away as well.
+        int cero = int.Parse(Soap.Call("UsoAgricolaManager", "SaveUsoAgricola", 0.0, "", p.ToString(), "", 1.0, Ana.ToString(), Ana.ToString(), Ana.ToString()).Valor("Id"));
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "DeleteUpdateUsoAgricola", cero, padre).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", cero));
 
         Db.Scalar("insert into gasto_aplicacion (id_uso, total_gasto) values (@p0, 1)", padre);
         Assert.StartsWith("0", Soap.Call("UsoAgricolaManager", "ComprobarUnirUsosAgricolas", padre, padre).Valor("return"));
@@ -186,10 +208,18 @@ public class ParcelasTests
         Assert.Equal("1111", Soap.Call("UsoPrecarioManager", "ComprobarUnirUsosPrecarios", hijo, padre).Valor("return"));
         Assert.Equal("true", Soap.Call("UsoPrecarioManager", "DeleteUpdateUsoPrecario", hijo, padre).Valor("return"));
         Assert.Equal(4.0, Sup("select superficie from uso_precario where id_uso = @p0", padre));
+        int cero = int.Parse(Soap.Call("UsoPrecarioManager", "SaveUsoPrecario", 0.0, "", p.ToString(), "", 1.0, Ana.ToString(), Ana.ToString(), Ana.ToString()).Valor("Id"));
+        Assert.Equal("true", Soap.Call("UsoPrecarioManager", "DeleteUpdateUsoPrecario", cero, padre).Valor("return"));
+        Assert.Equal(0, Id("select count(*) from uso where id = @p0", cero));
 
         Db.Scalar("update parcela set sup_precario = 6 where id = @p0", p);
         var r = Soap.Call("UsoPrecarioManager", "SaveUsoPrecario", 0.0, "", p.ToString(), "", 2.0, Ana.ToString(), Ana.ToString(), Ana.ToString());
         Assert.Equal("Precario", Db.Scalar("select tipo from uso u join uso_precario t on t.id_uso = u.id where u.id = @p0 and t.superficie = 2", int.Parse(r.Valor("Id"))));
+
+        Assert.Equal("true", Soap.Call("UsoPrecarioManager", "NuevoUsoActivo", padre).Valor("return"));
+        Assert.Equal("false", Soap.Call("UsoPrecarioManager", "NuevoUsoActivo", padre).Valor("return"));
+        var update = Task.Run(() => Soap.Call("UsoPrecarioManager", "UpdateUsoPrecario", padre, 0.0, "", p.ToString(), "", 4.0, Ana.ToString(), Ana.ToString(), Ana.ToString()));
+        Assert.True(update.Wait(TimeSpan.FromSeconds(20)), "an update of a retired use waits on a transaction left open");
     }
 
     // Job 29: livestock, industrial and urban uses: save, update, search, and a new active use that
