@@ -153,13 +153,12 @@ namespace QUAVALIO
             bool bError = !gasto.LoadGastoEspecial(id);
             if (!bError)
             {
-                gasto.SetCuentaContabilidad(cuentaContabilidad);
-                gasto.SetDescripcion(descripcion);
-                gasto.SetNombre(nombre);
-                gasto.SetAplicacionDerrama(aplicacionDerrama);
-                gasto.SetPrecioHectarea(precioHectarea);
-                gasto.SetTipoPagador(tipoPagador);
-                bError = !gasto.SaveGastoEspecial();
+                bError = !(gasto.SetCuentaContabilidad(cuentaContabilidad) &&
+                    gasto.SetDescripcion(descripcion) &&
+                    gasto.SetNombre(nombre) &&
+                    gasto.SetAplicacionDerrama(aplicacionDerrama) &&
+                    gasto.SetPrecioHectarea(precioHectarea) &&
+                    gasto.SetTipoPagador(tipoPagador)) || !gasto.SaveGastoEspecial();
                 if (!bError)
                 {
                     return gasto;

@@ -175,7 +175,8 @@ public class FacturacionTests
     static int FacturaDe(int usuario, int f) { return Id("select id from factura where id_usuario = @p0 and id_facturacion = @p1", usuario, f); }
 
     // Job 71: a charge per hectare on one use, a parcel's uses and (in a transaction) all uses; a
-    // new price recomputes them; a payer type outside GastoEspecial_conf.xml's list is refused.
+    // new price recomputes them; a payer type outside GastoEspecial_conf.xml's list is refused, on save
+    // and on update.
     [Fact]
     public void J71_GastoEspecialSobreUsos()
     {
@@ -191,6 +192,9 @@ public class FacturacionTests
         Ok("GastoEspecialManager", "SaveAllUsos", false, todos, Transaccion());
         Assert.Equal(1, Id("select count(*) from gasto_aplicacion where id_gasto_especial = @p0 and id_uso = @p1", todos, UsoDe(p2)));
         Assert.Contains("GastoEspecial-SetTipoPagador-1", Errores(C("GastoEspecialManager", "SaveGastoEspecial", "6000", "h", "Mal", "", 1.0, "otro")));
+        XElement mal = C("GastoEspecialManager", "UpdateGastoEspecial", todos, "6000", "hectarea", "Todos", "", 1.0, "otro");
+        Assert.Null(mal.Valor("Id"));
+        Assert.Contains("GastoEspecial-SetTipoPagador-1", Errores(mal));
     }
 
     // Job 72: a charge per user: one user, all users, a credit note copied from it (negative
