@@ -287,7 +287,7 @@ namespace QUAVALIO{
 		// Actualizar un único uso en un gasto especial
 		public bool UpdateGastoAplicacionPorEspecial(int? idGastoAplicacion, bool casoEspecial, int? idUso, int? idGastoEspecial){			
 			GastoAplicacion obj_gastoAplicacion = new GastoAplicacion ();			
-			
+			obj_gastoAplicacion.LoadGastoAplicacion(idGastoAplicacion);
 			obj_gastoAplicacion.SetId(idGastoAplicacion);
 			obj_gastoAplicacion.SetCasoEspecial (casoEspecial);
 			// Lifted nullable multiply: if the price or the area is null the total is stored as

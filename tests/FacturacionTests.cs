@@ -195,6 +195,13 @@ public class FacturacionTests
         XElement mal = C("GastoEspecialManager", "UpdateGastoEspecial", todos, "6000", "hectarea", "Todos", "", 1.0, "otro");
         Assert.Null(mal.Valor("Id"));
         Assert.Contains("GastoEspecial-SetTipoPagador-1", Errores(mal));
+
+        // A billed row, updated, keeps its invoice.
+        int f = Facturacion("Usos " + Suf()), fila = Id("select id from gasto_aplicacion where id_gasto_especial = @p0 and id_uso = @p1", gasto, UsoDe(p1));
+        N("GastoEspecialManager", "SetFacturacionGastoEspecial", gasto, f);
+        C("FacturacionGastoUsoManager", "SetFacturaGastoEspecialUsuario", ana, gasto, f, "agua", 9001);
+        Ok("GastoEspecialManager", "UpdateGastoAplicacionPorEspecial", fila, true, UsoDe(p1), gasto, null);
+        Assert.Equal(FacturaDe(ana, f), Id("select coalesce(id_factura, 0) from gasto_aplicacion where id = @p0", fila));
     }
 
     // Job 72: a charge per user: one user, all users, a credit note copied from it (negative
