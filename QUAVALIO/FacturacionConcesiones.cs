@@ -24,6 +24,7 @@ namespace QUAVALIO
 	private DateTime A_FechaFin;
     private double A_ha_riego = 0;
     private int? A_numTransaccion = null;
+    private int A_IdHidrante = 0;
 
     private const int filas_seleccionadas = 1; //filas que devuelve la select
 
@@ -33,6 +34,11 @@ namespace QUAVALIO
     public void SetNumTransaccion(int? numTransaccion)
     {
         A_numTransaccion = numTransaccion;
+    }
+
+    public void SetIdHidrante(int idHidrante)
+    {
+        A_IdHidrante = idHidrante;
     }
 
     public double GetHaRegadas()
@@ -433,8 +439,9 @@ namespace QUAVALIO
 
     /// <summary>
     /// Links to this invoice (A_Id) every still-unbilled concession use of the water user whose
-    /// concession dates overlap the billing period and whose use type and water type match. Insert
-    /// or load first so A_Id is set; with A_Id 0 the rows get id_factura 0.
+    /// concession dates overlap the billing period and whose use type and water type match (and,
+    /// with SetIdHidrante, whose hydrant is that one). Insert or load first so A_Id is set; with
+    /// A_Id 0 the rows get id_factura 0.
     /// </summary>
     public bool SetRelationConcesionesFactura()
     {
@@ -462,6 +469,8 @@ namespace QUAVALIO
         wheresubquery+= " AND rel_concesion_uso.id_factura is null";
         wheresubquery+= " AND uso.tipo='"+ EscaparSql(A_TipoUso) + "'";
         wheresubquery+= " AND tipo_agua.id ="+A_IdTipoPrecio;
+        if (A_IdHidrante > 0)
+            wheresubquery+= " AND punto_hidrante.id = "+A_IdHidrante;
 
 
         database.SetUpdate("rel_concesion_uso");

@@ -1204,6 +1204,7 @@ namespace QUAVALIO
                 fc.SetFechaFin(dFechaFin);
                 fc.SetIdFactura(f.GetId().Value);
                 fc.SetNumTransaccion(f.GetNumTransaccion());
+                fc.SetIdHidrante(idHidrante);
                 if(fc.InsertConcesionesFactura())
                     _logger.Debug("Bien insertado concesiones agrupadas factura");
         

@@ -468,6 +468,18 @@ public class FacturacionTests
         Assert.Equal(factura, Id("select id_factura from gasto_aplicacion where id_gasto_especial = @p0", gastoUso));
         Assert.Contains(acequia, TextoPdf(R("InformeFacturacionManager", "GenerarPdfGastosEspecialesUsosConUsuarios", f)));
         Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(r => r["consumo_total"]).OrderBy(v => v));
+
+        // By hydrant: a pass on one hydrant leaves the user's use on another hydrant of the same
+        // unit to that hydrant's pass.
+        int luis = Usuario("Partes" + Suf());
+        int[] red = Red(0.1);
+        int h2 = N("PuntoHidranteManager", "SavePuntoHidrante", 30.0, false, "", Id("select id_secundario_toma from punto_hidrante where id = @p0", red[1]),
+            false, "H" + Suf(), "", 6.0, 4.0, false, "", "manual", "", "");
+        int u1 = UsoEnHidrante(luis, Parcela(luis, 1), red[1], true), u2 = UsoEnHidrante(luis, Parcela(luis, 1), h2, true);
+        Concesion(u1, 300, anyo);
+        Concesion(u2, 200, anyo);
+        foreach (int h in new[] { red[1], h2 }) C("FacturacionConsumoManager", "SetFacturaConcesionesHidrante", h, f, ini, fin, 9101);
+        Assert.Equal(500.0, Num("select consumo_total from factura where id = @p0", FacturaDe(luis, f)));
     }
 
     // Job 80: the invoices of a run as PDF with the logo and the chart of the user's metered m3/ha
