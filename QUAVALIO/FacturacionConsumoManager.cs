@@ -1910,6 +1910,7 @@ namespace QUAVALIO
                 fc.SetFechaFin(dFechaFin);
                 fc.SetIdFactura(f.GetId().Value);
                 fc.SetNumTransaccion(f.GetNumTransaccion());
+                fc.SetIdHidrante(idHidrante);
                 if (fc.InsertConsumoContadorFactura())
                     _logger.Debug("Bien insertado consumo contador agrupadas factura");
 

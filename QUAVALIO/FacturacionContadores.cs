@@ -24,6 +24,7 @@ namespace QUAVALIO
       private DateTime A_FechaFin;
       private int A_Id=0;
       private int? A_numTransaccion=null;
+      private int A_IdHidrante=0;
 
 	/*
 		* Constructor de la clase 
@@ -34,6 +35,9 @@ namespace QUAVALIO
       }
       public void SetNumTransaccion(int? numTransaccion){
          A_numTransaccion =numTransaccion;
+      }
+      public void SetIdHidrante(int idHidrante){
+         A_IdHidrante =idHidrante;
       }
 
       public double GetHaRegadas()
@@ -422,7 +426,8 @@ namespace QUAVALIO
       }
       /// <summary>
       /// Marks as invoiced every reading for this water user, use type and water type whose period
-      /// overlaps FechaInicio..FechaFin and that has no invoice yet. A_Id must already hold the id
+      /// overlaps FechaInicio..FechaFin and that has no invoice yet (and, with SetIdHidrante, whose
+      /// hydrant is that one). A_Id must already hold the id
       /// of the inserted record, so Insertar has to run first.
       /// </summary>
       public bool SetRelationConsumoContadorFactura()
@@ -446,6 +451,8 @@ namespace QUAVALIO
          where+=" AND consumo_uso_contador.id_factura is null";
          where=where+" AND uso.tipo='"+EscaparTexto(A_TipoUso)+"'";
          where=where+" AND tipo_agua.id ="+A_IdTipoPrecio;
+         if (A_IdHidrante > 0)
+            where=where+" AND punto_hidrante.id = "+A_IdHidrante;
          database.SetUpdate("consumo_uso_contador");
          database.SetModificaciones("id_factura = "+A_Id);
          database.SetWhere("consumo_uso_contador.id in ("+select+fromlineahidra+where+")");

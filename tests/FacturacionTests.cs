@@ -470,7 +470,7 @@ public class FacturacionTests
         Assert.Equal(new[] { "1000", "500" }, Filas(C("FacturacionConsumoManager", "GetConsumoConcesiones", ini, fin, ana, factura)).Select(r => r["consumo_total"]).OrderBy(v => v));
 
         // By hydrant: a pass on one hydrant leaves the user's use on another hydrant of the same
-        // unit to that hydrant's pass.
+        // unit to that hydrant's pass (concessions, then meters).
         int luis = Usuario("Partes" + Suf());
         int[] red = Red(0.1);
         int h2 = N("PuntoHidranteManager", "SavePuntoHidrante", 30.0, false, "", Id("select id_secundario_toma from punto_hidrante where id = @p0", red[1]),
@@ -480,6 +480,10 @@ public class FacturacionTests
         Concesion(u2, 200, anyo);
         foreach (int h in new[] { red[1], h2 }) C("FacturacionConsumoManager", "SetFacturaConcesionesHidrante", h, f, ini, fin, 9101);
         Assert.Equal(500.0, Num("select consumo_total from factura where id = @p0", FacturaDe(luis, f)));
+        Contador(u1, 3000);
+        Contador(u2, 2000);
+        foreach (int h in new[] { red[1], h2 }) C("FacturacionConsumoManager", "SetFacturaContadoresHidrante", h, f, "01/01/2024", "31/12/2024", 9101);
+        Assert.Equal(5500.0, Num("select consumo_total from factura where id = @p0", FacturaDe(luis, f)));
     }
 
     // Job 80: the invoices of a run as PDF with the logo and the chart of the user's metered m3/ha
