@@ -158,7 +158,8 @@ namespace QUAVALIO
                 oBancoUsuario = InsertarSet(oBancoUsuario, Banco, CodigoNorma19, CuentaCorriente, DigitoControl, Sucursal, Usuario , Iban, Mandato, FechaFirmaMandato);
 
                 _logger.Info("Llamo a SaveBancoUsuario");
-                if (oBancoUsuario.SaveBancoUsuario())
+                // un valor rechazado por su Set deja el cargado: no se graba
+                if (oBancoUsuario.GetError().GetLista().Count == 0 && oBancoUsuario.SaveBancoUsuario())
                 {
                     _logger.Info("Bien Grabado el Banco del Usuario");
                     // he de revisar si queremos marcar que la cuenta es la activa

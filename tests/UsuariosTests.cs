@@ -191,6 +191,11 @@ public class UsuariosTests
             id.ToString(), false, "ES7921000813610123456789", "M-" + id, "02/03/2024");
         Assert.Equal("false", sinActivar.Valor("Activa"));
         Assert.Equal(0L, Db.Scalar("select count(*) from banco_usuario_activo a join banco_usuario b on b.id = a.id_banco_usuario where b.id_usuario = @p0", id));
+        // A new account number whose control digits don't match is refused; the stored account stays.
+        var malDc = Soap.Call("BancoUsuarioManager", "UpdateBancoUsuario", segunda.Valor("Id"), "2100", norma19.ToString(), "0200051332", "61", "0813",
+            id.ToString(), false, "ES7921000813610123456789", "M-" + id, "02/03/2024");
+        Assert.Contains("Cuenta-SetDigitoControl-1", Errores(malDc));
+        Assert.Equal("0123456789", Db.Scalar("select cuenta_corriente from banco_usuario where id = @p0", int.Parse(segunda.Valor("Id"))));
     }
 
     // A wrong control digit or a mandate of 36 characters is refused.
