@@ -389,7 +389,7 @@ namespace QUAVALIO
 			
 			string where = "";
 
-			if (!(fecha.Equals(fechaFin)))
+			if (!(fecha.Equals(fechaFin)) || fecha.Length > 0)
 			{
 				if (fecha.Length > 0)
 				{

@@ -6,7 +6,7 @@ namespace QUAVALIO
     /// <summary>
     /// Spreadsheet of the intake requests to the basin authority (CADOR), the Excel twin of the
     /// request list CadorManager.GetListaPeticion gives the client, with its filters: the dates
-    /// bound fecha_se_quiere when they differ, tipoUso and toma are where-fragments the client
+    /// bound fecha_se_quiere when given, tipoUso and toma are where-fragments the client
     /// builds. Columns as in the requests report InformePeticionLANVELIN (its labels): date wanted,
     /// intake, denomination, use type, amount asked; then a total row. Returns the file name,
     /// written in Utilidades.GetPathTmp().

@@ -381,6 +381,7 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal("true", S("Cador.UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
         Assert.Contains(toma, S("Cador.GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
         Assert.Contains("650", S("Cador.GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
+        Assert.Empty(S("Cador.GetListaPeticion", "19/01/2051", "19/01/2051", "", "").Valores("CantidadPedida")); // one day, with none
         // The events the CADOR client records in sucesos, listed by type and date, and by request.
         Db.Scalar("insert into sucesos (descripcion, fecha, hora, peticion_a_cador, tipo) values (@p0, '2051-01-19', '10:00', @p1, 3)", "Enviada " + r.N, id);
         Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "3", "", "18/01/2051", "20/01/2051").Valores("Descripcion"));
