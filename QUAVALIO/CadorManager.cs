@@ -318,9 +318,7 @@ namespace QUAVALIO
 			cp.SetTfnoInet(tfno_inet);
 			cp.SetNombreCuenta(nombre_cuenta);
 			
-			cp.Update();
-			
-			return true;
+			return cp.Update();
 		}
 
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:CadorManager/RecuperarPropiedades")]

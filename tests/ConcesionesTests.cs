@@ -373,6 +373,9 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         string toma = "TA" + r.N, hoy = DateTime.Today.ToString("dd/MM/yyyy");
         T("Cador.ActualizarPropiedades", 7, "127.0.0.1", 9000, "pw", 2, "10:45", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c");
         Assert.Equal("9000", S("Cador.RecuperarPropiedades").Valor("puerto_cador"));
+        // A deadline hour that is no time saves nothing, and says so.
+        Assert.Equal("false", R("Cador.ActualizarPropiedades", 7, "127.0.0.1", 9001, "pw", 2, "25:00", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c"));
+        Assert.Equal("9000", S("Cador.RecuperarPropiedades").Valor("puerto_cador"));
         // The zone's deadline: two days ahead at 10:45 (three once 10:45 has passed today).
         Assert.Equal(DateTime.Today.AddDays(DateTime.Now.TimeOfDay >= new TimeSpan(10, 45, 0) ? 3 : 2).AddHours(10.75).ToString("yyyy-MM-ddTHH:mm"), R("Cador.GetLimitePeticionToma", toma).Substring(0, 16));
 
