@@ -320,8 +320,9 @@ namespace QUAVALIO
 			}
 			
 			if(id_ug.Length >0){
-				tablafrom1=", peticion, concesion";
-				where_ug +=" concesion_verificada.id_concesion = concesion.id AND concesion.id_peticion = peticion.id AND peticion.id_unidad_gestion = "+ValorNumerico(id_ug);
+				tablafrom1=", concesion";
+				// una concesión no tiene petición: su unidad es la de la línea del hidrante de sus usos
+				where_ug +=" concesion_verificada.id_concesion = concesion.id AND concesion.id IN (SELECT rel_concesion_uso.id_concesion FROM rel_concesion_uso, uso, rel_hidrante_parcela, punto_hidrante, secundario_linea, linea_hidraulica WHERE rel_concesion_uso.id_uso = uso.id AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND punto_hidrante.id_secundario_toma = secundario_linea.id AND secundario_linea.id_linea_hidraulica = linea_hidraulica.id AND linea_hidraulica.id_unidad_gestion = "+ValorNumerico(id_ug)+")";
 			}
 			
 			if(id_linea.Length >0){
@@ -330,10 +331,10 @@ namespace QUAVALIO
 					where_linea=" rel_concesion_verificada_uso.id_concesion_verificada = concesion_verificada.id AND rel_concesion_verificada_uso.id_uso = uso.id AND";
 				}
 				if(id_ug.Length == 0){
-					tablafrom2 +=", peticion, concesion";
+					tablafrom2 +=", concesion";
 				}
 				tablafrom2 +=", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
-				where_linea +=" concesion_verificada.id_concesion = concesion.id AND concesion.id_peticion = peticion.id AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
+				where_linea +=" concesion_verificada.id_concesion = concesion.id AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
 			}
 			
 			if(tipo_fecha.Length > 0){

@@ -234,6 +234,8 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_verificada_uso u join concesion_verificada v on v.id = u.id_concesion_verificada where v.id_concesion = @p0", c[0]));
         // Listed by user and start date.
         Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
+        // By management unit: the one its uses' hydrant hangs from.
+        Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", r.Ug.ToString(), "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
     }
 
     [Fact]
