@@ -333,8 +333,8 @@ namespace QUAVALIO
 				if(id_ug.Length == 0){
 					tablafrom2 +=", concesion";
 				}
-				tablafrom2 +=", punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
-				where_linea +=" concesion_verificada.id_concesion = concesion.id AND uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
+				tablafrom2 +=", rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea, linea_hidraulica";
+				where_linea +=" concesion_verificada.id_concesion = concesion.id AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND  secundario_linea.id_linea_hidraulica = "+ValorNumerico(id_linea);
 			}
 			
 			if(tipo_fecha.Length > 0){
@@ -364,12 +364,12 @@ namespace QUAVALIO
 				if(id_linea.Length >0){
 					where_punto_hidrante +=" punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
 				}else{
-					tablafrom5=", punto_hidrante";
+					tablafrom5=", rel_hidrante_parcela, punto_hidrante";
 					if(where.Length == 0){
 						tablafrom5 +=", uso, rel_concesion_verificada_uso";
 						where_punto_hidrante +=" rel_concesion_verificada_uso.id_concesion_verificada = concesion_verificada.id AND rel_concesion_verificada_uso.id_uso = uso.id AND";
 					}
-					where_punto_hidrante +=" uso.id_punto_hidrante = punto_hidrante.id AND  punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
+					where_punto_hidrante +=" uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND  punto_hidrante.id = "+ValorNumerico(id_punto_hidrante);
 				}
 			}
 			string where_total = where;

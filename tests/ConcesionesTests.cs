@@ -236,6 +236,13 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
         // By management unit: the one its uses' hydrant hangs from.
         Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", r.Ug.ToString(), "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
+        // A concession of the second use alone, verified, listed by line and by hydrant.
+        int[] d = IdT(S("Concesion.SaveConcesion", 1.0, 100, "08:00", "20:00", "20/07/2046", "20/07/2046", "", "20/07/2046", "", false));
+        T("Concesion.SaveUltimoUsoPorConcesion", 0, 4.0, 100.0, r.Uso2, d[0], d[1]);
+        T("Concesion.EjecutaTransaccion", d[0], d[1]);
+        T("ConcesionVerificada.VerificarBloqueConcesiones", "", "", "fecha_inicio_uso", "20/07/2046", "20/07/2046");
+        Assert.Equal(new[] { d[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", "", r.Linea.ToString(), "", "", "", "fecha_inicio_uso", "20/07/2046", "").Valores("Concesion"));
+        Assert.Equal(new[] { d[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", "", "", "", "", "", "fecha_inicio_uso", "20/07/2046", r.Hidrante.ToString()).Valores("Concesion"));
     }
 
     [Fact]
