@@ -318,9 +318,7 @@ namespace QUAVALIO
 			cp.SetTfnoInet(tfno_inet);
 			cp.SetNombreCuenta(nombre_cuenta);
 			
-			cp.Update();
-			
-			return true;
+			return cp.Update();
 		}
 
 		[System.Runtime.Remoting.Metadata.SoapMethod(SoapAction="uri:CadorManager/RecuperarPropiedades")]
@@ -389,7 +387,7 @@ namespace QUAVALIO
 			
 			string where = "";
 
-			if (!(fecha.Equals(fechaFin)))
+			if (!(fecha.Equals(fechaFin)) || fecha.Length > 0)
 			{
 				if (fecha.Length > 0)
 				{

@@ -234,6 +234,15 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal(300m, D("select sum(u.consumo_total) from rel_concesion_verificada_uso u join concesion_verificada v on v.id = u.id_concesion_verificada where v.id_concesion = @p0", c[0]));
         // Listed by user and start date.
         Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "usuario_agua", r.Usuario.ToString(), "", "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
+        // By management unit: the one its uses' hydrant hangs from.
+        Assert.Equal(new[] { c[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", r.Ug.ToString(), "", "", "", "", "fecha_inicio_uso", "01/06/2046", "").Valores("Concesion"));
+        // A concession of the second use alone, verified, listed by line and by hydrant.
+        int[] d = IdT(S("Concesion.SaveConcesion", 1.0, 100, "08:00", "20:00", "20/07/2046", "20/07/2046", "", "20/07/2046", "", false));
+        T("Concesion.SaveUltimoUsoPorConcesion", 0, 4.0, 100.0, r.Uso2, d[0], d[1]);
+        T("Concesion.EjecutaTransaccion", d[0], d[1]);
+        T("ConcesionVerificada.VerificarBloqueConcesiones", "", "", "fecha_inicio_uso", "20/07/2046", "20/07/2046");
+        Assert.Equal(new[] { d[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", "", r.Linea.ToString(), "", "", "", "fecha_inicio_uso", "20/07/2046", "").Valores("Concesion"));
+        Assert.Equal(new[] { d[0].ToString() }, S("ConcesionVerificada.GetListaByParameters", "", "", "", "", "", "", "", "fecha_inicio_uso", "20/07/2046", r.Hidrante.ToString()).Valores("Concesion"));
     }
 
     [Fact]
@@ -377,6 +386,9 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         string toma = "TA" + r.N, hoy = DateTime.Today.ToString("dd/MM/yyyy");
         T("Cador.ActualizarPropiedades", 7, "127.0.0.1", 9000, "pw", 2, "10:45", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c");
         Assert.Equal("9000", S("Cador.RecuperarPropiedades").Valor("puerto_cador"));
+        // A deadline hour that is no time saves nothing, and says so.
+        Assert.Equal("false", R("Cador.ActualizarPropiedades", 7, "127.0.0.1", 9001, "pw", 2, "25:00", 3, 1, 2, 3, 4, 5, false, "01/06/2025", "k", "u", "t", "c"));
+        Assert.Equal("9000", S("Cador.RecuperarPropiedades").Valor("puerto_cador"));
         // The zone's deadline: two days ahead at 10:45 (three once 10:45 has passed today).
         Assert.Equal(DateTime.Today.AddDays(DateTime.Now.TimeOfDay >= new TimeSpan(10, 45, 0) ? 3 : 2).AddHours(10.75).ToString("yyyy-MM-ddTHH:mm"), R("Cador.GetLimitePeticionToma", toma).Substring(0, 16));
 
@@ -385,6 +397,7 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         Assert.Equal("true", S("Cador.UpdatePeticionToma", id, 650L, 1).Valor("Renunciada"));
         Assert.Contains(toma, S("Cador.GetPeticionesToma", "20/01/2051", "Agrícola").Valores("Toma"));
         Assert.Contains("650", S("Cador.GetListaPeticion", "19/01/2051", "21/01/2051", "", "").Valores("CantidadPedida"));
+        Assert.Empty(S("Cador.GetListaPeticion", "19/01/2051", "19/01/2051", "", "").Valores("CantidadPedida")); // one day, with none
         // The events the CADOR client records in sucesos, listed by type and date, and by request.
         Db.Scalar("insert into sucesos (descripcion, fecha, hora, peticion_a_cador, tipo) values (@p0, '2051-01-19', '10:00', @p1, 3)", "Enviada " + r.N, id);
         Assert.Contains("Enviada " + r.N, S("Cador.GetListaSuceso", "3", "", "18/01/2051", "20/01/2051").Valores("Descripcion"));
