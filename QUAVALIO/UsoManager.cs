@@ -199,8 +199,8 @@ namespace QUAVALIO
 
         private object GetListaByLineaHidraulicaWithUsuario(int idLinea, string usuario)
         {
-            String from = "secundario_toma, secundario_linea, punto_hidrante, uso";
-            String where = "uso.id_punto_hidrante = punto_hidrante.id and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea"
+            String from = "secundario_toma, secundario_linea, punto_hidrante, uso, rel_hidrante_parcela";
+            String where = "uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela and rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id and punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea"
                 + " and secundario_toma.id_secundario_linea = secundario_linea.id and secundario_linea.id_linea_hidraulica = " + idLinea + " " + usuario;
             return GetListaByWhere(from, where);
         }
@@ -543,8 +543,8 @@ namespace QUAVALIO
             }
             if (IdLineaHidraulica.Length > 0)
             {
-                where_usuario2 = where_usuario2 + " AND uso.id_punto_hidrante = punto_hidrante.id AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND secundario_linea.id_linea_hidraulica = " + FiltrarEnteros(IdLineaHidraulica);
-                from2 = from2 + ",punto_hidrante, secundario_toma, secundario_linea";
+                where_usuario2 = where_usuario2 + " AND uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id AND punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea AND secundario_toma.id_secundario_linea = secundario_linea.id AND secundario_linea.id_linea_hidraulica = " + FiltrarEnteros(IdLineaHidraulica);
+                from2 = from2 + ",rel_hidrante_parcela, punto_hidrante, secundario_toma, secundario_linea";
             }
 
 			
@@ -952,8 +952,8 @@ namespace QUAVALIO
         {
             CapaNegocioBase db = new CapaNegocioBase();
             string selectQuery = "unidad_gestion.nombre as unidadGestion, linea_hidraulica.nombre as lineaHidraulica, punto_hidrante.nombre as PuntoHidrante, parcela.id_catastro as parcela, uso.id ";
-            string fromQuery = "unidad_gestion , linea_hidraulica, secundario_linea, secundario_toma, punto_hidrante, uso, parcela, usuario";
-            string whereQuery = "unidad_gestion.id = linea_hidraulica.id_unidad_gestion and linea_hidraulica.id = secundario_linea.id_linea_hidraulica and secundario_toma.id_secundario_linea = secundario_linea.id and  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea and uso.id_punto_hidrante = punto_hidrante.id and uso.id_parcela = parcela.id and parcela.id_usuario_propietario = usuario.id  ";
+            string fromQuery = "unidad_gestion , linea_hidraulica, secundario_linea, secundario_toma, punto_hidrante, rel_hidrante_parcela, uso, parcela, usuario";
+            string whereQuery = "unidad_gestion.id = linea_hidraulica.id_unidad_gestion and linea_hidraulica.id = secundario_linea.id_linea_hidraulica and secundario_toma.id_secundario_linea = secundario_linea.id and  punto_hidrante.id_secundario_toma = secundario_toma.id_secundario_linea and uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela and rel_hidrante_parcela.idpuntohidrante = punto_hidrante.id and uso.id_parcela = parcela.id and parcela.id_usuario_propietario = usuario.id  ";
             
             if (idUnidadGestion > 0)
             {

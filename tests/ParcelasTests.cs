@@ -116,6 +116,12 @@ public class ParcelasTests
             Soap.Call("UsoAgricolaManager", "GetUsosAgricolasByLinea", "Linea " + Run).Valores("Id").Contains(agricola),
             Soap.Call("UsoPrecarioManager", "GetUsosPrecariosByHidrante", "H" + Run).Valores("Id").Contains(precario),
             Soap.Call("UsoPrecarioManager", "GetUsosPrecariosByLinea", "Linea " + Run).Valores("Id").Contains(precario) }));
+        // The same through the uses of the line's management unit and of an estate on that line.
+        Db.Scalar("insert into secundario_toma (id_secundario_linea) values (@p0)", secundario);
+        int finca = int.Parse(Soap.Call("FincaManager", "SaveFinca", "Finca " + Run).Valor("Id"));
+        Soap.Call("FincaManager", "AddUsoFinca", int.Parse(agricola), finca);
+        Assert.Contains(agricola, Salidas.Filas(Soap.Call("UsoManager", "GetUsosByUnidadGestion", Id("select id_unidad_gestion from linea_hidraulica where id = @p0", linea), "Agrícola")).Select(f => f["id"]));
+        Assert.Contains(agricola, Salidas.Filas(Soap.Call("UsoManager", "GetUsosPeticionByFinca", finca.ToString(), linea.ToString())).Select(f => f["id"]));
     }
 
     // Job 25: the parcel's uses pass to the new owner and the change is kept in the history; a use
