@@ -809,9 +809,9 @@ namespace QUAVALIO {
 		public object GetUsosByHidrante(int id_punto_hidrante) {
 			CapaNegocioBase mConexionBBDD=new CapaNegocioBase();
 			mConexionBBDD.database.SetSelect("uso.id as uso_id, uso_agricola.superficie as superficie,parcela.poligono as poligono, parcela.parcela as parcela, parcela.subparcela as subparcela, municipio.nombre as nombre_municipio, usuario.nombre as nombre_usuario, uso.tipo as tipo, parcela.id_catastro");
-			string from = "uso LEFT JOIN uso_agricola ON uso.id = uso_agricola.id_uso LEFT JOIN uso_ganadero ON uso.id = uso_ganadero.id_uso LEFT JOIN uso_industrial ON uso.id = uso_industrial.id_uso LEFT JOIN uso_urbano ON uso.id = uso_urbano.id_uso,punto_hidrante, parcela, municipio, usuario";
+			string from = "uso LEFT JOIN uso_agricola ON uso.id = uso_agricola.id_uso LEFT JOIN uso_ganadero ON uso.id = uso_ganadero.id_uso LEFT JOIN uso_industrial ON uso.id = uso_industrial.id_uso LEFT JOIN uso_urbano ON uso.id = uso_urbano.id_uso,rel_hidrante_parcela, punto_hidrante, parcela, municipio, usuario";
 			mConexionBBDD.database.SetFrom(from,"","");
-			mConexionBBDD.database.SetWhere("punto_hidrante.id = uso.id_punto_hidrante and parcela.id = uso.id_parcela and municipio.id = parcela.id_municipio and usuario.id = uso.id_usuario_agua and punto_hidrante.id ="+id_punto_hidrante);
+			mConexionBBDD.database.SetWhere("punto_hidrante.id = rel_hidrante_parcela.idpuntohidrante and rel_hidrante_parcela.idhidranteparcela = uso.id_punto_hidrante and parcela.id = uso.id_parcela and municipio.id = parcela.id_municipio and usuario.id = uso.id_usuario_agua and punto_hidrante.id ="+id_punto_hidrante);
 			ArrayList result = mConexionBBDD.database.EjecutaSelect();
 			return result;
 		}
@@ -915,8 +915,8 @@ namespace QUAVALIO {
 		
 			CapaNegocioBase mConexionBBDD=new CapaNegocioBase();
 			string select = "uso.tipo, usuario.apellido1 || ' ' || usuario.apellido2 || ' ' || usuario.nombre as usuario, parcela.poligono || '-' || parcela.parcela || '-' || parcela.subparcela as datos_parcela, municipio.nombre ";
-			string from = "uso, usuario, parcela, municipio";
-			string where = "uso.id_usuario_agua = usuario.id "+" and uso.id_parcela = parcela.id "+" and usuario.id_municipio = municipio.id "+" and id_punto_hidrante = "+id_punto_hidrante;
+			string from = "uso, usuario, parcela, municipio, rel_hidrante_parcela";
+			string where = "uso.id_usuario_agua = usuario.id "+" and uso.id_parcela = parcela.id "+" and usuario.id_municipio = municipio.id "+" and id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela and rel_hidrante_parcela.idpuntohidrante = "+id_punto_hidrante;
 			mConexionBBDD.database.SetSelect(select);
 			mConexionBBDD.database.SetFrom(from,"","");
 			mConexionBBDD.database.SetWhere(where);

@@ -357,6 +357,7 @@ public class RedTests
     [Fact]
     public void J40_UsosDeLosHidrantes()
     {
+        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
         string s = Sufijo();
         int toma = Toma("H " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
         int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
@@ -370,6 +371,8 @@ public class RedTests
         Si(Hid("AddUsoHidrante", uso, h));
         Assert.Equal(Id("select idhidranteparcela from rel_hidrante_parcela where idpuntohidrante = @p0", h), Id("select id_punto_hidrante from uso where id = @p0", uso));
         Assert.Contains(uso.ToString(), Hid("GetUsosAgricolas", h).Valores("Id"));
+        Assert.Equal(new[] { uso.ToString() }, Filas(Hid("GetUsosByHidrante", h)).Select(f => f["uso_id"]));
+        Assert.Single(Filas(Hid("GetLecturasUsosByPuntoHidrante", h)));
         Assert.False(sinAsignar());
 
         Si(Hid("DeleteUsoHidrante", uso));
