@@ -348,7 +348,7 @@ namespace QUAVALIO
 		{
 			return	GetUsosGanaderosByWhere("parcela",
 				"parcela.id = uso.id_parcela "+
-				"AND parcela.id_catastro = '" + ( id ?? "" ).Replace( "'", "''" ) + "'" );
+				"AND parcela.id_catastro = '" + EscapaTexto( id ) + "'" );
 		}
 
 		[SoapMethod(SoapAction="uri:UsoGanaderoManager/GetUsosGanaderosByLinea")]
