@@ -35,7 +35,7 @@ public class ContadoresTests
             if (Id("select count(*) from zona_che") == 0) Db.Scalar("insert into zona_che (nombre) values ('Zona contadores')");
             // Hydrant–parcel relation ids kept apart from hydrant ids: uso.id_punto_hidrante holds
             // either (see Uso), and a use of another hydrant must not join these relations.
-            Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+            Db.EnlacesAparte();
             if (Id("select count(*) from elemento_secundario where tipo = 'hidrante'") == 0)
                 Soap.Call("ElementoSecundarioManager", "SaveElementoSecundario", "Hidrante", "hidrante");
             string n = Nuevo("C");

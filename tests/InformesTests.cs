@@ -65,7 +65,7 @@ public class InformesTests
     {
         // Relation ids kept apart from hydrant ids (as ContadoresTests does): the reports join
         // uso.id_punto_hidrante to the relation, AddUsoHidrante stores the hydrant's id there.
-        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        Db.EnlacesAparte();
         Db.Scalar("insert into grafo_red (id_compuesta, inferior, superior) values ('1', @p0, 0)", Linea);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", Linea);
         Db.Scalar("insert into secundario_toma (id_secundario_linea, contador, limitador_caudal, regulador_presion, caudal_maximo, presion_maxima, presion_nominal) values (@p0, false, false, false, 0.02, 10, 5)", secundario);

@@ -101,7 +101,7 @@ public class ParcelasTests
             + "(select min(id) from elemento_red_hidraulica), (select min(id) from material_elemento_red), (select min(id) from unidad_gestion), 0, 0 returning id", "Linea " + Run);
         int secundario = Id("insert into secundario_linea (nombre, id_linea_hidraulica) values ('S', @p0) returning id", linea);
         int hidrante = Id("insert into punto_hidrante (nombre, id_secundario_toma, caudal_maximo) values (@p0, @p1, 10) returning id", "H" + Run, secundario);
-        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        Db.EnlacesAparte();
         Db.Scalar("insert into rel_hidrante_parcela (idpuntohidrante, idparcela) values (@p0, @p1)", hidrante, p);
         Soap.Call("ParcelaManager", "UpdateParcela", p, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
             Paraje.ToString(), (parcelas + 100).ToString(), "7", "a", 2.0, 10.0, "", "", 0.0, "");

@@ -357,7 +357,7 @@ public class RedTests
     [Fact]
     public void J40_UsosDeLosHidrantes()
     {
-        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        Db.EnlacesAparte();
         string s = Sufijo();
         int toma = Toma("H " + s, Canal("Canal " + s, Unidad("Unidad " + s)));
         int h = int.Parse(Hidrante("H " + s, toma).Valor("Id"));
@@ -388,7 +388,7 @@ public class RedTests
     {
         // Hydrant-parcel link ids kept apart from hydrant ids (as ContadoresTests does): these uses hold
         // a hydrant id, and a link of another test with the same id would count them as its uses.
-        Db.Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+        Db.EnlacesAparte();
         string s = Sufijo();
         int ug = Unidad("Unidad " + s), otra = Unidad("Otra " + s);
         int linea = Canal("Canal " + s, ug);

@@ -118,6 +118,13 @@ public static class Db
             return cmd.ExecuteScalar();
         }
     }
+
+    // Hydrant-parcel link ids moved past every hydrant id: uso.id_punto_hidrante holds either, so
+    // a query that takes one for the other then finds nothing instead of a use by chance.
+    public static void EnlacesAparte()
+    {
+        Scalar("select setval(pg_get_serial_sequence('rel_hidrante_parcela', 'idhidranteparcela'), greatest(1000000, (select max(idhidranteparcela) from rel_hidrante_parcela)))");
+    }
 }
 
 // What the reports leave and the lists answer: a generated file's place in Ejecutable/Tmp (the name
