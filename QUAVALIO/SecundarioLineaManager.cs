@@ -110,7 +110,7 @@ namespace QUAVALIO
         {
             SecundarioLinea sl = new SecundarioLinea();
             sl.LoadSecundarioLinea(idSecundarioLinea);
-            // Only the six type names below are handled; any other type string from GetTipo falls
+            // Only the type names below are handled; any other type string from GetTipo falls
             // through and the method returns null, so callers must treat null as an unrecognised
             // type.
             switch (sl.GetElementoSecundario().GetTipo())
@@ -121,8 +121,9 @@ namespace QUAVALIO
                         sa.LoadSecundarioArqueta(sl.GetId());
                         return sa;
                     }
-                // Intakes can be loaded here, but DeleteElemento has no matching case for them.
+                // SecundarioTomaManager.SaveSecundarioToma stores its intakes with the type "hidrante".
                 case "toma":
+                case "hidrante":
                     {
                         SecundarioToma st = new SecundarioToma();
                         st.LoadSecundarioToma(sl.GetId());
@@ -164,8 +165,7 @@ namespace QUAVALIO
         {
             SecundarioLinea sl = new SecundarioLinea();
             sl.LoadSecundarioLinea(idSecundarioLinea);
-            // The type string picks which subclass loads and deletes the row. "toma" has no case
-            // here, so deleting an intake always returns false.
+            // The type string picks which subclass loads and deletes the row.
             switch (sl.GetElementoSecundario().GetTipo())
             {
                 case "arqueta":
@@ -173,6 +173,13 @@ namespace QUAVALIO
                         SecundarioArqueta sa = new SecundarioArqueta();
                         sa.LoadSecundarioArqueta(sl.GetId());
                         return sa.DeleteSecundarioArqueta();
+                    }
+                case "toma":
+                case "hidrante":
+                    {
+                        SecundarioToma st = new SecundarioToma();
+                        st.LoadSecundarioToma(sl.GetId());
+                        return st.DeleteSecundarioToma();
                     }
 
                 case "regulador":
@@ -201,8 +208,8 @@ namespace QUAVALIO
                     }
 
             }
-            // Reached when the type has no delete case, "toma" included, so false here can mean an
-            // unsupported type as well as a failed delete.
+            // Reached when the type has no delete case, so false here can mean an unsupported type
+            // as well as a failed delete.
             return false;
         }
 

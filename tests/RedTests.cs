@@ -272,7 +272,7 @@ public class RedTests
     }
 
     // Job 38: every kind of secondary element placed along a line takes the next position; moving
-    // one shifts the others; each is loaded back as its kind.
+    // one shifts the others; each is loaded back as its kind; an intake is deleted.
     [Fact]
     public void J38_SecundariosALoLargoDeUnaLinea()
     {
@@ -300,11 +300,17 @@ public class RedTests
         var tomas = Soap.Call("SecundarioTomaManager", "GetLista", "id_secundario_linea = " + toma);
         Assert.Equal(new[] { toma.ToString() }, tomas.Valores("IdSecundarioToma"));
         Assert.Equal("TToma " + s, tomas.Valor("NombreTelecontrol"));
+        Assert.Equal("SecundarioToma", Objetos(Soap.Call("SecundarioLineaManager", "LoadElemento", toma), "Secundario").Single().Name.LocalName);
         Assert.Empty(new[] { "arqueta", "sifon", "regulador", "valvula", "ventosa", "toma", "hidrante" }.Except(Soap.Call("ElementoSecundarioManager", "GetLista", "").Valores("Tipo")));
 
         Assert.Contains("SecundarioLinea-SaveSecundarioLinea-5", guardar("Arqueta", linea, "Arqueta " + s).Valores("item"));
         Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", guardar("Sifon", -1, "Sifon").Valores("item"));
         Assert.Equal("SecundarioToma-SetFormaCalculo-1", Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, 1, "T2 " + s, "T", "d", "A ojo", 10.0, 5.0, 20.0, false, false, true).Valor("item"));
+
+        // An intake without hydrants is deleted like the other kinds.
+        Si(Soap.Call("SecundarioLineaManager", "DeleteElemento", toma));
+        Assert.Equal(0L, Cuenta("secundario_linea where id = @p0", toma));
+        Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa", orden());
     }
 
     // Job 39: a hydrant on an intake serves two parcels, is updated (its intake too), moved to
