@@ -542,6 +542,14 @@ namespace QUAVALIO
 					_ContadorToma[i].DeleteContadorToma();
 				}
 				
+				database.SetDelete("secundario_toma");
+				database.SetWhere("id_secundario_linea = "+A_Id);
+				if(database.EjecutaDelete() == -1) {
+					err.AddListaErrores(database.GetError().GetLista());
+					err.SetCodigo("SecundarioToma-DeleteSecundarioToma-2");
+					return false;
+				}
+				
                 //Eliminar Secundario Linea
                 _logger.Debug("Antes de borrar Secundario Linea ");
                 if(!base.DeleteSecundarioLinea()) {

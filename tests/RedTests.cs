@@ -307,10 +307,14 @@ public class RedTests
         Assert.Contains("SecundarioLinea-SetLineaHidraulica-1", guardar("Sifon", -1, "Sifon").Valores("item"));
         Assert.Equal("SecundarioToma-SetFormaCalculo-1", Soap.Call("SecundarioTomaManager", "SaveSecundarioToma", linea, 1, "T2 " + s, "T", "d", "A ojo", 10.0, 5.0, 20.0, false, false, true).Valor("item"));
 
-        // An intake without hydrants is deleted like the other kinds.
+        // An intake without hydrants is deleted like the other kinds, its own row with it.
         Si(Soap.Call("SecundarioLineaManager", "DeleteElemento", toma));
         Assert.Equal(0L, Cuenta("secundario_linea where id = @p0", toma));
+        Assert.Equal(0L, Cuenta("secundario_toma where id_secundario_linea = @p0", toma));
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Ventosa", orden());
+        int otraToma = Toma("Otra " + s, linea);
+        Si(Soap.Call("SecundarioTomaManager", "DeleteSecundarioToma", otraToma));
+        Assert.Empty(Soap.Call("SecundarioTomaManager", "GetLista", "id_secundario_linea = " + otraToma).Valores("IdSecundarioToma"));
     }
 
     // Job 39: a hydrant on an intake serves two parcels, is updated (its intake too), moved to
