@@ -54,9 +54,11 @@ namespace QUAVALIO
         public bool SetSecundarioLinea(SecundarioLinea secLinea, int? idElementoSecundario, int? idLineaHidraulica, int? idMaterialElemento, string nombre)
         {
             // The && chain stops at the first setter that returns false, so later fields stay
-            // unset on the object. SetOrdenLinea runs last, after the line has been set.
+            // unset on the object. SetOrdenLinea runs last, after the line has been set; an element
+            // loaded from the database keeps its place while it stays on its line.
+            int? lineaAnterior = secLinea.GetId() != null ? secLinea.GetLineaHidraulica() : null;
             if (secLinea.SetElementoSecundario(idElementoSecundario) && secLinea.SetLineaHidraulica(idLineaHidraulica) && secLinea.SetMaterialElementoRed(idMaterialElemento) &&
-                secLinea.SetNombre(nombre) && secLinea.SetOrdenLinea())
+                secLinea.SetNombre(nombre) && ((lineaAnterior != null && lineaAnterior == idLineaHidraulica) || secLinea.SetOrdenLinea()))
                 return true;
             else
                 return false;
@@ -290,18 +292,18 @@ namespace QUAVALIO
         #region Update
 
         /// <summary>
-        /// Update mirrors Save with one extra step, SetId(id), on the same field chain; the other
-        /// Update methods follow this pattern.
+        /// Update mirrors Save with one extra step, loading the stored element by id, on the same
+        /// field chain; the other Update methods follow this pattern.
         /// </summary>
         [System.Runtime.Remoting.Metadata.SoapMethod(SoapAction = "uri:SecundarioLineaManager/UpdateSecundarioArqueta")]
         public object UpdateSecundarioArqueta(int? id, int? idElementoSecundario, int? idLineaHidraulica, int? idMaterialElemento, string nombre,
            string descripcion)
         {
             SecundarioArqueta secArq = new SecundarioArqueta();
-            // SetSecundarioLinea runs before SetId, so the shared fields are set on an object with
-            // no id yet. The same Save method as the create path then writes the row, and the id
-            // set here is what separates an update from an insert.
-            if (SetSecundarioLinea(secArq, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) && secArq.SetId(id) &&
+            // The stored element is loaded first, so SetSecundarioLinea keeps its place on the line.
+            // The same Save method as the create path then writes the row, and the loaded id is
+            // what separates an update from an insert.
+            if (secArq.LoadSecundarioArqueta(id) && SetSecundarioLinea(secArq, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) &&
                     secArq.SetDescripcion(descripcion) &&
                     secArq.SaveSecundarioArqueta())
             {
@@ -315,7 +317,7 @@ namespace QUAVALIO
            string descripcion)
         {
             SecundarioSifon secSif = new SecundarioSifon();
-            if (SetSecundarioLinea(secSif, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) && secSif.SetId(id) &&
+            if (secSif.LoadSecundarioSifon(id) && SetSecundarioLinea(secSif, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) &&
                     secSif.SetDescripcion(descripcion) &&
                     secSif.SaveSecundarioSifon())
             {
@@ -329,7 +331,7 @@ namespace QUAVALIO
            string descripcion)
         {
             SecundarioRegulador secReg = new SecundarioRegulador();
-            if (SetSecundarioLinea(secReg, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) && secReg.SetId(id) &&
+            if (secReg.LoadSecundarioRegulador(id) && SetSecundarioLinea(secReg, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) &&
                     secReg.SetDescripcion(descripcion) &&
                     secReg.SaveSecundarioRegulador())
             {
@@ -343,7 +345,7 @@ namespace QUAVALIO
            string descripcion)
         {
             SecundarioValvula secVal = new SecundarioValvula();
-            if (SetSecundarioLinea(secVal, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) && secVal.SetId(id) &&
+            if (secVal.LoadSecundarioValvula(id) && SetSecundarioLinea(secVal, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) &&
                     secVal.SetDescripcion(descripcion) &&
                     secVal.SaveSecundarioValvula())
             {
@@ -358,7 +360,7 @@ namespace QUAVALIO
            string descripcion)
         {
             SecundarioVentosa secVen = new SecundarioVentosa();
-            if (SetSecundarioLinea(secVen, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) && secVen.SetId(id) &&
+            if (secVen.LoadSecundarioVentosa(id) && SetSecundarioLinea(secVen, idElementoSecundario, idLineaHidraulica, idMaterialElemento, nombre) &&
                     secVen.SetDescripcion(descripcion) &&
                     secVen.SaveSecundarioVentosa())
             {

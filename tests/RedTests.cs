@@ -272,7 +272,8 @@ public class RedTests
     }
 
     // Job 38: every kind of secondary element placed along a line takes the next position; moving
-    // one shifts the others; each is loaded back as its kind; an intake is deleted.
+    // one shifts the others; edited, it keeps its place; each is loaded back as its kind; an
+    // intake is deleted.
     [Fact]
     public void J38_SecundariosALoLargoDeUnaLinea()
     {
@@ -289,6 +290,10 @@ public class RedTests
         Si(Soap.Call("SecundarioLineaManager", "CambiarPosiciones", ventosa, 1));
         Assert.Equal("Ventosa,Arqueta,Sifon,Regulador,Valvula,Toma", orden());
         Si(Soap.Call("SecundarioLineaManager", "CambiarPosiciones", ventosa, 6));
+        Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
+        // Editing one on the same line keeps its place.
+        int sifon = IdDe("secundario_linea", "Sifon " + s);
+        Assert.Equal("Otra", Soap.Call("SecundarioLineaManager", "UpdateSecundarioSifon", sifon, Secundario("sifon"), linea, 1, "Sifon " + s, "Otra").Valor("Descripcion"));
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
 
         foreach (var t in tipos)
