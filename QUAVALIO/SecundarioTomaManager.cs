@@ -117,11 +117,13 @@ namespace QUAVALIO
 			SecundarioToma sAux = new SecundarioToma();
 			if(sAux.LoadSecundarioToma(id))
 			{
+				// Kept on its line, the intake keeps its place there.
+				int? lineaAnterior = sAux.GetLineaHidraulica();
 				if(
 					sAux.SetLineaHidraulica (idLineaHidraulica)   &&
 					sAux.SetMaterialElementoRed (idMaterialElemento)   &&
 					sAux.SetNombre (nombre)   &&
-					sAux.SetOrdenLinea ()   &&
+					(lineaAnterior == idLineaHidraulica || sAux.SetOrdenLinea ())   &&
 					sAux.SetNombreTelecontrol (nombreTelecontrol)   &&
 					sAux.SetFormaCalculo (formaCalculo)   &&
 					sAux.SetCaudalMaximo (caudalMaximo)   &&

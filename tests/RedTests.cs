@@ -295,6 +295,8 @@ public class RedTests
         int sifon = IdDe("secundario_linea", "Sifon " + s);
         Assert.Equal("Otra", Soap.Call("SecundarioLineaManager", "UpdateSecundarioSifon", sifon, Secundario("sifon"), linea, 1, "Sifon " + s, "Otra").Valor("Descripcion"));
         Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
+        Assert.Equal("Otra", Soap.Call("SecundarioTomaManager", "UpdateSecundarioToma", toma, linea, 1, "Toma " + s, "TToma " + s, "Otra", "Superficie", 10.0, 5.0, 20.0, false, false, true).Valor("Descripcion"));
+        Assert.Equal("Arqueta,Sifon,Regulador,Valvula,Toma,Ventosa", orden());
 
         foreach (var t in tipos)
         {
