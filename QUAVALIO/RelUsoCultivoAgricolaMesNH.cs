@@ -25,8 +25,10 @@ namespace QUAVALIO
 		/////////////////////////////////////////////////////////////////////
 		
 		protected RelUsoCultivoAgricolaMesNH(System.Runtime.Serialization.SerializationInfo info, 
-		  System.Runtime.Serialization.StreamingContext context)
+		  System.Runtime.Serialization.StreamingContext context) : base(info, context)
 		{ 
+			err = (Error)info.GetValue("Error", typeof(Error));
+			A_Id_UsoCultivoAgricola = (Nullable<int>)info.GetValue("IdUsoCultivoAgricola", typeof(Nullable<int>));
 		}
 	 
 		[SecurityPermission(SecurityAction.Demand, 

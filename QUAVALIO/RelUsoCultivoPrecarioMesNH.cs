@@ -26,8 +26,10 @@ namespace QUAVALIO
 		/// <summary>
 		/// Constructor de serializacion
 		/// </summary>
-		protected RelUsoCultivoPrecarioMesNH(SerializationInfo info, StreamingContext context)
+		protected RelUsoCultivoPrecarioMesNH(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
+			err = (Error)info.GetValue("Error", typeof(Error));
+			A_Id_UsoCultivoPrecario = (int?)info.GetValue("IdUsoCultivoPrecario", typeof(int?));
 		}
 
 		/// <summary>

@@ -58,6 +58,7 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
     }
 
     static T Cliente<T>() { return (T)Activator.CreateInstance(typeof(T), null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
+    static UsoCultivoManager UsosCultivo() { return (UsoCultivoManager)Activator.GetObject(typeof(UsoCultivoManager), Url + "/UsoCultivoManager.soap"); }
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
     static double Num(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
     static string[] Codigos(XElement r) { return r.Valores("item").ToArray(); }
@@ -239,6 +240,11 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         var meses = Soap.Call("UsoCultivoManager", "GetListaMesNH", uso, "Agrícola");
         Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), meses.Valores("IdMesNH"));
         Assert.Equal("31.5", meses.Valores("ETC")[3]);
+        // A .NET client gets each month back whole: its row, its use's crop and its figures.
+        var abril = ((RelUsoCultivoAgricolaMesNH[])UsosCultivo().GetListaMesNH(uso, "Agrícola"))[3];
+        Assert.Equal(Id("select id from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0 and id_mes_nh = 4", uso), abril.GetId());
+        Assert.Equal(uso, abril.GetUsoCultivoAgricola());
+        Assert.Equal(new[] { 4, 31.5, 5.4 }, new[] { abril.GetIdMesNH(), Math.Round(abril.GetEtc(), 6), Math.Round(abril.GetNHn(), 6) });
         var conNH = Soap.Call("UsoAgricolaManager", "GetListaWithNH").Descendants().First(e => e.Name.LocalName == "UsoCultivoAgricola" && e.Element("Id").Value == uso.ToString());
         Assert.Equal(nhnJunio * 25, double.Parse(conNH.Element("NHN").Value, CultureInfo.InvariantCulture), 6);
 
@@ -250,6 +256,9 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
         Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), Soap.Call("UsoCultivoManager", "GetListaMesNH", precario, "Precario").Valores("IdMesNH"));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
+        var abrilP = ((RelUsoCultivoPrecarioMesNH[])UsosCultivo().GetListaMesNH(precario, "Precario"))[3];
+        Assert.Equal(precario + " 4", abrilP.GetUsoCultivoPrecario() + " " + abrilP.GetIdMesNH());
+        Assert.Equal(33.45, abrilP.GetEtc(), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
         // A file holding only part of the period (June gone) gets the missing days from SIAR, each day once.
         Sqlite("delete from anyo_disponible where id_estacion = 1 and fecha >= '2023-06-01'");
