@@ -1809,11 +1809,11 @@ namespace QUAVALIO {
             DateTime fechaActual = DateTime.Now;
             int anyh = fechaActual.Year - 1;
             // Keeps uses whose crop has no sowing date or was sown after 15 October of last year.
-            // The condition ORs the agricultural and tenant sides, so a null on either side is
-            // enough to keep the row. The date is written as "15-10-yyyy" text, which the database
-            // has to read as day-month-year.
+            // Each side (agricultural, provisional) is tested on its own: the side a use lacks is
+            // null from its left join and passes. The date is written as "15-10-yyyy" text, which
+            // the database has to read as day-month-year.
             where_sin_cultivos = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anyh.ToString() +
-                "' OR uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" +
+                "') AND (uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" +
                 anyh.ToString() + "') AND ";
             if (idUnidadGestion > 0) {
                 filtroUnGsti = " linea_hidraulica.id_unidad_gestion = " + idUnidadGestion + " AND ";

@@ -582,7 +582,7 @@ namespace QUAVALIO
             // run in any year N compares against '15-10-' plus N-1. The date is written as
             // day-month-year text, so the database must read it in that order.
             int anio = fecha.Year - 1;
-            fechaSiembra = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anio.ToString() + "' OR uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" + anio.ToString() + "') AND ";
+            fechaSiembra = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anio.ToString() + "') AND (uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" + anio.ToString() + "') AND ";
 
             // These filters are only added when those fields hold values.
             if (idUnidadGestion > 0)
@@ -723,7 +723,7 @@ namespace QUAVALIO
             string where = "", sec_lin = "", unidad = "", usuario = "", fechaSiembra = "";
             DateTime fecha = DateTime.Now;
             int anio = fecha.Year - 1;
-            fechaSiembra = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anio.ToString() + "' OR uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" + anio.ToString() + "') AND ";
+            fechaSiembra = "(uso_cultivo.fecha_siembra is null or uso_cultivo.fecha_siembra > '15-10-" + anio.ToString() + "') AND (uso_cultivo_precario.fecha_siembra is null or uso_cultivo_precario.fecha_siembra > '15-10-" + anio.ToString() + "') AND ";
 
             if (idUnidadGestion > 0)
             {

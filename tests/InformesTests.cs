@@ -282,6 +282,16 @@ public class InformesTests
         string agrupado = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", ana, "linea", Unidad.ToString());
         Assert.Contains(AnaGil + " | " + L + " | " + Cultivo + " |  | 2.5\n" + AnaGil + " | " + L + " | sin cultivo | 0.5", agrupado);
         Assert.DoesNotContain("Luis", agrupado);
+        // Only this season's crops (sown after last 15 October, or undated): Olga's maize, not her alfalfa of 2000.
+        int olga = Usuario("Olga", "Mora" + Run);
+        foreach (var c in new[] { Tuple.Create("15", "O", "2", "01/03/2000"), Tuple.Create("16", "P", "1", D(15, 4)) })
+        {
+            int p = NuevaParcela(olga, c.Item1, 1, 0, false, c.Item2 + Run);
+            Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", p).ToString(), c.Item3, c.Item4);
+        }
+        string deOlga = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", olga.ToString(), "paraje", "-1");
+        Assert.Contains("Mora" + Run + " Gil Olga | Paraje P" + Run + " | " + Cultivo + " |  | 1\n", deOlga);
+        Assert.DoesNotContain("Alfalfa", deOlga);
         // Every unit of the community, over as many pages as they take: each later page's heading left out.
         string totalizado = Regex.Replace(Pdf(PM, "CultivosTotalizado", "unidad"), "\fCultivos totalizados .*\n", "");
         Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", totalizado);
