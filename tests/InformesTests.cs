@@ -326,6 +326,12 @@ public class InformesTests
         string catastro = (string)Db.Scalar("select id_catastro from parcela where id = @p0", p);
         var sig = Soap.Call("ConsultaSigManager", "ConsumoHectarea").Descendants().First(e => e.Name.LocalName == "A_idCatastro" && e.Value == catastro).Parent;
         Assert.Equal(400 / sup, double.Parse(sig.Valor("A_consumoHectarea"), Inv), 6);
+        // A second reading (200 m3) and a new active use on the same parcel: every cubic metre
+        // counts once, over the parcel's area once.
+        Db.Scalar("insert into consumo_uso_contador (id_uso, volumen_consumo, fecha_inicio, fecha_fin) values (@p0, 200, @p1, @p1)", uso, new DateTime(Anyo, 6, 3));
+        Assert.Equal("true", Soap.Call("UsoAgricolaManager", "NuevoUsoActivo", uso).Valor("return"));
+        sig = Soap.Call("ConsultaSigManager", "ConsumoHectarea").Descendants().First(e => e.Name.LocalName == "A_idCatastro" && e.Value == catastro).Parent;
+        Assert.Equal(600 / sup, double.Parse(sig.Valor("A_consumoHectarea"), Inv), 6);
     }
 
     // Every figure of the indicators, named by the method that gave it.
