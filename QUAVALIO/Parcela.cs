@@ -1007,7 +1007,7 @@ namespace QUAVALIO
 			string c_aux;
 			if(longitud != null)
 			{
-				c_return = Cadena0(longitud);
+				c_return = "";
 
 				//rellenamos la cadena con 0's
 				c_aux = Utilidades.RellenarCon0(cad, (int)longitud);

@@ -110,23 +110,23 @@ namespace QUAVALIO
 			}
 			if (Parcela.Length > 0)
 			{
-				p.SetParcela(Parcela);
+				if (!p.SetParcela(Parcela)) return p.GetError();
 			}
 			if (Poligono.Length > 0)
 			{
-				p.SetPoligono(Poligono);
+				if (!p.SetPoligono(Poligono)) return p.GetError();
 			}
 			if (Subparcela.Length > 0)
 			{
-				p.SetSubparcela(Subparcela);
+				if (!p.SetSubparcela(Subparcela)) return p.GetError();
 			}
 			if (SectorCatastro.Length > 0)
 			{
-				p.SetSectorCatastro(SectorCatastro);
+				if (!p.SetSectorCatastro(SectorCatastro)) return p.GetError();
 			}
 			if (ControlCatastro.Length > 0)
 			{
-				p.SetControlCatastro(ControlCatastro);
+				if (!p.SetControlCatastro(ControlCatastro)) return p.GetError();
 			}
 			if (SupCatastral >= 0)
 			{
@@ -208,23 +208,23 @@ namespace QUAVALIO
 				}
 				if (Parcela.Length > 0)
 				{
-					p.SetParcela(Parcela);
+					if (!p.SetParcela(Parcela)) return p.GetError();
 				}
 				if (Poligono.Length > 0)
 				{
-					p.SetPoligono(Poligono);
+					if (!p.SetPoligono(Poligono)) return p.GetError();
 				}
 				if (Subparcela.Length > 0)
 				{
-					p.SetSubparcela(Subparcela);
+					if (!p.SetSubparcela(Subparcela)) return p.GetError();
 				}
 				if (SectorCatastro.Length > 0)
 				{
-					p.SetSectorCatastro(SectorCatastro);
+					if (!p.SetSectorCatastro(SectorCatastro)) return p.GetError();
 				}
 				if (ControlCatastro.Length > 0)
 				{
-					p.SetControlCatastro(ControlCatastro);
+					if (!p.SetControlCatastro(ControlCatastro)) return p.GetError();
 				}
 				if (SupCatastral != p.GetSupCatastral())
 				{

@@ -63,14 +63,19 @@ public class ParcelasTests
         Assert.Equal(0, Id("select count(*) from parcela where id = @p0", id) + Id("select count(*) from uso where id_parcela = @p0", id));
     }
 
-    // Job 23 rules: a code too long for its length, or with letters where none are allowed, turns into
-    // zeros; a parcel already registered, or one without a place, returns its Error; an irrigable
-    // area over the cadastral one is cut to it.
+    // Job 23 rules: a code too long for its length, or with letters where none are allowed, returns
+    // its Error and saves nothing, nor changes a stored parcel; a parcel already registered, or one
+    // without a place, returns its Error; an irrigable area over the cadastral one is cut to it.
     [Fact]
     public void J23_CodesDuplicatesAndAreas()
     {
-        Assert.EndsWith("007" + "00000" + "0a", NuevaParcela("123456", 0, 3, 0).Valor("IdCatastro"));
-        Assert.EndsWith("000" + "00014" + "0a", NuevaParcela("14", 0, 3, 0, poligono: "7x").Valor("IdCatastro"));
+        Assert.Contains("Parcela-SetParcela-1", Codigos(NuevaParcela("123456", 0, 3, 0)));
+        Assert.Contains("Parcela-SetPoligono-1", Codigos(NuevaParcela("14", 0, 3, 0, poligono: "7x")));
+        Assert.Equal(0, Id("select count(*) from parcela where id_municipio = @p0 and parcela in ('00000', '00014')", Municipio));
+        int mal = int.Parse(NuevaParcela("13", 0, 3, 0).Valor("Id"));
+        Assert.Contains("Parcela-SetSubparcela-1", Codigos(Soap.Call("ParcelaManager", "UpdateParcela", mal, Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(),
+            Paraje.ToString(), "13", "7", "abc", 0.0, 3.0, "", "", 0.0, "otra")));
+        Assert.Equal("0a notas", Db.Scalar("select subparcela || ' ' || notas from parcela where id = @p0", mal));
         NuevaParcela("15", 0, 3, 0);
         Assert.Contains("Parcela-SaveParcela-1", Codigos(NuevaParcela("15", 0, 3, 0)));
         var sinParaje = Soap.Call("ParcelaManager", "SaveParcela", Ana.ToString(), Sector.ToString(), Suelo.ToString(), Municipio.ToString(), "",
