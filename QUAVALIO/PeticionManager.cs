@@ -101,8 +101,11 @@ namespace QUAVALIO
             lpeticion.SetNumTransaccion(numTransaccion);
             lpeticion.LoadPeticion(idPeticion);
             double dbl_ConsumoTotal = consumoTotal;
+            // The sum takes in this use's stored consumption, which the update replaces.
+            RelPeticionUso relPeticionUso = new RelPeticionUso();
+            relPeticionUso.LoadRelPeticionUso(idRelPeticionUso);
 
-            double dblConsumo = (double)lpeticion.GetConsumoTotal() - lpeticion.CalcularConsumoUsosPorPeticion(idPeticion);
+            double dblConsumo = (double)lpeticion.GetConsumoTotal() - lpeticion.CalcularConsumoUsosPorPeticion(idPeticion) + relPeticionUso.GetConsumoTotal().GetValueOrDefault();
             double dblConsumo2 = dblConsumo - consumoTotal;
 
             if (dblConsumo2 <= 0.1)
@@ -111,7 +114,7 @@ namespace QUAVALIO
             }
 
 
-            lpeticion.UpdateUsoPorPeticion(idRelPeticionUso, diasUso, horasUso, consumoTotal, idUso, idPeticion);
+            lpeticion.UpdateUsoPorPeticion(idRelPeticionUso, diasUso, horasUso, dbl_ConsumoTotal, idUso, idPeticion);
 
             return lpeticion.ComprobarConsumoUsosPorPeticion(idPeticion);
         }

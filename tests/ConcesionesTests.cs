@@ -128,6 +128,11 @@ public class ConcesionesTests : IClassFixture<RedRiego>
         T("Peticion.SaveUltimoUsoPorPeticion", 0, 4.0, 45.0, r.Uso2, p[0], p[1]);
         T("Peticion.EjecutaTransaccion", p[0], p[1]);
         Assert.Equal(40m, D("select consumo_total from rel_peticion_uso where id_peticion = @p0 and id_uso = @p1", p[0], r.Uso2));
+        // The same when the request is updated and its last use given 45 again.
+        int[] t = IdT(S("Peticion.UpdatePeticion", p[0], 1.0, 100, "08:00", "20:00", "12/03/2041", "12/03/2041", "", "12/03/2041", r.Ug));
+        T("Peticion.UpdateUltimoUsoPorPeticion", Id("select id from rel_peticion_uso where id_peticion = @p0 and id_uso = @p1", p[0], r.Uso2), 0, 4.0, 45.0, r.Uso2, p[0], t[1]);
+        T("Peticion.EjecutaTransaccion", p[0], t[1]);
+        Assert.Equal(40m, D("select consumo_total from rel_peticion_uso where id_peticion = @p0 and id_uso = @p1", p[0], r.Uso2));
         // A use that does not exist is refused; the client cancels and the request is gone.
         p = IdT(S("Peticion.SavePeticion", 1.0, 100, "08:00", "20:00", "13/03/2041", "13/03/2041", "", "13/03/2041", r.Ug));
         Assert.Equal("false", R("Peticion.SaveUsoPorPeticion", 0, 6.0, 60.0, 0, p[0], p[1]));
