@@ -103,8 +103,9 @@ namespace QUAVALIO
     /// <summary>
     /// Constructor para serialización
     /// </summary>
-    protected LineaEmbalse ( SerializationInfo info, StreamingContext context ) : base()
+    protected LineaEmbalse ( SerializationInfo info, StreamingContext context ) : base(info, context)
     {
+      A_Capacidad = (Nullable<System.Double>) info.GetValue("Capacidad", typeof(Nullable<System.Double>));
     } //LineaEmbalse
 
     /// <summary>

@@ -58,6 +58,16 @@ namespace QUAVALIO
 		protected LineaHidraulica (SerializationInfo info, StreamingContext context)
 		{
 			if (info.GetString("Id").Length > 0) A_Id = int.Parse(info.GetString("Id"));
+			A_Descripcion = info.GetString("Descripcion");
+			A_Nombre = info.GetString("Nombre");
+			err = (Error) info.GetValue("Error", typeof(Error));
+			A_TipoLinea = info.GetString("TipoLinea");
+			A_objeto_ElementoRed = (ElementoRed) info.GetValue("ElementoRed", typeof(ElementoRed));
+			A_objeto_MaterialElementoRed = (MaterialElementoRed) info.GetValue("MaterialElementoRed", typeof(MaterialElementoRed));
+			if (info.GetString("IdUnidadGestion").Length > 0) A_idUnidadGestion = int.Parse(info.GetString("IdUnidadGestion"));
+			if (info.GetString("Longitud").Length > 0) A_Longitud = double.Parse(info.GetString("Longitud"));
+			if (info.GetString("PosXNodo").Length > 0) A_Pos_X_Nodo = int.Parse(info.GetString("PosXNodo"));
+			if (info.GetString("PosYNodo").Length > 0) A_Pos_Y_Nodo = int.Parse(info.GetString("PosYNodo"));
 		}
 
 		public virtual void GetObjectData (SerializationInfo info, StreamingContext context)

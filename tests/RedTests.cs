@@ -178,6 +178,9 @@ public class RedTests
         Assert.Equal("venturi", Db.Scalar("select string_agg(tipo, ',') from linea_aforador where id_linea = @p0", aforador));
         Assert.Equal("3", Db.Scalar("select string_agg(numero_grupos::text, ',') from linea_bombeo where id_linea = @p0", bombeo));
         Assert.Equal("80000", Db.Scalar("select string_agg(capacidad::text, ',') from linea_embalse where id_linea = @p0", embalse));
+        // A .NET client gets the reservoir back with its id, capacity and line data.
+        var e = (LineaEmbalse)W<LineaHidraulicaManager>().LoadLinea(embalse);
+        Assert.Equal(embalse + " 80000 Embalse " + s + " e 6", e.GetId() + " " + e.GetCapacidad() + " " + e.GetNombre() + " " + e.GetDescripcion() + " " + e.GetPosXNodo());
         // A line updated as a plain hydraulic line keeps the network element it is given.
         Red("UpdateLineaHidraulica", contador, "c", Elemento("canal"), pvc, ug, 5, "Contador " + s, 8, 2, "contador");
         Assert.Equal(Elemento("canal"), Id("select id_elemento_red from linea_hidraulica where id = @p0", contador));
