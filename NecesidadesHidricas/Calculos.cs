@@ -145,8 +145,7 @@ namespace NecesidadesHidricas
 
             try
             {
-                // Needs at least three kc rows; fewer throws and the catch returns all-zero
-                // months.
+                // Needs at least three kc rows; fewer throws to the caller.
                 Kc0 = double.Parse(((Hashtable)A_arrayKcRef[0])["kc"].ToString());
                 Kc1 = double.Parse(((Hashtable)A_arrayKcRef[1])["kc"].ToString());
                 Kc2 = double.Parse(((Hashtable)A_arrayKcRef[2])["kc"].ToString());
@@ -276,6 +275,7 @@ namespace NecesidadesHidricas
             }
             catch
             {
+                throw;
             }
 
             return obj;

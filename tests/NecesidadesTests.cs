@@ -235,6 +235,12 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         double nhnJunio = Num("select nhn from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0 and id_mes_nh = 6", uso);
         Assert.Equal(Math.Round(nhnJunio * 10 * 2.5, 6), Math.Round(Num("select nhn from uso_cultivo where id = @p0", uso), 6));
         Assert.Equal(Num("select etc from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0 and id_mes_nh = 6", uso), Num("select etc from uso_cultivo where id = @p0", uso));
+        // A crop short of its final Kc is refused, not given all-zero needs.
+        int sinKc = UsoCultivo(true, "Maiz sin Kc");
+        Sqlite("update kc_referencia set id_variedad = -1 where id_variedad = 1 and orden = 3");
+        try { Assert.NotEmpty(Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", sinKc, "Agrícola", 2.5).Valores("faultstring")); }
+        finally { Sqlite("update kc_referencia set id_variedad = 1 where id_variedad = -1"); }
+        Assert.Equal(0, Id("select count(*) from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0", sinKc));
 
         var meses = Soap.Call("UsoCultivoManager", "GetListaMesNH", uso, "Agrícola");
         Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), meses.Valores("IdMesNH"));
