@@ -252,18 +252,23 @@ namespace QUAVALIO
 			// Abrimos la conexión con la base de datos
 			nueva_conexion.Open();
 			_logger.Info("Abro conexión");
-			// Añadimos la conexión a la lista de conexiones
-			ListaConexiones.Add(nueva_conexion);
-			_logger.Info("Add conexión nueva");
 			// Creamos la conexión para la transaccion
 			IDbCommand  nuevo_comando =  nueva_conexion.CreateCommand();
 			_logger.Info("Creado comando conexion");
 			// Ponemos la transacción a ejecutar
 			nuevo_comando.Transaction=nueva_conexion.BeginTransaction(IsolationLevel.Serializable);
 			_logger.Info("comienzo transaccion");
-			// La atamos a la lista de transacciones
-			_logger.Info("Añado Transaccion");
-			return ListaTransacciones.Add(nuevo_comando);
+			// Conexión y transacción se añaden juntas y sin otra petición en medio: el número
+			// devuelto indexa las dos listas
+			lock (ListaTransacciones)
+			{
+				// Añadimos la conexión a la lista de conexiones
+				ListaConexiones.Add(nueva_conexion);
+				_logger.Info("Add conexión nueva");
+				// La atamos a la lista de transacciones
+				_logger.Info("Añado Transaccion");
+				return ListaTransacciones.Add(nuevo_comando);
+			}
 		}
 	
 		/// <summary>
