@@ -100,7 +100,11 @@ namespace QUAVALIO
                     {
                         ArrayList listaQuery=ConsultaBD(id);//Hacemos la consulta
                         if(SeleccionarFila(listaQuery))//Proceso de selección de datos realizado correctamente.
+                        {
+                           // The row's user is loaded too, so a save after this load keeps it.
+                           A_obj_usuario.LoadUsuario(A_id_usuario, "id");
                            return true;
+                        }
                         else 
                         {
                                 err.SetCodigo("GastoAplicacionConsumo-LoadGastoAplicacionConsumo-int?-1");
@@ -156,8 +160,9 @@ namespace QUAVALIO
         //En este apartado se iran los cargos de datos de todos los atributos correspondientes a la base de datos y a las distintas 
         //tablas que tenga relación.(En este caso ninguno por que es de un solo nivel y no tiene relación con otras tablas)
         private bool EscribirAtributos(Hashtable hash_valores){
-            // Every key read here must be present in the hashtable, or ToString throws. id is
-            // parsed unconditionally, so it must hold an integer.
+            // The keys of the table's own columns must be present in the hashtable, or ToString
+            // throws. id is parsed unconditionally, so it must hold an integer. The user's name and
+            // the bracket fields are read only when the hashtable carries them.
             A_id=int.Parse(hash_valores["id"].ToString());
             A_concepto=hash_valores["concepto"].ToString();
             A_descripcion=hash_valores["descripcion"].ToString();
@@ -184,7 +189,7 @@ namespace QUAVALIO
             {
                 A_id_usuario = int.Parse(hash_valores["id_usuario"].ToString());
             }
-            if(hash_valores["usuario"].ToString().Length>0)
+            if(hash_valores.ContainsKey("usuario") && hash_valores["usuario"].ToString().Length>0)
             {
                 A_usuario = hash_valores["usuario"].ToString();
             }
@@ -198,23 +203,23 @@ namespace QUAVALIO
             }
             // The bracket fields are only filled when the caller's hashtable carries them. The
             // select in Seleccionar does not return them.
-            if(hash_valores["limite_inferior"].ToString().Length>0)
+            if(hash_valores.ContainsKey("limite_inferior") && hash_valores["limite_inferior"].ToString().Length>0)
             {
                 A_tramo_limite_inferior = int.Parse(hash_valores["limite_inferior"].ToString());
             }
-            if(hash_valores["limite_superior"].ToString().Length>0)
+            if(hash_valores.ContainsKey("limite_superior") && hash_valores["limite_superior"].ToString().Length>0)
             {
                 A_tramo_limite_superior = int.Parse(hash_valores["limite_superior"].ToString());
             }
-            if(hash_valores["precio"].ToString().Length>0)
+            if(hash_valores.ContainsKey("precio") && hash_valores["precio"].ToString().Length>0)
             {
                 A_tramo_precio = double.Parse(hash_valores["precio"].ToString());
             }
-            if(hash_valores["tipo_precio"].ToString().Length>0)
+            if(hash_valores.ContainsKey("tipo_precio") && hash_valores["tipo_precio"].ToString().Length>0)
             {
                 A_tramo_tipo_precio = hash_valores["tipo_precio"].ToString();
             }
-            if(hash_valores["tipo_gasto"].ToString().Length>0)
+            if(hash_valores.ContainsKey("tipo_gasto") && hash_valores["tipo_gasto"].ToString().Length>0)
             {
                 A_tramo_tipo_gasto = hash_valores["tipo_gasto"].ToString();
             }

@@ -289,6 +289,17 @@ public class FacturacionTests
         Ok("GastoEspecialConsumoManager", "EjecutaTransaccion", gasto, tr);
         Assert.Equal(308.65, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Contador'", ana));
         Assert.Equal(300.0, Num("select total from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Vales'", ana));
+        // A row loaded by its id: billed to a run (the invoice takes its total, the row its invoice,
+        // listed by invoice) and deleted.
+        int f = Facturacion("Derrama " + Suf()), contador = Id("select id from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Contador'", ana);
+        int vales = Id("select id from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Vales'", ana);
+        C("FacturacionGastoUsuarioManager", "SetFacturaGastoEspecialConsumoUsuario", ana, contador, f, 9001);
+        Assert.Equal(308.65, Num("select total_factura from factura where id = @p0", FacturaDe(ana, f)));
+        Assert.Equal(FacturaDe(ana, f), Id("select coalesce(id_factura, 0) from gasto_aplicacion_consumo where id = @p0", contador));
+        Assert.Equal(new[] { 308.65 }, C("GastoEspecialConsumoManager", "GetGastosAplicacionByFactura", FacturaDe(ana, f)).Valores("Total")
+            .Select(v => Math.Round(double.Parse(v, System.Globalization.CultureInfo.InvariantCulture), 2)));
+        Ok("GastoEspecialConsumoManager", "DeleteGastoAplicacionConsumo", vales);
+        Assert.Equal(0, Id("select count(*) from gasto_aplicacion_consumo where id = @p0", vales));
 
         // Over 2 ha, 5000 m3/ha of concessions and 6173 m3/ha metered: 0-1000 at 10, 1000-4000 at 20,
         // 4000-9000 at 40 per 1000 m3, the part within each tier; a tier nobody reaches (9000-12000) is no failure.
