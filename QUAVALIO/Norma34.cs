@@ -895,8 +895,10 @@ namespace QUAVALIO
 			where += " usuario.id = factura.id_usuario AND";
 			where += " factura.total_factura < 0 AND";
 			where = where + " factura.id_facturacion =" + A_idFacturacion;
-			where = where + " AND banco_usuario.id_banco = '" + (idBanco ?? "").Replace("'", "''") + "'";
-			where += " AND banco_usuario.id_banco not in (select banco_comunidad.id_banco from banco_comunidad, banco_comunidad_activo where banco_comunidad.id = banco_comunidad_activo.id_banco_comunidad AND banco_comunidad.principal = false)";
+			// The principal account pays its own bank's users and those of any bank without an
+			// active non-principal account of the community.
+			where = where + " AND (banco_usuario.id_banco = '" + (idBanco ?? "").Replace("'", "''") + "'";
+			where += " OR banco_usuario.id_banco not in (select banco_comunidad.id_banco from banco_comunidad, banco_comunidad_activo where banco_comunidad.id = banco_comunidad_activo.id_banco_comunidad AND banco_comunidad.principal = false))";
 			Usuario[] listaUsuarios = GetListaUsuarios(from, where);
 			return listaUsuarios;
 		}

@@ -80,11 +80,11 @@ public class FacturacionTests
         return id;
     }
 
-    // The user's account at 2100-0418: {number, control digits, IBAN}.
-    static string[] Cuenta(int id)
+    // The user's account at 2100-0418 (or another bank's branch 0418): {number, control digits, IBAN}.
+    static string[] Cuenta(int id, string entidad = "2100")
     {
         Func<string, int> dc = d => { int[] w = { 1, 2, 4, 8, 5, 10, 9, 7, 3, 6 }; int r = 11 - d.Select((ch, i) => (ch - '0') * w[i]).Sum() % 11; return r == 11 ? 0 : r == 10 ? 1 : r; };
-        string numero = id.ToString().PadLeft(10, '0'), control = "" + dc("0021000418") + dc(numero), ccc = "21000418" + control + numero;
+        string numero = id.ToString().PadLeft(10, '0'), control = "" + dc("00" + entidad + "0418") + dc(numero), ccc = entidad + "0418" + control + numero;
         return new[] { numero, control, "ES" + (98 - (int)(System.Numerics.BigInteger.Parse(ccc + "142800") % 97)).ToString("00") + ccc };
     }
 
@@ -615,6 +615,16 @@ public class FacturacionTests
         Assert.Equal(new[] { "000000005000" + "21000418" + Cuenta(ana)[0], "000000010000" + "21000418" + Cuenta(luis)[0] },
             File.ReadAllLines(Tmp("recn34.dat")).Where(l => l.StartsWith("0656") && l.Substring(26, 3) == "010").Select(l => l.Substring(29, 30)).OrderBy(v => v));
         Assert.Contains("N34", TextoPdf("listado_norma_34.pdf"));
+        // One file per community account: the principal's takes its bank's users and those of a bank
+        // where the community has no account.
+        C("BancoManager", "SaveBanco", "3058", "Cajamar", "CCRIES2AXXX");
+        int eva = Usuario("N34" + Suf());
+        string[] cuentaEva = Cuenta(eva, "3058");
+        C("BancoUsuarioManager", "SaveBancoUsuario", "3058", (9000 + eva % 1000).ToString(), cuentaEva[0], cuentaEva[1], "0418", eva.ToString(), true, cuentaEva[2].Substring(0, 4), "M-" + eva, "01/03/2024");
+        int varios = Facturacion(-50, 4511, ana, eva);
+        Assert.Contains("2100.dat", R("FacturacionManager", "GenerarNorma34Varios", varios, "NOSEPA", "20/02/2025", "15/02/2025", "ES", "", "txt").Split(','));
+        Assert.Equal(new[] { "000000005000" + "21000418" + Cuenta(ana)[0], "000000010000" + "30580418" + cuentaEva[0] },
+            File.ReadAllLines(Tmp("2100.dat")).Where(l => l.StartsWith("0656") && l.Substring(26, 3) == "010").Select(l => l.Substring(29, 30)).OrderBy(v => v));
         // SEPA fixed width: the 04 record counts its block's records (02, the 03s, 04), the 99 record the file's lines.
         Assert.Contains("recn34.dat", remesa("SEPA", "txt"));
         var sepa = File.ReadAllLines(Tmp("recn34.dat"));
