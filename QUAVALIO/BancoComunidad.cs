@@ -312,10 +312,10 @@ namespace QUAVALIO
 		{
 			try
 			{
-				string mod="principal = false";
+				string mod="principal = (id = " + A_Id + ")";
 
-				// No WHERE is set here, so the update reaches every row of banco_comunidad, this
-				// account's included.
+				// No WHERE is set here, so the update reaches every row of banco_comunidad: this
+				// account's flag is stored as set and every other one cleared.
 				database.SetUpdate("banco_comunidad");
 
 				database.SetModificaciones(mod);
@@ -405,10 +405,8 @@ namespace QUAVALIO
 		public bool ActivarCuenta()
 		{
 			// If this bank already has a principal account, the principal flag is moved to this
-			// one first. That step checks activity before this account's row is inserted, so for
-			// an inactive account it fails with code SetPrincipal-2.
-			if (ExistePrincipalFromBanco())
-				SetPrincipal(true);
+			// one once its row is inserted as active, since only an active account can be principal.
+			bool principalDelBanco = ExistePrincipalFromBanco();
 			// All accounts of the same bank are deactivated before this one is inserted as active,
 			// so each bank keeps at most one active account.
 			if (DesactivarCuentas())
@@ -431,6 +429,8 @@ namespace QUAVALIO
 						// are collected, and true is returned either way.
 						database.EjecutaInsert();
 						err.AddListaErrores(database.GetError().GetLista());
+						if (principalDelBanco)
+							SetPrincipal(true);
 						return (true);
 					}
 					else

@@ -227,6 +227,9 @@ public class UsuariosTests
         Assert.Equal(id, Soap.Call("BancoComunidadManager", "GetBancoPrincipal").Valor("Id"));
         Assert.Contains(id, Soap.Call("ComunidadManager", "GetBancosComunidad", int.Parse(comunidad)).Valores("Id"));
         Assert.Equal(id, Soap.Call("BancoComunidadManager", "LoadBancoComunidadBy4Parameters", "2100", "0418", "45", "0200051332").Valor("Id"));
+        // Another account of the principal's bank made active takes the principal flag over.
+        string otra = Soap.Call("BancoComunidadManager", "SaveBancoComunidad", "2100", comunidad, "572000002", "0000000002", "41", false, "0418", true, "ES0021000418410000000002", "001").Valor("Id");
+        Assert.Equal(otra, Soap.Call("BancoComunidadManager", "GetBancoPrincipal").Valor("Id"));
     }
 
     // Job 15: deleting the principal account, the only one of its bank, makes another active account principal.
