@@ -50,11 +50,11 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
 
     // A .NET remoting client for the client-activated managers (Set*... then Save*), through the
     // binary formatter the server's channel also takes (Mono's SOAP formatter can't give their
-    // Nullable<T> parameters).
+    // Nullable<T> parameters or values). Priority 2 puts it ahead of AdminTests' SOAP client channel.
     static NecesidadesTests()
     {
         if (ChannelServices.GetChannel("necesidades") == null)
-            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "necesidades" }, { "priority", "1" } }, new BinaryClientFormatterSinkProvider()), false);
+            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "necesidades" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
     }
 
     static T Cliente<T>() { return (T)Activator.CreateInstance(typeof(T), null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
