@@ -1,18 +1,15 @@
 using System;
-using System.Collections;
 using System.Data.SQLite;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Runtime.Remoting.Activation;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
 using System.Xml.Linq;
 using QUAVALIO;
 using Xunit;
 using static Salidas;
+using static Remoto;
 
 // The two weather services the jobs download from, started on 127.0.0.1 from stubs/ (the ports of
 // Ejecutable/HelloRegante_conf.xml and NecesidadesHidricas_conf.xml) unless they already listen.
@@ -45,20 +42,8 @@ public sealed class ServiciosClima : IDisposable
 [Collection("servidor")]
 public class NecesidadesTests : IClassFixture<ServiciosClima>
 {
-    static readonly string Url = "http://127.0.0.1:" + Servidor.Puerto;
     static readonly string Run = Guid.NewGuid().ToString("N").Substring(0, 6);
 
-    // A .NET remoting client for the client-activated managers (Set*... then Save*), through the
-    // binary formatter the server's channel also takes (Mono's SOAP formatter can't give their
-    // Nullable<T> parameters or values). Priority 2 puts it ahead of AdminTests' SOAP client channel.
-    static NecesidadesTests()
-    {
-        if (ChannelServices.GetChannel("necesidades") == null)
-            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "necesidades" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
-    }
-
-    static T Cliente<T>() { return (T)Activator.CreateInstance(typeof(T), null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
-    static UsoCultivoManager UsosCultivo() { return (UsoCultivoManager)Activator.GetObject(typeof(UsoCultivoManager), Url + "/UsoCultivoManager.soap"); }
     static int Id(string sql, params object[] a) { return Convert.ToInt32(Db.Scalar(sql, a)); }
     static double Num(string sql, params object[] a) { return Convert.ToDouble(Db.Scalar(sql, a)); }
     static string[] Codigos(XElement r) { return r.Valores("item").ToArray(); }
@@ -122,20 +107,20 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         }
         finally { Db.Scalar("update comunidad set id_estacion = @p0 where id = (select min(id) from comunidad)", propia); }
 
-        var tipo = Cliente<TipoCultivoManager>();
+        var tipo = A<TipoCultivoManager>();
         Assert.True(tipo.SetNombre("Cereal " + Run) && tipo.SetDescripcion("de invierno") && tipo.SaveTipoCultivo());
         Assert.Equal("Cereal " + Run, Db.Scalar("select nombre from tipo_cultivo where id = @p0", int.Parse(tipo.GetId())));
-        var calculo = Cliente<TipoCalculoManager>();
+        var calculo = A<TipoCalculoManager>();
         Assert.True(calculo.SetNombre("FAO " + Run) && calculo.SetDescripcion("FAO-56") && calculo.SaveTipoCalculo());
         int idCalculo = int.Parse(calculo.GetId());
 
         int zona = Id("select id from zona_agroclimatica where nombre = 'Valle del Ebro'");
-        var fechas = Cliente<RelZonaRegadioCultivoManager>();
+        var fechas = A<RelZonaRegadioCultivoManager>();
         Assert.True(fechas.SetZonaRegadioById(zona) && fechas.SetCultivoById(Cultivo("Alfalfa")) && fechas.SetTipoCalculoById(idCalculo));
         Assert.True(fechas.SetFecha1(60) && fechas.SetFecha2(70) && fechas.SetFecha3(100) && fechas.SetFecha4(250) && fechas.SetFecha5(310));
         Assert.True(fechas.SaveRelZonaRegadioCultivo());
         Assert.Equal(310, Id("select fecha5 from rel_zona_regadio_cultivo where id = @p0 and id_zona_agroclimatica = @p1", int.Parse(fechas.GetId()), zona));
-        var fao = Cliente<KcFaoGeneralManager>();
+        var fao = A<KcFaoGeneralManager>();
         Assert.True(fao.SetZonaRegadioById(zona) && fao.SetCultivoById(maiz) && fao.SetTipoCalculoById(idCalculo));
         Assert.True(fao.SetFecha1(100) && fao.SetFecha2(120) && fao.SetFecha3(150) && fao.SetFecha4(230) && fao.SetFecha5(260));
         Assert.True(fao.SetKc1(0.3) && fao.SetKc2(0.7) && fao.SetKc3(1.15) && fao.SetKc4(0.8) && fao.SetKc5(0.5));
@@ -143,11 +128,11 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(1.15, Num("select k.kc3 from kc_fao_general k join rel_zona_regadio_cultivo r on r.id = k.id_rel_zona_regadio_cultivo where r.id = @p0 and r.id_cultivo = @p1", int.Parse(fao.GetId()), maiz));
 
         int sembrado = UsoCultivo(true, "Maiz FAO");
-        var kcFao = Cliente<KcFaoManager>();
+        var kcFao = A<KcFaoManager>();
         Assert.True(kcFao.SetId(sembrado) && kcFao.SetKc1(0.3) && kcFao.SetKc2(0.7) && kcFao.SetKc3(1.15) && kcFao.SetKc4(0.8) && kcFao.SetKc5(0.5));
         Assert.True(kcFao.SaveKcFao());
         Assert.Equal(0.8, Num("select kc4 from kc_fao where id_uso_cultivo = @p0", sembrado));
-        var kcMes = Cliente<KcMesManager>();
+        var kcMes = A<KcMesManager>();
         Assert.True(kcMes.SetId(sembrado) && kcMes.SetKc4(0.3) && kcMes.SetKc5(0.6) && kcMes.SetKc6(1.1) && kcMes.SetKc7(1.2));
         Assert.True(kcMes.SaveKcMes());
         Assert.Equal(1.1, Num("select kc6 from kc_mes where id_uso_cultivo = @p0", sembrado));
@@ -170,14 +155,14 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Contains("RelEstacionCultivo-SaveRelEstacionCultivo-3", Codigos(RelEstacion(cultivo, estacion)));
         Assert.Contains("RelEstacionCultivo-SetIdEstacion-1", Codigos(RelEstacion(cultivo, -1)));
 
-        var tipo = Cliente<TipoCultivoManager>();
+        var tipo = A<TipoCultivoManager>();
         Assert.True(tipo.SetNombre("Frutal " + Run) && tipo.SaveTipoCultivo());
-        var otro = Cliente<TipoCultivoManager>();
+        var otro = A<TipoCultivoManager>();
         Assert.False(otro.SetNombre("Frutal " + Run));
         Assert.Contains("TipoCultivo-SetNombre-2", otro.GetError().GetLista().Cast<string>());
         Assert.False(otro.SaveTipoCultivo());
 
-        var kc = Cliente<KcFaoManager>();
+        var kc = A<KcFaoManager>();
         Assert.False(kc.SetKc1(123.4));
         Assert.True(kc.SetKc1(0.35));
         Assert.False(kc.SaveKcFao());
@@ -247,7 +232,7 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), meses.Valores("IdMesNH"));
         Assert.Equal("31.5", meses.Valores("ETC")[3]);
         // A .NET client gets each month back whole: its row, its use's crop and its figures.
-        var abril = ((RelUsoCultivoAgricolaMesNH[])UsosCultivo().GetListaMesNH(uso, "Agrícola"))[3];
+        var abril = ((RelUsoCultivoAgricolaMesNH[])W<UsoCultivoManager>().GetListaMesNH(uso, "Agrícola"))[3];
         Assert.Equal(Id("select id from rel_uso_cultivo_mes_nh where id_uso_cultivo = @p0 and id_mes_nh = 4", uso), abril.GetId());
         Assert.Equal(uso, abril.GetUsoCultivoAgricola());
         Assert.Equal(new[] { 4, 31.5, 5.4 }, new[] { abril.GetIdMesNH(), Math.Round(abril.GetEtc(), 6), Math.Round(abril.GetNHn(), 6) });
@@ -262,7 +247,7 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(12, Id("select count(*) from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0", precario));
         Assert.Equal(Enumerable.Range(1, 12).Select(m => m.ToString()), Soap.Call("UsoCultivoManager", "GetListaMesNH", precario, "Precario").Valores("IdMesNH"));
         Assert.Equal(33.45, mesNH("rel_uso_cultivo_precario_mes_nh", precario, "etc"), 6);
-        var abrilP = ((RelUsoCultivoPrecarioMesNH[])UsosCultivo().GetListaMesNH(precario, "Precario"))[3];
+        var abrilP = ((RelUsoCultivoPrecarioMesNH[])W<UsoCultivoManager>().GetListaMesNH(precario, "Precario"))[3];
         Assert.Equal(precario + " 4", abrilP.GetUsoCultivoPrecario() + " " + abrilP.GetIdMesNH());
         Assert.Equal(33.45, abrilP.GetEtc(), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));

@@ -1,36 +1,20 @@
 using System;
-using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.Remoting.Activation;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Http;
 using System.Xml.Linq;
 using OfficeOpenXml;
 using QUAVALIO;
 using Xunit;
 using static Salidas;
+using static Remoto;
 
 // Jobs 35-43: management units, the network of lines and its tree, secondary elements, hydrants,
 // their parcels and uses, meter-reading routes, hydrant formulas and the network reports.
 [Collection("servidor")]
 public class RedTests
 {
-    static readonly string Url = "http://127.0.0.1:" + Servidor.Puerto;
 
-    // A .NET remoting client for the client-activated managers (and a list of Hashtables): their
-    // calls don't pass the server's SOAP argument sink, and Mono's SOAP formatter can't give their
-    // Nullable<T> parameters, so they go through the binary formatter the channel also takes.
-    static RedTests()
-    {
-        if (ChannelServices.GetChannel("red") == null)
-            ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "red" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
-    }
-
-    static T W<T>() { return (T)Activator.GetObject(typeof(T), Url + "/" + typeof(T).Name + ".soap"); }
-    static object A(Type t) { return Activator.CreateInstance(t, null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
-    static T A<T>() { return (T)A(typeof(T)); }
     static object C(object o, string metodo, params object[] args) { return o.GetType().GetMethod(metodo).Invoke(o, args); }
     static string[] Codigos(object error) { return ((Error)error).GetLista().Cast<object>().Select(x => x.ToString()).ToArray(); }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -6,6 +7,9 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Runtime.Remoting.Activation;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
 using System.Runtime.Remoting.Metadata;
 using System.Text;
 using System.Xml.Linq;
@@ -56,6 +60,24 @@ public sealed class Servidor : IDisposable
 
 [CollectionDefinition("servidor")]
 public class ServidorCollection : ICollectionFixture<Servidor> { }
+
+// A .NET remoting client for the client-activated managers (A) and the objects the well-known ones
+// give back (W): their calls don't pass the server's SOAP argument sink, and Mono's SOAP formatter
+// can't give their Nullable<T> parameters or values, so they go through the binary formatter the
+// server's channel also takes. Priority 2 puts its channel ahead of AdminTests' SOAP client one.
+public static class Remoto
+{
+    static readonly string Url = "http://127.0.0.1:" + Servidor.Puerto;
+
+    static Remoto()
+    {
+        ChannelServices.RegisterChannel(new HttpClientChannel(new Hashtable { { "name", "binario" }, { "priority", "2" } }, new BinaryClientFormatterSinkProvider()), false);
+    }
+
+    public static T W<T>() { return (T)Activator.GetObject(typeof(T), Url + "/" + typeof(T).Name + ".soap"); }
+    public static object A(Type t) { return Activator.CreateInstance(t, null, new object[] { new UrlAttribute(Url + "/QUAVALIO") }); }
+    public static T A<T>() { return (T)A(typeof(T)); }
+}
 
 public static class Soap
 {
