@@ -526,7 +526,8 @@ namespace QUAVALIO
 					catch (Exception e) {
 						_logger.Debug("Hay error y excepcion");
 						err.SetCodigo(e.Message);
-						CancelarComandoTransaccion();
+						// Se deshace y cierra la transacción guardada en la que falló el insert
+						CancelaTransaccion(numero_transaccion);
 						_logger.Debug(e.Message);
 						return -1;				
 					}

@@ -490,8 +490,8 @@ namespace QUAVALIO {
             // FormatException.
             object res = this.database.AddQueryToTransaccion(int.Parse(this.A_numTransaccion.ToString()));
             int i = int.Parse(res.ToString());
-            // Stops at the first failure. The statements already queued stay in the transaction,
-            // so the caller decides between EjecutaTransaccion and CancelaTransaccion.
+            // Stops at the first failure. A failed insert has already undone and closed the
+            // transaction, statements queued before it included.
             if (i == -1) {
 
                 this.err.AddListaErrores(this.database.GetError().GetLista());
