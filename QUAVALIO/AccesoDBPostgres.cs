@@ -144,6 +144,7 @@ namespace QUAVALIO
 			}
 			catch (Exception e) {
 				_logger.Error("Error db comando executeNonQuery en AbrirEscrito",e);
+				err.SetCodigo(e.Message);
 			}
 
 			return -1;

@@ -718,11 +718,12 @@ namespace QUAVALIO
 				}
 			}
 
-			// Resets this object, so A_Id is zero after the delete; the method always returns
-			// true, and failures show only in err.
+			// Resets this object, so A_Id is zero after the delete (err included); false when
+			// any step above collected an error.
+			bool correcto = err.GetLista().Count == 0;
 			CleanBancoComunidad();
 
-			return (true);
+			return (correcto);
 		}
 		#endregion
 
