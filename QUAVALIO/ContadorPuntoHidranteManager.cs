@@ -278,7 +278,8 @@ namespace QUAVALIO
 			IFormatProvider culture = new CultureInfo("es-ES", true);
 			DateTime fechaT = DateTime.Parse(fecha, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 			contadorPuntoHidrante.LoadContadorPuntoHidrante(idContadorPuntoHidrante);
-			return contadorPuntoHidrante.GetLectura(fechaT);
+			// The latest reading dated before fecha: GetLectura of the day before.
+			return contadorPuntoHidrante.GetLectura(fechaT.AddDays(-1));
 		}
 
 		[SoapMethod(SoapAction = "uri:ContadorPuntoHidranteManager/GetListaByToma")]

@@ -193,6 +193,8 @@ public class ContadoresTests
         int c = Contador(Hidrante(Toma(), true), "01/01/2025");
         Assert.Equal("1", Lectura(c, "10/01/2025", 100).Valor("NumeroLectura"));
         Assert.Equal("2", Lectura(c, "20/01/2025", 150).Valor("NumeroLectura"));
+        Assert.Equal("150", Soap.Call(CPH, "GetLectura", "20/01/2025", c).Valor("LecturaContador"));
+        Assert.Equal("100", Soap.Call(CPH, "GetLecturaAnterior", "20/01/2025", c).Valor("LecturaContador"));
         Assert.Equal("180", Soap.Call(CPH, "AddLectura", c.ToString(), "180").Valor("LecturaContador"));
         Assert.Equal(new double[] { 100, 150, 180 }, Lecturas(c));
         Assert.Equal(DateTime.Today, Dia("select fecha_lectura from lectura_punto_hidrante where id_contador_punto_hidrante = @p0 and numero_lectura = 3", c));
