@@ -565,11 +565,14 @@ namespace QUAVALIO
 			ContadorPuntoHidrante contadorPuntoHidrante=new  ContadorPuntoHidrante();
 			if (contadorPuntoHidrante.LoadContadorPuntoHidrante(int.Parse(id_contador)))
 			{
-				LecturaPuntoHidrante lecturaPuntoHidrante = contadorPuntoHidrante.GetLecturaHoy();
-				if(lecturaPuntoHidrante==null)
+				IFormatProvider culture = new CultureInfo("es-ES", true);
+				DateTime fechaNuevaLecturaT = DateTime.Parse(fechaNuevaLectura, culture,System.Globalization.DateTimeStyles.NoCurrentDateDefault);
+				// The reading of that date is corrected; without one, a new reading is dated fechaNuevaLectura.
+				LecturaPuntoHidrante lecturaPuntoHidrante = contadorPuntoHidrante.GetLectura(fechaNuevaLecturaT);
+				if(lecturaPuntoHidrante==null || lecturaPuntoHidrante.GetFecha().Value.Date!=fechaNuevaLecturaT.Date)
 				{
 					lecturaPuntoHidrante=contadorPuntoHidrante.AddLectura();
-					lecturaPuntoHidrante.SetFecha(DateTime.Now);
+					lecturaPuntoHidrante.SetFecha(fechaNuevaLecturaT);
 				}
 				
 				if(lectura.Length>0)

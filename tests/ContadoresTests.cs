@@ -199,6 +199,13 @@ public class ContadoresTests
         Assert.Equal(new double[] { 100, 150, 180 }, Lecturas(c));
         Assert.Equal(DateTime.Today, Dia("select fecha_lectura from lectura_punto_hidrante where id_contador_punto_hidrante = @p0 and numero_lectura = 3", c));
         Assert.Contains("180", Soap.Call(LPH, "GetUltimaLecturaContadorPH", c).Valores("item"));
+        // The meter's AddLectura with a date: a reading of that date, each date its own.
+        int c2 = Contador(Hidrante(Toma(), true), "01/01/2025");
+        var contadores = Remoto.W<QUAVALIO.ContadorPuntoHidranteManager>();
+        contadores.AddLectura(c2.ToString(), "40", "10/01/2025");
+        contadores.AddLectura(c2.ToString(), "60", "20/01/2025");
+        Assert.Equal(new double[] { 40, 60 }, Lecturas(c2));
+        Assert.Equal(new DateTime(2025, 1, 20), Dia("select max(fecha_lectura) from lectura_punto_hidrante where id_contador_punto_hidrante = @p0", c2));
 
         Assert.Contains(Lph + 3, Errores(Lectura(c, Manana(1), 170)));
         Assert.Contains(Lph + 3, Errores(Lectura(c, "15/01/2025", 500)));
