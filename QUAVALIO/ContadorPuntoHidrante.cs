@@ -407,7 +407,7 @@ namespace QUAVALIO
 			info.AddValue("NombreLinea", GetNombreLinea());
 
 			//Guardo tambien una cadena que facilita a la web la visualizacion del datos sobre el contador
-			info.AddValue("Desplegable",A_FechaInstalacion.Value.ToShortDateString() + (A_Activo?"":" - " + A_FechaBaja.Value.ToShortDateString()));
+			info.AddValue("Desplegable",A_FechaInstalacion.Value.ToShortDateString() + (A_Activo || A_FechaBaja==null?"":" - " + A_FechaBaja.Value.ToShortDateString()));
 			
 			//Informacion de la ultima lectura
             LecturaPuntoHidrante ultima_lectura = GetUltimaLectura();

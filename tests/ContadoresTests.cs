@@ -135,6 +135,10 @@ public class ContadoresTests
         Assert.Equal("true", Soap.Call(CPH, "UpdateContadorPuntoHidrante", int.Parse(r.Valor("Id")), "", "15/02/2025", h, true).Valor("Activo"));
         Assert.Contains(r.Valor("Id"), Soap.Call(PH, "GetContadores", h).Valores("Id"));
         Assert.Equal(new DateTime(2025, 2, 15), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo and fecha_baja is null", int.Parse(r.Valor("Id"))));
+        // A meter saved inactive stays so, and comes back without a removal date.
+        var inactivo = Soap.Call(CPH, "SaveContadorPuntoHidrante", "01/01/2024", Hidrante(toma, true), false);
+        Assert.Equal("false", inactivo.Valor("Activo"));
+        Assert.Equal(false, Db.Scalar("select activo from contador_punto_hidrante where id = @p0", int.Parse(inactivo.Valor("Id"))));
     }
 
     // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
