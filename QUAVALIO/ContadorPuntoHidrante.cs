@@ -402,7 +402,7 @@ namespace QUAVALIO
 			//los obtengo y los almaceno aqui
 			info.AddValue("PuntoHidrante", A_IdPuntoHidrante);
 			// Each serialization runs two database queries through the shared database object. A
-			// missing row would make p["nombre"] null and ToString() throw.
+			// missing row gives an empty name.
 			info.AddValue("NombrePuntoHidrante", GetNombrePuntoHidrante());
 			info.AddValue("NombreLinea", GetNombreLinea());
 
@@ -460,8 +460,9 @@ namespace QUAVALIO
 			database.SetSelect("nombre");
 			database.SetFrom("punto_hidrante","","");
 			database.SetWhere("id = " + A_IdPuntoHidrante);
-			Hashtable p = Utilidades.LeerArray(database.EjecutaSelect());
-			return (p["nombre"].ToString());
+			ArrayList filas = database.EjecutaSelect();
+			// A meter without a hydrant, or whose hydrant is gone, finds no row: no hydrant name.
+			return filas.Count > 0 ? Utilidades.LeerArray(filas)["nombre"].ToString() : "";
 
 		}
 		private string GetNombreLinea()

@@ -139,6 +139,10 @@ public class ContadoresTests
         var inactivo = Soap.Call(CPH, "SaveContadorPuntoHidrante", "01/01/2024", Hidrante(toma, true), false);
         Assert.Equal("false", inactivo.Valor("Activo"));
         Assert.Equal(false, Db.Scalar("select activo from contador_punto_hidrante where id = @p0", int.Parse(inactivo.Valor("Id"))));
+        // A meter whose hydrant has been deleted still loads, without the hydrant's name.
+        int huerfano = Hidrante(toma, true), suelto = Contador(huerfano, "01/01/2025");
+        Assert.Equal("true", Ret(PH, "DeletePuntoHidrante", huerfano));
+        Assert.Equal(suelto.ToString(), Soap.Call(CPH, "LoadContadorPuntoHidrante", suelto).Valor("Id"));
     }
 
     // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
