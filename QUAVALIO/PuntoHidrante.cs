@@ -265,6 +265,7 @@ namespace QUAVALIO
 
 			// Recuperar el contador activo
 			ContadorPuntoHidrante obj_contador = GetContadorActivo();
+			if(obj_contador == null) return false;
 			obj_contador.SetFechaBaja(DateTime.Now);
 			obj_contador.SaveContadorPuntoHidrante();
 

@@ -179,6 +179,8 @@ public class ContadoresTests
         Assert.Equal(new double[] { 100, 400 }, Lecturas(viejo));
         Assert.Equal(new double[] { 7 }, Lecturas(nuevo));
         Assert.Equal("false", Ret(CPH, "CambiarContadorPuntoHidrante", -1, h, Manana(2), 7));
+        // The hydrant's own change finds no active meter on the hydrant it has (not loaded): refused.
+        Assert.Equal("false", Ret(PH, "CambioContador", 500, 7));
     }
 
     // Job 45 by installing a new active meter on a date: the old one is retired that day, and both
