@@ -330,8 +330,8 @@ namespace QUAVALIO
 		/// <returns></returns>
 		public bool DeleteContadores() {
 			_logger.Info("DeleteContadores");
-			// Reloads the meters from the database before deleting them. The database rows are
-			// appended to the ones already in the list.
+			// Reloads the meters from the database before deleting them, in place of the ones
+			// already in the list.
 			GenerarListaContadores();
 			
 			ContadorPuntoHidrante[] p_contadores = new ContadorPuntoHidrante[ListaContadores.Count];
@@ -377,8 +377,7 @@ namespace QUAVALIO
 		/// <returns></returns>
 		public int numeroContadores() {
 			_logger.Info("Antes de generar lista de Contadores");
-			// Each call appends the database rows again, so repeated calls can count the same
-			// meters more than once.
+			// Each call reads the database rows again in place of the list's.
 			GenerarListaContadores();
 			return ListaContadores.Count;
 		}
@@ -685,6 +684,7 @@ namespace QUAVALIO
 		private void GenerarListaContadores() 
 		{
 			ListaContadorPuntoHidrante lista = new ListaContadorPuntoHidrante();
+			ListaContadores.Clear();
 			// The filter joins to punto_hidrante by id and keeps only this hydrant's meters.
 			lista.SetWhere("contador_punto_hidrante.id_punto_hidrante = punto_hidrante.id AND id_punto_hidrante = "+A_id);
 			
