@@ -131,10 +131,13 @@ namespace QUAVALIO {
 									//devolvemos el objeto con el error
 									return _target.GetError();
 								}
+							} else {
+								// No intake with that id: the hydrant was all there was to update
+								return target;
 							}
 						} else {
 							_logger.Debug("No hay asociado Secundario Toma en hidrante existente");
-							return(_target.GetError());
+							return target;
 						}
 					
 					}

@@ -332,6 +332,9 @@ public class RedTests
         Assert.Equal("H2 " + s, r.Valor("Nombre"));
         Assert.Equal("H2 " + s, Db.Scalar("select nombre from secundario_linea where id = @p0", toma));
         Assert.Equal(true, Db.Scalar("select limitador_caudal from secundario_toma where id_secundario_linea = @p0", toma));
+        // A hydrant with no intake (none chosen) is updated and handed back.
+        int sinToma = int.Parse(Hidrante("Sin toma " + s, 0).Valor("Id"));
+        Assert.Equal("S2 " + s, Hid("UpdatePuntoHidrante", sinToma, 25.0, true, "d", true, "S2 " + s, "S" + s, 10.0, 5.0, false, "riego", "manual", "07:00", "19:00").Valor("Nombre"));
 
         Si(Hid("CambiarLineaHidrante", h, otra));
         Assert.Equal(otra.ToString(), Hid("GetIdLineaHidraulica", h.ToString()).Valor("return"));
