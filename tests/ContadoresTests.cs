@@ -135,6 +135,14 @@ public class ContadoresTests
         Assert.Equal("true", Soap.Call(CPH, "UpdateContadorPuntoHidrante", int.Parse(r.Valor("Id")), "", "15/02/2025", h, true).Valor("Activo"));
         Assert.Contains(r.Valor("Id"), Soap.Call(PH, "GetContadores", h).Valores("Id"));
         Assert.Equal(new DateTime(2025, 2, 15), Dia("select fecha_instalacion from contador_punto_hidrante where id = @p0 and activo and fecha_baja is null", int.Parse(r.Valor("Id"))));
+        // A meter saved inactive stays so, and comes back without a removal date.
+        var inactivo = Soap.Call(CPH, "SaveContadorPuntoHidrante", "01/01/2024", Hidrante(toma, true), false);
+        Assert.Equal("false", inactivo.Valor("Activo"));
+        Assert.Equal(false, Db.Scalar("select activo from contador_punto_hidrante where id = @p0", int.Parse(inactivo.Valor("Id"))));
+        // A meter whose hydrant has been deleted still loads, without the hydrant's name.
+        int huerfano = Hidrante(toma, true), suelto = Contador(huerfano, "01/01/2025");
+        Assert.Equal("true", Ret(PH, "DeletePuntoHidrante", huerfano));
+        Assert.Equal(suelto.ToString(), Soap.Call(CPH, "LoadContadorPuntoHidrante", suelto).Valor("Id"));
     }
 
     // Job 44 undone: a meter deleted by its id, or as its hydrant's active one, with its readings;
@@ -171,6 +179,8 @@ public class ContadoresTests
         Assert.Equal(new double[] { 100, 400 }, Lecturas(viejo));
         Assert.Equal(new double[] { 7 }, Lecturas(nuevo));
         Assert.Equal("false", Ret(CPH, "CambiarContadorPuntoHidrante", -1, h, Manana(2), 7));
+        // The hydrant's own change finds no active meter on the hydrant it has (not loaded): refused.
+        Assert.Equal("false", Ret(PH, "CambioContador", 500, 7));
     }
 
     // Job 45 by installing a new active meter on a date: the old one is retired that day, and both
@@ -193,10 +203,19 @@ public class ContadoresTests
         int c = Contador(Hidrante(Toma(), true), "01/01/2025");
         Assert.Equal("1", Lectura(c, "10/01/2025", 100).Valor("NumeroLectura"));
         Assert.Equal("2", Lectura(c, "20/01/2025", 150).Valor("NumeroLectura"));
+        Assert.Equal("150", Soap.Call(CPH, "GetLectura", "20/01/2025", c).Valor("LecturaContador"));
+        Assert.Equal("100", Soap.Call(CPH, "GetLecturaAnterior", "20/01/2025", c).Valor("LecturaContador"));
         Assert.Equal("180", Soap.Call(CPH, "AddLectura", c.ToString(), "180").Valor("LecturaContador"));
         Assert.Equal(new double[] { 100, 150, 180 }, Lecturas(c));
         Assert.Equal(DateTime.Today, Dia("select fecha_lectura from lectura_punto_hidrante where id_contador_punto_hidrante = @p0 and numero_lectura = 3", c));
         Assert.Contains("180", Soap.Call(LPH, "GetUltimaLecturaContadorPH", c).Valores("item"));
+        // The meter's AddLectura with a date: a reading of that date, each date its own.
+        int c2 = Contador(Hidrante(Toma(), true), "01/01/2025");
+        var contadores = Remoto.W<QUAVALIO.ContadorPuntoHidranteManager>();
+        contadores.AddLectura(c2.ToString(), "40", "10/01/2025");
+        contadores.AddLectura(c2.ToString(), "60", "20/01/2025");
+        Assert.Equal(new double[] { 40, 60 }, Lecturas(c2));
+        Assert.Equal(new DateTime(2025, 1, 20), Dia("select max(fecha_lectura) from lectura_punto_hidrante where id_contador_punto_hidrante = @p0", c2));
 
         Assert.Contains(Lph + 3, Errores(Lectura(c, Manana(1), 170)));
         Assert.Contains(Lph + 3, Errores(Lectura(c, "15/01/2025", 500)));
