@@ -1154,13 +1154,13 @@ namespace QUAVALIO
             {
                 consulta = "WITH supconsumo as(";
                 supconsum = " SELECT " + calculConsumo + ", COALESCE(sum(uso_agricola.superficie),0) + COALESCE(sum(uso_precario.superficie),0) +COALESCE(sum(uso_ganadero.hect_equiparadas),0) + COALESCE(sum(uso_industrial.hect_equiparadas),0) +";
-                // In this branch aguadisponible is taken from agua_cupo_menos alone, and the join
-                // to usuario is always through id_usuario_arrendatario, whatever calculConsumo is.
+                // In this branch aguadisponible is taken from agua_cupo_menos alone, of the user
+                // the rows are grouped by (calculConsumo), through which usuario is joined.
                 supconsum += " COALESCE(sum(uso_urbano.hect_equiparadas),0) as sup, usuario.agua_cupo_menos as aguadisponible FROM uso LEFT JOIN uso_agricola on uso.id=uso_agricola.id_uso LEFT JOIN uso_precario on uso.id=uso_precario.id_uso";
                 supconsum += " LEFT JOIN uso_ganadero on uso.id=uso_ganadero.id_uso LEFT JOIN uso_industrial on uso.id=uso_industrial.id_uso LEFT JOIN uso_urbano on uso.id=uso_urbano.id_uso";
                 // Grouping also on agua_cupo_menos keeps one row per user, since each user has a
                 // single usuario row.
-                supconsum += " INNER JOIN usuario ON uso.id_usuario_arrendatario = usuario.id";
+                supconsum += " INNER JOIN usuario ON uso." + calculConsumo + " = usuario.id";
                 supconsum += " WHERE uso.id in(";
                 supconsum += " SELECT DISTINCT uso.id FROM uso, rel_hidrante_parcela, punto_hidrante, secundario_toma,secundario_linea, linea_hidraulica, uso_activo";
                 supconsum += " WHERE uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND ";

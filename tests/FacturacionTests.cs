@@ -323,6 +323,26 @@ public class FacturacionTests
             N("GastoEspecialConsumoManager", "SaveTramoConsumoDerramaSinTransaccion", "euros/1000m3", "tramos", 20.0, 1000, 4000, g);
             Assert.Equal("false", R("GastoEspecialConsumoManager", metodo, g, "Todos", ug, "pagadoragua", false));
         }
+
+        // Under 6000 m3/ha of concessions at 30 (cobro false), by water payer with transfers: a payer
+        // of 2 + 2 ha let to two tenants, one exporting 1000 m3, with 2000 m3 gets one row on his own
+        // area and water, (2000 / 4 - 6000) * 4 / 1000 * 30 = -660.
+        Func<int, int, int, int> usoDe = (titular, arrendatario, hidrante) =>
+        {
+            int p = Parcela(titular, 2), u = UsoEnHidrante(titular, p, hidrante, true);
+            N("UsoAgricolaManager", "UpdateUsoAgricola", u, 0.0, "", p.ToString(), Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", p).ToString(),
+                2.0, titular.ToString(), arrendatario.ToString(), titular.ToString());
+            return u;
+        };
+        int pagador = Usuario("Pagador" + Suf()), arrienda = Usuario("Arrienda" + Suf());
+        int[] red2 = Red(0.1);
+        Ok("UsuarioManager", "SetAguaExportar", arrienda.ToString(), 1000);
+        Concesion(usoDe(pagador, arrienda, red2[1]), 2000);
+        usoDe(pagador, Usuario("Arrienda" + Suf()), red2[1]);
+        tr = int.Parse(R("GastoEspecialConsumoManager", "AddTransaccion"));
+        Ok("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesAPartirDe", "Cupo", "", 30.0, "01/01/2024", "31/12/2024", tramo, gasto, tr, "Todos", red2[0].ToString(), 6000, "pagadoragua", true, false);
+        Ok("GastoEspecialConsumoManager", "EjecutaTransaccion", gasto, tr);
+        Assert.Equal(new[] { 1.0, -660.0 }, new[] { "count(*)", "sum(total)" }.Select(c => Num("select " + c + " from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Cupo'", pagador)));
     }
 
     // Job 74: a consumption charge put in a run, directly or within a transaction, keeps its
