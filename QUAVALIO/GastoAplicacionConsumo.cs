@@ -1093,8 +1093,9 @@ namespace QUAVALIO
             string consum = "";
 
            // When cobro is true, rows are made for users above the threshold, with positive
-           // amounts. When it is false, rows are made for users below the threshold or with no
-           // concession volume, and their quantities and amounts come out negative.
+           // amounts. When it is false, rows are made for users with surface, below the
+           // threshold or with no concession volume, and their quantities and amounts come out
+           // negative.
            if(cobro){
                 consulta = "WITH supconsumo as(";
 
@@ -1198,9 +1199,9 @@ namespace QUAVALIO
                     // of 6000 and a price of 30, that is -6000 * 2 / 1000 * 30 = -360.
                     consulta += " coalesce(round((((round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)*sup)/1000)*" + stPrecio + "),2),round(((-" + limiteSuperior +"+ (aguadisponible/sup))*sup/1000)*" + stPrecio + ",2)), sup";
                     consulta += " from supconsumo LEFT JOIN consumo ON supconsumo." + calculConsumo + " = consumo." + calculConsumo;
-                    // AND binds before OR, so this filter reads as (sup > 0 AND below the
-                    // threshold) OR no consumption.
-                    consulta += " WHERE sup > 0 AND (round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null";
+                    // Only users with surface get a row: below the threshold, or with no
+                    // consumption (the fallback above divides by sup).
+                    consulta += " WHERE sup > 0 AND ((round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null)";
                 }
                 else
                 {
@@ -1210,7 +1211,7 @@ namespace QUAVALIO
                     // * sup / 1000 * price, and available water is ignored.
                     consulta += " coalesce(round((((round(((consumo/sup)-" + limiteSuperior + "),0)*sup)/1000)*" + stPrecio + "),2),round((-" + limiteSuperior +"*sup/1000)*" + stPrecio + ",2)), sup";
                     consulta += " from supconsumo LEFT JOIN consumo ON supconsumo." + calculConsumo + " = consumo." + calculConsumo;
-                    consulta += " WHERE sup > 0 AND (round(((consumo/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null";
+                    consulta += " WHERE sup > 0 AND ((round(((consumo/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null)";
                 }
             }
 

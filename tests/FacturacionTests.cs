@@ -326,7 +326,8 @@ public class FacturacionTests
 
         // Under 6000 m3/ha of concessions at 30 (cobro false), by water payer with transfers: a payer
         // of 2 + 2 ha let to two tenants, one exporting 1000 m3, with 2000 m3 gets one row on his own
-        // area and water, (2000 / 4 - 6000) * 4 / 1000 * 30 = -660.
+        // area and water, (2000 / 4 - 6000) * 4 / 1000 * 30 = -660; a payer of 0 ha with no
+        // concession (another unit) gets no row, with or without transfers, and fails nothing.
         Func<int, int, int, int> usoDe = (titular, arrendatario, hidrante) =>
         {
             int p = Parcela(titular, 2), u = UsoEnHidrante(titular, p, hidrante, true);
@@ -334,15 +335,19 @@ public class FacturacionTests
                 2.0, titular.ToString(), arrendatario.ToString(), titular.ToString());
             return u;
         };
-        int pagador = Usuario("Pagador" + Suf()), arrienda = Usuario("Arrienda" + Suf());
-        int[] red2 = Red(0.1);
+        int pagador = Usuario("Pagador" + Suf()), cero = Usuario("Cero" + Suf()), arrienda = Usuario("Arrienda" + Suf());
+        int[] red2 = Red(0.1), red3 = Red(0.1);
         Ok("UsuarioManager", "SetAguaExportar", arrienda.ToString(), 1000);
         Concesion(usoDe(pagador, arrienda, red2[1]), 2000);
         usoDe(pagador, Usuario("Arrienda" + Suf()), red2[1]);
+        Ok("UsoAgricolaManager", "UpdateSuperficie", usoDe(cero, cero, red3[1]), 0.0);
         tr = int.Parse(R("GastoEspecialConsumoManager", "AddTransaccion"));
         Ok("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesAPartirDe", "Cupo", "", 30.0, "01/01/2024", "31/12/2024", tramo, gasto, tr, "Todos", red2[0].ToString(), 6000, "pagadoragua", true, false);
+        foreach (bool traspasos in new[] { true, false })
+            Ok("GastoEspecialConsumoManager", "SetGastoAplicacionConsumoConcesionesAPartirDe", "Cupo", "", 30.0, "01/01/2024", "31/12/2024", tramo, gasto, tr, "Todos", red3[0].ToString(), 6000, "pagadoragua", traspasos, false);
         Ok("GastoEspecialConsumoManager", "EjecutaTransaccion", gasto, tr);
         Assert.Equal(new[] { 1.0, -660.0 }, new[] { "count(*)", "sum(total)" }.Select(c => Num("select " + c + " from gasto_aplicacion_consumo where id_usuario = @p0 and concepto = 'Cupo'", pagador)));
+        Assert.Equal(0, Id("select count(*) from gasto_aplicacion_consumo where id_usuario = @p0", cero));
     }
 
     // Job 74: a consumption charge put in a run, directly or within a transaction, keeps its
