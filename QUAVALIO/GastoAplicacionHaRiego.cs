@@ -475,9 +475,9 @@ namespace QUAVALIO
 		/// <include file='Doc/Doc.xml' path='docs/clean/*'/>		
 		public void CleanGastoAplicacionHaRiego()
 		{
-			// id_factura, the transaction number and usuario are not reset here and carry over
-			// into the next load.
+			// The transaction number and usuario are not reset here and carry over into the next load.
 			A_id = null;
+			A_idFactura = null;
 			A_idGasto = null;
 			A_total = null;
 			A_superficie = null;
