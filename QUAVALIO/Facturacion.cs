@@ -312,7 +312,7 @@ namespace QUAVALIO {
           err.SetCodigo("Facturacion-DeleteFacturacion-1");
           return false;
         }
-        // After a successful delete the attributes are cleared. The id, amounts and transaction
+        // After a successful delete the attributes are cleared. The amounts and transaction
         // number are kept, because CleanFacturacion does not reset them.
         CleanFacturacion();
         return true;        
@@ -414,10 +414,11 @@ namespace QUAVALIO {
 
     #region Función de clean
     /// <summary>
-    /// Resets dates, flags, name and errors before each load. It does not reset the id, the
+    /// Resets the id, dates, flags, name and errors before each load. It does not reset the
     /// transaction number or the aggregated amounts.
     /// </summary>
     public void CleanFacturacion() {
+      A_id = null;
       A_enviadaContabilidad = false;
       A_norma19 = false;
       A_recibos = false;
