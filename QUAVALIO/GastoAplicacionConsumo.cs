@@ -1093,8 +1093,9 @@ namespace QUAVALIO
             string consum = "";
 
            // When cobro is true, rows are made for users above the threshold, with positive
-           // amounts. When it is false, rows are made for users below the threshold or with no
-           // concession volume, and their quantities and amounts come out negative.
+           // amounts. When it is false, rows are made for users with surface, below the
+           // threshold or with no concession volume, and their quantities and amounts come out
+           // negative.
            if(cobro){
                 consulta = "WITH supconsumo as(";
 
@@ -1154,13 +1155,13 @@ namespace QUAVALIO
             {
                 consulta = "WITH supconsumo as(";
                 supconsum = " SELECT " + calculConsumo + ", COALESCE(sum(uso_agricola.superficie),0) + COALESCE(sum(uso_precario.superficie),0) +COALESCE(sum(uso_ganadero.hect_equiparadas),0) + COALESCE(sum(uso_industrial.hect_equiparadas),0) +";
-                // In this branch aguadisponible is taken from agua_cupo_menos alone, and the join
-                // to usuario is always through id_usuario_arrendatario, whatever calculConsumo is.
+                // In this branch aguadisponible is taken from agua_cupo_menos alone, of the user
+                // the rows are grouped by (calculConsumo), through which usuario is joined.
                 supconsum += " COALESCE(sum(uso_urbano.hect_equiparadas),0) as sup, usuario.agua_cupo_menos as aguadisponible FROM uso LEFT JOIN uso_agricola on uso.id=uso_agricola.id_uso LEFT JOIN uso_precario on uso.id=uso_precario.id_uso";
                 supconsum += " LEFT JOIN uso_ganadero on uso.id=uso_ganadero.id_uso LEFT JOIN uso_industrial on uso.id=uso_industrial.id_uso LEFT JOIN uso_urbano on uso.id=uso_urbano.id_uso";
                 // Grouping also on agua_cupo_menos keeps one row per user, since each user has a
                 // single usuario row.
-                supconsum += " INNER JOIN usuario ON uso.id_usuario_arrendatario = usuario.id";
+                supconsum += " INNER JOIN usuario ON uso." + calculConsumo + " = usuario.id";
                 supconsum += " WHERE uso.id in(";
                 supconsum += " SELECT DISTINCT uso.id FROM uso, rel_hidrante_parcela, punto_hidrante, secundario_toma,secundario_linea, linea_hidraulica, uso_activo";
                 supconsum += " WHERE uso.id_punto_hidrante = rel_hidrante_parcela.idhidranteparcela AND ";
@@ -1198,9 +1199,9 @@ namespace QUAVALIO
                     // of 6000 and a price of 30, that is -6000 * 2 / 1000 * 30 = -360.
                     consulta += " coalesce(round((((round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)*sup)/1000)*" + stPrecio + "),2),round(((-" + limiteSuperior +"+ (aguadisponible/sup))*sup/1000)*" + stPrecio + ",2)), sup";
                     consulta += " from supconsumo LEFT JOIN consumo ON supconsumo." + calculConsumo + " = consumo." + calculConsumo;
-                    // AND binds before OR, so this filter reads as (sup > 0 AND below the
-                    // threshold) OR no consumption.
-                    consulta += " WHERE sup > 0 AND (round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null";
+                    // Only users with surface get a row: below the threshold, or with no
+                    // consumption (the fallback above divides by sup).
+                    consulta += " WHERE sup > 0 AND ((round((((consumo+aguadisponible)/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null)";
                 }
                 else
                 {
@@ -1210,7 +1211,7 @@ namespace QUAVALIO
                     // * sup / 1000 * price, and available water is ignored.
                     consulta += " coalesce(round((((round(((consumo/sup)-" + limiteSuperior + "),0)*sup)/1000)*" + stPrecio + "),2),round((-" + limiteSuperior +"*sup/1000)*" + stPrecio + ",2)), sup";
                     consulta += " from supconsumo LEFT JOIN consumo ON supconsumo." + calculConsumo + " = consumo." + calculConsumo;
-                    consulta += " WHERE sup > 0 AND (round(((consumo/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null";
+                    consulta += " WHERE sup > 0 AND ((round(((consumo/sup)-" + limiteSuperior + "),0)) < 0 or consumo is null)";
                 }
             }
 
