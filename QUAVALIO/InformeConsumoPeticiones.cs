@@ -744,9 +744,10 @@ namespace QUAVALIO
             }
             query = query + " group by uso.id, unidad_gestion.nombre,linea_hidraulica.nombre, uso.tipo, uso_agricola.superficie, uso_precario.superficie";
             // Rows come out ordered by unit, line and use, so all rows for one use sit next to
-            // each other. The classify methods rely on this when they compare against the previous
+            // each other, the one with the use's consumption first (a use in both SELECTs also has
+            // a row of 0). The classify methods rely on this when they compare against the previous
             // use.
-            query = query + " order by unidad, linea,iduso, tipouso";
+            query = query + " order by unidad, linea,iduso, tipouso, consumo desc";
 
             string strOrden = "unidad, linea, tipouso, iduso, supagricola, supprecario, consumo, fecha_baja";
 

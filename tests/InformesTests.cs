@@ -193,6 +193,10 @@ public class InformesTests
     public void J94_ConsumoPorCultivo()
     {
         Assert.Contains(H + " | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
+        // A concession of the same use a year later, outside the period: the use's 648 m3 still count.
+        int otra = Id("insert into concesion (fecha, fecha_inicio_uso, hora_inicio_uso, fecha_fin_uso, hora_fin_uso, caudal_concedido, consumo_concedido, servicio_riego, riego_todo_dia, nofestivo, numero_vale) "
+            + "values (@p0, @p0, '08:00', @p0, '10:00', 0.015, 108, true, false, false, 'V') returning id", new DateTime(Anyo + 1, 6, 1));
+        Db.Scalar("insert into rel_concesion_uso (id_concesion, id_uso, consumo_total, horas_uso, dias_uso) values (@p0, @p1, 108, 2, 0)", otra, Agricola);
         foreach (var listado in new[] { "global", "unidad", "linea" })
         {
             Assert.Contains(Cultivo + "  | 2.5 | 648 | 259.2", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", listado));
