@@ -510,7 +510,9 @@ namespace QUAVALIO
 
             string select = "distinct usuario.id as idusuario, usuario.nombre, usuario.apellido1, usuario.apellido2, paraje.id as idparaje, paraje.nombre as paraje,";
             select += " uso.id as iduso, uso.tipo, uso_agricola.superficie as usoagricolasup, uso_precario.superficie as usoprecariosup, ";
-            select += " uso_cultivo.id_cultivo as idcultivoagricola, uso_cultivo_precario.id_cultivo as idcultivoprecario, punto_hidrante.id as idhidrante, punto_hidrante.nombre as hidrante,";
+            // No crop column: one row per use, so its area counts once (its crops are looked up
+            // per use by recuperarCultivosUso).
+            select += " punto_hidrante.id as idhidrante, punto_hidrante.nombre as hidrante,";
             select += " linea_hidraulica.nombre as linea, unidad_gestion.nombre as unidadgestion";
 
             string from = "";

@@ -296,6 +296,10 @@ public class InformesTests
         string deOlga = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", olga.ToString(), "paraje", "-1");
         Assert.Contains("Mora" + Run + " Gil Olga | Paraje P" + Run + " | " + Cultivo + " |  | 1\n", deOlga);
         Assert.DoesNotContain("Alfalfa", deOlga);
+        // A use with two crops of this season: its 1 ha counted once.
+        int pia = Usuario("Pia", "Sanz" + Run), suyo = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", NuevaParcela(pia, "17", 1, 0, false, "S" + Run));
+        foreach (var c in new[] { "1", "2" }) Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", suyo.ToString(), c, D(15, 4));
+        Assert.Matches("Sanz" + Run + @" Gil Pia \| Paraje S" + Run + @" \| \S+ \| \S+ \|  \| 1\n", Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", pia.ToString(), "paraje", "-1"));
         // Every unit of the community, over as many pages as they take: each later page's heading left out.
         string totalizado = Regex.Replace(Pdf(PM, "CultivosTotalizado", "unidad"), "\fCultivos totalizados .*\n", "");
         Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", totalizado);
