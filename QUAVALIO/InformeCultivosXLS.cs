@@ -839,7 +839,7 @@ namespace QUAVALIO
             else
             {
                 from += "parcela inner join paraje on parcela.id_paraje = paraje.id";
-                from += " inner join municipio on parcela.id_municipio = municipio.id INNER JOIN (uso LEFT JOIN (uso_agricola ";
+                from += " inner join municipio on parcela.id_municipio = municipio.id INNER JOIN (uso LEFT JOIN uso_agricola ";
                 from += " on uso.id = uso_agricola.id_uso";
                 from += " LEFT JOIN uso_precario";
                 from += " on uso.id = uso_precario.id_uso INNER JOIN uso_activo on uso.id = uso_activo.id_uso";
