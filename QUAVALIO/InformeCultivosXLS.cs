@@ -510,7 +510,9 @@ namespace QUAVALIO
 
             string select = "distinct usuario.id as idusuario, usuario.nombre, usuario.apellido1, usuario.apellido2, paraje.id as idparaje, paraje.nombre as paraje,";
             select += " uso.id as iduso, uso.tipo, uso_agricola.superficie as usoagricolasup, uso_precario.superficie as usoprecariosup, ";
-            select += " uso_cultivo.id_cultivo as idcultivoagricola, uso_cultivo_precario.id_cultivo as idcultivoprecario, punto_hidrante.id as idhidrante, punto_hidrante.nombre as hidrante,";
+            // No crop column: one row per use, so its area counts once (its crops are looked up
+            // per use by recuperarCultivosUso).
+            select += " punto_hidrante.id as idhidrante, punto_hidrante.nombre as hidrante,";
             select += " linea_hidraulica.nombre as linea, unidad_gestion.nombre as unidadgestion";
 
             string from = "";
@@ -837,7 +839,7 @@ namespace QUAVALIO
             else
             {
                 from += "parcela inner join paraje on parcela.id_paraje = paraje.id";
-                from += " inner join municipio on parcela.id_municipio = municipio.id INNER JOIN (uso LEFT JOIN (uso_agricola ";
+                from += " inner join municipio on parcela.id_municipio = municipio.id INNER JOIN (uso LEFT JOIN uso_agricola ";
                 from += " on uso.id = uso_agricola.id_uso";
                 from += " LEFT JOIN uso_precario";
                 from += " on uso.id = uso_precario.id_uso INNER JOIN uso_activo on uso.id = uso_activo.id_uso";

@@ -193,6 +193,10 @@ public class InformesTests
     public void J94_ConsumoPorCultivo()
     {
         Assert.Contains(H + " | Agrícola | " + Cultivo + " | 2.5 | 100 | ", Xlsx(IP, "InformeExcelHidranteConsumoCultivos", D(1), D(30), Unidad, "hidrante"));
+        // A concession of the same use a year later, outside the period: the use's 648 m3 still count.
+        int otra = Id("insert into concesion (fecha, fecha_inicio_uso, hora_inicio_uso, fecha_fin_uso, hora_fin_uso, caudal_concedido, consumo_concedido, servicio_riego, riego_todo_dia, nofestivo, numero_vale) "
+            + "values (@p0, @p0, '08:00', @p0, '10:00', 0.015, 108, true, false, false, 'V') returning id", new DateTime(Anyo + 1, 6, 1));
+        Db.Scalar("insert into rel_concesion_uso (id_concesion, id_uso, consumo_total, horas_uso, dias_uso) values (@p0, @p1, 108, 2, 0)", otra, Agricola);
         foreach (var listado in new[] { "global", "unidad", "linea" })
         {
             Assert.Contains(Cultivo + "  | 2.5 | 648 | 259.2", Xlsx(IP, "InformeExcelConsumoCultivosTotales", D(1), D(30), Unidad, "hidrante", listado));
@@ -292,6 +296,10 @@ public class InformesTests
         string deOlga = Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", olga.ToString(), "paraje", "-1");
         Assert.Contains("Mora" + Run + " Gil Olga | Paraje P" + Run + " | " + Cultivo + " |  | 1\n", deOlga);
         Assert.DoesNotContain("Alfalfa", deOlga);
+        // A use with two crops of this season: its 1 ha counted once.
+        int pia = Usuario("Pia", "Sanz" + Run), suyo = Id("select u.id from uso u join uso_agricola a on a.id_uso = u.id where u.id_parcela = @p0", NuevaParcela(pia, "17", 1, 0, false, "S" + Run));
+        foreach (var c in new[] { "1", "2" }) Soap.Call("UsoCultivoManager", "UpdateUsoCultivoAgricola", suyo.ToString(), c, D(15, 4));
+        Assert.Matches("Sanz" + Run + @" Gil Pia \| Paraje S" + Run + @" \| \S+ \| \S+ \|  \| 1\n", Xlsx(PM, "CultivosPorUsuarioAgrupadoXLS", "usuario_agua", pia.ToString(), "paraje", "-1"));
         // Every unit of the community, over as many pages as they take: each later page's heading left out.
         string totalizado = Regex.Replace(Pdf(PM, "CultivosTotalizado", "unidad"), "\fCultivos totalizados .*\n", "");
         Assert.Matches(UG + @"\s+" + Cultivo + @" \| 2,5000\s+sin cultivo 0,5000\s+Total Parcial 3,0000", totalizado);
