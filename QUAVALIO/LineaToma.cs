@@ -102,10 +102,15 @@ namespace QUAVALIO
 		
         #region Constructores y destructor
         /// <summary>
-        /// This constructor reads nothing from info, so a deserialized object keeps the field
-        /// defaults and InitParameters is not run.
+        /// Constructor para serialización: the base data is read through the base class, then the
+        /// two keys and the denomination; InitParameters is not run.
         /// </summary>
-        protected LineaToma(SerializationInfo info, StreamingContext context){}
+        protected LineaToma(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            A_Denominacion = info.GetString("Denominacion");
+            A_ClaveTomaAgricola = info.GetString("ClaveTomaAgricola");
+            A_ClaveTomaIndustrial = info.GetString("ClaveTomaIndustrial");
+        }
 
         public LineaToma () : base()
         {

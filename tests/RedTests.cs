@@ -165,6 +165,9 @@ public class RedTests
         // A .NET client gets the reservoir back with its id, capacity and line data.
         var e = (LineaEmbalse)W<LineaHidraulicaManager>().LoadLinea(embalse);
         Assert.Equal(embalse + " 80000 Embalse " + s + " e 6", e.GetId() + " " + e.GetCapacidad() + " " + e.GetNombre() + " " + e.GetDescripcion() + " " + e.GetPosXNodo());
+        // And the intake line with its keys, denomination and line data.
+        var t = (LineaToma)W<LineaHidraulicaManager>().LoadLinea(toma);
+        Assert.Equal(toma + " A" + s + " I" + s + " Toma del río Toma " + s + " t 4", t.GetId() + " " + t.GetClaveTomaAgricola() + " " + t.GetClaveTomaIndustrial() + " " + t.GetDenominacion() + " " + t.GetNombre() + " " + t.GetDescripcion() + " " + t.GetPosXNodo());
         // A line updated as a plain hydraulic line keeps the network element it is given.
         Red("UpdateLineaHidraulica", contador, "c", Elemento("canal"), pvc, ug, 5, "Contador " + s, 8, 2, "contador");
         Assert.Equal(Elemento("canal"), Id("select id_elemento_red from linea_hidraulica where id = @p0", contador));
