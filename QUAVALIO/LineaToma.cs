@@ -172,8 +172,8 @@ namespace QUAVALIO
 				}
 				else
 				{
-					// An update with no linea_toma row for this id removes the parent hydraulic
-					// line instead of inserting, and fails with code SaveLineaToma-1.
+					// An update with no linea_toma row for this id inserts nothing and fails with
+					// code SaveLineaToma-1; the parent hydraulic line is kept.
 					if (ExisteLineaToma(A_Id))
 					{
 						database.SetUpdate("linea_toma");
@@ -190,7 +190,6 @@ namespace QUAVALIO
 					}
 					else
 					{ 
-                        DeleteLineaHidraulica();
 						err.SetCodigo("LineaToma-SaveLineaToma-1");
 						return false;
 					}

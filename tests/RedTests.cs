@@ -171,6 +171,9 @@ public class RedTests
         // A line updated as a plain hydraulic line keeps the network element it is given.
         Red("UpdateLineaHidraulica", contador, "c", Elemento("canal"), pvc, ug, 5, "Contador " + s, 8, 2, "contador");
         Assert.Equal(Elemento("canal"), Id("select id_elemento_red from linea_hidraulica where id = @p0", contador));
+        // A line with no intake row updated as an intake is refused and keeps its line row.
+        Assert.Contains("LineaToma-SaveLineaToma-1", Red("UpdateLineaToma", contador, "c", Elemento("canal"), pvc, ug, 5.0, "Contador " + s, 8, 2, "contador", "A2" + s, "I2" + s, "Toma").Valores("item"));
+        Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", contador));
         // A stored intake line saved without its name is refused and keeps its line row.
         Assert.Contains("LineaToma-SaveLineaToma-2", Red("UpdateLineaToma", toma, "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "").Valores("item"));
         Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", toma));
