@@ -326,9 +326,10 @@ namespace QUAVALIO
 		/// </summary>
 		public bool DeleteLineaToma ()
         {
-			// A_Id must have a value and a row must exist; the toma row is deleted before the
-			// parent so a failed delete leaves both in place.
-			if(A_Id.HasValue && ExisteLineaToma(A_Id))
+			// A_Id must have a value, a row must exist and the line must have no parent or child
+			// (the parent line refuses those); the toma row is deleted before the parent so a
+			// failed delete leaves both in place.
+			if(A_Id.HasValue && ExisteLineaToma(A_Id) && GetPadres().Length == 0 && GetHijos().Length == 0)
 			{
 				database.SetDelete("linea_toma");
 				database.SetWhere("id_linea = " + A_Id);
@@ -339,8 +340,7 @@ namespace QUAVALIO
 				}
 				else
 				{
-					// The result then depends on the parent delete; if that fails the toma row is
-					// already gone.
+					// The result then depends on the parent delete.
 					return DeleteLineaHidraulica();
 				}
 			}
