@@ -559,8 +559,8 @@ namespace QUAVALIO
             A_Server_Smtp      = servidor_smtp;
             A_User_Email       = user_email;
             A_Puerto_Smtp      = puerto_smtp;             
-            bool saved = SaveComunidad();           
-            if ((!existe)&&ok1&&ok2&&ok3&&ok4&&ok5&&ok7&&saved)
+            bool saved = (!existe)&&ok1&&ok2&&ok3&&ok4&&ok5&&ok7&&SaveComunidad();
+            if (saved)
             {
                 return true;
             }

@@ -60,7 +60,7 @@ public  Object  SaveComunidad(string ClaveCador,string CodigoPostal,string Domic
 	Comunidad objComunidad = new Comunidad();
 	objComunidad = InsertarSet(objComunidad,ClaveCador,CodigoPostal,Domicilio,Municipio,Nif,Nombre,Telefono,Estacion,email,servidor_smtp,password_email,user_email,puerto_smtp);
 
-	if(objComunidad.SaveComunidad())
+	if(objComunidad.GetError().GetLista().Count==0 && objComunidad.SaveComunidad())
 		return objComunidad;
 	else{
 		return objComunidad.GetError();}
@@ -70,7 +70,7 @@ public  Object UpdateComunidad(int id,string ClaveCador,string CodigoPostal,stri
 	Comunidad objComunidad = new Comunidad();
 	if(objComunidad.LoadComunidad(id)){
 		objComunidad = InsertarSet(objComunidad,ClaveCador,CodigoPostal,Domicilio,Municipio,Nif,Nombre,Telefono,Estacion,email,servidor_smtp,password_email,user_email,puerto_smtp);
-		if(objComunidad.SaveComunidad()){
+		if(objComunidad.GetError().GetLista().Count==0 && objComunidad.SaveComunidad()){
 			return objComunidad;
 		}
 	}

@@ -116,6 +116,11 @@ public class AdminTests
             r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "", "50610", "Plaza 2", municipio, "G50000009", nombre, "976111111", estacion,
                 "otra@example.org", "127.0.0.1", "clave", "cr", 587);
             Assert.Equal("Plaza 2", r.Valor("Domicilio"));
+            // An update with a phone number the record refuses is not written, not even in part.
+            r = Soap.Call("ComunidadManager", "UpdateComunidad", id, "", "50610", "Plaza 3", municipio, "G50000009", nombre, "12", estacion,
+                "otra@example.org", "127.0.0.1", "clave", "cr", 587);
+            Assert.Equal(new[] { "Comunidad-SetTelefono-1" }, Codigos(r));
+            Assert.Equal("Plaza 2 976111111", Db.Scalar("select domicilio || ' ' || telefono from comunidad where id = @p0", id));
             var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);
             Assert.Equal(new[] { "50610", "otra@example.org", "587" }, new[] { cargada.Valor("CodigoPostal"), cargada.Valor("Email"), cargada.Valor("PuertoSmtp") });
             Assert.Equal(id.ToString(), Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre).Valor("Id"));
@@ -136,7 +141,7 @@ public class AdminTests
         Func<string, XElement> guardar = nif => Soap.Call("ComunidadManager", "SaveComunidad", "", "50600", "Calle", municipio, nif, nombre, "", estacion, "", "", "", "", 587);
         try
         {
-            Assert.Equal(new[] { "Comunidad-SetNif-1", "Comunidad-SaveComunidad-2" }, Codigos(guardar("G50000000")));
+            Assert.Equal(new[] { "Comunidad-SetNif-1" }, Codigos(guardar("G50000000")));
             Assert.NotNull(guardar("G50000009").Valor("Id"));
             Assert.Contains("Comunidad-SaveComunidad-1", Codigos(guardar("G50000009")));
         }
