@@ -40,7 +40,24 @@ namespace QUAVALIO
             }
         }
         //metodos
-        protected Comunidad(SerializationInfo info, StreamingContext context) { }
+        // The postal code and the station are sent as their code and id only, so their objects are
+        // not rebuilt here.
+        protected Comunidad(SerializationInfo info, StreamingContext context)
+        {
+            A_Objeto_Municipio = (Municipio)info.GetValue("Ref_Municipio", typeof(Municipio));
+            A_ClaveCador = (int?)info.GetValue("ClaveCador", typeof(int?));
+            A_Nif = info.GetString("Nif");
+            A_Telefono = info.GetString("Telefono");
+            A_Nombre = info.GetString("Nombre");
+            A_Domicilio = info.GetString("Domicilio");
+            A_Email = info.GetString("Email");
+            A_Server_Smtp = info.GetString("ServerSmtp");
+            A_User_Email = info.GetString("UserEmail");
+            A_Password_Email = info.GetString("PasswordEmail");
+            A_Puerto_Smtp = info.GetInt32("PuertoSmtp");
+            err = (Error)info.GetValue("Error", typeof(Error));
+            A_Id = (int?)info.GetValue("Id", typeof(int?));
+        }
         public virtual void GetObjectData(SerializationInfo info, StreamingContext context)
         {
             info.AddValue("Ref_Municipio", A_Objeto_Municipio);

@@ -121,6 +121,9 @@ public class AdminTests
                 "otra@example.org", "127.0.0.1", "clave", "cr", 587);
             Assert.Equal(new[] { "Comunidad-SetTelefono-1" }, Codigos(r));
             Assert.Equal("Plaza 2 976111111", Db.Scalar("select domicilio || ' ' || telefono from comunidad where id = @p0", id));
+            // A .NET client gets the record back with its fields.
+            var c = (QUAVALIO.Comunidad)global::Remoto.W<QUAVALIO.ComunidadManager>().LoadComunidadById(id);
+            Assert.Equal(id + " " + nombre + " Plaza 2 976111111 G50000009 otra@example.org 587", c.GetId() + " " + c.GetNombre() + " " + c.GetDomicilio() + " " + c.GetTelefono() + " " + c.GetNif() + " " + c.GetEmail() + " " + c.GetPuertoSmtp());
             var cargada = Soap.Call("ComunidadManager", "LoadComunidadById", id);
             Assert.Equal(new[] { "50610", "otra@example.org", "587" }, new[] { cargada.Valor("CodigoPostal"), cargada.Valor("Email"), cargada.Valor("PuertoSmtp") });
             Assert.Equal(id.ToString(), Soap.Call("ComunidadManager", "LoadComunidadByNombre", nombre).Valor("Id"));
