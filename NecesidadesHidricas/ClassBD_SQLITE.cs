@@ -191,22 +191,30 @@ namespace NecesidadesHidricas
                 for (int i = 0; i < lst.Count; i++)
                 {
                     _logger.Info("Iteracion "+ i.ToString());
-                    ClassMeteo obj = new ClassMeteo();
-                    Hashtable dicc = (Hashtable)lst[i];
-                    // A null column in any row throws on ToString and stops the loop; rows already
-                    // converted are still returned.
-                    obj.dia = Convert.ToInt32(dicc["dia_anyo"].ToString());
-                    _logger.Info("A.- Juliano "+ Convert.ToInt32(dicc["dia_anyo"].ToString()) +" -- Fecha -- "+ dicc["fecha"].ToString());
-                    obj.et0 = Convert.ToDouble(dicc["et0"].ToString());
-                    _logger.Info("B.- " + Convert.ToDouble(dicc["et0"].ToString()));
-                    obj.precipitacion = Convert.ToDouble(dicc["precipitacion"].ToString());
-                    _logger.Info("C.- " + Convert.ToDouble(dicc["precipitacion"].ToString()));
+                    // A row with a null column (Convert throws on the empty text) or a date that
+                    // does not parse is left out and the next rows are still read, so the caller
+                    // finds that day missing.
+                    try
+                    {
+                        ClassMeteo obj = new ClassMeteo();
+                        Hashtable dicc = (Hashtable)lst[i];
+                        obj.dia = Convert.ToInt32(dicc["dia_anyo"].ToString());
+                        _logger.Info("A.- Juliano "+ Convert.ToInt32(dicc["dia_anyo"].ToString()) +" -- Fecha -- "+ dicc["fecha"].ToString());
+                        obj.et0 = Convert.ToDouble(dicc["et0"].ToString());
+                        _logger.Info("B.- " + Convert.ToDouble(dicc["et0"].ToString()));
+                        obj.precipitacion = Convert.ToDouble(dicc["precipitacion"].ToString());
+                        _logger.Info("C.- " + Convert.ToDouble(dicc["precipitacion"].ToString()));
 
-                    // The stored date is parsed with Spanish culture, so a day-first text such as
-                    // "05/03/2017" reads as 5 March.
-                    CultureInfo enUS = new CultureInfo("es-ES");
-                    obj.fecha = DateTime.Parse(dicc["fecha"].ToString(), enUS);
-                    lstM.Add(obj);
+                        // The stored date is parsed with Spanish culture, so a day-first text such as
+                        // "05/03/2017" reads as 5 March.
+                        CultureInfo enUS = new CultureInfo("es-ES");
+                        obj.fecha = DateTime.Parse(dicc["fecha"].ToString(), enUS);
+                        lstM.Add(obj);
+                    }
+                    catch
+                    {
+                        _logger.Info("ERROR en la fila " + i.ToString());
+                    }
 
                 }
             }

@@ -251,6 +251,13 @@ public class NecesidadesTests : IClassFixture<ServiciosClima>
         Assert.Equal(precario + " 4", abrilP.GetUsoCultivoPrecario() + " " + abrilP.GetIdMesNH());
         Assert.Equal(33.45, abrilP.GetEtc(), 6);
         Assert.Equal(Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), Num("select etc from uso_cultivo_precario where id = @p0", precario));
+        // A day with no et0 in the file (10 May) is read as missing and fetched again from SIAR; the
+        // days after it still count, so June's running total is the same.
+        double etcJunio = Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario);
+        Sqlite("update anyo_disponible set et0 = null where id_estacion = 1 and fecha = '2023-05-10'");
+        Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
+        Assert.Equal(etcJunio, Num("select etc from rel_uso_cultivo_precario_mes_nh where id_uso_cultivo_precario = @p0 and id_mes_nh = 6", precario), 6);
+        Sqlite("delete from anyo_disponible where id_estacion = 1 and et0 is null");
         // A file holding only part of the period (June gone) gets the missing days from SIAR, each day once.
         Sqlite("delete from anyo_disponible where id_estacion = 1 and fecha >= '2023-06-01'");
         Assert.Equal("true", Soap.Call("NecesidadesHidricasManager", "CalculateNecesidadesHidricas", 1, 1, "01/04/2023", "30/06/2023", precario, "Precario", 2.5).Valor("return"));
