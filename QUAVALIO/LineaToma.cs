@@ -102,10 +102,15 @@ namespace QUAVALIO
 		
         #region Constructores y destructor
         /// <summary>
-        /// This constructor reads nothing from info, so a deserialized object keeps the field
-        /// defaults and InitParameters is not run.
+        /// Constructor para serialización: the base data is read through the base class, then the
+        /// two keys and the denomination; InitParameters is not run.
         /// </summary>
-        protected LineaToma(SerializationInfo info, StreamingContext context){}
+        protected LineaToma(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            A_Denominacion = info.GetString("Denominacion");
+            A_ClaveTomaAgricola = info.GetString("ClaveTomaAgricola");
+            A_ClaveTomaIndustrial = info.GetString("ClaveTomaIndustrial");
+        }
 
         public LineaToma () : base()
         {
@@ -167,8 +172,8 @@ namespace QUAVALIO
 				}
 				else
 				{
-					// An update with no linea_toma row for this id removes the parent hydraulic
-					// line instead of inserting, and fails with code SaveLineaToma-1.
+					// An update with no linea_toma row for this id inserts nothing and fails with
+					// code SaveLineaToma-1; the parent hydraulic line is kept.
 					if (ExisteLineaToma(A_Id))
 					{
 						database.SetUpdate("linea_toma");
@@ -185,7 +190,6 @@ namespace QUAVALIO
 					}
 					else
 					{ 
-                        DeleteLineaHidraulica();
 						err.SetCodigo("LineaToma-SaveLineaToma-1");
 						return false;
 					}
@@ -322,9 +326,10 @@ namespace QUAVALIO
 		/// </summary>
 		public bool DeleteLineaToma ()
         {
-			// A_Id must have a value and a row must exist; the toma row is deleted before the
-			// parent so a failed delete leaves both in place.
-			if(A_Id.HasValue && ExisteLineaToma(A_Id))
+			// A_Id must have a value, a row must exist and the line must have no parent or child
+			// (the parent line refuses those); the toma row is deleted before the parent so a
+			// failed delete leaves both in place.
+			if(A_Id.HasValue && ExisteLineaToma(A_Id) && GetPadres().Length == 0 && GetHijos().Length == 0)
 			{
 				database.SetDelete("linea_toma");
 				database.SetWhere("id_linea = " + A_Id);
@@ -335,8 +340,7 @@ namespace QUAVALIO
 				}
 				else
 				{
-					// The result then depends on the parent delete; if that fails the toma row is
-					// already gone.
+					// The result then depends on the parent delete.
 					return DeleteLineaHidraulica();
 				}
 			}

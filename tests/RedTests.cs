@@ -165,9 +165,15 @@ public class RedTests
         // A .NET client gets the reservoir back with its id, capacity and line data.
         var e = (LineaEmbalse)W<LineaHidraulicaManager>().LoadLinea(embalse);
         Assert.Equal(embalse + " 80000 Embalse " + s + " e 6", e.GetId() + " " + e.GetCapacidad() + " " + e.GetNombre() + " " + e.GetDescripcion() + " " + e.GetPosXNodo());
+        // And the intake line with its keys, denomination and line data.
+        var t = (LineaToma)W<LineaHidraulicaManager>().LoadLinea(toma);
+        Assert.Equal(toma + " A" + s + " I" + s + " Toma del río Toma " + s + " t 4", t.GetId() + " " + t.GetClaveTomaAgricola() + " " + t.GetClaveTomaIndustrial() + " " + t.GetDenominacion() + " " + t.GetNombre() + " " + t.GetDescripcion() + " " + t.GetPosXNodo());
         // A line updated as a plain hydraulic line keeps the network element it is given.
         Red("UpdateLineaHidraulica", contador, "c", Elemento("canal"), pvc, ug, 5, "Contador " + s, 8, 2, "contador");
         Assert.Equal(Elemento("canal"), Id("select id_elemento_red from linea_hidraulica where id = @p0", contador));
+        // A line with no intake row updated as an intake is refused and keeps its line row.
+        Assert.Contains("LineaToma-SaveLineaToma-1", Red("UpdateLineaToma", contador, "c", Elemento("canal"), pvc, ug, 5.0, "Contador " + s, 8, 2, "contador", "A2" + s, "I2" + s, "Toma").Valores("item"));
+        Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", contador));
         // A stored intake line saved without its name is refused and keeps its line row.
         Assert.Contains("LineaToma-SaveLineaToma-2", Red("UpdateLineaToma", toma, "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "").Valores("item"));
         Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", toma));
@@ -196,6 +202,8 @@ public class RedTests
             Assert.Equal(1L, Cuenta("linea_" + t[1] + " where id_linea = @p0", id));
             Assert.True((bool)C(m, "SetPadre", padre));
             Assert.Single((Array)C(m, "GetPadres"));
+            // A linked intake line can't be deleted, and keeps its intake row.
+            if (t[0] == "Toma") { Assert.False((bool)C(m, "DeleteLineaToma")); Assert.Equal(1L, Cuenta("linea_toma where id_linea = @p0", id)); }
 
             object otro = A(tipo);
             Assert.True((bool)C(otro, "LoadLinea" + t[0], id));
