@@ -492,7 +492,7 @@ namespace QUAVALIO
 						_logger.Debug("Asigno SQL "+SQL);
 						comando.CommandText = SQL;
 						_logger.Debug("Ejecuto SQL");
-						comando.ExecuteNonQuery();
+						int resInsert = comando.ExecuteNonQuery();
 						
 						_logger.Debug("Limpio parametros del Insert");
 						LimpiarParametrosInsert();
@@ -502,8 +502,8 @@ namespace QUAVALIO
 						string [] cadena_seqs = secuencia.Split(delimitador);
 						_logger.Debug("Array string secuencia "+cadena_seqs.ToString());
 						Object id_actual = 0;
-						// Tiene que tener id el insert
-						if (secuencia.Length>0)
+						// Tiene que tener id el insert (un INSERT ... SELECT sin filas no usa la secuencia)
+						if (secuencia.Length>0 && resInsert != 0)
 						{	
 							// Recuperamos el id actual de la secuencia
 							_logger.Debug("Recupero secuencia con currval");
@@ -610,7 +610,7 @@ namespace QUAVALIO
 						{
 						Hashtable temp = new Hashtable();
 						
-							for( int f = 0 ; f < campos.Length ; f++ )
+							for( int f = 0 ; f < lector.FieldCount ; f++ )
 							{
 								temp[lector.GetName(f)] = lector.GetValue(f);
 							}
