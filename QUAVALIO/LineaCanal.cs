@@ -398,9 +398,7 @@ namespace QUAVALIO
                     else
                     {
                         err.SetCodigo("LineaCanal-SaveLineaCanal-1");
-                        // The general line data saved at the start of this method is deleted here,
-                        // and the method returns false with code 1.
-                        DeleteLineaHidraulica();
+                        // The method returns false with code 1; the general line data is kept.
                         return false; //El lineaCanal no existe
                     }
                 }//UPDATE

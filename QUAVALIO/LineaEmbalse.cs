@@ -159,8 +159,8 @@ namespace QUAVALIO
         } // if nuevo
         else
         {
-          // An existing record is updated only if its row is still present; otherwise the base
-          // line is removed and the save fails with code 1.
+          // An existing record is updated only if its row is still present; otherwise the save
+          // fails with code 1 and the base line is kept.
           if ( ExisteLineaEmbalse(A_Id) )
           {
             // Prepara el update
@@ -183,9 +183,6 @@ namespace QUAVALIO
           } //if ExisteLineaEmbalse
           else
           {
-            // Quito la LineaHidraulica si no es capaz de guardar la LineaEmbalse
-            DeleteLineaHidraulica();
-
             err.SetCodigo("LineaEmbalse-SaveLineaEmbalse-1");
             return false;
           }
@@ -193,9 +190,7 @@ namespace QUAVALIO
       } //if SaveLineaHidraulica
       else
       {
-        // Quito la LineaHidraulica si no es capaz de guardar la LineaEmbalse
-        DeleteLineaHidraulica();
-
+        // A failed base save has written no line, so there is none to remove.
         err.SetCodigo("LineaEmbalse-SaveLineaEmbalse-2");
         return false;
       }

@@ -177,6 +177,13 @@ public class RedTests
         // A stored intake line saved without its name is refused and keeps its line row.
         Assert.Contains("LineaToma-SaveLineaToma-2", Red("UpdateLineaToma", toma, "t", Elemento("toma"), pvc, ug, 0.0, "Toma " + s, 4, 2, "toma", "A" + s, "I" + s, "").Valores("item"));
         Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", toma));
+        // So are updates as a canal or a reservoir of a line with no row of that kind.
+        Assert.Contains("LineaCanal-SaveLineaCanal-1", Red("UpdateLineaCanal", contador, "c", Elemento("canal"), pvc, ug, 5.0, "Contador " + s, 8, 2, "contador", 3.0, 500.0, 2.0, 1.0, 1.0).Valores("item"));
+        Assert.Contains("LineaEmbalse-SaveLineaEmbalse-1", Red("UpdateLineaEmbalse", contador, "c", Elemento("canal"), pvc, ug, 5.0, "Contador " + s, 8, 2, "contador", 80000.0).Valores("item"));
+        Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", contador));
+        // And a stored reservoir line saved without its name.
+        Assert.Contains("LineaEmbalse-SaveLineaEmbalse-2", Red("UpdateLineaEmbalse", embalse, "e", Elemento("embalse"), pvc, ug, 0.0, "", 6, 2, "embalse", 80000.0).Valores("item"));
+        Assert.Equal(1L, Cuenta("linea_hidraulica where id = @p0", embalse));
     }
 
     // Job 36 through the line element managers, client-activated: each keeps its line between
