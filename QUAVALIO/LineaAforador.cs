@@ -217,7 +217,9 @@ namespace QUAVALIO
 		
 		public bool DeleteLineaAforador()
 		{
-			if ((A_Id != null) && (ExisteLineaAforador(A_Id)))
+			// A line still linked in the network is refused before anything is deleted (the parent
+			// line refuses those).
+			if ((A_Id != null) && (ExisteLineaAforador(A_Id)) && GetPadres().Length == 0 && GetHijos().Length == 0)
 			{
 				database.SetDelete("linea_aforador");
 				database.SetWhere("id_linea = "+A_Id);

@@ -236,7 +236,9 @@ namespace QUAVALIO {
 
 		public bool DeleteLineaAltaPresion(){
 
-			if (A_Id != null && (ExisteLineaAltaPresion(A_Id))){
+			// A line still linked in the network is refused before anything is deleted (the parent
+			// line refuses those).
+			if (A_Id != null && (ExisteLineaAltaPresion(A_Id)) && GetPadres().Length == 0 && GetHijos().Length == 0){
 				database.SetDelete("linea_alta");
 				database.SetWhere("id_linea = " + A_Id);
 

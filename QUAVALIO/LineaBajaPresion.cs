@@ -379,8 +379,9 @@ namespace QUAVALIO
 		/// </remarks>
 		public bool DeleteLineaBajaPresion()
 		{
-			//1. comprobamos que existe el elemento con el id dado
-			if(A_Id!=null && ExisteLineaBajaPresion(A_Id))
+			//1. comprobamos que existe el elemento con el id dado; a line still linked in the network
+			// is refused before anything is deleted (the parent line refuses those)
+			if(A_Id!=null && ExisteLineaBajaPresion(A_Id) && GetPadres().Length == 0 && GetHijos().Length == 0)
 			{
 				//borramos
 				database.SetDelete("linea_baja");

@@ -306,8 +306,9 @@ namespace QUAVALIO {
 		public bool DeleteLineaBombeo() {
 			
 			// The child row is deleted before the parent line, and the parent is removed only if
-			// that delete succeeds.
-			if (A_Id.HasValue && ExisteLineaBombeo(A_Id)) {
+			// that delete succeeds; a line still linked in the network is refused before either
+			// (the parent line refuses those).
+			if (A_Id.HasValue && ExisteLineaBombeo(A_Id) && GetPadres().Length == 0 && GetHijos().Length == 0) {
 				database.SetDelete("linea_bombeo");
 				database.SetWhere("id_linea = " + A_Id);
 				if (database.EjecutaDelete() == -1) {

@@ -524,8 +524,10 @@ namespace QUAVALIO
         public bool DeleteLineaCanal()
         {
             _logger.Debug("Entro en delete Linea Canal");
-            // A null A_Id fails straight away with code 1, without querying the database.
-            if (A_Id != null && ExisteLineaCanal(A_Id) == true)
+            // A null A_Id fails straight away with code 1, without querying the database; a line
+            // still linked in the network is refused before anything is deleted (the general line
+            // data refuses those).
+            if (A_Id != null && ExisteLineaCanal(A_Id) == true && GetPadres().Length == 0 && GetHijos().Length == 0)
             {
                 // The linea_canal row is deleted before the general line data. The general line
                 // data is removed only if this delete succeeds.

@@ -155,9 +155,9 @@ namespace QUAVALIO
         /// </summary>
         /// <returns>Retorna si ha trabajado correctamente o no.</returns>
         public bool DeleteLineaContador(){
-            // A null id or a row that no longer exists fails with an error code before any delete
-            // runs.
-            if (A_Id!=null && ExisteLineaContador(A_Id)){
+            // A null id, a row that no longer exists or a line still linked in the network (the
+            // base record refuses those) fails with an error code before any delete runs.
+            if (A_Id!=null && ExisteLineaContador(A_Id) && GetPadres().Length == 0 && GetHijos().Length == 0){
                 database.SetDelete("linea_contador");
                 database.SetWhere("id_linea = "+ A_Id);
                 // This row is deleted before the base record. If the delete returns -1, the base

@@ -209,8 +209,9 @@ public class RedTests
             Assert.Equal(1L, Cuenta("linea_" + t[1] + " where id_linea = @p0", id));
             Assert.True((bool)C(m, "SetPadre", padre));
             Assert.Single((Array)C(m, "GetPadres"));
-            // A linked intake line can't be deleted, and keeps its intake row.
-            if (t[0] == "Toma") { Assert.False((bool)C(m, "DeleteLineaToma")); Assert.Equal(1L, Cuenta("linea_toma where id_linea = @p0", id)); }
+            // A linked line can't be deleted, and keeps its own row.
+            Assert.False((bool)C(m, "DeleteLinea" + t[0]), t[0]);
+            Assert.Equal(1L, Cuenta("linea_" + t[1] + " where id_linea = @p0", id));
 
             object otro = A(tipo);
             Assert.True((bool)C(otro, "LoadLinea" + t[0], id));
