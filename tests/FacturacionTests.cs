@@ -115,8 +115,8 @@ public class FacturacionTests
 
     // The parcel's use served by the hydrant, linked through the hydrant-parcel row (the join of
     // the consumption charges and SetFactura*) or to the hydrant itself (AddUsoHidrante, the
-    // join of GenerarFacturacion and the preview).
-    static int UsoEnHidrante(int usuario, int parcela, int hidrante, bool porRelacion)
+    // join of GenerarFacturacion and the preview); a tenant, when given, goes on the related use.
+    static int UsoEnHidrante(int usuario, int parcela, int hidrante, bool porRelacion, int? arrendatario = null)
     {
         int uso = UsoDe(parcela);
         if (!porRelacion) Ok("PuntoHidranteManager", "AddUsoHidrante", uso, hidrante);
@@ -125,7 +125,7 @@ public class FacturacionTests
             C("PuntoHidranteManager", "SaveRelHidranteParcela", parcela, hidrante);
             int rel = Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0 and idpuntohidrante = @p1", parcela, hidrante);
             N("UsoAgricolaManager", "UpdateUsoAgricola", uso, 0.0, "", parcela.ToString(), rel.ToString(), Num("select superficie from uso_agricola where id_uso = @p0", uso),
-                usuario.ToString(), usuario.ToString(), usuario.ToString());
+                usuario.ToString(), (arrendatario ?? usuario).ToString(), usuario.ToString());
         }
         return uso;
     }
@@ -328,13 +328,7 @@ public class FacturacionTests
         // of 2 + 2 ha let to two tenants, one exporting 1000 m3, with 2000 m3 gets one row on his own
         // area and water, (2000 / 4 - 6000) * 4 / 1000 * 30 = -660; a payer of 0 ha with no
         // concession (another unit) gets no row, with or without transfers, and fails nothing.
-        Func<int, int, int, int> usoDe = (titular, arrendatario, hidrante) =>
-        {
-            int p = Parcela(titular, 2), u = UsoEnHidrante(titular, p, hidrante, true);
-            N("UsoAgricolaManager", "UpdateUsoAgricola", u, 0.0, "", p.ToString(), Id("select idhidranteparcela from rel_hidrante_parcela where idparcela = @p0", p).ToString(),
-                2.0, titular.ToString(), arrendatario.ToString(), titular.ToString());
-            return u;
-        };
+        Func<int, int, int, int> usoDe = (titular, arrendatario, hidrante) => UsoEnHidrante(titular, Parcela(titular, 2), hidrante, true, arrendatario);
         int pagador = Usuario("Pagador" + Suf()), cero = Usuario("Cero" + Suf()), arrienda = Usuario("Arrienda" + Suf());
         int[] red2 = Red(0.1), red3 = Red(0.1);
         Ok("UsuarioManager", "SetAguaExportar", arrienda.ToString(), 1000);
